@@ -1,0 +1,19 @@
+using System.Linq;
+using System.Runtime.Serialization;
+using ServiceStack;
+using ServiceStack.DataAnnotations;
+using TriPos.Api.Common;
+using TriPos.Shared.Common;
+using TriPos.Shared.Requests;
+
+namespace TriPos.Api.ServiceModels
+{
+    /// <summary>
+    /// The route has a laneId segment, but this type declares no LaneId property to bind it to.
+    /// </summary>
+    [TriPosRoute("/v1/storedtransactions/{laneId}", "GET", "storedtransactions", Summary = "Retrieve all the stored transactions from the database.")]
+    [DataContract(Name = "getStoredTransactionsRequest")]
+    public class GetStoredTransactionsRequest : ApiRequest, IReturn<GetStoredTransactionsResponse>
+    {
+    }
+}

@@ -1,0 +1,33 @@
+namespace TriPos.Pipeline.Common
+{
+	/// <summary>
+	/// Current activity of a lane; the Prompting values name the prompt now on the pin pad.
+	/// </summary>
+	public enum LaneStatus
+	{
+		/// <summary>
+		/// Lane is idle and can start a new transaction.
+		/// </summary>
+		NotInUse,
+		Pipeline,
+		PinPad,
+		Host,
+		ShuttingDown,
+		Initializing,
+		PromptingForCardInput,
+		PromptingToConfirmAmount,
+		PromptingToConfirmCashBack,
+		PromptingForCashBackAmount,
+		PromptingToConfirmTipAmount,
+		PromptingToConfirmTotalAmount,
+		PromptingForPinEntry,
+		PromptingFinishPreProcessing,
+		PromptingProcessing,
+		PromptingToRemoveCard,
+		PromptingForQuickChipPreRead,
+		CompletingQuickChipPreRead,
+		PromptingToConfirmConvenienceFeeAmount,
+		PromptingToConfirmCreditSurchargeAmount,
+		PromptingToConfirmDCCAmount
+	}
+}

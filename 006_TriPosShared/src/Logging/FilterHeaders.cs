@@ -1,0 +1,16 @@
+using System.Text.RegularExpressions;
+
+namespace TriPos.Shared.Logging
+{
+    public class FilterHeaders
+    {
+        public static string FilterHeader(string headerStr)
+        {
+            string filter = "tp-express-account-token:\\s*\\w+\\s*";
+            Regex r = new Regex(filter, RegexOptions.Singleline);
+            string result = r.Replace(headerStr, "••••••");
+
+            return result;
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using log4net.Appender;
+using log4net.Core;
+using Newtonsoft.Json;
+
+namespace TriPos.Shared.Logging
+{
+    public class TriPosConsoleAppender : ConsoleAppender
+    {
+        /// <summary>
+        /// Puts the serialized text into the "loggingMessage" property before base output, so the
+        /// layout can use it.
+        /// </summary>
+        protected override void Append(LoggingEvent loggingEvent)
+        {
+            // Check to see if the message object was a LoggingObject. If so, this has some special serialization rules
+            // associated with the MessageObject property. If not, just use normal serialization.
+
+            var props = loggingEvent.Properties;
+
+            // For a LoggingObject only its inner MessageObject is logged; a string is used as it
+            // is, anything else becomes JSON.
+            if (loggingEvent.MessageObject is LoggingObject)
+                props["loggingMessage"] = (loggingEvent.MessageObject as LoggingObject).MessageObject as string ??
+                                          JsonConvert.SerializeObject((loggingEvent.MessageObject as LoggingObject).MessageObject);
+
+            else
+                props["loggingMessage"] =
+                    loggingEvent.MessageObject as string ?? JsonConvert.SerializeObject(loggingEvent.MessageObject);
+
+            base.Append(loggingEvent);
+        }
+    }
+}

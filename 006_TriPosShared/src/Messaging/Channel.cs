@@ -1,0 +1,18 @@
+namespace TriPos.Shared.Messaging
+{
+    /// <summary>
+    /// None is 0, so an unset Channel value reads as None.
+    /// </summary>
+    public enum Channel
+    {
+        None,
+        DeadMessage,
+        FinalizeChannelMessage,
+        PersistChannelMessage,
+        PostReversalToHost,
+        PostForceToHost,
+        PostTransactionUpdateToHost,
+        TimedSystemEvent,
+        AutomaticForwardEvent
+    }
+}

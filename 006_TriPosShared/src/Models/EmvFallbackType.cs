@@ -1,0 +1,12 @@
+namespace TriPos.Shared.Models
+{
+    /// <summary>
+    /// None is 0 and is what an unset value reads as.
+    /// </summary>
+    public enum EmvFallbackType
+    {
+        None,
+        TechnicalFallback,
+        NonTechnicalFallback
+    }
+}

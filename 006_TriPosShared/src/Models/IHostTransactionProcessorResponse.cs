@@ -1,0 +1,7 @@
+namespace TriPos.Shared.Models
+{
+    public interface IHostTransactionProcessorResponse
+    {
+        ProcessorDto Processor { get; set; }
+    }
+}

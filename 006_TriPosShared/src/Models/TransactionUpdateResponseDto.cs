@@ -1,0 +1,9 @@
+namespace TriPos.Shared.Models
+{
+    /// <summary>
+    /// Adds no fields; the base response carries the whole outcome.
+    /// </summary>
+    public class TransactionUpdateResponseDto:BaseResponseDto
+    {
+    }
+}

@@ -1,0 +1,29 @@
+using System.Collections.Concurrent;
+using TriPos.PinPads.Common;
+using TriPos.Shared.Common;
+
+namespace TriPos.PinPads
+{
+    /// <summary>
+    /// Provides a PIN pad for any lane by creating a new one through the factory on every call, so
+    /// lookup never fails.
+    /// </summary>
+    public class CloudPinPadProvider : IPinPadProvider
+    {
+        private readonly IPinPadFactory pinPadFactory;
+
+        public CloudPinPadProvider(IPinPadFactory pinPadFactory)
+        {
+            this.pinPadFactory = pinPadFactory;
+        }
+
+        public bool TryGetPinPad(ILaneIdentifier laneIdentifier, out IPinPad pinPad)
+        {
+            // Whatever the factory returns is handed out as is, and true is returned whatever that
+            // value is.
+            pinPad = pinPadFactory.Create(laneIdentifier);
+
+            return true;
+        }
+    }
+}

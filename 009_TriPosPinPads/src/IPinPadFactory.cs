@@ -1,0 +1,18 @@
+using TriPos.Shared.Common;
+using TriPos.Shared.RestRequests.PinPadDiscovery;
+
+namespace TriPos.PinPads
+{
+    /// <summary>
+    /// Interface for creating pinpads.
+    /// </summary>
+    public interface IPinPadFactory
+    {
+        /// <summary>
+        /// Create a pinpad given the lane identifier.
+        /// </summary>
+        /// <param name="laneIdentifier"></param>
+        /// <returns>A pinpad.</returns>
+        Common.IPinPad Create(ILaneIdentifier laneIdentifier);
+    }
+}

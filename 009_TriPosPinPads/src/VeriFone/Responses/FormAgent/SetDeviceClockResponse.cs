@@ -1,0 +1,36 @@
+using TriPos.PinPads.Common;
+using TriPos.Shared.Extensions;
+
+namespace TriPos.PinPads.VeriFone.Responses.FormAgent
+{
+    /// <summary>
+    /// Parses the XCLOCK reply. Only the return value is kept, and Successful requires it to equal
+    /// "1".
+    /// </summary>
+    public class SetDeviceClockResponse : ResponseBase
+    {
+        private const int ExpectedResponseCount = 2;
+        private const string SuccessValue = "1";
+        private const string Command = "XCLOCK";
+
+        public override bool Successful => RetVal == SuccessValue;
+
+        public string RetVal { get; set; }
+
+        /// <summary>
+        /// Returns true whenever the reply parses, even when the device reports failure, so callers
+        /// must check Successful.
+        /// </summary>
+        public override bool ParseResponse(byte[] response)
+        {
+            string responseString = response.ToAsciiString();
+            if (!ValidateCommandTypeAndLength(responseString, Command, ExpectedResponseCount))
+            {
+                return false;
+            }
+            string[] responseFields = responseString.Split(DelimKey);
+            RetVal = responseFields[1];
+            return true;
+        }
+    }
+}

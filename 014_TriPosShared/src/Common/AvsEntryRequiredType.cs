@@ -1,0 +1,9 @@
+namespace TriPos.Shared.Common
+{
+    public enum AvsEntryRequiredType
+    {
+        Never,
+        Keyed,
+        Always
+    }
+}

@@ -1,0 +1,8 @@
+namespace TriPos.Shared.Common
+{
+    public enum BarcodeLightingMode
+    {
+        ShorterExposure,
+        LongerExposure
+    }
+}

@@ -1,0 +1,17 @@
+using System.Xml.Serialization;
+
+namespace TriPos.Hosts.Express.Messages
+{
+    /// <summary>
+    /// Root element name and namespace must match the host's response for deserialization to bind.
+    /// </summary>
+    [XmlRoot(ElementName = "CreditCardReturnResponse", Namespace = "https://transaction.elementexpress.com")]
+    public class CreditCardReturnResponseMessage : Message
+    {
+        /// <summary>
+        /// Parameterless constructor for XmlSerializer. The namespace must equal XmlRoot's
+        /// namespace.
+        /// </summary>
+        public CreditCardReturnResponseMessage() : base("https://transaction.elementexpress.com") { }
+    }
+}

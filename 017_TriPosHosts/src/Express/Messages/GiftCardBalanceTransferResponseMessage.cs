@@ -1,0 +1,22 @@
+using System.Xml.Serialization;
+
+namespace TriPos.Hosts.Express.Messages
+{
+    /// <summary>
+    /// Root element name and namespace must match the host's response for deserialization to bind.
+    /// </summary>
+    [XmlRoot(ElementName = "GiftCardBalanceTransferResponse", Namespace = "https://transaction.elementexpress.com")]
+    public class GiftCardBalanceTransferResponseMessage : Message
+    {
+        /// <summary>
+        /// XmlSerializer uses this constructor when reading a response.
+        /// </summary>
+        public GiftCardBalanceTransferResponseMessage() : base("https://transaction.elementexpress.com") { }
+
+        /// <summary>
+        /// This response type also accepts credentials and application, like the other gift card
+        /// responses.
+        /// </summary>
+        public GiftCardBalanceTransferResponseMessage(Credentials credentials, Application application) : base(credentials, application, "https://transaction.elementexpress.com") { }
+    }
+}

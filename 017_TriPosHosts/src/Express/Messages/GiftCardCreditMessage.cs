@@ -1,0 +1,19 @@
+using System.Xml.Serialization;
+
+namespace TriPos.Hosts.Express.Messages
+{
+    /// <summary>
+    /// Element name and namespace must match the host schema. The constructors below pass the same
+    /// namespace.
+    /// </summary>
+    [XmlRoot(ElementName = "GiftCardCredit", Namespace = "https://transaction.elementexpress.com")]
+    public class GiftCardCreditMessage : Message
+    {
+        /// <summary>
+        /// XmlSerializer needs this constructor. Keep the namespace equal to XmlRoot's.
+        /// </summary>
+        public GiftCardCreditMessage() : base("https://transaction.elementexpress.com") { }
+
+        public GiftCardCreditMessage(Credentials credentials, Application application) : base(credentials, application, "https://transaction.elementexpress.com") { }
+    }
+}

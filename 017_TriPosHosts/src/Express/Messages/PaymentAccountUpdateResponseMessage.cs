@@ -1,0 +1,13 @@
+using System.Xml.Serialization;
+
+namespace TriPos.Hosts.Express.Messages
+{
+    /// <summary>
+    /// The element name must match the host's response root for MessageFromXml to choose this type.
+    /// </summary>
+    [XmlRoot(ElementName = "PaymentAccountUpdateResponse", Namespace = "https://services.elementexpress.com")]
+    public class PaymentAccountUpdateResponseMessage : Message
+    {
+        public PaymentAccountUpdateResponseMessage() : base("https://services.elementexpress.com") { }
+    }
+}
