@@ -157,7 +157,7 @@ namespace Welsavo.TriPos.Validation.Contracts.Validations
         {
             // The validator gets this instance, so it has to be written for the derived model
             // type.
-            var validationResults = validator.Validate(this);
+            var validationResults = validator.Validate(new ValidationContext<object>(this));
 
             if (validationResults.IsValid)
             {
@@ -178,7 +178,7 @@ namespace Welsavo.TriPos.Validation.Contracts.Validations
 
         protected async Task ExecuteValidationAsync(IValidator validator, CancellationToken cancellationToken = default)
         {
-            var validationResults = await validator.ValidateAsync(this, cancellationToken).ConfigureAwait(false);
+            var validationResults = await validator.ValidateAsync(new ValidationContext<object>(this), cancellationToken).ConfigureAwait(false);
 
             if (validationResults.IsValid)
             {
