@@ -4,21 +4,20 @@ using System.Threading.Tasks;
 using TriPos.Hosts.Common;
 using TriPos.Hosts.Events;
 using TriPos.Shared.Common;
-using TriPos.Shared.DataModel.Response.Wcf;
 using TriPos.Shared.Exceptions;
 using TriPos.Shared.Logging;
 using TriPos.Shared.Messaging;
 using TriPos.Shared.Models;
-using TriPos.Shared.TestCertification;
 using TriPos.Shared.Utilities;
+using TriPos.Hosts.Interfaces;
 
 namespace TriPos.Hosts
 {
     /// <summary>
     /// Class Host.
-    /// Implements the <see cref="TriPos.Hosts.IHost" />
+    /// Implements the <see cref="TriPos.Hosts.Interfaces.IHost" />
     /// </summary>
-    /// <seealso cref="TriPos.Hosts.IHost" />
+    /// <seealso cref="TriPos.Hosts.Interfaces.IHost" />
     public abstract class Host : IHost
     {
         /// <summary>
@@ -87,6 +86,8 @@ namespace TriPos.Hosts
         public abstract Task<TokenSaleResponseDto> ProcessTokenSaleAsync(TokenSaleRequestDto request);
         public abstract Task<TokenAuthorizationResponseDto> ProcessTokenAuthorizationAsync(TokenAuthorizationRequestDto request);
         public abstract Task<TokenRefundResponseDto> ProcessTokenRefundAsync(TokenRefundRequestDto request);
+        public abstract Task<ReturnResponseDto> ProcessReturnAsync(ReturnRequestDto request);
+        public abstract Task<TransactionQueryResponseDto> ProcessTransactionQueryAsync(TransactionQueryRequestDto request);
         #endregion
 
         #region constructors

@@ -3,6 +3,7 @@ using TriPos.Hosts.Test;
 using TriPos.Shared.Configuration;
 using TriPos.Shared.Exceptions;
 using TriPos.Shared.Messaging;
+using TriPos.Hosts.Interfaces;
 
 namespace TriPos.Hosts
 {

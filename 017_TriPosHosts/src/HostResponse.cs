@@ -1,15 +1,16 @@
 using System;
 using System.Collections.Generic;
 using TriPos.Hosts.Common;
+using TriPos.Hosts.Interfaces;
 using TriPos.Shared.Common;
 
 namespace TriPos.Hosts
 {
     /// <summary>
     /// Class HostResponse.
-    /// Implements the <see cref="TriPos.Hosts.IHostResponse" />
+    /// Implements the <see cref="TriPos.Hosts.Interfaces.IHostResponse" />
     /// </summary>
-    /// <seealso cref="TriPos.Hosts.IHostResponse" />
+    /// <seealso cref="TriPos.Hosts.Interfaces.IHostResponse" />
     public class HostResponse : IHostResponse
     {
         /// <summary>
@@ -169,7 +170,7 @@ namespace TriPos.Hosts
         /// <value>
         /// The balance amount.
         /// </value>
-        public decimal BalanceAmount { get; set; }
+        public decimal? BalanceAmount { get; set; }
 
         /// <summary>
         /// Gets or sets the balance currency code.
@@ -194,5 +195,60 @@ namespace TriPos.Hosts
         /// The name of the processor.
         /// </value>
         public ProcessorName ProcessorName { get; set; }
+
+        /// <summary>
+        /// Gets or sets the raw message sent to the host.
+        /// </summary>
+        public string HostRawRequest { get; set; }
+
+        /// <summary>
+        /// Gets or sets the identifier the card brand network gave the transaction.
+        /// </summary>
+        public string NetworkTransactionId { get; set; }
+
+        /// <summary>
+        /// Gets or sets the network label of the card used.
+        /// </summary>
+        public string NetworkLabel { get; set; }
+
+        /// <summary>
+        /// Gets or sets the token identifier.
+        /// </summary>
+        public string TokenId { get; set; }
+
+        /// <summary>
+        /// Gets or sets the token provider.
+        /// </summary>
+        public string TokenProvider { get; set; }
+
+        /// <summary>
+        /// Gets or sets the gift card points balance.
+        /// </summary>
+        public string GiftPointsBalance { get; set; }
+
+        /// <summary>
+        /// Gets or sets the gift card reward level.
+        /// </summary>
+        public string GiftRewardLevel { get; set; }
+
+        /// <summary>
+        /// Gets or sets the amount in the foreign currency.
+        /// </summary>
+        public string ForeignTransactionAmount { get; set; }
+
+        /// <summary>
+        /// Gets or sets the foreign currency code.
+        /// </summary>
+        public string ForeignCurrencyCode { get; set; }
+
+        /// <summary>
+        /// Gets or sets the conversion rate.
+        /// </summary>
+        public string ConversionRate { get; set; }
+
+        /// <summary>
+        /// Gets or sets whether dynamic currency conversion was requested.
+        /// </summary>
+        public string DCCRequested { get; set; }
     }
 }

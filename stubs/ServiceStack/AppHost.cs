@@ -18,7 +18,7 @@ namespace ServiceStack
         void Register(IAppHost appHost);
     }
 
-    public class HostConfig
+    public class AppHostConfig
     {
         /// <summary>Headers added to every response (before the pipeline runs, so code can still override them).</summary>
         public Dictionary<string, string> GlobalResponseHeaders { get; set; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
@@ -36,7 +36,7 @@ namespace ServiceStack
 
     public interface IAppHost
     {
-        HostConfig Config { get; }
+        AppHostConfig Config { get; }
         Container Container { get; }
         List<IPlugin> Plugins { get; }
         /// <summary>Run for every request before routing (the CORS feature answers OPTIONS here).</summary>
@@ -56,7 +56,7 @@ namespace ServiceStack
 
         public static Container Container => AppHost?.Container;
 
-        public static HostConfig Config => AppHost?.Config;
+        public static AppHostConfig Config => AppHost?.Config;
 
         /// <summary>Resolves T from the app host's container; throws if the host is not initialised or T is not registered.</summary>
         public static T Resolve<T>()

@@ -22,7 +22,7 @@ namespace ServiceStack.FluentValidation
     }
 
     /// <summary>A validator for T; also a FluentValidation 9 validator, so SetValidator accepts it.</summary>
-    public interface IValidator<T> : FV.IValidator<T>
+    public interface IValidator<in T> : FV.IValidator<T>
     {
         new Results.ValidationResult Validate(T instance);
     }
@@ -66,6 +66,10 @@ namespace ServiceStack.FluentValidation
 
         public static FV.IRuleBuilderOptions<T, TProperty> WithName<T, TProperty>(this FV.IRuleBuilderOptions<T, TProperty> rule, string overridePropertyName)
             => FV.DefaultValidatorOptions.WithName(rule, overridePropertyName);
+
+        /// <summary>Names the rule right after RuleFor, before any check (the older API allowed this).</summary>
+        public static FV.IRuleBuilderInitial<T, TProperty> WithName<T, TProperty>(this FV.IRuleBuilderInitial<T, TProperty> rule, string overridePropertyName)
+            => rule.Configure(r => r.SetDisplayName(overridePropertyName));
 
         public static FV.IRuleBuilderOptions<T, TProperty> WithErrorCode<T, TProperty>(this FV.IRuleBuilderOptions<T, TProperty> rule, string errorCode)
             => FV.DefaultValidatorOptions.WithErrorCode(rule, errorCode);

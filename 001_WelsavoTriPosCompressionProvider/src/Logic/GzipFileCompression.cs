@@ -20,7 +20,7 @@ namespace Welsavo.TriPos.Compression.Providers.Gzip.Logic
 
         public string GetPreferredFileExtension()
         {
-            return "..gz";
+            return FileExtensionNames.Gz;
         }
 
         public void CompressFile(string inputFilename, string outputFilename, CompressionLevel compressionLevel = CompressionLevel.Optimal)
@@ -62,9 +62,7 @@ namespace Welsavo.TriPos.Compression.Providers.Gzip.Logic
             {
                 return;
             }
-            // OpenOrCreate keeps the old bytes of an existing file, so the new archive is written
-            // over its start.
-            using (var stream = new FileStream(outputFilename, FileMode.OpenOrCreate))
+            using (var stream = new FileStream(outputFilename, FileMode.Create))
             {
                 // Writes a zip archive rather than gzip, because gzip holds only one file.
                 using (var archive = new ZipArchive(stream, ZipArchiveMode.Create))

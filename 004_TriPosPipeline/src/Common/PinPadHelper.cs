@@ -155,7 +155,7 @@ namespace TriPos.Pipeline.Common
         /// <param name="resetPinPad">Reset the PIN pad.</param>
         /// <param name="laneContext">Lane Context.</param>
         /// <param name="delayMs">Optional Delay in millisecond</param>
-        public static async Task DisplayTimedMessageAsync(string message, bool resetPinPad, ILaneContext laneContext, int delayMs = 1000)
+        public static async Task DisplayTimedMessageAsync(this string message, bool resetPinPad, ILaneContext laneContext, int delayMs = 1000)
         {
             // Any device whose type name contains "null", in any case, skips timed messages
             // entirely, including the optional reset.

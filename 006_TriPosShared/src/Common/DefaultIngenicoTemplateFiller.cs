@@ -1,6 +1,4 @@
 using TriPos.Shared.Models;
-using TriPos.Shared.Models.Exceptions;
-using TriPos.Shared.Common.Constants;
 
 namespace TriPos.Shared.Common
 {

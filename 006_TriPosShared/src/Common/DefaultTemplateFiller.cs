@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using TriPos.Shared.Models;
-using TriPos.Shared.Models.Exceptions;
-using TriPos.Shared.Common.Constants;
 
 namespace TriPos.Shared.Common
 {

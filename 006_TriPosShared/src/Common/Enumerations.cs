@@ -204,7 +204,12 @@ namespace TriPos.Shared.Common
         /// <summary>
         /// "3" = Value present but deemed illegible by the merchant 
         /// </summary>
-        Illegible = 3
+        Illegible = 3,
+
+        /// <summary>
+        /// "9" = Cardholder states there is no value on the card
+        /// </summary>
+        NotOnCard = 9
     }
 
     public enum SignatureStatusCodeDto
@@ -511,7 +516,24 @@ namespace TriPos.Shared.Common
         Unknown,
         ConnectionTestApplicationSimulator,
         IngenicoUpp,
-        TriPosMobile
+        TriPosMobile,
+        PinDebit,
+        ClosedLoopGift,
+        FinancialCardReadCredit,
+        NullDoesNotSupportSignature,
+        NullReturnsContactlessMsd,
+        NullReturnsEncryptedContactlessMsd,
+        VirtualNoOp,
+        Verifone,
+        Ingenico,
+        Pax,
+        Hypercom,
+        Telium,
+        Serial,
+        USBSerial,
+        Verix,
+        VerixV,
+        Demo
     }
 
     public enum QuickChipStep

@@ -269,7 +269,7 @@ namespace TriPos.Shared.Configuration
 
         // DefaultIntValue 1
         [XmlIgnore]
-        public int CardReadRetries => CardReadRetriesBacking.ToIntWithDefault(defaultValue: 1, positiveValue: 1);
+        public int CardReadRetries => CardReadRetriesBacking.ToIntWithDefault(defaultValue: 1, minimumValue: 1);
 
         /// <summary>
         /// Defaults to 1 when not configured.

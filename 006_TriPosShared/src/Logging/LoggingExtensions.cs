@@ -7,6 +7,7 @@ using System.Net.Http.Headers;
 using System.Reflection;
 using System.Text;
 using Newtonsoft.Json;
+using ServiceStack.Web;
 
 namespace TriPos.Shared.Logging
 {

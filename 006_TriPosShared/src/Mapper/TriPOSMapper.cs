@@ -17,6 +17,11 @@ namespace TriPos.Shared.Mapper
         }
 
         public abstract void RegisterDestinationMaps();
+
+        /// <summary>
+        /// Maps written as Mapper.CreateMap register on this profile.
+        /// </summary>
+        protected IProfileExpression Mapper => this;
     }
 
     public class TriPOSMapper : ITriPOSMapper

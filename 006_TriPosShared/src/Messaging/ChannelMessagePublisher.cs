@@ -80,6 +80,11 @@ namespace TriPos.Shared.Messaging
             CreateAndPublishChannelMessage<TInstance>(publishToChannel.ToString(), JsonConvert.SerializeObject(instance, jsonSerializerSettings), requestId, nextChannelToAutoPublishTo.ToString());
         }
 
+        public void CreateAndPublishChannelMessage(Channel publishToChannel, string instanceAsJson, Guid requestId, Channel nextChannelToAutoPublishTo)
+        {
+            CreateAndPublishChannelMessage<string>(publishToChannel.ToString(), instanceAsJson, requestId, nextChannelToAutoPublishTo.ToString());
+        }
+
         public void CreateAndPublishChannelMessage<TInstance>(string publishToChannel, TInstance instance, Guid requestId, string nextChannelToAutoPublishTo = "")
         {
             CreateAndPublishChannelMessage<TInstance>(publishToChannel, JsonConvert.SerializeObject(instance, jsonSerializerSettings), requestId, nextChannelToAutoPublishTo);

@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using TriPos.PinPads.Util;
 using TriPos.Shared.Common;
 using TriPos.Shared.Configuration;
 

@@ -1,5 +1,4 @@
 using System.IO;
-using TriPos.PinPads.Util;
 
 namespace TriPos.PinPads.BeginningEvents
 {

@@ -1,4 +1,3 @@
-using TriPos.PinPads.Util;
 using TriPos.Shared.Common;
 
 namespace TriPos.PinPads.BeginningEvents

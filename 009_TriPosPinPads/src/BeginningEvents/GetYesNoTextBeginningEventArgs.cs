@@ -1,4 +1,3 @@
-using TriPos.PinPads.Util;
 
 namespace TriPos.PinPads.BeginningEvents
 {

@@ -144,7 +144,7 @@ namespace TriPos.PinPads.Transport
                 case PinPadType.Verix:
                 case PinPadType.VerixV:
                     {
-                        var transportBase = new SmartTcpClientTransport(address, port, 100, new DelimitedPacketProtocol());
+                        var transportBase = new SmartTcpClientTransport(address, port, 100, new DelimitedPacketProtocol(0, null));
 
                         // Layering order: the ack decorator wraps the raw TCP link, and the
                         // message decorator wraps the ack layer.
@@ -155,7 +155,7 @@ namespace TriPos.PinPads.Transport
                     }
                 default:
                     {
-                        var transportBase = new SmartTcpClientTransport(address, port, 100, new LengthPrefixPacketProtocol());
+                        var transportBase = new SmartTcpClientTransport(address, port, 100, new LengthPrefixPacketProtocol(0));
 
                         // Both layers get a length-prefix wrapper to match the
                         // LengthPrefixPacketProtocol used to split incoming data.
@@ -201,13 +201,13 @@ namespace TriPos.PinPads.Transport
                     throw new PinPadDriverException(
                         "The virtual PIN pad requires an address. COM ports are invalid for initializing a virtual PIN pad.");
                 case PinPadType.Demo:
-                    var demoSerialPort = new SerialClientTransport(port, baudRate, parity, dataBits, stopBits, handshake, 100, new DelimitedPacketProtocol(binaryPackets: binaryPackets));
+                    var demoSerialPort = new SerialClientTransport(port, baudRate, parity, dataBits, stopBits, handshake, 100, new DelimitedPacketProtocol(0, binaryPackets: binaryPackets));
                     var demoTransport = new AckedTransportDecorator(demoSerialPort);
                     transport = new DelimitedMessageTransportDecorator(demoTransport);
                     break;
                 case PinPadType.Verix:
                 case PinPadType.VerixV:
-                    var verixSerialPort = new SerialClientTransport(port, baudRate, parity, dataBits, stopBits, handshake, 100, new DelimitedPacketProtocol(binaryPackets: binaryPackets));
+                    var verixSerialPort = new SerialClientTransport(port, baudRate, parity, dataBits, stopBits, handshake, 100, new DelimitedPacketProtocol(0, binaryPackets: binaryPackets));
                     var verixTransport = new AckedTransportDecorator(verixSerialPort);
                     transport = new DelimitedMessageTransportDecorator(verixTransport);
                     break;
@@ -221,7 +221,7 @@ namespace TriPos.PinPads.Transport
                     // takes the delimited path.
                     if (model != null && model.ToLower().Contains("e355"))
                     {
-                        var muxSerialPort = new SerialClientTransport(port, baudRate, parity, dataBits, stopBits, handshake, 100, new MUXPacketProtocol());
+                        var muxSerialPort = new SerialClientTransport(port, baudRate, parity, dataBits, stopBits, handshake, 100, new MUXPacketProtocol(4096));
                         var muxTransport = new AckedTransportDecorator(muxSerialPort)
                         {
                             MessageWrapper = new MUXMessageWrapper()
@@ -230,7 +230,7 @@ namespace TriPos.PinPads.Transport
                     }
                     else
                     {
-                        var serialPort = new SerialClientTransport(port, baudRate, parity, dataBits, stopBits, handshake, 100, new DelimitedPacketProtocol(binaryPackets: binaryPackets));
+                        var serialPort = new SerialClientTransport(port, baudRate, parity, dataBits, stopBits, handshake, 100, new DelimitedPacketProtocol(0, binaryPackets: binaryPackets));
                         var ackTransport = new AckedTransportDecorator(serialPort);
                         transport = new DelimitedMessageTransportDecorator(ackTransport);
                     }

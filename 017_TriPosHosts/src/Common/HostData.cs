@@ -3,7 +3,6 @@ using TriPos.Hosts.Express;
 using TriPos.Shared.Common;
 using TriPos.Shared.Models;
 using TriPos.Shared.Requests;
-using TriPos.Shared.Responses;
 using TriPos.Shared.Utilities;
 
 namespace TriPos.Hosts.Common

@@ -281,6 +281,36 @@ namespace TriPos.Hosts.Express
             return response;
         }
 
+        public override async Task<ReturnResponseDto> ProcessReturnAsync(ReturnRequestDto request)
+        {
+            Log.Enter(request);
+            ReturnResponseDto response;
+
+            using (var hostProcessor = new ReturnHostTransactionProcessor(this, request, new TriPOSMapper()))
+            {
+                response = await hostProcessor.ProcessTransactionAsync();
+            }
+
+            Log.Exit(request);
+
+            return response;
+        }
+
+        public override async Task<TransactionQueryResponseDto> ProcessTransactionQueryAsync(TransactionQueryRequestDto request)
+        {
+            Log.Enter(request);
+            TransactionQueryResponseDto response;
+
+            using (var hostProcessor = new TransactionQueryHostTransactionProcessor(this, request, new TriPOSMapper()))
+            {
+                response = await hostProcessor.ProcessTransactionAsync();
+            }
+
+            Log.Exit(request);
+
+            return response;
+        }
+
         #endregion
 
         /// <summary>
@@ -1304,7 +1334,7 @@ namespace TriPos.Hosts.Express
 
             ValidateCardData(message, hostData?.CardData);
 
-            var paymentType = hostData?.PaymentType ?? PaymentType.VisaMasterCardAmexDiscover;
+            var paymentType = hostData?.PaymentType ?? PaymentType.Credit;
 
             SetCardData(message.Card, hostData?.CardData, paymentType);
         }
@@ -1382,7 +1412,7 @@ namespace TriPos.Hosts.Express
         /// type; otherwise nothing is written and the method returns false. For debit, the keyed
         /// step is the fallback and it returns true even when the data is not keyed.
         /// </summary>
-        public bool SetCardData(Card card, CardData cardData, PaymentType paymentType = PaymentType.VisaMasterCardAmexDiscover)
+        public bool SetCardData(Card card, CardData cardData, PaymentType paymentType = PaymentType.Credit)
         {
             if (SetEncryptedContactIccCardData(card, cardData)
                 || SetEncryptedSwipedCardData(card, cardData)

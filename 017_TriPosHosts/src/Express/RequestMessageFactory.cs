@@ -4,16 +4,12 @@ using System.IO;
 using System.Net;
 using System.Security.Authentication;
 using AutoMapper;
-using TriPos.Hosts.Express.Enums;
-using TriPos.Hosts.Express.HttpClients;
 using TriPos.Hosts.Express.Messages;
 using TriPos.Hosts.Common;
-using TriPos.Hosts.Exceptions;
 using TriPos.Shared.Common;
 using TriPos.Shared.Exceptions;
 using TriPos.Shared.Extensions;
 using TriPos.Shared.Logging;
-using TriPos.Shared.Responses;
 namespace TriPos.Hosts.Express
 {
     public class RequestMessageFactory

@@ -1,4 +1,5 @@
 using AutoMapper;
+using AutoMapper.Configuration;
 
 using TriPos.Shared.Mapper;
 using TriPos.Shared.Models;

@@ -1,4 +1,5 @@
 using AutoMapper;
+using AutoMapper.Configuration;
 
 using TriPos.Hosts.Common;
 using TriPos.Hosts.Events;
@@ -28,11 +29,11 @@ namespace TriPos.Hosts.Maps
             Mapper.CreateMap<HostCompletedEventArgs, CardForceOfflineResponseDto>()
                 .ForMember(dest => dest.Processor, opt => opt.MapFrom(src => src))
                 .ForMember(dest => dest.TransactionDateTime, opt => opt.MapFrom(src => src.HostTransactionDateTime.ToString("O")))
-                .ForMember(dest => dest.EncounteredHostFailure, opt => opt.UseValue(false))
+                .ForMember(dest => dest.EncounteredHostFailure, opt => opt.MapFrom(src => false))
                 .AfterMap((src, dest) => dest.IsApproved = dest.Processor.ProcessorRequestWasApproved)
                 .AfterMap((src, dest) => dest.TotalAmount = GetApprovedAmount(dest.IsApproved, src.HostApprovedAmount))
                 .AfterMap((src, dest) => dest.TransactionAmount = GetApprovedAmount(dest.IsApproved, src.HostApprovedAmount))
-                .ForAllMembers(opt => opt.Condition(con => !con.IsSourceValueNull));
+                .ForAllMembers(opt => opt.Condition((src, dest, srcMember) => srcMember != null));
 
             Mapper.CreateMap<CardForceOfflineRequestDto, CardForceOfflineResponseDto>();
         }

@@ -1,4 +1,5 @@
 using AutoMapper;
+using AutoMapper.Configuration;
 
 using TriPos.Hosts.Common;
 using TriPos.Hosts.Events;
@@ -33,7 +34,7 @@ namespace TriPos.Hosts.Maps
                 .ForMember(dest => dest.TokenId, opt => opt.MapFrom(src => src.Token.TokenID))
                 .ForMember(dest => dest.AccountNumber, opt => opt.MapFrom(src => FormatAccountNumber(src.TruncatedCardNumber)))
                 .AfterMap((src, dest) => dest.StatusCode = dest.IsApproved ? TransactionFlowStatus.TransactionCompleted : TransactionFlowStatus.TransactionFailed)
-                .ForAllMembers(opt => opt.Condition(con => !con.IsSourceValueNull));
+                .ForAllMembers(opt => opt.Condition((src, dest, srcMember) => srcMember != null));
 
             // Both token request types report AcceptorId back as MerchantId.
             Mapper.CreateMap<CreateTokenWithTransIdRequestDto, CreateTokenResponseDto>()

@@ -1,4 +1,5 @@
 using AutoMapper;
+using AutoMapper.Configuration;
 
 using TriPos.Hosts.Common;
 using TriPos.Shared.Common;
@@ -25,7 +26,7 @@ namespace TriPos.Hosts.Maps
             Mapper.CreateMap<HostCompletedEventArgs, DeletePaymentAccountResponseDto>()
                 .ForMember(dest => dest.Processor, opt => opt.MapFrom(src => src))
                 .ForMember(dest => dest.TransactionDateTime, opt => opt.MapFrom(src => src.HostTransactionDateTime.ToString("O")))
-                .ForAllMembers(opt => opt.Condition(con => !con.IsSourceValueNull));
+                .ForAllMembers(opt => opt.Condition((src, dest, srcMember) => srcMember != null));
 
             // The request's AcceptorId is returned to the caller as MerchantId.
             Mapper.CreateMap<DeletePaymentAccountRequestDto, DeletePaymentAccountResponseDto>()

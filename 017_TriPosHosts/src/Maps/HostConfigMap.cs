@@ -1,4 +1,5 @@
 using AutoMapper;
+using AutoMapper.Configuration;
 using TriPos.Shared.Configuration;
 using TriPos.Shared.Mapper;
 using TriPos.Shared.Models;
@@ -32,9 +33,9 @@ namespace TriPos.Hosts.Maps
             Mapper.CreateMap<ReversalRequestDto, HostConfig>();
             Mapper.CreateMap<UpdatePaymentAccountNoCardDataRequestDto, HostConfig>();
 
-            // This map is registered through the injected configuration, not through the static
-            // Mapper used by the lines above.
-            configuration.CreateMap<RequestBaseDto, HostConfig>();
+            // This map is registered through the injected configuration, not through this
+            // profile's Mapper used by the lines above.
+            ((IProfileExpression)configuration).CreateMap<RequestBaseDto, HostConfig>();
         }
     }
 }

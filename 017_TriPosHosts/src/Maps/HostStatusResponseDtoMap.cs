@@ -1,6 +1,7 @@
 namespace TriPos.Hosts.Maps
 {
     using AutoMapper;
+    using AutoMapper.Configuration;
     using TriPos.Hosts.Common;
     using TriPos.Hosts.Events;
     using TriPos.Shared.Common;
@@ -28,12 +29,12 @@ namespace TriPos.Hosts.Maps
             // Members whose source value is null are skipped, so a null source leaves whatever the
             // destination already holds.
             Mapper.CreateMap<HostCompletedEventArgs, HostStatusResponseDto>()
-                .ForMember(dest => dest.Processor, opt => opt.ResolveUsing(src => EnumHelper.ConvertByteToEnum<WorkFlows.TriPosProcessors>(src.HostPrimaryMessageForeignKey)))
+                .ForMember(dest => dest.Processor, opt => opt.MapFrom((src, dest) => EnumHelper.ConvertByteToEnum<WorkFlows.TriPosProcessors>(src.HostPrimaryMessageForeignKey)))
                 .ForMember(dest => dest.IsApproved, opt => opt.MapFrom(src => src.TriPosHostResponseCode == TriPosHostResponseCode.Approved))
                 .ForMember(dest => dest.TransactionDateTime, opt => opt.MapFrom(src => src.HostTransactionDateTime.ToString("O")))
                 .ForMember(dest => dest.HostStatus, opt => opt.MapFrom(src => FormatResponseMessage(src.ExpressResponseMessage)))
                 .AfterMap((src, dest) => dest.StatusCode = dest.IsApproved ? TransactionFlowStatus.TransactionCompleted : TransactionFlowStatus.TransactionAborted)
-                .ForAllMembers(opt => opt.Condition(con => !con.IsSourceValueNull));
+                .ForAllMembers(opt => opt.Condition((src, dest, srcMember) => srcMember != null));
 
             // Lets request fields be copied onto the same response object; the acceptor id becomes
             // the merchant id.
@@ -43,9 +44,9 @@ namespace TriPos.Hosts.Maps
             // A host error always yields an aborted flow with the host reported offline,
             // regardless of any message text.
             Mapper.CreateMap<HostErrorEventArgs, HostStatusResponseDto>()
-                 .ForMember(dest => dest.Processor, opt => opt.ResolveUsing(src => EnumHelper.ConvertByteToEnum<WorkFlows.TriPosProcessors>(src.HostPrimaryMessageForeignKey)))
-                 .ForMember(dest => dest.StatusCode, opt => opt.UseValue(TransactionFlowStatus.TransactionAborted))
-                 .ForMember(dest => dest.HostStatus, opt => opt.UseValue(HostStatus.Offline));
+                 .ForMember(dest => dest.Processor, opt => opt.MapFrom((src, dest) => EnumHelper.ConvertByteToEnum<WorkFlows.TriPosProcessors>(src.HostPrimaryMessageForeignKey)))
+                 .ForMember(dest => dest.StatusCode, opt => opt.MapFrom(src => TransactionFlowStatus.TransactionAborted))
+                 .ForMember(dest => dest.HostStatus, opt => opt.MapFrom(src => HostStatus.Offline));
         }
 
         private static HostStatus FormatResponseMessage(string message)

@@ -2,6 +2,7 @@ namespace TriPos.Hosts.Maps
 {
     using System;
     using AutoMapper;
+    using AutoMapper.Configuration;
     using TriPos.Hosts.Common;
     using TriPos.Hosts.Events;
     using TriPos.Shared.Common;
@@ -28,13 +29,13 @@ namespace TriPos.Hosts.Maps
             // Only a plain Approved code counts as approved here; a partial approval is treated as
             // declined.
             Mapper.CreateMap<HostCompletedEventArgs, IncrementalAuthorizationResponseDto>()
-                .ForMember(dest => dest.Processor, opt => opt.ResolveUsing(src => EnumHelper.ConvertByteToEnum<WorkFlows.TriPosProcessors>(src.HostPrimaryMessageForeignKey)))
+                .ForMember(dest => dest.Processor, opt => opt.MapFrom((src, dest) => EnumHelper.ConvertByteToEnum<WorkFlows.TriPosProcessors>(src.HostPrimaryMessageForeignKey)))
                 .ForMember(dest => dest.TransactionDateTime, opt => opt.MapFrom(src => src.HostTransactionDateTime.ToString("O")))
                 .ForMember(dest => dest.IsApproved, opt => opt.MapFrom(src => src.TriPosHostResponseCode == TriPosHostResponseCode.Approved))
                 .ForMember(dest => dest.AccountNumber, opt => opt.MapFrom(src => FormatAccountNumber(src.HostCardNumberMasked)))
                 .AfterMap((src, dest) => dest.StatusCode = dest.IsApproved ? TransactionFlowStatus.TransactionCompleted : TransactionFlowStatus.TransactionAborted)
                 .AfterMap((src, dest) => dest.TotalAmount = GetApprovedAmount(dest.IsApproved, dest.TotalAmount))
-                .ForAllMembers(opt => opt.Condition(con => !con.IsSourceValueNull));
+                .ForAllMembers(opt => opt.Condition((src, dest, srcMember) => srcMember != null));
 
             // Transaction id is ignored so mapping the request onto a response filled from the
             // host result does not overwrite it.

@@ -1,6 +1,7 @@
 namespace TriPos.Hosts.Maps
 {
     using AutoMapper;
+    using AutoMapper.Configuration;
     using TriPos.Hosts.Common;
     using TriPos.Hosts.Events;
     using TriPos.Shared.Common;
@@ -28,13 +29,13 @@ namespace TriPos.Hosts.Maps
             // taken from the host's approved amount, not the requested one, so a partial approval
             // reports the reduced amount.
             Mapper.CreateMap<HostCompletedEventArgs, PaymentAccountAuthorizationResponseDto>()
-                .ForMember(dest => dest.Processor, opt => opt.ResolveUsing(src => EnumHelper.ConvertByteToEnum<WorkFlows.TriPosProcessors>(src.HostPrimaryMessageForeignKey)))
+                .ForMember(dest => dest.Processor, opt => opt.MapFrom((src, dest) => EnumHelper.ConvertByteToEnum<WorkFlows.TriPosProcessors>(src.HostPrimaryMessageForeignKey)))
                 .ForMember(dest => dest.TransactionDateTime, opt => opt.MapFrom(src => src.HostTransactionDateTime.ToString("O")))
                 .ForMember(dest => dest.IsApproved, opt => opt.MapFrom(src => GetTransactionResponseCode(src.TriPosHostResponseCode)))
                 .AfterMap((src, dest) => dest.TotalAmount = GetApprovedAmount(dest.IsApproved, src.HostApprovedAmount))
                 .AfterMap((src, dest) => dest.StatusCode = dest.IsApproved ? TransactionFlowStatus.TransactionCompleted : TransactionFlowStatus.TransactionAborted)
                 .ForMember(dest => dest.ApprovedAmount, opt => opt.MapFrom(src => src.HostApprovedAmount))
-                .ForAllMembers(opt => opt.Condition(con => !con.IsSourceValueNull));
+                .ForAllMembers(opt => opt.Condition((src, dest, srcMember) => srcMember != null));
 
             // The requested amount is kept as the subtotal, leaving the total free to hold the
             // host-approved amount.

@@ -1,6 +1,7 @@
 namespace TriPos.Hosts.Maps
 {
     using AutoMapper;
+    using AutoMapper.Configuration;
     using TriPos.Shared.Mapper;
     using TriPos.Shared.Models;
     using TriPos.Shared.Requests;

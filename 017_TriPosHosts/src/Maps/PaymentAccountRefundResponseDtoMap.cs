@@ -1,4 +1,5 @@
 using AutoMapper;
+using AutoMapper.Configuration;
 using TriPos.Hosts.Common;
 using TriPos.Hosts.Events;
 using TriPos.Shared.Common;
@@ -34,7 +35,7 @@ namespace TriPos.Hosts.Maps
                 .ForMember(dest => dest.IsApproved, opt => opt.MapFrom(src => GetTransactionResponseCode(src.TriPosHostResponseCode)))
                 .AfterMap((src, dest) => dest.TotalAmount = GetApprovedAmount(dest.IsApproved, src.HostApprovedAmount))
                 .AfterMap((src, dest) => dest.StatusCode = dest.IsApproved ? TransactionFlowStatus.Completed : TransactionFlowStatus.Errored)
-                .ForAllMembers(opt => opt.Condition(con => !con.IsSourceValueNull));
+                .ForAllMembers(opt => opt.Condition((src, dest, srcMember) => srcMember != null));
 
             // The request's AcceptorId is returned to the client as MerchantId.
             Mapper.CreateMap<PaymentAccountRefundRequestDto, PaymentAccountRefundResponseDto>()

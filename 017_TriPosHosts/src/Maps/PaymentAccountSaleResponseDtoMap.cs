@@ -1,4 +1,5 @@
 using AutoMapper;
+using AutoMapper.Configuration;
 using TriPos.Hosts.Common;
 using TriPos.Hosts.Events;
 using TriPos.Shared.Common;
@@ -29,7 +30,7 @@ namespace TriPos.Hosts.Maps
               .ForMember(dest => dest.IsApproved, opt => opt.MapFrom(src => GetTransactionResponseCode(src.TriPosHostResponseCode)))
               .ForMember(dest => dest.ApprovedAmount, opt => opt.MapFrom(src => src.HostApprovedAmount))
               .AfterMap((src, dest) => dest.StatusCode = dest.IsApproved ? TransactionFlowStatus.Completed : TransactionFlowStatus.CompletedWithError)
-              .ForAllMembers(opt => opt.Condition(con => !con.IsSourceValueNull));
+              .ForAllMembers(opt => opt.Condition((src, dest, srcMember) => srcMember != null));
 
             // TotalAmount is taken from the request but zeroed unless the response was already
             // marked approved, so the host event map must be applied to the same destination

@@ -1,4 +1,5 @@
 using AutoMapper;
+using AutoMapper.Configuration;
 using TriPos.Hosts.Common;
 using TriPos.Hosts.Events;
 using TriPos.Shared.Mapper;
@@ -24,15 +25,15 @@ namespace TriPos.Hosts.Maps
                 .ForMember(dest => dest.RawResponse, opt => opt.MapFrom(src => src.HostRawResponse))
                 .ForMember(dest => dest.ProcessorReferenceNumber, opt => opt.MapFrom(src => src.ReferenceNumber))
                 .ForMember(dest => dest.ProcessorRequestWasApproved, opt => opt.MapFrom(src => src.TriPosHostResponseCode == TriPosHostResponseCode.Approved))
-                .ForMember(dest => dest.ProcessorRequestFailed, opt => opt.UseValue(false))
-                .ForAllMembers(opt => opt.Condition(con => !con.IsSourceValueNull));
+                .ForMember(dest => dest.ProcessorRequestFailed, opt => opt.MapFrom(src => false))
+                .ForAllMembers(opt => opt.Condition((src, dest, srcMember) => srcMember != null));
 
             // Error events always report a failed, unapproved request with the NULL response code,
             // whatever the event carries.
             Mapper.CreateMap<HostErrorEventArgs, ProcessorDto>()
-                .ForMember(dest => dest.ProcessorRequestFailed, opt => opt.UseValue(true))
-                .ForMember(dest => dest.ProcessorRequestWasApproved, opt => opt.UseValue(false))
-                .ForMember(dest => dest.ProcessorResponseCode, opt => opt.UseValue(ProcessorResponseCodeDto.NULL));
+                .ForMember(dest => dest.ProcessorRequestFailed, opt => opt.MapFrom(src => true))
+                .ForMember(dest => dest.ProcessorRequestWasApproved, opt => opt.MapFrom(src => false))
+                .ForMember(dest => dest.ProcessorResponseCode, opt => opt.MapFrom(src => ProcessorResponseCodeDto.NULL));
         }
     }
 }

@@ -1,4 +1,5 @@
 using AutoMapper;
+using AutoMapper.Configuration;
 using TriPos.Hosts.Common;
 using TriPos.Hosts.Events;
 using TriPos.Shared.Common;
@@ -27,7 +28,7 @@ namespace TriPos.Hosts.Maps
                .ForMember(dest => dest.IsApproved, opt => opt.MapFrom(src => src.TriPosHostResponseCode == TriPosHostResponseCode.Approved))
                .ForMember(dest => dest.AccountNumber, opt => opt.MapFrom(src => FormatAccountNumber(src.HostCardNumberMasked)))
                .AfterMap((src, dest) => dest.StatusCode = dest.IsApproved ? TransactionFlowStatus.Completed : TransactionFlowStatus.CompletedWithError)
-               .ForAllMembers(opt => opt.Condition(con => !con.IsSourceValueNull));
+               .ForAllMembers(opt => opt.Condition((src, dest, srcMember) => srcMember != null));
 
             Mapper.CreateMap<ReversalRequestDto, ReversalResponseDto>()
                 .ForMember(dest => dest.MerchantId, opt => opt.MapFrom(src => src.AcceptorId));

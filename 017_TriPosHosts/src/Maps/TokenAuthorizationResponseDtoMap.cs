@@ -1,4 +1,5 @@
 using AutoMapper;
+using AutoMapper.Configuration;
 using TriPos.Hosts.Common;
 using TriPos.Hosts.Events;
 using TriPos.Shared.Common;
@@ -36,7 +37,7 @@ namespace TriPos.Hosts.Maps
                 .AfterMap((src, dest) => dest.StatusCode = dest.IsApproved ? TransactionFlowStatus.Completed : TransactionFlowStatus.Errored)
                 .ForMember(dest => dest.ApprovedAmount, opt => opt.MapFrom(src => src.HostApprovedAmount))
                 .ForMember(dest => dest.AccountNumber, opt => opt.MapFrom(src => src.HostCardNumberMasked))
-                .ForAllMembers(opt => opt.Condition(con => !con.IsSourceValueNull));
+                .ForAllMembers(opt => opt.Condition((src, dest, srcMember) => srcMember != null));
 
             // The requested TransactionAmount becomes SubTotalAmount, while TotalAmount comes from
             // the host's approved amount.

@@ -1,4 +1,5 @@
 using AutoMapper;
+using AutoMapper.Configuration;
 using TriPos.Hosts.Common;
 using TriPos.Hosts.Events;
 using TriPos.Shared.Common;
@@ -20,10 +21,10 @@ namespace TriPos.Hosts.Maps
             // whatever the destination already holds instead of blanking it.
             Mapper.CreateMap<HostData, TransactionProcessResponse>()
                 .ForMember(dest => dest.AccountNumber, opt => opt.MapFrom(src => src.AccountNumber))
-                .ForMember(dest => dest.SignatureStatusCodeDto, opt => opt.UseValue(SignatureStatusCodeDto.NotRequired))
+                .ForMember(dest => dest.SignatureStatusCodeDto, opt => opt.MapFrom(src => SignatureStatusCodeDto.NotRequired))
                 .AfterMap((src, dest) => dest.TotalAmount = GetApprovedAmount(dest.Processor.ProcessorRequestWasApproved, src.TotalAmount))
                 .AfterMap((src, dest) => dest.ApprovedAmount = GetApprovedAmount(dest.Processor.ProcessorRequestWasApproved, src.TotalAmount))
-                .ForAllMembers(opt => opt.Condition(con => !con.IsSourceValueNull));
+                .ForAllMembers(opt => opt.Condition((src, dest, srcMember) => srcMember != null));
 
             // IsApproved comes from the processor result, and StatusCode is set after it, so these
             // two AfterMaps must stay in this order.
@@ -33,7 +34,7 @@ namespace TriPos.Hosts.Maps
                 .ForMember(dest => dest.ProcessorResponseCode, opt => opt.MapFrom(src => src.HostResponseCode))
                 .AfterMap((src, dest) => dest.IsApproved = dest.Processor.ProcessorRequestWasApproved)
                 .AfterMap((src, dest) => dest.StatusCode = dest.IsApproved ? TransactionFlowStatus.Completed : TransactionFlowStatus.Error)
-                .ForAllMembers(opt => opt.Condition(con => !con.IsSourceValueNull));
+                .ForAllMembers(opt => opt.Condition((src, dest, srcMember) => srcMember != null));
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using AutoMapper;
+using AutoMapper.Configuration;
 using TriPos.Hosts.Common;
 using TriPos.Hosts.Events;
 using TriPos.Shared.Common;
@@ -26,7 +27,7 @@ namespace TriPos.Hosts.Maps
                 .ForMember(dest => dest.TransactionDateTime, opt => opt.MapFrom(src => src.HostTransactionDateTime.ToString("O")))
                 .ForMember(dest => dest.IsApproved, opt => opt.MapFrom(src => GetTransactionResponseCode(src.TriPosHostResponseCode)))
                 .AfterMap((src, dest) => dest.StatusCode = dest.IsApproved ? TransactionFlowStatus.Completed : TransactionFlowStatus.Error)
-                .ForAllMembers(opt => opt.Condition(con => !con.IsSourceValueNull));
+                .ForAllMembers(opt => opt.Condition((src, dest, srcMember) => srcMember != null));
 
             Mapper.CreateMap<ReversalRequestDto, ReversalResponseDto>()
                 .ForMember(dest => dest.MerchantId, opt => opt.MapFrom(src => src.AcceptorId));
@@ -36,8 +37,8 @@ namespace TriPos.Hosts.Maps
             Mapper.CreateMap<HostErrorEventArgs, UpdatePaymentAccountNoCardDataResponseDto>()
                 .ForMember(dest => dest.Processor, HostErrorEventArgs.MapToProcessorResponse)
                 .ForMember(dest => dest.TransactionDateTime, opt => opt.MapFrom(src => DateTime.UtcNow.ToString("O")))
-                .ForMember(dest => dest.IsApproved, opt => opt.UseValue(false))
-                .ForMember(dest => dest.StatusCode, opt => opt.UseValue(TransactionFlowStatus.Failed));
+                .ForMember(dest => dest.IsApproved, opt => opt.MapFrom(src => false))
+                .ForMember(dest => dest.StatusCode, opt => opt.MapFrom(src => TransactionFlowStatus.Failed));
         }
 
         /// <summary>

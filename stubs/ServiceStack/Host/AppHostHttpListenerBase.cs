@@ -27,7 +27,7 @@ namespace ServiceStack
 
         private readonly Assembly[] serviceAssemblies;
         private readonly List<Type> extraServices = new List<Type>();
-        private readonly Dictionary<Type, Dictionary<string, MethodInfo>> actionsByDto = new Dictionary<Type, Dictionary<string, MethodInfo>>();
+        private readonly Dictionary<Type, Dictionary<string, ServiceAction>> actionsByDto = new Dictionary<Type, Dictionary<string, ServiceAction>>();
         private readonly List<RestRoute> routes = new List<RestRoute>();
         private readonly List<KeyValuePair<Type, Action<IRequest, IResponse, object>>> typedRequestFilters = new List<KeyValuePair<Type, Action<IRequest, IResponse, object>>>();
         private HttpListener listener;
@@ -41,7 +41,7 @@ namespace ServiceStack
 
         public string ServiceName { get; }
         public Container Container { get; }
-        public HostConfig Config { get; } = new HostConfig();
+        public AppHostConfig Config { get; } = new AppHostConfig();
         public List<IPlugin> Plugins { get; } = new List<IPlugin>();
         public List<Action<IRequest, IResponse>> PreRequestFilters { get; } = new List<Action<IRequest, IResponse>>();
         public List<Action<IRequest, IResponse, object>> GlobalRequestFilters { get; } = new List<Action<IRequest, IResponse, object>>();
@@ -83,12 +83,15 @@ namespace ServiceStack
                     var ps = method.GetParameters();
                     if (!ActionNames.Contains(verb) || ps.Length != 1 || ps[0].ParameterType == typeof(object)) continue;
                     var dtoType = ps[0].ParameterType;
-                    if (!actionsByDto.TryGetValue(dtoType, out var actions)) actionsByDto[dtoType] = actions = new Dictionary<string, MethodInfo>();
-                    if (!actions.ContainsKey(verb)) actions[verb] = method;
+                    if (!actionsByDto.TryGetValue(dtoType, out var actions)) actionsByDto[dtoType] = actions = new Dictionary<string, ServiceAction>();
+                    // A method declared by the service itself wins over one it inherits from another service class.
+                    var declared = method.DeclaringType == type;
+                    if (!actions.TryGetValue(verb, out var existing) || (declared && !existing.Declared))
+                        actions[verb] = new ServiceAction { ServiceType = type, Method = method, Declared = declared };
                 }
             }
             foreach (var dtoType in actionsByDto.Keys)
-                foreach (var attr in dtoType.GetCustomAttributes<RouteAttribute>(true))
+                foreach (var attr in dtoType.GetCustomAttributes<RouteAttribute>(inherit: false))
                     routes.Add(new RestRoute(dtoType, attr.Path, attr.Verbs));
 
             Configure(Container);
@@ -203,13 +206,13 @@ namespace ServiceStack
         }
 
         /// <summary>Runs the service method; a service exception becomes the response chosen by ServiceExceptionHandlers.</summary>
-        private async Task<object> ExecuteServiceAsync(MethodInfo action, IRequest req, IResponse res, object requestDto)
+        private async Task<object> ExecuteServiceAsync(ServiceAction action, IRequest req, IResponse res, object requestDto)
         {
-            var service = Container.CreateInstance(action.DeclaringType);
+            var service = Container.CreateInstance(action.ServiceType);
             try
             {
                 if (service is IRequiresRequest requiresRequest) requiresRequest.Request = req;
-                var result = action.Invoke(service, new[] { requestDto });
+                var result = action.Method.Invoke(service, new[] { requestDto });
                 if (result is Task task)
                 {
                     await task.ConfigureAwait(false);
@@ -267,10 +270,10 @@ namespace ServiceStack
 
         /// <summary>Filter attributes of the service class (inherited), the action method and the request DTO,
         /// new instances per request with registered properties injected, ordered by Priority.</summary>
-        private List<T> FilterAttributes<T>(MethodInfo action, Type requestType, Func<T, int> priority) where T : class
+        private List<T> FilterAttributes<T>(ServiceAction action, Type requestType, Func<T, int> priority) where T : class
         {
-            var found = action.DeclaringType.GetCustomAttributes(true)
-                .Concat(action.GetCustomAttributes(true))
+            var found = action.ServiceType.GetCustomAttributes(true)
+                .Concat(action.Method.GetCustomAttributes(true))
                 .Concat(requestType.GetCustomAttributes(true))
                 .OfType<T>()
                 .ToList();
@@ -357,7 +360,14 @@ namespace ServiceStack
 
         private static string Titled(string verb) => verb.Substring(0, 1) + verb.Substring(1).ToLowerInvariant();
 
-        private MethodInfo FindAction(Type requestType, string verb)
+        private sealed class ServiceAction
+        {
+            public Type ServiceType;
+            public MethodInfo Method;
+            public bool Declared;
+        }
+
+        private ServiceAction FindAction(Type requestType, string verb)
         {
             if (!actionsByDto.TryGetValue(requestType, out var actions)) return null;
             return actions.TryGetValue(verb, out var m) ? m : actions.TryGetValue("ANY", out m) ? m : null;

@@ -47,8 +47,18 @@ namespace ServiceStack.Host
         {
             if (rawBody != null) return rawBody;
             if (!request.HasEntityBody) return rawBody = string.Empty;
-            using (var reader = new StreamReader(request.InputStream, request.ContentEncoding ?? Encoding.UTF8))
+            using (var reader = new StreamReader(request.InputStream, BodyEncoding()))
                 return rawBody = reader.ReadToEnd();
+        }
+
+        /// <summary>The charset named in Content-Type, UTF-8 otherwise.</summary>
+        private Encoding BodyEncoding()
+        {
+            var contentType = request.ContentType ?? string.Empty;
+            var at = contentType.IndexOf("charset=", StringComparison.OrdinalIgnoreCase);
+            if (at < 0) return Encoding.UTF8;
+            try { return Encoding.GetEncoding(contentType.Substring(at + 8).Split(';')[0].Trim(' ', '"')); }
+            catch (ArgumentException) { return Encoding.UTF8; }
         }
 
         public override string ToString() => Verb + " " + RawUrl;
@@ -102,7 +112,10 @@ namespace ServiceStack.Host
             {
                 response.StatusCode = StatusCode;
                 if (!string.IsNullOrEmpty(StatusDescription))
-                    response.StatusDescription = StatusDescription.Replace('\r', ' ').Replace('\n', ' ');
+                {
+                    try { response.StatusDescription = StatusDescription.Replace('\r', ' ').Replace('\n', ' '); }
+                    catch (ArgumentException) { /* keep the default reason phrase */ }
+                }
                 foreach (var h in headers)
                 {
                     try { response.Headers[h.Key] = h.Value; }

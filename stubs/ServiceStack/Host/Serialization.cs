@@ -69,8 +69,9 @@ namespace ServiceStack.Host
 
             if (!string.IsNullOrWhiteSpace(body))
             {
-                if (ContentTypes.IsForm(contentType)) dto = PopulateFromStrings(NewInstance(dtoType), HttpUtility.ParseQueryString(body).ToPairs(), errors);
-                else if (ContentTypes.IsXml(contentType) || (!ContentTypes.IsJson(contentType) && body.TrimStart().StartsWith("<")))
+                var trimmed = body.TrimStart();
+                if (ContentTypes.IsForm(contentType) && !trimmed.StartsWith("{")) dto = PopulateFromStrings(NewInstance(dtoType), HttpUtility.ParseQueryString(body).ToPairs(), errors);
+                else if (ContentTypes.IsXml(contentType) || (!ContentTypes.IsJson(contentType) && trimmed.StartsWith("<")))
                 {
                     try { dto = ContentTypes.FromXml(body, dtoType); }
                     catch (Exception ex) when (!(ex is SerializationException)) { throw new SerializationException("Could not read the XML body as " + dtoType.Name + ": " + ex.Message, ex); }
@@ -187,12 +188,17 @@ namespace ServiceStack.Host
             }
             if (type == typeof(DateTime)) return DateTime.Parse(value, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
             if (type.IsPrimitive || type == typeof(decimal)) return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
-            if (type.IsArray && type.GetElementType() is Type element && (element.IsPrimitive || element == typeof(string) || element.IsEnum))
+            var element = type.IsArray ? type.GetElementType()
+                : type.IsGenericType && type.GetGenericArguments().Length == 1 && type.IsAssignableFrom(typeof(List<>).MakeGenericType(type.GetGenericArguments()))
+                    ? type.GetGenericArguments()[0] : null;
+            if (element != null && (element.IsPrimitive || element == typeof(string) || element.IsEnum || element == typeof(decimal) || element == typeof(Guid))
+                && !value.TrimStart().StartsWith("["))
             {
+                // "a,b,c" for arrays and lists of simple values; JSON arrays go through the JSON path below.
                 var parts = value.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 var array = Array.CreateInstance(element, parts.Length);
                 for (var i = 0; i < parts.Length; i++) array.SetValue(ConvertString(parts[i].Trim(), element), i);
-                return array;
+                return type.IsArray ? array : Activator.CreateInstance(typeof(List<>).MakeGenericType(element), array);
             }
             var converter = TypeDescriptor.GetConverter(type);
             if (converter.CanConvertFrom(typeof(string))) return converter.ConvertFromInvariantString(value);

@@ -2,6 +2,7 @@ using TriPos.Hosts.Common;
 using TriPos.Hosts.Events;
 using TriPos.Shared.Models;
 using TriPos.Shared.Mapper;
+using TriPos.Hosts.Interfaces;
 
 namespace TriPos.Hosts.Express.TransactionProcessors
 {

@@ -5,6 +5,7 @@ using TriPos.Shared.Exceptions;
 using TriPos.Shared.Models;
 using TriPos.Shared.Mapper;
 using TriPos.Shared.Extensions;
+using TriPos.Hosts.Interfaces;
 
 namespace TriPos.Hosts.Express.TransactionProcessors
 {

@@ -10,6 +10,7 @@ using TriPos.Shared.Messaging;
 using TriPos.Shared.Models;
 using TriPos.Shared.Resources;
 using TriPos.Shared.Utilities;
+using TriPos.Hosts.Interfaces;
 
 namespace TriPos.Hosts.Express.TransactionProcessors
 {

@@ -1,8 +1,8 @@
 using TriPos.Hosts.Common;
-using TriPos.Hosts.Common.DataModels.PaymentAccount;
 using TriPos.Hosts.Events;
 using TriPos.Shared.Models;
 using TriPos.Shared.Mapper;
+using TriPos.Hosts.Interfaces;
 
 namespace TriPos.Hosts.Express.TransactionProcessors
 {

@@ -3,6 +3,7 @@ using TriPos.Hosts.Events;
 using TriPos.Shared.Common;
 using TriPos.Shared.Models;
 using TriPos.Shared.Mapper;
+using TriPos.Hosts.Interfaces;
 
 namespace TriPos.Hosts.Express.TransactionProcessors
 {

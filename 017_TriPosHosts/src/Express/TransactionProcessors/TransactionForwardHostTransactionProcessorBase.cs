@@ -6,6 +6,7 @@ using TriPos.Hosts.Events;
 using TriPos.Shared.Common;
 using TriPos.Shared.Extensions;
 using TriPos.Shared.Models;
+using TriPos.Hosts.Interfaces;
 using Loggy = TriPos.Shared.Logging.Log;
 
 namespace TriPos.Hosts.Express.TransactionProcessors

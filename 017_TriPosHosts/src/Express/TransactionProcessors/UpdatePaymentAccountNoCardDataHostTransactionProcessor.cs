@@ -1,5 +1,5 @@
 using TriPos.Hosts.Common;
-using TriPos.Hosts.Express.Host;
+using TriPos.Hosts.Interfaces;
 using TriPos.Shared.Models;
 using TriPos.Shared.Logging;
 using TriPos.Shared.Mapper;

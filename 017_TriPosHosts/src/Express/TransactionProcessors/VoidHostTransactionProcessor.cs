@@ -1,6 +1,6 @@
 using TriPos.Hosts.Common;
 using TriPos.Shared.Models;
-using TriPos.Hosts.Express.Host;
+using TriPos.Hosts.Interfaces;
 using TriPos.Shared.Mapper;
 
 namespace TriPos.Hosts.Express.TransactionProcessors

@@ -41,6 +41,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
         public static readonly TransactionType[] TransactionTypeThatRequiredSignatureChangeForUnAttendedDevices = { TransactionType.Refund, TransactionType.Debit };
 
         protected readonly ITransactionFlowDto jm;
+        protected ITransactionFlowDto TransactionData => jm;
         protected readonly CardData CardData;
         protected readonly IHost Host;
 

@@ -48,5 +48,25 @@ namespace TriPos.PinPads.BeginningEvents
         /// The card was inserted into the VAS.
         /// </summary>
         EncryptedContactIccCardData,
+
+        /// <summary>
+        /// The card was read (swiped) in the clear.
+        /// </summary>
+        Read,
+
+        /// <summary>
+        /// The card was inserted (contact chip).
+        /// </summary>
+        ContactIccCardEntry,
+
+        /// <summary>
+        /// The card was tapped (contactless chip).
+        /// </summary>
+        ContactlessIccCardEntry,
+
+        /// <summary>
+        /// The card was inserted (contact chip), with encrypted chip data.
+        /// </summary>
+        EncryptedContactIccCardEntry,
     }
 }

@@ -17,6 +17,8 @@ namespace TriPos.Pipeline.Processes.Transactions.Canada.CustomFlows
     /// </summary>
     internal class CadDebitFlow : MsrTransactionFlow
     {
+        private ITransactionFlowDto _transactionData => TransactionData;
+
         public CadDebitFlow(ILaneContext laneContext, IHost host, ITransactionFlowDto transactionData, CardData cardData)
             : base(laneContext, host, transactionData, cardData)
         {
