@@ -1,7 +1,6 @@
 using System.Threading;
 using TriPos.Pipeline.Processes.Transactions.BinLookup;
 using TriPos.Shared.Configuration;
-using TriPos.Shared.History;
 using TriPos.Shared.Logging;
 using TriPos.Shared.Messaging;
 using TriPos.Shared.Utilities;

@@ -161,13 +161,13 @@ namespace DisplaySignature
                     if ((data.Length - i) < 3) throw new Exception("Invalid input data");
 
                     short x = (short)(((data[i] - ' ') << 3) | (((data[i + 2] - ' ') & 0x38) >> 3));
-                    x = (short)((x << 7) >> 7);
+                    x = (short)((short)(x << 7) >> 7);
                     // These two increments plus the loop's increment consume the three bytes of
                     // the relative step.
                     i++;
 
                     short y = (short)(((data[i] - ' ') << 3) | ((data[i + 1] - ' ') & 0x07));
-                    y = (short)((y << 7) >> 7);
+                    y = (short)((short)(y << 7) >> 7);
                     i++;
 
                     previousSignaturePoint.X += x;

@@ -1,5 +1,4 @@
 using TriPos.Shared.Common;
-using TriPos.Shared.RestRequests.PinPadDiscovery;
 
 namespace TriPos.PinPads
 {

@@ -10,7 +10,7 @@ namespace TriPos.Hosts
     /// <summary>
     /// Describes the Host Factory object
     /// </summary>
-    public class HostFactory
+    public class HostFactory : IHostFactory
     {
         /// <summary>
         /// The configuration factory
@@ -78,6 +78,14 @@ namespace TriPos.Hosts
             // Each call builds a new host instance, while all instances share one connection
             // status object.
             return host;
+        }
+
+        /// <summary>
+        /// Releases the configuration factory; the hosts handed out hold nothing else.
+        /// </summary>
+        public void Dispose()
+        {
+            configFactory?.Dispose();
         }
     }
 }

@@ -11,7 +11,8 @@
 //   ExpressResponseCode 0, ExpressResponseMessage "Approved" ("ONLINE" for HealthCheck), ExpressTransactionDate/Time/Timezone now;
 //   Transaction: a new TransactionID and ApprovalNumber, ApprovedAmount = TransactionAmount, ReferenceNumber sent back;
 //   Card: CardNumberMasked and CardLogo from the CardNumber, Track2Data or Track1Data sent, expiration sent back;
-//   PaymentAccount...: PaymentAccountID (the one sent or a new one); TokenCreate...: a new TokenID.
+//   PaymentAccount...: PaymentAccountID (the one sent or a new one); TokenCreate...: a new TokenID;
+//   EnhancedBINQuery: EnhancedBIN Status Found, a credit card (CreditCard Y, DebitCard N).
 // The request's TransactionAmount picks other answers (reversals are always approved):
 //   9000.00 + n (whole amount)        -> ExpressResponseCode n  (9020.00 decline 20, 9101.00 invalid data 101, 10001.00 -> 1001)
 //   9000.00 or more with cents         -> a body that is not XML
@@ -170,6 +171,14 @@ namespace PaymentGatewayStub
                 response.Add(new XElement(ns + "Token",
                     new XElement(ns + "TokenID", Guid.NewGuid().ToString("N").ToUpperInvariant()),
                     new XElement(ns + "TokenProvider", get("Token", "TokenProvider") ?? "0")));
+            }
+
+            if (method == "EnhancedBINQuery")
+            {
+                response.Add(new XElement(ns + "EnhancedBIN",
+                    new XElement(ns + "Status", "Found"),
+                    new XElement(ns + "CreditCard", "Y"),
+                    new XElement(ns + "DebitCard", "N")));
             }
 
             return new XElement(ns + (method + "Response"), response).ToString(SaveOptions.DisableFormatting);

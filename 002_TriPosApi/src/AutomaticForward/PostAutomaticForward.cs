@@ -11,6 +11,7 @@ using TriPos.Shared.Common;
 using TriPos.Shared.Configuration;
 using TriPos.Shared.Exceptions;
 using TriPos.Shared.LocalStorage.Models;
+using StoredTransaction = TriPos.Shared.LocalStorage.Models.StoredTransaction;
 using TriPos.Shared.LocalStorage.Repositories;
 using TriPos.Shared.Logging;
 using TriPos.Shared.Messaging;

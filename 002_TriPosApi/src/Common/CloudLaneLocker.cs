@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using TriPos.Api.ServiceModels;
 
 namespace TriPos.Api.Common
@@ -7,14 +8,14 @@ namespace TriPos.Api.Common
     /// </summary>
     public class CloudLaneLocker : ILaneLocker
     {
-        public void LockLane(ILaneLockingRequest laneLockingRequest)
+        public Task LockLaneAsync(ILaneLockingRequest laneLockingRequest)
         {
-            
+            return Task.FromResult(true);
         }
 
-        public void ReleaseLane(ILaneLockingRequest laneLockingRequest)
+        public Task ReleaseLaneAsync(ILaneLockingRequest laneLockingRequest)
         {
-            
+            return Task.FromResult(true);
         }
     }
 }

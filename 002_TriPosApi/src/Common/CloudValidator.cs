@@ -3,7 +3,6 @@ using ServiceStack.Web;
 using System.Runtime.Caching;
 using System.Security;
 using TriPos.Api.Exceptions;
-using TriPos.Pipeline.PipelineSteps;
 using TriPos.Shared.Configuration;
 using TriPos.Shared.Security;
 using TriPos.Shared.Utilities;

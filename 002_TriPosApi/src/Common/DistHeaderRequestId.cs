@@ -3,8 +3,6 @@ using System.Linq;
 using ServiceStack;
 using ServiceStack.Web;
 using TriPos.Api.Exceptions;
-using TriPos.Pipeline.PipelineSteps;
-using TriPos.Shared.Constants;
 using TriPos.Shared.Extensions;
 using TriPos.Shared.Logging;
 using TriPos.Shared.Resources;

@@ -7,7 +7,6 @@ using ServiceStack.Web;
 using TriPos.Api.Exceptions;
 using TriPos.Shared;
 using TriPos.Shared.Configuration;
-using TriPos.Shared.Constants;
 using TriPos.Shared.Security;
 using TriPos.Shared.Utilities;
 

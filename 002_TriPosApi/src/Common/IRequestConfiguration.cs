@@ -1,5 +1,4 @@
 using TriPos.Pipeline.Common;
-using TriPos.Pipeline.Data;
 using TriPos.Pipeline.Processes.Transactions;
 
 namespace TriPos.Api.Common

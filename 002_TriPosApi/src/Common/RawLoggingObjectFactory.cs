@@ -1,7 +1,6 @@
 using ServiceStack.Web;
 using System;
 using System.Linq;
-using TriPos.Shared.Constants;
 using TriPos.Shared.Logging;
 
 namespace TriPos.Api.Common

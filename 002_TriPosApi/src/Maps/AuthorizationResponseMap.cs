@@ -1,7 +1,5 @@
 using AutoMapper;
 using AutoMapper.Configuration;
-using TriPos.PinPads.Interface.Umf.Common.Models;
-using TriPos.Shared.BaseModels;
 using TriPos.Shared.Common;
 using TriPos.Api.ServiceModels;
 using TriPos.Shared.Mapper;

@@ -1,5 +1,4 @@
 using AutoMapper.Configuration;
-using Welsavo.TriPos.Shared.Extensions;
 using TriPos.Api.ServiceModels;
 using TriPos.Pipeline.Settings.Models;
 using TriPos.Shared.Mapper;

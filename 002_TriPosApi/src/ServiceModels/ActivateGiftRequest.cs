@@ -2,7 +2,6 @@ using System.Runtime.Serialization;
 using ServiceStack;
 using TriPos.Api.Common;
 using TriPos.SelfHostService;
-using TriPos.Shared.Constants;
 
 namespace TriPos.Api.ServiceModels
 {

@@ -3,7 +3,6 @@ using ServiceStack.DataAnnotations;
 using ServiceStack.Web;
 using TriPos.SelfHostService.swagger;
 using TriPos.Shared.Configuration;
-using TriPos.Shared.Constants;
 using TriPos.Shared.Models;
 
 namespace TriPos.Api.ServiceModels

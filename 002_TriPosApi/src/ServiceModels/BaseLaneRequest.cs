@@ -3,7 +3,6 @@ using TriPos.Api.Exceptions;
 using TriPos.Pipeline.Settings.Models;
 using TriPos.Shared.Configuration;
 using TriPos.Shared.Extensions;
-using TriPos.Shared.Validation;
 using TriPos.SelfHostService.swagger;
 
 using ServiceStack;

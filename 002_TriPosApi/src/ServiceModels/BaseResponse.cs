@@ -6,7 +6,6 @@ using TriPos.SelfHostService.swagger;
 using TriPos.Shared.Configuration;
 using TriPos.Shared.Extensions;
 using TriPos.Shared.Models;
-using TriPos.Shared.Models.Response;
 
 namespace TriPos.Api.ServiceModels
 {

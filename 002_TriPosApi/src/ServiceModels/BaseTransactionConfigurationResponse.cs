@@ -1,9 +1,9 @@
+using ServiceStack;
 using ServiceStack.DataAnnotations;
 using System.Runtime.Serialization;
 using TriPos.Api.Common;
 using TriPos.SelfHostService.swagger;
 using TriPos.Shared.Common;
-using TriPos.Shared.Responses;
 
 namespace TriPos.Api.ServiceModels
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.Serialization;
+using ServiceStack;
 using ServiceStack.DataAnnotations;
 using TriPos.Api.Common;
 using TriPos.Pipeline.Common;

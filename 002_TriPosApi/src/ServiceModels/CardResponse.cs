@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Runtime.Serialization;
 using TriPos.Api.Common;
-using TriPos.Api.Mappers;
 using TriPos.Pipeline.Common;
 using TriPos.SelfHostService.swagger;
 using TriPos.Shared.Common;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using ServiceStack;
 using ServiceStack.DataAnnotations;
 using System.Runtime.Serialization;
 using ServiceStack.Web;

@@ -7,7 +7,6 @@ using TriPos.Shared.Common;
 using TriPos.Shared.Configuration;
 using TriPos.Shared.Models;
 using TriPos.Shared.Requests;
-using TriPos.Shared.Responses;
 using ServiceStack.Web;
 
 namespace TriPos.Api.ServiceModels

@@ -4,6 +4,7 @@ namespace TriPos.Api.ServiceModels
     using System.Runtime.Serialization;
     using ServiceStack;
     using ServiceStack.DataAnnotations;
+    using TriPos.Api.Common;
     using TriPos.Shared.Common;
     using TriPos.Shared.Requests;
     using TriPos.SelfHostService.swagger;

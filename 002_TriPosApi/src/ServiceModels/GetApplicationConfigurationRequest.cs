@@ -5,7 +5,6 @@ using ServiceStack;
 using ServiceStack.DataAnnotations;
 using ServiceStack.Web;
 using TriPos.Api.Common;
-using TriPos.Api.Configuration;
 using TriPos.SelfHostService.swagger;
 using TriPos.Shared.Configuration;
 

@@ -4,19 +4,13 @@ using System.Net;
 using System.Runtime.Serialization;
 using System.Collections.Generic;
 using TriPos.Api.Common;
-using TriPos.Api.Configuration;
 using TriPos.SelfHostService.swagger;
 using ServiceStack;
 using ServiceStack.Configuration;
 using ServiceStack.Web;
-using TriPos.Api.UserInterface;
-using TriPos.Shared.HostConfiguration;
 using TriPos.Shared.Configuration;
 using ServiceStack.DataAnnotations;
 using TriPos.Shared.Common;
-using TriPos.Shared.Factories;
-using TriPos.Shared.HostConfiguration.DTOs;
-using TriPos.Shared.Lanes;
 
 namespace TriPos.Api.ServiceModels
 {

@@ -1,19 +1,15 @@
 using System;
 using System.Runtime.Serialization;
 using TriPos.Api.Common;
-using TriPos.Api.Configuration;
-using TriPos.Api.UserInterface;
 using TriPos.SelfHostService.swagger;
 using ServiceStack;
 using ServiceStack.Web;
 using TriPos.Shared.Configuration;
-using TriPos.Shared.Lanes;
 using ServiceStack.DataAnnotations;
 using TriPos.Shared.Extensions;
 using TriPos.Shared.Web;
 using TriPos.Shared.Common;
 using TriPos.Shared.Requests;
-using TriPos.Shared.Data;
 
 namespace TriPos.Api.ServiceModels
 {

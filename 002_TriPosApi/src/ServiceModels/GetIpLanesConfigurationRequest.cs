@@ -1,12 +1,9 @@
 using System.Runtime.Serialization;
 using TriPos.Api.Common;
-using TriPos.Api.Configuration;
-using TriPos.Api.UserInterface;
 using TriPos.SelfHostService.swagger;
 using ServiceStack;
 using ServiceStack.Web;
 using TriPos.Shared.Configuration;
-using TriPos.Shared.Lanes;
 using ServiceStack.DataAnnotations;
 using TriPos.Shared.Extensions;
 using TriPos.Shared.Web;

@@ -7,7 +7,6 @@ using TriPos.Api.Common;
 using TriPos.Api.Exceptions;
 using TriPos.SelfHostService.swagger;
 using TriPos.Shared.Common;
-using TriPos.Shared.Constants;
 using TriPos.Shared.Requests;
 
 namespace TriPos.Api.ServiceModels

@@ -8,10 +8,8 @@ using TriPos.Api.Common;
 using TriPos.SelfHostService.swagger;
 using TriPos.Shared.Common;
 using TriPos.Shared.Configuration;
-using TriPos.Shared.Constants;
 using TriPos.Shared.Extensions;
 using TriPos.Shared.Models;
-using TriPos.Shared.Transactions;
 
 namespace TriPos.Api.ServiceModels
 {

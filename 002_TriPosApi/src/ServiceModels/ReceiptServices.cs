@@ -9,17 +9,11 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using TriPos.Api.Common;
 using swagger = TriPos.SelfHostService.swagger;
-using TriPos.Api.Resources;
-using TriPos.Api.Helpers;
 using System;
 using HostsShared = TriPos.Shared.Configuration;
-using TriPos.Api.Caching;
 using TriPos.Shared.Configuration;
-using TriPos.Api.ServiceModels.Responses;
-using TriPos.Api.ServiceModels.Validators;
 using TriPos.Shared.Common;
 using TriPos.Shared.Extensions;
-using TriPos.Shared.Mapper.Resolver;
 
 
 namespace TriPos.Api.ServiceModels

@@ -9,7 +9,6 @@ using TriPos.Shared.Logging;
 using TriPos.Shared.Models;
 using TriPos.Shared.Web;
 using TriPos.Shared.Configuration;
-using TriPos.Api.Configuration;
 using ServiceStack.DataAnnotations;
 using TriPos.SelfHostService.swagger;
 

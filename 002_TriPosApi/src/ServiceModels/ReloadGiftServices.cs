@@ -1,6 +1,5 @@
 using TriPos.Shared.Common;
 using TriPos.Shared.Mapper;
-using TriPos.Shared.Mapper.Resolver;
 using TriPos.Shared.Models;
 using TriPos.Shared.Requests;
 using ServiceStack;
@@ -9,9 +8,6 @@ using ServiceStack.Web;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using TriPos.Api.Common;
-using TriPos.Api.Helpers;
-using TriPos.Api.Resources;
-using TriPos.Api.ServiceModels.Responses;
 using TriPos.Pipeline.Processes.Transactions;
 using TriPos.Shared.Configuration;
 using swagger = TriPos.SelfHostService.swagger;
@@ -320,7 +316,7 @@ namespace TriPos.Api.ServiceModels
 
         [DataMember(Name = "promptForSignature")]
         [Description("Specifies how the signature prompt should be handled for the request. If a value is not provided, Never will be used. See <a href='../help/kb/signaturePrompt.html'>Signature Prompt</a>.")]
-        [ApiAllowableValues(nameof(Signature.SignaturePromptOption), typeof(BasicSignaturePromptOption))]
+        [ApiAllowableValues("SignaturePromptOption", typeof(BasicSignaturePromptOption))]
         [swagger.Parameters(Max = "32", DefaultParam = "Never")]
         public BasicSignaturePromptOption PromptForSignature { get; set; } =
             BasicSignaturePromptOption.None;

@@ -5,7 +5,6 @@ using ServiceStack;
 using ServiceStack.DataAnnotations;
 using TriPos.Api.Common;
 using TriPos.Pipeline.Processes.Transactions;
-using TriPos.Pipeline.Settings.Interfaces;
 using TriPos.SelfHostService.swagger;
 using TriPos.Shared.Common;
 using TriPos.Shared.Exceptions;

@@ -7,7 +7,6 @@ using TriPos.Shared.Common;
 using TriPos.Shared.Extensions;
 using TriPos.Shared.Models;
 using TriPos.Shared.Requests;
-using TriPos.Shared.Transactions;
 
 namespace TriPos.Api.ServiceModels
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using Welsavo.TriPos.LaneConfiguration.Contracts.DataContracts;
 using ServiceStack;
 using ServiceStack.Web;
 using TriPos.Api.Common;

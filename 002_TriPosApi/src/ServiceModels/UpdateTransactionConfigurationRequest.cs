@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using TriPos.Api.Common;
 using TriPos.Shared.Common;
-using TriPos.Shared.Dto;
 using TriPos.Shared.Extensions;
 using TriPos.SelfHostService.swagger;
 

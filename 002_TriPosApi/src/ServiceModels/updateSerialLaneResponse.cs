@@ -1,5 +1,4 @@
 using System.Runtime.Serialization;
-using Welsavo.TriPos.LaneConfiguration.Contracts.DataContracts;
 using ServiceStack;
 using ServiceStack.DataAnnotations;
 using ServiceStack.Web;

@@ -8,18 +8,15 @@ namespace TriPos.Api.Services
 
     using TriPos.Api.Common;
     using TriPos.Api.Exceptions;
-    using TriPos.Api.Models.PipelineModel;
     using TriPos.Api.Mapping;
     using TriPos.Api.ServiceModels;
     using TriPos.Api.Validators;
     using TriPos.Hosts.Interfaces;
     using TriPos.Pipeline;
     using TriPos.Pipeline.Common;
-    using TriPos.Pipeline.Processes.Devices.Processes;
     using TriPos.Pipeline.Processes.Transactions.Processes;
     using TriPos.Shared.Common;
     using TriPos.Shared.Configuration;
-    using TriPos.Shared.Constants;
     using TriPos.Shared.Exceptions;
     using TriPos.Shared.Logging;
     using TriPos.Shared.Mapper;

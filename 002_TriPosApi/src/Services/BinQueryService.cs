@@ -11,7 +11,6 @@ using TriPos.Shared.Logging;
 using TriPos.Shared.Models;
 using TriPos.Shared.Requests;
 using TriPos.Shared.Resources;
-using TriPos.Shared.Rules;
 
 namespace TriPos.Api.Services
 {

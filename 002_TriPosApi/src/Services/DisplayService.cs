@@ -6,7 +6,6 @@ using TriPos.Api.Exceptions;
 using TriPos.Api.ServiceModels;
 using TriPos.Api.Validators;
 using TriPos.Pipeline.Processes.Transactions.Processes;
-using TriPos.Shared.Attributes;
 using TriPos.Shared.Extensions;
 using TriPos.Shared.Logging;
 using TriPos.Shared.Mapper;

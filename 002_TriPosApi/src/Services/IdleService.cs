@@ -12,7 +12,6 @@ namespace TriPos.Api.Services
     using TriPos.Api.Validators;
     using TriPos.Pipeline.Processes.Transactions.Processes;
     using TriPos.Shared.Extensions;
-    using TriPos.Shared.Generic.Extensions;
     using TriPos.Shared.Logging;
     using TriPos.Shared.Mapper;
     using TriPos.Shared.Models;

@@ -10,7 +10,6 @@ using TriPos.Api.Validators;
 using TriPos.Hosts.Express;
 using TriPos.Pipeline.Common;
 using TriPos.Pipeline.Processes.Transactions.Processes;
-using TriPos.Shared.Attributes;
 using TriPos.Shared.Common;
 using TriPos.Shared.Configuration;
 using TriPos.Shared.Extensions;

@@ -7,7 +7,6 @@ using TriPos.Api.Exceptions;
 using TriPos.Api.ServiceModels;
 using TriPos.Api.Validators;
 using TriPos.Pipeline.Processes.Transactions.Processes;
-using TriPos.Shared.Attributes;
 using TriPos.Shared.Configuration;
 using TriPos.Shared.Extensions;
 using TriPos.Shared.Logging;

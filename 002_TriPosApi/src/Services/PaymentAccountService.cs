@@ -15,19 +15,15 @@ namespace TriPos.Api.Services
     using TriPos.Pipeline.Common;
     using TriPos.Pipeline.Pipelines;
     using TriPos.Pipeline.Pipelines.Dto;
-    using TriPos.Pipeline.Processes.Transactions.Dto;
-    using TriPos.Pipeline.Processes.Transactions.Extensions;
     using TriPos.Pipeline.Processes.Transactions.Processes;
     using TriPos.Shared.Common;
     using TriPos.Shared.Configuration;
-    using TriPos.Shared.Constants;
     using TriPos.Shared.Exceptions;
     using TriPos.Shared.Logging;
     using TriPos.Shared.Mapper;
     using TriPos.Shared.Models;
     using TriPos.Shared.Requests;
     using TriPos.Shared.Resources;
-    using TriPos.Shared.Validation;
 
 
     /// <summary>

@@ -12,7 +12,6 @@ namespace TriPos.Api.Services
     using ServiceStack;
     using Shared.Common;
     using Shared.Configuration;
-    using Shared.Enums;
     using Shared.Exceptions;
     using Shared.Extensions;
     using Shared.Logging;

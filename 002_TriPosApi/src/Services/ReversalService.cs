@@ -15,7 +15,6 @@ namespace TriPos.Api.Services
     using TriPos.Shared.Common;
     using TriPos.Shared.Configuration;
     using TriPos.Shared.Extensions;
-    using TriPos.Shared.Generic.Extensions;
     using TriPos.Shared.Logging;
     using TriPos.Shared.Mapper;
     using TriPos.Shared.Models;

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using TriPos.Api.Common;
 using TriPos.Api.ServiceModels;
 using TriPos.Pipeline.Common;
-using TriPos.Pipeline.Extensions;
 using TriPos.Pipeline.Processes.Transactions.Processes;
 using TriPos.Shared.Configuration;
 using TriPos.Shared.Extensions;

@@ -11,8 +11,8 @@ namespace TriPos.Api.Services
     using TriPos.Shared.Configuration;
     using TriPos.Shared.Exceptions;
     using TriPos.Shared.Extensions;
-    using TriPos.Shared.Generic.Extensions;
     using TriPos.Shared.LocalStorage.Models;
+using StoredTransaction = TriPos.Shared.LocalStorage.Models.StoredTransaction;
     using TriPos.Shared.LocalStorage.Repositories;
     using TriPos.Shared.Logging;
     using TriPos.Shared.Utilities;

@@ -9,7 +9,6 @@ using TriPos.Pipeline.Settings.Models;
 using ServiceStack;
 using ServiceStack.FluentValidation.Results;
 using TriPos.Shared.Configuration;
-using TriPos.Shared.DynamicProxyProviders;
 using TriPos.Shared.Exceptions;
 using TriPos.Shared.Extensions;
 using TriPos.Shared.Models;
@@ -192,7 +191,7 @@ namespace TriPos.Api.Services
                 || ex is MethodNotAllowedException;
         }
 
-        protected void VerifyRequestAndLaneIdAreNotNull(LaneRequest request)
+        protected void VerifyRequestAndLaneIdAreNotNull(ServiceModels.LaneRequest request)
         {
             if (request == null)
             {

@@ -75,7 +75,7 @@ namespace TriPos.Api.Validators
                 // already reports the missing detail.
                 When(fleet => fleet.LineItemDetail != null, () =>
                 {
-                    RuleFor(fleet => fleet.LineItemDetail).SetValidator(new FleetLineItemDetailValidator());
+                    RuleForEach(fleet => fleet.LineItemDetail.FleetLineItems).SetValidator(new FleetLineItemsValidator());
                 });
 
                 // Runs even when lineItemDetail is null, so ValidateLineItemCount must cope with a

@@ -1,7 +1,6 @@
 using System.Threading.Tasks;
 using Welsavo.TriPos.LaneConfiguration.Contracts.Models;
 using TriPos.Shared.Common;
-using Welsavo.TriPos.LaneConfiguration.Contracts.RequestResponse;
 
 namespace TriPos.Pipeline.Common
 {

@@ -1,6 +1,4 @@
 using System;
-using TriPos.Hosts.Authorization;
-using TriPos.Hosts.Authorization.Contracts.Responses;
 using TriPos.Hosts.Common;
 using TriPos.PinPads;
 using TriPos.Pipeline.Pipelines.Dto;

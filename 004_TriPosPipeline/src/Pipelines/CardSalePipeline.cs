@@ -1,6 +1,4 @@
 using System;
-using TriPos.Hosts.CardSale;
-using TriPos.Hosts.CardSale.Contracts.Responses;
 using TriPos.Hosts.Common;
 using TriPos.Pipeline.Pipelines.Dto;
 using TriPos.Pipeline.Pipelines.Operations;

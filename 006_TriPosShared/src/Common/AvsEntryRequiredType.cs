@@ -26,6 +26,11 @@ namespace TriPos.Shared.Common
         /// AVS Entry is always required.
         /// </summary>
         [EnumMember(Value = "Always")]
-        Always = 2
+        Always = 2,
+
+        // Further names the callers use.
+        AlwaysKeyed,
+        IfKeyedEntry,
+        Manual,
     }
 }

@@ -22,5 +22,11 @@ namespace TriPos.Shared.Common
         /// cannot decode barcode image 
         /// </summary>
         BarcodeDataReadError = 2,
+
+        // Further names the callers use.
+        Error,
+        Failed,
+        Successful,
+        Unknown,
     }
 }

@@ -186,7 +186,10 @@ namespace TriPos.Shared.Common
             SwedenPost = 74,
             Infomail = 75,
             Multicode = 76,
-            IncompleteMulticode = 77
+            IncompleteMulticode = 77,
+
+            // Further names the callers use.
+            None,
         }
     }
 }

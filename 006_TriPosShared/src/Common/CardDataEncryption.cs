@@ -15,6 +15,25 @@ namespace TriPos.Shared.Common
         DataVariantEpsMxFormat = 4,
         DataVariantEpsCxpiFormat = 5,
         DataVariantOnGuardFormat = 6,
-        DataVariantUppGeneric3DesDukptFormat = 7
+        DataVariantUppGeneric3DesDukptFormat = 7,
+
+        // Further names the callers use.
+        CLSpanFormat,
+        Clear,
+        Dukpt,
+        Emv,
+        EncryptSDE,
+        EncryptVSRED,
+        Ingenico_Aes_Dukpt,
+        Ingenico_TDES_DUKPT,
+        Ksn3Des,
+        MaskedTlvEncrypted,
+        PinPadDukptTdes,
+        Tdes,
+        TdesDukpt,
+        TdesDukptKeyed,
+        TdesDukptMagnePrint,
+        TripleDesDukpt,
+        Vsd,
     }
 }

@@ -16,6 +16,10 @@ namespace TriPos.Shared.Common
 
         Financial,
 
-        NonFinancial
+        NonFinancial,
+
+        // Further names the callers use.
+        Encrypted,
+        Unencrypted,
     }
 }

@@ -20,6 +20,9 @@ namespace TriPos.Shared.Common
         /// <summary>
         /// Timeout on screen.
         /// </summary>
-        Timeout
+        Timeout,
+
+        // Further names the callers use.
+        CancelTransaction,
     }
 }

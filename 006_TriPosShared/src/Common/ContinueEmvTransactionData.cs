@@ -36,5 +36,17 @@ namespace TriPos.Shared.Common
 		/// Any data returned in <see cref="CardData.Tags"/> is reflected in <see cref="Tags"/>.
 		/// </summary>
 		public TlvCollection Tags { get; set; }
+
+		public string ApprovalMessage { get; set; }
+
+		public decimal CashbackAmount { get; set; }
+
+		public CvmPerformed CvmPerformed { get; set; }
+
+		public bool IsCashbackRequested { get; set; }
+
+		public decimal RequestedAmount { get; set; }
+
+		public decimal UpdatedTotalAmount { get; set; }
 	}
 }

@@ -23,6 +23,13 @@ namespace TriPos.Shared.Common
         /// <summary>
         /// EUR currency code
         /// </summary>
-        Eur = 978
+        Eur = 978,
+
+        // Further names the callers use.
+        CA = Cad,
+        CAD = Cad,
+        CanadianDollar = Cad,
+        USD = Usd,
+        UnitedStatesDollar = Usd,
     }
 }

@@ -26,6 +26,15 @@ namespace TriPos.Shared.Common
         /// <summary>
         /// Signature verified.
         /// </summary>
-        Signature = 4
+        Signature = 4,
+
+        // Further names the callers use.
+        NoCvmRequired = 8,
+        Offline = OfflinePin,
+        Online = OnlinePin,
+        Pin = OnlinePin,
+        PinAndSignature = OnlinePin | Signature,
+        PinVerified = OfflinePin | OnlinePin,
+        SignatureRequired = Signature,
     }
 }

@@ -22,6 +22,22 @@ namespace TriPos.Shared.Common
         /// <summary>
         /// DCC has been suspended
         /// </summary>
-        Suspended
+        Suspended,
+
+        // Further names the callers use.
+        AutoDetect,
+        Cancelled,
+        DccApproved,
+        DccDisabled,
+        Disabled,
+        DoNotRequestDCC,
+        Host,
+        NotRequested,
+        NotSet,
+        Offered,
+        RequestApproved,
+        RequestApprovedForeign,
+        RequestFailed,
+        UseTransaction,
     }
 }

@@ -12,6 +12,9 @@ namespace TriPos.Shared.Common
         /// </summary>
         None,
         Checking,
-        Savings
+        Savings,
+
+        // Further names the callers use.
+        NotSelected,
     }
 }

@@ -42,5 +42,13 @@ namespace TriPos.Shared.Common
         /// Regulated Visa preferred card with fraud prevention capabilities.
         /// </summary>
         RegulatedWithFraudAdjPreferred = 6,
+
+        // Further names the callers use.
+        Exempt,
+        Indeterminate,
+        Named,
+        None,
+        Prepaid,
+        Unregulated,
     }
 }

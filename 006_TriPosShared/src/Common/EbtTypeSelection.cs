@@ -13,6 +13,13 @@ namespace TriPos.Shared.Common
         /// EbtType in IQuickChipData avoids that.
         /// </summary>
         FoodStamp,
-        CashBenefit
+        CashBenefit,
+
+        // Further names the callers use.
+        Benefit,
+        Cash,
+        Cashback,
+        FullCashBenefits,
+        Undefined,
     }
 }

@@ -79,6 +79,27 @@ namespace TriPos.Shared.Common
         ///<summary>
         /// Maestro Kernel IA0000000581010
         /// </summary>
-        Maestro = 11
+        Maestro = 11,
+
+        // Further names the callers use.
+        DiscoverWithDPas,
+        MExpress,
+        MasterCardWithMC,
+        Paypass3,
+        Paywave,
+        TxpzAmex,
+        TxpzDiscover,
+        TxpzFpt,
+        TxpzInterac,
+        TxpzJcb,
+        TxpzMcd,
+        TxpzUnknown1,
+        TxpzUnknown2,
+        TxpzUpi,
+        TxpzVis,
+        Unionpay,
+        VisaVsdc,
+        Zip,
+        JCB = Jcb,
     }
 }

@@ -19,5 +19,18 @@ namespace TriPos.Shared.Common
         DataVariantTrack2Data, //Data Variant -->Track2 data
         DataVariantUppFormat, //Data Variant -->UPP format
         DataVariantUppGeneric3DesDukptFormat, //Data Variant -->UPP Generic 3DES Dukpt format
+
+        // Further names the callers use.
+        Aes128,
+        Dukpt,
+        EMV,
+        Emv,
+        EmvTdes,
+        PinPadDukptTdes,
+        SredKey,
+        Tdes,
+        TdesDukpt,
+        TdesPkcs7,
+        TdesPkcs7Hmac,
     }
 }

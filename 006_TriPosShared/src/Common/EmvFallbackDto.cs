@@ -16,6 +16,11 @@ namespace TriPos.Shared.Common
         /// <summary>
         /// Allow EMV fallback after chip transaction failed with a chip error.
         /// </summary>
-        AllowAfterChipError
+        AllowAfterChipError,
+
+        // Further names the callers use.
+        Never,
+        None,
+        never,
     }
 }

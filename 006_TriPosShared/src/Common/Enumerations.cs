@@ -35,7 +35,53 @@ namespace TriPos.Shared.Common
         PONumber,
         EmployeeNumber,
         AdditionalPromptedData1,
-        AdditionalPromptedData2
+        AdditionalPromptedData2,
+
+        // Further names the callers use.
+        Auth,
+        CashbackAmount,
+        CashierNumber,
+        CustomParameter1,
+        CustomParameter2,
+        CustomParameter3,
+        CustomerCode,
+        DebitCardBalanceInquiry,
+        EasyPay,
+        EnterAccount,
+        EnterAmount,
+        EnterCashBack,
+        EnterPin,
+        EnterTip,
+        EnterZipCode,
+        ExtraCharge,
+        LaneNumber,
+        LodgingCustomParameter1,
+        LodgingCustomParameter2,
+        LodgingCustomParameter3,
+        LodgingCustomParameter4,
+        LodgingCustomParameter5,
+        LodgingCustomParameter6,
+        PostalCode,
+        RetailCustomParameter1,
+        RetailCustomParameter2,
+        RetailCustomParameter3,
+        RetailCustomParameter4,
+        RetailCustomParameter5,
+        RetailCustomParameter6,
+        RetailCustomParameter7,
+        RetailCustomParameter8,
+        RetailCustomParameter9,
+        TelephoneNumber,
+        TipAmount,
+        TransactionAmount,
+        UnitNumber,
+        UserIdNumber,
+        Vin,
+        ZipCode,
+        DriverId = DriverID,
+        IdNumber = IDNumber,
+        PoNumber = PONumber,
+        VehicleId = VehicleID,
     }
 
     public enum InputFormatType
@@ -49,7 +95,26 @@ namespace TriPos.Shared.Common
         AmountWithDollarCommaDecimal    = 3,   // $1,234.56
         PhoneWithAreaCodeSeparatorAndDashes = 4,
         AllowLeadingZero                = 5,
-        NumericOnly                     = 6
+        NumericOnly                     = 6,
+
+        // Further names the callers use.
+        AlphaNumeric,
+        Alphanumeric,
+        Amount,
+        CommaPeriod,
+        Date,
+        DollarSignComma,
+        DollarSignCommaPeriod,
+        Dynamic,
+        EasyPay,
+        FourDigit,
+        IdNumber,
+        Manual,
+        NineDigit,
+        Numeric,
+        NumericOrAlpha,
+        Phone,
+        PostalCode,
     }
 
     /// <summary>
@@ -61,7 +126,13 @@ namespace TriPos.Shared.Common
         NA,                     // For not applicable
         Html,
         IngenicoRba,
-        Default
+        Default,
+
+        // Further names the callers use.
+        Line,
+        Text,
+        Unlimited,
+        Xml,
     }
 
     public enum ProcessorName
@@ -89,7 +160,33 @@ namespace TriPos.Shared.Common
         Global          = 9,
         TSYS            = 10,
         Paymetric       = 11,
-        GallariaCanada    = 12
+        GallariaCanada    = 12,
+
+        // Further names the callers use.
+        Chase,
+        Chase_Canada,
+        Creditcall,
+        Default,
+        Direct,
+        Elavon,
+        Express,
+        Fdms,
+        FdmsPromptPay,
+        Fortis,
+        FreedomPay,
+        GallariaCert,
+        GlobalPayment,
+        Moneris,
+        Nashville,
+        NotSupported,
+        PlugAndPay,
+        Propel,
+        Quarevo,
+        RBS,
+        Unimatrix,
+        WelsavoLite,
+        Worldpay,
+        Tsys = TSYS,
     }
 
     public enum SubmissionType
@@ -126,7 +223,17 @@ namespace TriPos.Shared.Common
         MagneticStripeIntact = 90,
         ContactlessMagneticStripe = 91,
         Biometrics = 94,
-        ChipCardCvvUnreliable = 95
+        ChipCardCvvUnreliable = 95,
+
+        // Further names the callers use.
+        DipWithOfflinePinData = 5,
+        IccChip = 5,
+        IccContaclessChip = 7,
+        ReceivedByContactReaderMagstripe = 90,
+        ReceivedByContactlessReaderMagStripe = 91,
+        Swipe = 90,
+        TapAsMsd = 91,
+        TapWithOfflinePinData = 7,
     }
 
     public enum StoredTransactionState
@@ -139,7 +246,13 @@ namespace TriPos.Shared.Common
         Processing = 1,
         Processed = 2,
         Error = 3,
-        Deleted = 4
+        Deleted = 4,
+
+        // Further names the callers use.
+        Active,
+        Pending,
+        SentToAcquirer,
+        WaitingForCommand,
     }
 
     public enum ScrollingDirection
@@ -154,7 +267,10 @@ namespace TriPos.Shared.Common
         /// When a new message arrives, take the top message and display it,
         /// and put the new message directly underneath it.
         /// </summary>
-        Insert
+        Insert,
+
+        // Further names the callers use.
+        NotApplicable,
     }
 
     public enum PreferredAid
@@ -209,7 +325,24 @@ namespace TriPos.Shared.Common
         /// <summary>
         /// "9" = Cardholder states there is no value on the card
         /// </summary>
-        NotOnCard = 9
+        NotOnCard = 9,
+
+        // Further names the callers use.
+        ApplicationReceived = Provided,
+        ByCardholder = NotOnCard,
+        BypassPrompt = NotProvided,
+        Cid = Provided,
+        FailedReading = Illegible,
+        IllegibleSecurityCode = Illegible,
+        ManuallyEntered = Provided,
+        NotIndicated = Default,
+        NotNotPresent = Provided,
+        NotPresent = NotProvided,
+        Owner = NotOnCard,
+        PindPadDoesntSupportSecurityCode = NotProvided,
+        Present = Provided,
+        SecurityCodeNotPresentOnDevice = NotProvided,
+        ValueProvided = Provided,
     }
 
     public enum SignatureStatusCodeDto
@@ -244,7 +377,69 @@ namespace TriPos.Shared.Common
 
         SignatureNotRequiredByTransactionType = 202,
 
-        SignatureNotRequiredByUnattendedPinPad = 204
+        SignatureNotRequiredByUnattendedPinPad = 204,
+
+        // Further names the callers use.
+        Accept = SignaturePresent,
+        Cancelled = SignatureRequiredCancelledByCardholder,
+        CancelledByCardholder = SignatureRequiredCancelledByCardholder,
+        CancelledByCustomer = SignatureRequiredCancelledByCardholder,
+        CancelledByUser = SignatureRequiredCancelledByCardholder,
+        Captured = SignaturePresent,
+        CapturedAndTransferred = SignaturePresent,
+        CardholderCancelSignature = SignatureRequiredCancelledByCardholder,
+        CustomerIndicatedNoSignatureAllowed = SignatureNotRequiredByPaymentType,
+        DeviceCommunicationError = SignatureRequiredPinPadError,
+        EmvSignatureBypassed = SignatureNotRequiredByPaymentType,
+        HardwareFailure = SignatureRequiredPinPadError,
+        NA = SignatureNotRequiredByTransactionType,
+        NoSignature = SignatureNotRequiredByPaymentType,
+        NoSignatureDevice = SignatureRequiredNotSupportedByPinPad,
+        NoSignatureDeviceError = SignatureRequiredPinPadError,
+        NoSignatureDeviceOnline = SignatureNotRequiredByPaymentType,
+        NoSignatureRequired = SignatureNotRequiredByThresholdAmount,
+        NoThresholdNotMetSuccess = SignatureNotRequiredByThresholdAmount,
+        NotApplicable = SignatureNotRequiredByTransactionType,
+        NotCapableOfCapturingSignature = SignatureRequiredNotSupportedByPinPad,
+        NotCaptured = SignatureRequiredPinPadError,
+        NotCapturedByPinPad = SignatureRequiredNotSupportedByPinPad,
+        NotCapturedDueToError = SignatureRequiredPinPadError,
+        NotPerformed = SignatureNotRequiredByTransactionType,
+        NotProvided = SignatureRequiredNotSupportedByPinPad,
+        NotRequired = SignatureNotRequiredByThresholdAmount,
+        NotSigned = SignatureRequiredCancelledByCardholder,
+        PinPadCommunicationError = SignatureRequiredPinPadError,
+        PinPadInputError = SignatureRequiredPinPadError,
+        PostHostProcessingError = SignatureRequiredPinPadError,
+        Provided = SignaturePresent,
+        Signature = SignaturePresent,
+        SignatureCollected = SignaturePresent,
+        SignatureEntryInProgress = SignatureRequiredPinPadError,
+        SignatureEntryNotSupported = SignatureRequiredNotSupportedByPinPad,
+        SignatureNotCapturedDueToFailure = SignatureRequiredPinPadError,
+        SignatureNotCapturedDueToPinPadError = SignatureRequiredPinPadError,
+        SignatureNotNeasssaryDueToMarketDescionTableSetting = SignatureNotRequiredByPaymentType,
+        SignatureNotRequired = SignatureNotRequiredByThresholdAmount,
+        SignatureNotRequiredCreditCardOnly = SignatureNotRequiredByPaymentType,
+        SignatureRefused = SignatureRequiredCancelledByCardholder,
+        SignatureRequiredAsked = SignatureRequired,
+        SignatureRequiredByMarketCodeDescription = SignatureRequired,
+        SignatureSecondTap = SignatureRequired,
+        SignatureTimedOut = SignatureRequiredPinPadError,
+        Signed = SignaturePresent,
+        Skipped = SignatureRequiredCancelledByCardholder,
+        StatusAbortedByCustomer = SignatureRequiredCancelledByCardholder,
+        StatusAbortedByMerchant = SignatureRequiredButPromptSuppressedByMerchant,
+        StatusDeviceNotSupportContracts = SignatureRequiredNotSupportedByPinPad,
+        StatusFailedRetryWithHopper = SignatureRequiredPinPadError,
+        StatusOk = SignaturePresent,
+        Success = SignaturePresent,
+        TimedOut = SignatureRequiredPinPadError,
+        Timeout = SignatureRequiredPinPadError,
+        UnattendedPinPadDoesNotSupportSignatureCapture = SignatureNotRequiredByUnattendedPinPad,
+        UnsupportedLocationOrUnattended = SignatureNotRequiredByUnattendedPinPad,
+        UserCancelled = SignatureRequiredCancelledByCardholder,
+        VoidSale = SignatureNotRequiredByTransactionType,
     }
 
     /// <summary>
@@ -298,7 +493,98 @@ namespace TriPos.Shared.Common
         TransactionUpdate,
         EbtVoucher,
         Return,
-        TransactionQuery
+        TransactionQuery,
+
+        // Further names the callers use.
+        AVSOnly,
+        AccountRefund,
+        AddCard,
+        AddToken,
+        AddValue,
+        AtomicPreAuth,
+        Authcomp,
+        AuthorizationHold,
+        Balance,
+        BalanceCredit,
+        BalanceDebit,
+        BalanceInquiryRedeemable,
+        BalanceQuery,
+        CardForce,
+        CardSale,
+        CashBenefitRefund,
+        CashOut,
+        Charge,
+        ChipRefund,
+        Completion,
+        CreatePaymentAccount,
+        Credit,
+        CreditAuthorization,
+        CreditPayment,
+        CreditPreAuthCapture,
+        CreditReturn,
+        CreditSale,
+        CscValidation,
+        Debit,
+        DebitReturn,
+        DebitSale,
+        EbtCashBenefit,
+        EbtReturn,
+        EbtSale,
+        EmvAuthorize,
+        EmvCredit,
+        EmvCreditPreAuth,
+        EmvRefund,
+        EmvReturnRefund,
+        Force,
+        ForceCardCertificateRefreshNoPayment,
+        Forward,
+        FreestandingRefund,
+        FullCashBenefits,
+        FullService,
+        GiftActivate,
+        GiftBalanceQuery,
+        GiftCardActivate,
+        GiftCardActivation,
+        GiftCardBalanceTransfer,
+        GiftCardClose,
+        GiftCardQueryBalance,
+        GiftCardReload,
+        GiftCardUnload,
+        HealthCheck,
+        IdentifyFsaCard,
+        IdentifySaleFsaCard,
+        Leased,
+        ManualCardDataEntry,
+        ManualLater,
+        MatchedRefund,
+        None,
+        PartialApproval,
+        PartialRefund,
+        PaymentAccountCreate,
+        PaymentAccountUpdate,
+        PinInquiry,
+        PreAuth,
+        PreAuthCapture,
+        PreAuthorization,
+        PreAuthorize,
+        Preauth,
+        PriorAuthSale,
+        PriorSaleRefund,
+        QuickChip,
+        QuickCredit,
+        ReversalAuthorization,
+        ReversalAuthorizationCompletion,
+        StandAloneBalance,
+        TipForward,
+        Token,
+        TokenCreate,
+        TokenCreateWithTransId,
+        TokenUpdate,
+        Undefined,
+        UnmatchedRefund,
+        Update,
+        UpdatePaymentAccount,
+        VoidPreAuthCapture,
     }
 
     public enum PaymentType
@@ -310,7 +596,30 @@ namespace TriPos.Shared.Common
         Credit,
         Debit,
         Gift,
-        Ebt
+        Ebt,
+
+        // Further names the callers use.
+        CaptureVariations,
+        Cash,
+        DebitOrCredit,
+        Discover,
+        Loyalty,
+        PrivateLabel,
+        Refund,
+        SalesCredit,
+        SalesDebit,
+        StoreCard,
+        StoredValueCard,
+        Undefined,
+        Unknown,
+        Unspecified,
+
+        // Other spellings of the same payment types (kept last so they shift no numbers).
+        CreditCard = Credit,
+        DebitCard = Debit,
+        EBT = Ebt,
+        GIFT = Gift,
+        GiftCard = Gift,
     }
 
     public enum PrintResult
@@ -320,7 +629,18 @@ namespace TriPos.Shared.Common
         NoPrinter,
         InvalidPrintDataFormat,
         OutOfPaper,
-        PrintProblem
+        PrintProblem,
+
+        // Further names the callers use.
+        Default,
+        Done,
+        InvalidData,
+        NoInformation,
+        NoPrinterAvailable,
+        NotOK,
+        OK,
+        PrinterProblem,
+        Success,
     }
 
     /// <summary>
@@ -337,7 +657,13 @@ namespace TriPos.Shared.Common
         /// the transaction cannot be submitted then the transaction
         /// is stored for later submission.
         /// </summary>
-        Automatic = 1
+        Automatic = 1,
+
+        // Further names the callers use.
+        CreditOnly,
+        DebitToCredit,
+        EnableStoreAndForward,
+        Fallback,
     }
 
     public enum UpdateType
@@ -346,6 +672,9 @@ namespace TriPos.Shared.Common
         /// The only member is 1, so default(UpdateType), which is 0, matches no named member.
         /// </summary>
         EmvTags = 1,
+
+        // Further names the callers use.
+        Update,
     }
 
     public enum LanguageCode
@@ -359,7 +688,14 @@ namespace TriPos.Shared.Common
         [Description("fr")]
         French,
         [Description("es")]
-        Spanish
+        Spanish,
+
+        // Further names the callers use.
+        EnglishUs,
+        FrenchCa,
+        FrenchCanadian,
+        Unknown,
+        ENGLISH = English,
     }
 
     public enum TransactionFlowStatus
@@ -411,7 +747,137 @@ namespace TriPos.Shared.Common
         ContactlessMsdNotSupported = 0x23,
         //Deprecated. Use TransactionFlowStatus.Cancelled instead.
         ProgrammaticallyCancelled = 0x24,
-        DCCRequested = 0x25
+        DCCRequested = 0x25,
+
+        // Further names the callers use.
+        Aborted,
+        AskUserToTapSwipeOrInsertCard,
+        BadRequest,
+        CancelRequested,
+        Canceled,
+        CancelledByCardholder,
+        CancelledByUser,
+        CardInsertedRemoved,
+        CardReadError,
+        CardSwipeAgain,
+        CardholderCanceled,
+        CommError,
+        CommunicationError,
+        Completed,
+        CompletedWithError,
+        ConnectionError,
+        ContactChipAgain,
+        ContactlessEmvNotSupported,
+        ContactlessMagStripeNotSupported,
+        CustomerCanceled,
+        DeclineAddTerminal,
+        DeclinePostOffline,
+        DeclinedEMV,
+        DeviceFileCancel,
+        DeviceFileTimeout,
+        DeviceResponseTimeout,
+        DeviceSwappingFailed,
+        DeviceTimeout,
+        Duplicate,
+        DynamicCurrencyConversionInitiateTransaction,
+        EmvApplicationNotSupported,
+        EmvCardholderStopped,
+        EmvChipCommunicationError,
+        EmvChipDataError,
+        EmvChipRead,
+        EmvContactlessNotSupported,
+        EmvCouldNotReadCard,
+        EmvNoApplicationMatched,
+        Error,
+        ErrorSent,
+        Errored,
+        ExceptionEncountered,
+        ExceptionOccurred,
+        ExcessiveInteracComm,
+        FailedDeviceConnection,
+        FailedDeviceToHostConnection,
+        FailedRestart,
+        FallbackChipErrorAidNotAccepted,
+        FallbackChipErrorCardMalfunction,
+        FallbackChipErrorFailToSelectApplication,
+        FallbackChipErrorServiceNotAllowed,
+        FallbackChipErrorUnrecognizedTransacrionCertificate,
+        FallbackContactlessChipError,
+        FallbackToKeyedEntry,
+        FlowError,
+        FlowVectorError,
+        GatewayError,
+        GeneralCardReadError,
+        GetSignatureAllowDeclineNotSupported,
+        GetSignatureCancelled,
+        GetSignatureInProgress,
+        Good,
+        HostRequestFailed,
+        Idle,
+        InternalError,
+        InvalidCard,
+        InvalidCardForService,
+        InvalidInput,
+        InvalidReadRetry,
+        InvalidStateError,
+        LaneNotConfiguredForDebitTransactions,
+        LocalError,
+        MissingCardData,
+        ModelAndDriverMismatch,
+        MsdApplicationBlocked,
+        MsdNotAllowed,
+        NoHostResponse,
+        NoResponseFromHostControl,
+        NoResponseReceived,
+        NonfinancialCard,
+        NotAllowed,
+        NotSupported,
+        Offline,
+        OfflineApproved,
+        OfflineDeclined,
+        OnlineForced,
+        PartialTransactionSuccess,
+        Pending,
+        PendingOfflineProcessing,
+        PinPadDeclinedPaymentMethod,
+        PinPadFailureStateOrCommandFailure,
+        PinPadNotConnected,
+        PinPadReturnedFailureState,
+        PinPadTerminatedTransaction,
+        PinpadConnectionLost,
+        Processed,
+        ProcessorError,
+        QuickChip,
+        QuickChipAndFleetFeatureNotAllowed,
+        QuickChipCancelled,
+        RequestCanceled,
+        RequestError,
+        RequestTimeout,
+        ResponseTimeout,
+        SignatureCancelled,
+        SignatureEntryCanceled,
+        SignatureEntryCancelled,
+        SourceSystemError,
+        Successful,
+        SwipedCardIsNowChipCapable,
+        SwipedCardNotSupported,
+        SystemFailure,
+        TimedOut,
+        TransactionAborted,
+        TransactionApprovedMessageUpdated,
+        TransactionCancelled,
+        TransactionCompleted,
+        TransactionFailed,
+        TransactionRequestCancelled,
+        TryAnotherInterface,
+        UnableToGoOnline,
+        UnattendedDeviceDoesNotAllowFallback,
+        Unexpected,
+        UnexpectedError,
+        Unknown,
+        UnsupportedPaymentType,
+        WaitingForCurrencySelection,
+        TimeOut = Timeout,
     };
 
     public enum OfflineProcessingResult
@@ -420,7 +886,44 @@ namespace TriPos.Shared.Common
         ContinueOnline,
         ApprovedOffline,
         DeclinedOffline,
-        Error
+        Error,
+
+        // Further names the callers use.
+        Approval,
+        ApproveLocally,
+        ApproveNoSignature,
+        Approved,
+        ApprovedOfflineByCard,
+        ApprovedUserResponded,
+        Approved_Switch_OK,
+        Cancelled,
+        Completed,
+        Decline,
+        DeclineLocally,
+        DeclineOffline,
+        Declined,
+        DeclinedOnline,
+        Failed,
+        NotApplicable,
+        NotCompleted,
+        NotRequired,
+        NotUsed,
+        OfflineApproved,
+        Ok,
+        OnlineRequested,
+        PerformingOnlineProcessing,
+        PinPadDeviceExceptionAfterHostResponse,
+        PinPadInputError,
+        QueueForLater,
+        RejectUserResponded,
+        RelaxApprovalOffline,
+        SignatureLimitExceeded,
+        SignatureRejected,
+        Stand_in,
+        Success,
+        Successful,
+        TechnicalFault,
+        Unsuccessful,
     }
 
     public enum TransactionDataSignaturePromptOptionDto
@@ -432,7 +935,14 @@ namespace TriPos.Shared.Common
         None = -1,
         Always,
         Never,
-        UseThreshold
+        UseThreshold,
+
+        // Further names the callers use.
+        Auto,
+        Prompt,
+        UseMarketCodeDescription,
+        UseMarketCodeDescriptionAllOrNone,
+        UseMarketCodeDescriptionForPreAuthOnly,
     }
 
     public enum SignatureFormat
@@ -446,7 +956,18 @@ namespace TriPos.Shared.Common
         /// <summary>
         /// Topaz's desired format
         /// </summary>
-        Ascii3Byte = 2
+        Ascii3Byte = 2,
+
+        // Further names the callers use.
+        Ascii,
+        BinaryVectorData,
+        Bitmap8BitGreyscale,
+        Bmp,
+        DataAsImage,
+        SignatureBasedOnPinPadCapability,
+        TIFF,
+        Topaz,
+        TopazSigString,
     }
 
     public enum ReceiptType
@@ -490,7 +1011,32 @@ namespace TriPos.Shared.Common
         PONumber,
         EmployeeNumber,
         AdditionalPromptedData1,
-        AdditionalPromptedData2
+        AdditionalPromptedData2,
+
+        // Further names the callers use.
+        Department,
+        DriverIdNumber,
+        DriverLicense,
+        DriverNumber,
+        FleetData,
+        FleetDriverName,
+        GallonsOfDEFAdded,
+        HourMeter,
+        Hubometer,
+        MastercardPromptForHubometerReading,
+        MastercardPromptForVehicleOdometerReading,
+        OdometerReading,
+        PromptForDepartmentNumber,
+        PromptForJobNumber,
+        PromptForMileage,
+        PromptForServiceType,
+        RefATankID,
+        RefBTankID,
+        SiteNumber,
+        Trip,
+        IdNumber = IDNumber,
+        UserId = UserID,
+        VehicleId = VehicleID,
     }
 
     public enum PinPadType
@@ -533,7 +1079,25 @@ namespace TriPos.Shared.Common
         USBSerial,
         Verix,
         VerixV,
-        Demo
+        Demo,
+
+        // Further names the callers use.
+        IngenicoMoby5500UserProgrammed,
+        IngenicoUppApplicationProgrammed,
+        Lane6000,
+        Lane7000,
+        SXXA,
+        UUPD8,
+        V400c,
+        VX520,
+        VX805,
+        VXE,
+        VerifoneSapheIpp320,
+        VerifoneSapheIpp350,
+        VerifoneXpiFormAgent,
+        XPI,
+        VerifoneFormAgentXpi = VeriFoneFormAgentXpi,
+        VerifoneXpi = VeriFoneXpi,
     }
 
     public enum QuickChipStep
@@ -544,7 +1108,15 @@ namespace TriPos.Shared.Common
         PreRead = 0,
         QuickChip = 1,
         IsQuickChipEnabledInConfig = 2,
-        Error = 3
+        Error = 3,
+
+        // Further names the callers use.
+        Final,
+        ForceOnline,
+        Initialize,
+        NoChipDataArrived,
+        PostRead,
+        Tokenization,
     }
 
     public enum QuickChipTransactionType
@@ -553,6 +1125,9 @@ namespace TriPos.Shared.Common
         Sale,
         Authorization,
         Capture,
-        Refund
+        Refund,
+
+        // Further names the callers use.
+        VoiceAuth,
     }
 }

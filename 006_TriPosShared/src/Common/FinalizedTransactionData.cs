@@ -29,5 +29,7 @@ namespace TriPos.Shared.Common
 		/// Any data returned in <see cref="CardData.Tags"/> is reflected in <see cref="Tags"/>.
 		/// </summary>
 		public TlvCollection Tags { get; set; }
+
+		public bool Success { get; set; }
 	}
 }

@@ -50,5 +50,9 @@ namespace TriPos.Shared.Common
         /// </summary>
         gift,         // Gift Card - = Stored Value Card --->Keyed entered, Swipe. await balance result, return balance result.. Redeemed
         loyalty,      // LPR Card - = Pull IN Host, save it in LiteDB -->Swipe. return balance result with "Earned". Not Redeem able.
+
+        // Further names the callers use.
+        SVDirect,
+        Loyalty = loyalty,
     }
 }

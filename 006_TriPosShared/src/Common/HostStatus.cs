@@ -21,6 +21,9 @@ namespace TriPos.Shared.Common
         /// <summary>
         /// Host is offline
         /// </summary>
-        Offline
+        Offline,
+
+        // Further names the callers use.
+        Unknown,
     }
 }

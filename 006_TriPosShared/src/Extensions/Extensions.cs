@@ -452,7 +452,7 @@ namespace TriPos.Shared.Extensions
         /// <param name="callerMemberName">Caller member name (used in the default exception message if one is not specified)</param>
         /// <param name="lineNumber">Line number (used in the default exception message if one is not specified)</param>
         public static void ThrowIfArgIsNull<T>(this T value,
-                                                           string argumentName,
+                                                           string argumentName = null,
                                                            [CallerFilePath] string filePath = "",
                                                            [CallerMemberName] string callerMemberName = "",
                                                            [CallerLineNumber] int lineNumber = -1)

@@ -407,6 +407,48 @@ namespace TriPos.Shared.Logging
 
         #endregion
 
+        #region Enter / Exit
+
+        /// <summary>
+        /// Traces that the calling method was entered, for the given request.
+        /// </summary>
+        public static void Enter(
+                Guid requestId,
+                [System.Runtime.CompilerServices.CallerFilePath] string sourceFilePath = "",
+                [System.Runtime.CompilerServices.CallerMemberName] string methodName = "")
+        {
+            Trace("Enter", requestId, null, sourceFilePath, methodName);
+        }
+
+        public static void Enter(
+                IRequestId request,
+                [System.Runtime.CompilerServices.CallerFilePath] string sourceFilePath = "",
+                [System.Runtime.CompilerServices.CallerMemberName] string methodName = "")
+        {
+            Trace("Enter", request, null, sourceFilePath, methodName);
+        }
+
+        /// <summary>
+        /// Traces that the calling method is left, for the given request.
+        /// </summary>
+        public static void Exit(
+                Guid requestId,
+                [System.Runtime.CompilerServices.CallerFilePath] string sourceFilePath = "",
+                [System.Runtime.CompilerServices.CallerMemberName] string methodName = "")
+        {
+            Trace("Exit", requestId, null, sourceFilePath, methodName);
+        }
+
+        public static void Exit(
+                IRequestId request,
+                [System.Runtime.CompilerServices.CallerFilePath] string sourceFilePath = "",
+                [System.Runtime.CompilerServices.CallerMemberName] string methodName = "")
+        {
+            Trace("Exit", request, null, sourceFilePath, methodName);
+        }
+
+        #endregion
+
         #region Warn
 
         public static void Warn(

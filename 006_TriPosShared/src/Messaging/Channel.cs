@@ -13,6 +13,23 @@ namespace TriPos.Shared.Messaging
         PostForceToHost,
         PostTransactionUpdateToHost,
         TimedSystemEvent,
-        AutomaticForwardEvent
+        AutomaticForwardEvent,
+
+        // Further names the callers use.
+        CardForceOffline,
+        CardForceOfflineRequestChannel,
+        CriticalPathChannel,
+        EmvReversal,
+        ForcesChannel,
+        HeartBeat,
+        NewPinPadConnectionManager,
+        POST_AUTOMATIC_FORWARD_CHANNEL,
+        PostReversal,
+        PostTransactionUpdate,
+        Reversal,
+        ReversalsChannel,
+        Sleep,
+        TransactionUpdate,
+        TransactionUpdateChannel,
     }
 }

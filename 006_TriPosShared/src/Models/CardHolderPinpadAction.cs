@@ -29,6 +29,11 @@ namespace TriPos.Shared.Models
         Contactless,
 
         [TriPosValue("7", Description = "Time out")]
-        Timeout
+        Timeout,
+
+        // Further names the callers use.
+        Continue,
+        Retry,
+        TimeoutExceptionOccurred,
     }
 }

@@ -7,6 +7,17 @@ namespace TriPos.Shared.Models
     {
         None,
         TechnicalFallback,
-        NonTechnicalFallback
+        NonTechnicalFallback,
+
+        // Further names the callers use.
+        Attended,
+        Business,
+        Disabled,
+        Empty,
+        EmvFallbackSwiped,
+        Failure,
+        NonTechnical,
+        Technical,
+        Unattended,
     }
 }

@@ -18,6 +18,15 @@ namespace TriPos.Shared.Models
         Yes,
 
         [TriPosValue("2", Description = "Maybe")]
-        Maybe
+        Maybe,
+
+        // Further names the callers use.
+        FsaCardNoBinEntry,
+        FsaHealthcareCard,
+        IndeterminateFsaCard,
+        NoFsaCard,
+        NonFsaHealthcareCard,
+        NotUsed,
+        Used,
     }
 }

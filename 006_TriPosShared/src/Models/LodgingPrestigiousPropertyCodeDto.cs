@@ -18,6 +18,11 @@ namespace TriPos.Shared.Models
         OneThousandDollarLimit,
 
         [TriPosValue("211", Description = "1500 dollars limit")]
-        OneThousandFiveHundredDollarLimit
+        OneThousandFiveHundredDollarLimit,
+
+        // Further names the callers use.
+        DollarLimit1000,
+        DollarLimit1500,
+        DollarLimit500,
     }
 }

@@ -8,6 +8,11 @@ namespace TriPos.Shared.Models
     [Flags]
     public enum TransactionTokenTypeDto
     {
-        OmniToken = 2
+        OmniToken = 2,
+
+        // Further names the callers use.
+        None = 0,
+        NoToken = None,
+        Unspecified = None,
     }
 }

@@ -61,6 +61,9 @@ namespace TriPos.Shared.Utilities
             Discover,
             Interac,
             WEX,
+
+            // Further names the callers use.
+            Amex,
         }
 
         /// <summary>

@@ -1,4 +1,3 @@
-using TriPos.PinPads.VeriFone.Commands.ConfirmTotalAmount;
 
 namespace TriPos.PinPads.BeginningEvents
 {

@@ -9,7 +9,6 @@ using System.Threading;
 using TriPos.PinPads.Transport;
 using System.Linq;
 using TriPos.PinPads.Ingenico.Messages;
-using TriPos.PinPads.Ingenico.Messages.Extensions;
 using TriPos.Shared.Logging;
 
 

@@ -184,7 +184,7 @@ namespace TriPos.PinPads.Common
         /// Restores device state after an EMV flow; the approval result and transaction type decide
         /// what to restore.
         /// </summary>
-        Task RestoreAndClearStateEmvFlow(bool isApproved, TransactionType transactionType, TransactionDataEntryModeDto transactionDataEntryMode = TransactionDataEntryModeDto.SALE);
+        Task RestoreAndClearStateEmvFlow(bool isApproved, TransactionType transactionType, TransactionDataEntryModeDto transactionDataEntryMode = default(TransactionDataEntryModeDto));
 
         Task<decimal> GetTipEntryAsync(GetTipEntryBeginningEventArgs getTipEntryBeginningEventArgs);
 

@@ -19,7 +19,6 @@ namespace TriPos.PinPads.Configuration
     using TriPos.Shared.Exceptions;
     using TriPos.Shared.Extensions;
     using TriPos.Shared.Logging;
-    using TriPos.Shared.Logging.LogCollector;
     using TriPos.Shared.Resources;
     using TriPos.Shared.Utilities;
 
@@ -638,6 +637,15 @@ namespace TriPos.PinPads.Configuration
         {
             var autofile = new IngenicoPinPadAutomaticFileUpdate(ingenicoContract.FileDownloader, ingenicoContract.PinPadConfiguration);
             return autofile;
+        }
+
+        /// <summary>
+        /// Ingenico pads have no optional EMV flags to set, so nothing is applied and no restart is
+        /// needed.
+        /// </summary>
+        public Task<bool> ConfigureEmvOptionalFlagsAsync(ConfigurationEvent configurationBeginningEventArgs, Guid requestGuid)
+        {
+            return Task.FromResult(false);
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ namespace TriPos.PinPads.Display
 {
     using System;
     using System.Collections.Generic;
+    using System.Linq;
     using System.Text;
     using System.Threading.Tasks;
     using Shared.Common;
@@ -49,6 +50,60 @@ namespace TriPos.PinPads.Display
                 }
             };
             await _formEntry.FormEntryAsync(FormName, updateTextItems).ConfigureAwait(false);
+        }
+
+        public Task DisplayMessageAsync(string text, Guid requestGuid)
+        {
+            return DisplayTextAsync(text, requestGuid);
+        }
+
+        /// <summary>
+        /// The form shows one text field, so the lines go into it separated by line breaks.
+        /// </summary>
+        public Task DisplayMultiLineTextAsync(List<string> text, int timeout, Guid requestGuid)
+        {
+            return DisplayTextAsync(string.Join("\n", text), timeout, requestGuid);
+        }
+
+        /// <summary>
+        /// Wraps the text by word into at most maximumCount lines of at most maximumLength
+        /// characters; a longer word is cut, and what does not fit is dropped.
+        /// </summary>
+        public string[] SplitTextForDisplay(string text, int maximumLength, int maximumCount, Guid requestGuid)
+        {
+            var lines = new List<string>();
+            if (string.IsNullOrWhiteSpace(text))
+                return lines.ToArray();
+
+            var line = new StringBuilder();
+            foreach (var word in SpacesForInvalidCharacters(text).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                var rest = word;
+                while (rest.Length > 0)
+                {
+                    var room = maximumLength - line.Length - (line.Length > 0 ? 1 : 0);
+                    if (rest.Length <= room)
+                    {
+                        if (line.Length > 0) line.Append(' ');
+                        line.Append(rest);
+                        rest = string.Empty;
+                    }
+                    else if (line.Length > 0)
+                    {
+                        lines.Add(line.ToString());
+                        line.Clear();
+                    }
+                    else
+                    {
+                        lines.Add(rest.Substring(0, maximumLength));
+                        rest = rest.Substring(maximumLength);
+                    }
+                }
+            }
+            if (line.Length > 0)
+                lines.Add(line.ToString());
+
+            return lines.Take(maximumCount).ToArray();
         }
 
         public async Task DelayDisplay() => await Task.Delay(2000).ConfigureAwait(false);

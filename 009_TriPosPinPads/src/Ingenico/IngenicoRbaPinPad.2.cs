@@ -655,6 +655,15 @@ namespace TriPos.PinPads.Ingenico
             return false;
         }
 
+        /// <summary>
+        /// A failed card read is fatal here; a UPP device overrides this to restart EMV after a
+        /// failed smart card read.
+        /// </summary>
+        protected virtual Task HandleFallBack(string status, string source, string onDemandCardReadCommand, string onDemandCardReadSourceSmartCard)
+        {
+            throw new PinPadException(PinPadErrorCode.Error, ErrorMessages.InvalidCardRead + " : IngenicoRBA " + onDemandCardReadCommand + " error s=" + status);
+        }
+
         protected virtual async Task GetCardDataEncryption()
         {
             await Task.FromResult(0);

@@ -11,7 +11,6 @@ using TriPos.PinPads.Common;
 using TriPos.PinPads.Exceptions;
 using TriPos.PinPads.Extensions;
 using TriPos.Shared;
-using TriPos.Shared.Apis.Instrumentation;
 using TriPos.Shared.Common;
 using TriPos.Shared.Exceptions;
 using TriPos.Shared.Extensions;
@@ -501,122 +500,6 @@ namespace TriPos.PinPads.Ingenico
             // The cut marker goes after all of the content, so the paper is cut only once, after
             // the whole receipt.
             return ContentToPrint + "<@Cut>";
-        }
-
-        /// <summary>
-        /// This method will initiate a barcode scan using the pinpad scanner. It should be
-        /// called only when the device supports hardware scanning (PinPadCapabilities.BarcodeHardwareScanning).
-        /// </summary>
-        /// <returns>A task populated with a BarcodeRead</returns>
-        public override async Task<BarcodeRead> ScanBarcodeAsync(BarcodeScanOptions options = null)
-        {
-            //This may be overkill, but the TCR requires we add something to invalidate barcodes 
-            //that don't come from a barcode reader.
-            var secret = Guid.NewGuid();
-
-            //Some devices will preceed the barcode with some control characters.  We can't have leading spaces in a 
-            //contactless message.  Add a random set of asterisks to the barcode so we can tell them apart.
-            int paddingLength;
-
-            using (var rng = RandomNumberGenerator.Create())
-            {
-                var randomBytes = new byte[4];
-                rng.GetBytes(randomBytes);
-                // The remainder modulo 20 keeps the padding length between 0 and 19 characters, so
-                // each scan gets an unpredictable padding; for example, random bytes giving
-                // 4,000,000,007 produce a length of 7.
-                paddingLength = (int)(BitConverter.ToUInt32(randomBytes, 0) % 20);
-            }
-
-            // The padding is built from control character 2, not asterisks. The same string is
-            // later searched for in the response, stripped from the front of the barcode token,
-            // and trimmed from its ends, so all three steps must use this one value.
-            var asteriskPadding = new string((char)2, paddingLength);
-            
-            // The per-scan GUID goes into the sixth semicolon-separated field, which is index 5
-            // once the response is split. The padding fills the customer and store data fields.
-            // Without a timeout in the options, the scan waits 30000.
-            string s = $"RQUAN;{options?.Timeout ?? 30000};B;;{secret};{asteriskPadding};{asteriskPadding};{asteriskPadding};{asteriskPadding};;;;;;;{asteriskPadding};{asteriskPadding};;;;;;;";
-
-            // Responses with a status of Y, N or D are accepted; anything else is handled inside
-            // ExecuteCommandAsync.
-            var response = await ExecuteCommandAsync(Command.RequestContactlessCard, s, 1,
-                new List<string>() { "Y", "N", "D" }).ConfigureAwait(false);
-            
-            var read = new BarcodeRead() { Source = BarcodeRead.BarcodeRawSource.PinPad };
-
-            //Payload should look like this: ;;;;;[secret];customerdata*ourrandom;storedata*ourrandom;;;;;;;;;;[barcode]
-            //Apparently the secret is sent as leading spaces and then the actual barcode, meaning the secret may be a separate token.
-
-            //Get the tokens
-            string[] tokens = response.ResponseData?.Split(';');
-
-            //Identify the token that contains the barcode (may be tokens to the left of it too).
-            string barcodeToken;
-
-            // A null or empty response leaves the barcode empty. That empty value still passes
-            // through symbology extraction below and does not throw here.
-            if (tokens != null && tokens.Any())
-            {
-                //If there are multiple tokens, validate the secret is where its supposed to be.
-                if (tokens.Length >= 6 && tokens[5] != null)
-                {
-                    //Validate it's a secret.
-                    _ = Guid.TryParse(tokens[5].Trim(), out Guid guid);
-
-                    //If the secret is not what we expect, the barcode scanner is tattling on us.
-                    if (guid != secret)
-                    {
-                        // A field that is not a GUID fails to parse, leaving guid as Guid.Empty.
-                        // That never equals a fresh NewGuid, so a missing or garbled secret is
-                        // rejected the same way as a wrong one.
-                        throw new PinPadException(PinPadErrorCode.BadInputParameters, "Hardware barcode scan is invalid.  Invalid secret.");
-                    }
-                }
-
-                // The barcode is taken from the first token that carries the padding. Any later
-                // tokens with padding are ignored.
-                string token = tokens.FirstOrDefault(x => x != null && x.Contains(asteriskPadding));
-
-                barcodeToken = token != null ? token : "";
-
-                //Remove any leading asterisks as they were just for padding.
-                int indexToStripStart = barcodeToken.IndexOf(asteriskPadding);
-
-                if (indexToStripStart >= 0)
-                {
-                    // Everything up to and including the first copy of the padding is dropped, so
-                    // leading control characters sent by the device go with it.
-                    barcodeToken = barcodeToken.Substring(indexToStripStart + asteriskPadding.Length);
-                }
-
-                //Remove any ascii control characters from the beginning
-                barcodeToken = barcodeToken.Trim((char)2);
-            }
-            else
-            {
-                barcodeToken = "";
-            }
-
-            //Per Ingenico the random bytes could be apended anywhere and should be stripped ou.
-            string rawBarcode = barcodeToken.Replace(secret.ToString(), "").TrimStart();
-
-            //We shouldn't even be trying to return a barcode read for what is essentially contactless card data.
-            if (rawBarcode.StartsWith("^"))
-            {
-                // Card track data read by the contactless reader begins with "^". Returning it as
-                // a barcode would expose card data as a scan result, so this check must stay after
-                // the secret and padding are removed.
-                throw new PinPadException(PinPadErrorCode.BadInputParameters, "Hardware barcode scan is invalid.  Apparent contactless card read.");
-            }
-
-            // The symbology is worked out from the cleaned barcode, so it must come after every
-            // stripping step above.
-            string rawSymbology = ExtractCodeType(rawBarcode);
-
-            read.SetRawData(rawSymbology, IngenicoBarcode.GetBarcodeSymbologyType(rawSymbology), rawBarcode);
-
-            return read;
         }
 
         protected async Task OnDemandCardReadErrorHandler(string onDemandCardReadCommand, string onDemandCardReadSourceSmartCard, string source, string status)

@@ -11,7 +11,7 @@ namespace TriPos.PinPads.Ingenico
 
     public partial class IngenicoRbaPinPad : PinPad
     {
-        public async Task<ContinueEmvTransactionData> ContinueEmvTransactionAsync(BeginningEvents.ContinueEmvTransactionBeginningEventArgs
+        public override async Task<ContinueEmvTransactionData> ContinueEmvTransactionAsync(BeginningEvents.ContinueEmvTransactionBeginningEventArgs
             continueEmvTransactionBeginningEventArgs = null,
             BeginningEvents.GetSignatureEntryBeginningEventArgs getSignatureEntryBeginningEventArgs = null)
         {
@@ -46,7 +46,7 @@ namespace TriPos.PinPads.Ingenico
                 string ksn = pinData.Substring(0, 16);
                 string pinBlock = pinData.Substring(16);
 
-                result.PinData = new PinData(ksn, pinBlock);
+                result.PinData = new PinData(pinBlock, ksn);
             }
 
             var requiredTags = this.FilterRequiredTags(continueEmvTransactionBeginningEventArgs.RequestedTags, result.Tags);

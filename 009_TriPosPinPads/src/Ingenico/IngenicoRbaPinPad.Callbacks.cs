@@ -19,7 +19,7 @@ namespace TriPos.PinPads.Ingenico
         /// <param name="options">The input <see cref="BarcodeScanOptions" />.</param>
         /// <returns>The <see cref="T:Task{BarcodeRead}" />.</returns>
         /// <exception cref="NotImplementedException">Thrown if barcode scanning is not supported by the device.</exception>
-        public override async Task<BarcodeRead> DoBarcodeReadAsync(BarcodeScanOptions options)
+        public override async Task<BarcodeRead> ScanBarcodeAsync(BarcodeScanOptions options = null)
         {
             // Stays null unless a scan returns data or a BarcodeResponseException is caught.
             BarcodeRead barcode = null;

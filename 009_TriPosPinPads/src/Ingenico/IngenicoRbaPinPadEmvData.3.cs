@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using TriPos.Shared.Common;
 using TriPos.Shared.Extensions;
 using TriPos.Shared.Logging;
-using TriPos.Shared.Messages;
 using TriPos.Shared.Resources;
 using TriPos.Shared.Utilities;
 using TriPos.PinPads.Ingenico.EmvStatus;
@@ -12,7 +11,6 @@ using TriPos.PinPads.Common;
 using TriPos.PinPads.BeginningEvents;
 using TriPos.PinPads.Exceptions;
 using TriPos.PinPads.Resources;
-using TriPos.PinPads.Ingenico.EmvKernal;
 
 namespace TriPos.PinPads.Ingenico
 {

@@ -99,7 +99,7 @@ namespace TriPos.PinPads.Test
         {
             //Just need to raise the connected event to notify the pinpad object that we are "connected".
             this.ReadPacketAsync(0, true).GetAwaiter().GetResult();
-            this.WritePacketAsync(null, false);
+            this.WritePacketAsync((byte[])null, false);
 
             this.isConnected = true;
             this.OnPinPadConnected();
@@ -191,7 +191,7 @@ namespace TriPos.PinPads.Test
         {
             //Just need to raise the connected event to notify the pinpad object that we are "connected".
             this.ReadPacketAsync(0, true);
-            this.WritePacketAsync(null, false);
+            this.WritePacketAsync((byte[])null, false);
 
             this.isConnected = true;
             this.OnPinPadConnected();

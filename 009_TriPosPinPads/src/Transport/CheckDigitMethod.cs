@@ -6,6 +6,8 @@ namespace TriPos.PinPads.Transport
     internal enum CheckDigitMethod
     {
         None,
-        Lrc
+        Lrc,
+        Binary,
+        Crc
     }
 }

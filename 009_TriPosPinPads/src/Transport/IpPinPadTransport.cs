@@ -547,7 +547,7 @@ namespace TriPos.PinPads.Transport
                             break;
                         }
 
-                        var ackNak = await ReadAckNakAsync(this.AckTimeout, new[] { packetDefinition.AckByte, packetDefinition.NakByte }).ConfigureAwait(false);
+                        var ackNak = await ReadAckNakAsync(AckTimeout, new[] { packetDefinition.AckByte, packetDefinition.NakByte }).ConfigureAwait(false);
                         // On no reply the loop keeps trying; any other reply that is not ACK
                         // records its exception and also falls through to the next try.
                         if (ackNak == -1)

@@ -11,6 +11,8 @@ namespace TriPos.PinPads.Transport
         CheckDigit,
         Ok,
         Retry,
+        Error,
+        Stop,
         Done
     }
 }

@@ -78,7 +78,7 @@ namespace Welsavo.TriPos.LaneConfiguration.Contracts.Extensions
             dic.LaneLockingEnabled = laneConfigurationSettings.LaneLockingEnabled?.ToString();
             dic.IsDynamicCurrencyConversionEnabled = laneConfigurationSettings?.IsDynamicCurrencyConversionEnabled?.ToString();
             dic.PinPadType = laneConfigurationSettings.PinPadType?.ToString();
-            dic.IsAmexDebitAllowed= Convert.ToString(laneConfigurationSettings.IsAmexDebitAllowed); 
+            dic.IsAmexDebitAllowed= laneConfigurationSettings.IsAmexDebitAllowed?.ToString(); 
             return dic;
         }
     }

@@ -158,6 +158,20 @@ namespace TriPos.Hosts.Events
         public bool TransactionUpdateRequired { get; set; }
 
         /// <summary>
+        /// The items of a transaction query response.
+        /// </summary>
+        public ReportingDataItem[] ReportingDataItems { get; set; }
+
+        /// <summary>
+        /// Member option for a response's Processor: it is filled from the whole event through
+        /// the HostCompletedEventArgs to ProcessorDto map.
+        /// </summary>
+        public static void MapToProcessorResponse<TDestination>(IMemberConfigurationExpression<HostCompletedEventArgs, TDestination, ProcessorDto> opt)
+        {
+            opt.MapFrom(src => src);
+        }
+
+        /// <summary>
         /// Builds a multi-line summary for logs. It lists only the fields appended here; card
         /// number, token, expiry, EMV tags and the raw response never appear. Null strings print as
         /// empty brackets, for example "ApprovalNumber: []".

@@ -1,6 +1,8 @@
 using System;
 using System.Text;
+using AutoMapper;
 using TriPos.Hosts.Common;
+using TriPos.Shared.Models;
 
 namespace TriPos.Hosts.Events
 {
@@ -30,6 +32,15 @@ namespace TriPos.Hosts.Events
         }
 
         public string HostErrorMessage { get; set; }
+
+        /// <summary>
+        /// Member option for a response's Processor: it is filled from the whole event through
+        /// the HostErrorEventArgs to ProcessorDto map.
+        /// </summary>
+        public static void MapToProcessorResponse<TDestination>(IMemberConfigurationExpression<HostErrorEventArgs, TDestination, ProcessorDto> opt)
+        {
+            opt.MapFrom(src => src);
+        }
 
         public override string ToString()
         {

@@ -583,7 +583,7 @@ namespace TriPos.Hosts.Express
                 AutoRentalAuditAdjustmentAmount = hostData.AutoRental.AdjustmentData == null ? 0 : decimal.Parse(string.Format("{0:F2}", hostData.AutoRental.AdjustmentData.AuditAdjustmentAmount)),
                 AutoRentalAuditAdjustmentCode = hostData.AutoRental.AdjustmentData?.AuditAdjustmentCode.ParseToEnum<AutoRentalAuditAdjustmentCode>(),
                 AutoRentalExtraChargesDetail = hostData.AutoRental.AdjustmentData == null ? null : string.Join(string.Empty, hostData.AutoRental.AdjustmentData.ExtraChargesDetail.Select(e => (int)e)),
-                AutoRentalDistance = hostData.AutoRental.ReturnData?.Distance?.ToString(CultureInfo.InvariantCulture),
+                AutoRentalDistance = hostData.AutoRental.ReturnData?.Distance.ToString(CultureInfo.InvariantCulture),
                 AutoRentalDistanceUnit = hostData.AutoRental.ReturnData?.DistanceUnit.ParseToEnum<AutoRentalDistanceUnit>(),
                 AutoRentalReturnDate = hostData.AutoRental.ReturnData?.Date?.ToString("yyyyMMdd"),
                 AutoRentalReturnTime = hostData.AutoRental.ReturnData?.Date?.ToString("HHmmss"),
@@ -734,13 +734,15 @@ namespace TriPos.Hosts.Express
                 HostResponseCode = completedEventArgs.Response.HostResponseCode,
                 HostResponseMessage = completedEventArgs.Response.HostResponseMessage,
                 HostTransactionDateTime = completedEventArgs.Response.ExpressTransactionDateTimeEx,
-                TransactionUpdateRequired = completedEventArgs.Response.TransactionUpdateRequired != TransactionUpdateRequired.None
+                TransactionUpdateRequired = completedEventArgs.Response.TransactionUpdateRequired != 0
             };
 
             if (completedEventArgs.Response.Token != null)
             {
                 hostCompletedEvent.Token = completedEventArgs.Response.Token;
             }
+
+            hostCompletedEvent.ReportingDataItems = completedEventArgs.Response.ReportingData;
 
             if (completedEventArgs.Response.Transaction != null)
             {

@@ -29,7 +29,7 @@ namespace TriPos.Hosts.Maps
             // Members whose source value is null are skipped, so a null source leaves whatever the
             // destination already holds.
             Mapper.CreateMap<HostCompletedEventArgs, HostStatusResponseDto>()
-                .ForMember(dest => dest.Processor, opt => opt.MapFrom((src, dest) => EnumHelper.ConvertByteToEnum<WorkFlows.TriPosProcessors>(src.HostPrimaryMessageForeignKey)))
+                .ForMember(dest => dest.Processor, HostCompletedEventArgs.MapToProcessorResponse)
                 .ForMember(dest => dest.IsApproved, opt => opt.MapFrom(src => src.TriPosHostResponseCode == TriPosHostResponseCode.Approved))
                 .ForMember(dest => dest.TransactionDateTime, opt => opt.MapFrom(src => src.HostTransactionDateTime.ToString("O")))
                 .ForMember(dest => dest.HostStatus, opt => opt.MapFrom(src => FormatResponseMessage(src.ExpressResponseMessage)))
@@ -44,7 +44,7 @@ namespace TriPos.Hosts.Maps
             // A host error always yields an aborted flow with the host reported offline,
             // regardless of any message text.
             Mapper.CreateMap<HostErrorEventArgs, HostStatusResponseDto>()
-                 .ForMember(dest => dest.Processor, opt => opt.MapFrom((src, dest) => EnumHelper.ConvertByteToEnum<WorkFlows.TriPosProcessors>(src.HostPrimaryMessageForeignKey)))
+                 .ForMember(dest => dest.Processor, HostErrorEventArgs.MapToProcessorResponse)
                  .ForMember(dest => dest.StatusCode, opt => opt.MapFrom(src => TransactionFlowStatus.TransactionAborted))
                  .ForMember(dest => dest.HostStatus, opt => opt.MapFrom(src => HostStatus.Offline));
         }

@@ -29,7 +29,7 @@ namespace TriPos.Hosts.Maps
             // Only a plain Approved code counts as approved here; a partial approval is treated as
             // declined.
             Mapper.CreateMap<HostCompletedEventArgs, IncrementalAuthorizationResponseDto>()
-                .ForMember(dest => dest.Processor, opt => opt.MapFrom((src, dest) => EnumHelper.ConvertByteToEnum<WorkFlows.TriPosProcessors>(src.HostPrimaryMessageForeignKey)))
+                .ForMember(dest => dest.Processor, HostCompletedEventArgs.MapToProcessorResponse)
                 .ForMember(dest => dest.TransactionDateTime, opt => opt.MapFrom(src => src.HostTransactionDateTime.ToString("O")))
                 .ForMember(dest => dest.IsApproved, opt => opt.MapFrom(src => src.TriPosHostResponseCode == TriPosHostResponseCode.Approved))
                 .ForMember(dest => dest.AccountNumber, opt => opt.MapFrom(src => FormatAccountNumber(src.HostCardNumberMasked)))

@@ -29,7 +29,7 @@ namespace TriPos.Hosts.Maps
             // taken from the host's approved amount, not the requested one, so a partial approval
             // reports the reduced amount.
             Mapper.CreateMap<HostCompletedEventArgs, PaymentAccountAuthorizationResponseDto>()
-                .ForMember(dest => dest.Processor, opt => opt.MapFrom((src, dest) => EnumHelper.ConvertByteToEnum<WorkFlows.TriPosProcessors>(src.HostPrimaryMessageForeignKey)))
+                .ForMember(dest => dest.Processor, HostCompletedEventArgs.MapToProcessorResponse)
                 .ForMember(dest => dest.TransactionDateTime, opt => opt.MapFrom(src => src.HostTransactionDateTime.ToString("O")))
                 .ForMember(dest => dest.IsApproved, opt => opt.MapFrom(src => GetTransactionResponseCode(src.TriPosHostResponseCode)))
                 .AfterMap((src, dest) => dest.TotalAmount = GetApprovedAmount(dest.IsApproved, src.HostApprovedAmount))

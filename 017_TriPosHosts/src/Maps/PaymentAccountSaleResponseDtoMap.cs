@@ -25,7 +25,7 @@ namespace TriPos.Hosts.Maps
             // for both Approved and PartialApproval; null source values leave the destination
             // member untouched.
             Mapper.CreateMap<HostCompletedEventArgs, PaymentAccountSaleResponseDto>()
-              .ForMember(dest => dest.Processor, MapProcessor())
+              .ForMember(dest => dest.Processor, HostCompletedEventArgs.MapToProcessorResponse)
               .ForMember(dest => dest.TransactionDateTime, opt => opt.MapFrom(src => src.HostTransactionDateTime.ToString("O")))
               .ForMember(dest => dest.IsApproved, opt => opt.MapFrom(src => GetTransactionResponseCode(src.TriPosHostResponseCode)))
               .ForMember(dest => dest.ApprovedAmount, opt => opt.MapFrom(src => src.HostApprovedAmount))

@@ -19,7 +19,7 @@ namespace TriPos.Hosts.Maps
             // current destination value, so this map and the request map below can write into the
             // same instance in turn without overwriting each other.
             CreateMap<HostCompletedEventArgs, ReturnResponseDto>()
-                .ForMember(dest => dest.Processor, opt => opt.AddTransform(ProcessorMapMutator.MapProcessor))
+                .ForMember(dest => dest.Processor, HostCompletedEventArgs.MapToProcessorResponse)
                 .ForMember(dest => dest.TransactionDateTime, opt => opt.MapFrom(src => src.HostTransactionDateTime.ToString("O")))
                 .ForMember(dest => dest.IsApproved, opt => opt.MapFrom(src => src.TriPosHostResponseCode == TriPosHostResponseCode.Approved))
                 .ForMember(dest => dest.AccountNumber, opt => opt.MapFrom(src => FormatAccountNumber(src.HostCardNumberMasked)))

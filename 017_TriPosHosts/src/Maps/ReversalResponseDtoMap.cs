@@ -23,7 +23,7 @@ namespace TriPos.Hosts.Maps
             // Only Approved counts as approved; StatusCode is set after mapping so it reflects the
             // final IsApproved value.
             Mapper.CreateMap<HostCompletedEventArgs, ReversalResponseDto>()
-               .ForMember(dest => dest.Processor, MapProcessor())
+               .ForMember(dest => dest.Processor, HostCompletedEventArgs.MapToProcessorResponse)
                .ForMember(dest => dest.TransactionDateTime, opt => opt.MapFrom(src => src.HostTransactionDateTime.ToString("O")))
                .ForMember(dest => dest.IsApproved, opt => opt.MapFrom(src => src.TriPosHostResponseCode == TriPosHostResponseCode.Approved))
                .ForMember(dest => dest.AccountNumber, opt => opt.MapFrom(src => FormatAccountNumber(src.HostCardNumberMasked)))

@@ -23,7 +23,7 @@ namespace TriPos.Hosts.Maps
             // Unlike the sale map, only Approved counts, so a partial approval yields
             // CompletedWithError; null source values leave members unchanged.
             Mapper.CreateMap<HostCompletedEventArgs, TransactionUpdateResponseDto>()
-                .ForMember(dest => dest.Processor, MapProcessor())
+                .ForMember(dest => dest.Processor, HostCompletedEventArgs.MapToProcessorResponse)
                 .ForMember(dest => dest.TransactionDateTime, opt => opt.MapFrom(src => src.HostTransactionDateTime.ToString("O")))
                 .ForMember(dest => dest.IsApproved, opt => opt.MapFrom(src => src.TriPosHostResponseCode == TriPosHostResponseCode.Approved))
                 .AfterMap((src, dest) => dest.StatusCode = dest.IsApproved ? TransactionFlowStatus.Completed : TransactionFlowStatus.CompletedWithError)
@@ -31,6 +31,10 @@ namespace TriPos.Hosts.Maps
 
             Mapper.CreateMap<TransactionUpdateRequestDto, TransactionUpdateResponseDto>()
                 .ForMember(dest => dest.RequestId, opt => opt.MapFrom(src => src.RequestId));
+
+            // Add mapping of Message type to populate non-XmlIgnored properties (TransactionUpdateMessage
+            // is filled from the previous request message with it).
+            Mapper.CreateMap(typeof(Express.Messages.Message), typeof(Express.Messages.TransactionUpdateMessage));
         }
     }
 }

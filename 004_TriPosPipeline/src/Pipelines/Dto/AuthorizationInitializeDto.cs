@@ -7,11 +7,9 @@ namespace TriPos.Pipeline.Pipelines.Dto
     using Processes.Transactions.BinLookup;
     using Processes.Transactions.CustomFlows;
 
-    using Services.LaneConfiguration.Contracts;
 
     using Shared.Common;
     using Shared.Models;
-    using Shared.Models.TransactionFlowData;
     using Shared.Requests;
 
     using TransactionType = Shared.Common.TransactionType;

@@ -6,7 +6,6 @@ using TriPos.Pipeline.Pipelines.Operations;
 using TriPos.Pipeline.Processes.Transactions;
 using TriPos.Pipeline.Processes.Transactions.BinLookup;
 using TriPos.Pipeline.Processes.Transactions.CustomFlows;
-using TriPos.Pipeline.Processes.Transactions.Offline;
 using TriPos.Shared.Common;
 using TriPos.Shared.Models;
 using TriPos.Shared.Requests;
@@ -21,7 +20,7 @@ namespace TriPos.Pipeline.Pipelines.Dto
 		IEbtTypeDto, IGetPaymentTypeDto, ICompleteEmvTransactionDto,
 		IQuickChipPreReadDto, IConfirmCreditSurchargeAmountDto,
 		IConfirmAmountDto, IConfirmTotalAmountDto,
-		IInitializeSignatureStatusDto, IDynamicCurrencyConversionDto
+		IInitializeSignatureStatusDto, IDynamicCurrencyConversionDto, ITransactionPipelineDto
 	{
 		public TransactionRequestTransactionSection Transaction { get; set; }
 		public string Action { get; set; }

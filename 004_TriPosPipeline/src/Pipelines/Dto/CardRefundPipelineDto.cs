@@ -14,7 +14,6 @@ namespace TriPos.Pipeline.Pipelines.Dto
 
     using Shared.Common;
     using Shared.Models;
-    using Shared.Models.TransactionFlowData;
     using Shared.Requests;
 
     using TransactionType = Shared.Common.TransactionType;

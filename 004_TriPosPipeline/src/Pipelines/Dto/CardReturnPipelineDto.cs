@@ -2,7 +2,6 @@ using System;
 using TriPos.Hosts.Interfaces;
 using TriPos.Pipeline.Common;
 using TriPos.Pipeline.Processes.Transactions.CustomFlows;
-using TriPos.Pipeline.Processes.Transactions.Offline;
 using TriPos.Shared.Common;
 using TriPos.Shared.Models;
 using TriPos.Shared.Requests;

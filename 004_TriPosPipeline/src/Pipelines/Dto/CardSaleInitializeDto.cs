@@ -1,5 +1,4 @@
 using System;
-using Welsavo.TriPos.Common.SharedHosts.Interface;
 using TriPos.Pipeline.Common;
 using TriPos.Shared.Common;
 using TriPos.Shared.Models;

@@ -6,7 +6,6 @@ using TriPos.Pipeline.Pipelines.Operations;
 using TriPos.Shared.Models;
 using TriPos.Shared.Requests;
 using TriPos.Pipeline.Processes.Transactions.BinLookup;
-using TriPos.Shared.Common.CardLayer;
 using TriPos.Hosts.Interfaces;
 using TriPos.Shared;
 using System;

@@ -1,6 +1,5 @@
 using TriPos.Pipeline.Common;
 using TriPos.Shared.Common;
-using TriPos.Shared.Admin;
 using TriPos.Shared.Requests;
 using TriPos.Shared.Models;
 

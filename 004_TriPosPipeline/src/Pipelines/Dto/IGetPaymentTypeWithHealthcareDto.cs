@@ -1,6 +1,5 @@
 using TriPos.Pipeline.Common;
 using TriPos.Shared.Common;
-using TriPos.Shared.Admin;
 using TriPos.Shared.Models;
 using TriPos.Shared.Requests;
 

@@ -6,7 +6,6 @@ using TriPos.Pipeline.Processes.Transactions.CustomFlows;
 using TriPos.Shared.Common;
 using TriPos.Shared.Models;
 using TriPos.Shared.Requests;
-using TriPos.Shared.Requests.Signature;
 
 namespace TriPos.Pipeline.Pipelines.Dto {
     [SuppressMessage("StyleCop.CSharp.MaintainabilityRules", "SA1402:FileMayOnlyContainASingleClass")]

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Globalization;
-using TriPos.Hosts.BaseTypes;
 using TriPos.Hosts.Interfaces;
 using TriPos.PinPads.Resources;
 using TriPos.Pipeline.Pipelines.Dto;

@@ -8,8 +8,6 @@ using TriPos.Hosts.Common;
 using TriPos.Hosts.Interfaces;
 using TriPos.Pipeline.Common;
 using TriPos.Pipeline.Pipelines.Dto;
-using TriPos.Pipeline.Pipelines.Validations;
-using TriPos.Pipeline.Services.EmvData;
 using TriPos.PinPads.Resources;
 using TriPos.Shared.Common;
 using TriPos.Shared.Exceptions;

@@ -1,6 +1,5 @@
 using TriPos.Hosts.Interfaces;
 using TriPos.Pipeline.Common;
-using TriPos.Pipeline.Processes.Common;
 using TriPos.Pipeline.Processes.Transactions.CustomFlows;
 using TriPos.Pipeline.Pipelines.Dto;
 using TriPos.Shared.Common;

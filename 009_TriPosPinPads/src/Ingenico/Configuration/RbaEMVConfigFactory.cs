@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using TriPos.PinPads.BeginningEvents;
-using TriPos.PinPads.Ingenico.PinPad;
 
 using TriPos.Shared.Common;
 using TriPos.Shared.Configuration;

@@ -14,7 +14,6 @@ namespace TriPos.PinPads.Ingenico.UPPDevice
     using TriPos.PinPads.Exceptions;
     using TriPos.PinPads.Extensions;
     using TriPos.PinPads.Ingenico.Messages;
-    using TriPos.PinPads.Ingenico.RBADevice;
     using TriPos.PinPads.Ingenico.Utilities;
     using TriPos.PinPads.Resources;
     using TriPos.PinPads.Transport;

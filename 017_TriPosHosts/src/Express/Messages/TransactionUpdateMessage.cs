@@ -18,8 +18,7 @@ namespace TriPos.Hosts.Express.Messages
         /// <param name="previousRequestMessage">Previous request message</param>
         public TransactionUpdateMessage(Message previousRequestMessage)
         {
-            // Add mapping of Message type to populate non-XmlIgnored properties
-            Mapper.CreateMap(typeof(Message), typeof(TransactionUpdateMessage));
+            // The Message to TransactionUpdateMessage map is registered in TransactionUpdateResponseDtoMap.
             // Copies the previous request's mapped properties; Namespace is XmlIgnored, so it is
             // copied by hand afterwards.
             this.PopulateUsing(previousRequestMessage);

@@ -1,7 +1,5 @@
 using System.Collections.Concurrent;
 using System.IO;
-using TriPos.Pipeline.AppSettings;
-using TriPos.Pipeline.Exceptions;
 using TriPos.Pipeline.Pipelines;
 using TriPos.Shared.Common;
 using TriPos.Shared.Exceptions;

@@ -1,8 +1,6 @@
 using System;
 using System.Globalization;
 using System.Threading.Tasks;
-using Welsavo.TriPos.Shared.Contracts.Resources;
-using TriPos.Hosts.Dto;
 using TriPos.Hosts.Interfaces;
 using TriPos.PinPads.BeginningEvents;
 using TriPos.PinPads.Exceptions;
@@ -17,7 +15,6 @@ using TriPos.Shared.Exceptions;
 using TriPos.Shared.Extensions;
 using TriPos.Shared.Logging;
 using TriPos.Shared.Models;
-using TriPos.Shared.Models.Host.Requests;
 using TriPos.Shared.Requests;
 using TriPos.Shared.Resources;
 

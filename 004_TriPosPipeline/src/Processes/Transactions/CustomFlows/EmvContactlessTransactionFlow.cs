@@ -9,7 +9,6 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 	using Hosts;
 	using Hosts.Common;
 	using Hosts.Interfaces;
-	using Models;
 	using PinPads;
 	using PinPads.BeginningEvents;
 	using PinPads.Ingenico.UPPDevice;
@@ -29,7 +28,6 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 	using EmvSpecificLogic;
 	using Common;
 	using TriPos.PinPads.Exceptions;
-	using TriPos.Shared.Messaging.Client;
 
 	internal abstract class EmvContactlessTransactionFlow : CustomTransactionFlow
 	{

@@ -13,7 +13,6 @@ using TriPos.PinPads.BeginningEvents;
 using TriPos.PinPads.Exceptions;
 using TriPos.PinPads.Resources;
 using TriPos.Pipeline.Common;
-using TriPos.Pipeline.Handlers.AddCommentToEjHelper;
 using TriPos.Pipeline.Pipelines.Dto;
 using TriPos.Pipeline.Pipelines.Signature;
 using TriPos.Shared.Common;

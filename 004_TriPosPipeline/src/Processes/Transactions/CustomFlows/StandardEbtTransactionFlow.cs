@@ -1,8 +1,6 @@
 using System.Threading.Tasks;
 using TriPos.Pipeline.Common;
-using TriPos.Pipeline.Extensions;
 using TriPos.Pipeline.Pipelines.Dto;
-using TriPos.Pipeline.Processes.Transactions.Common;
 using TriPos.Shared.Common;
 using TriPos.Shared.Logging;
 using TriPos.Shared.Messaging;

@@ -7,7 +7,6 @@ using TriPos.Shared.Common;
 using TriPos.Shared.Extensions;
 using TriPos.Shared.Logging;
 using TriPos.Shared.Messaging;
-using TriPos.Shared.Messaging.Extensions;
 using TriPos.Shared.Models;
 using TriPos.Shared.Resources;
 

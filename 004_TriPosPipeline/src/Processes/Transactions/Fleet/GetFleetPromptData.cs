@@ -7,7 +7,6 @@ using TriPos.Pipeline.Pipelines.Dto;
 using TriPos.Shared.Common;
 using TriPos.Shared.Exceptions;
 using TriPos.Shared.Models;
-using TriPos.Shared.Pipelines.Dto;
 using ServiceStack;
 using System.Diagnostics.CodeAnalysis;
 
@@ -63,7 +62,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Fleet
 
         public abstract void FindRequiredFleetPromptsFromTags(TlvCollection tags);
 
-        public abstract void FleetPromptFromCard(TlvCollection tags, ITransactionFlowDto transactionData, ILaneContext laneContext = null);
+        public virtual void FleetPromptFromCard(TlvCollection tags, ITransactionFlowDto transactionData, ILaneContext laneContext = null) { }
         public abstract Task GetFleetPromptDataAsync(ITransactionFlowDto transactionData, ILaneContext laneContext);
 
         /// <summary>

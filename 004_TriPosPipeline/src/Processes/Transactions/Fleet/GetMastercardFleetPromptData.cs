@@ -3,7 +3,6 @@ using TriPos.Pipeline.Common;
 using TriPos.Pipeline.Pipelines.Dto;
 using TriPos.Shared.Common;
 using TriPos.Shared.Models;
-using TriPos.Shared.Pipelines.Dto;
 
 
 namespace TriPos.Pipeline.Processes.Transactions.Fleet

@@ -4,8 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using TriPos.Pipeline.Common;
 using TriPos.Pipeline.Pipelines.Dto;
-using TriPos.Pipeline.ProcessModel;
-using TriPos.Pipeline.UserInterface;
 using TriPos.Shared.Common;
 using TriPos.Shared.Extensions;
 using TriPos.Shared.Models;

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using TriPos.Pipeline.Common;
 using TriPos.Pipeline.Pipelines.Dto;
-using TriPos.Pipeline.ProcessModel;
-using TriPos.Pipeline.UserInterface;
 using TriPos.Shared.Common;
 using TriPos.Shared.Models;
 

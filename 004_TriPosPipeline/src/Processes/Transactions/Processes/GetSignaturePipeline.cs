@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using TriPos.Pipeline.Common;
-using TriPos.Pipeline.PinPad;
 using TriPos.PinPads.BeginningEvents;
 using TriPos.PinPads.Exceptions;
 using TriPos.PinPads.Resources;

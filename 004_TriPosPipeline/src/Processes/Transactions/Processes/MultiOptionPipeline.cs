@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using TriPos.Pipeline.Common;
-using TriPos.Pipeline.PinPad;
 using TriPos.PinPads;
 using TriPos.PinPads.BeginningEvents;
 using TriPos.PinPads.Exceptions;

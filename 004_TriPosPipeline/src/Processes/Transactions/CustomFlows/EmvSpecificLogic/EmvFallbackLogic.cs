@@ -1,6 +1,5 @@
 using System;
 using TriPos.Hosts.Interfaces;
-using TriPos.Shared.Business;
 using TriPos.Shared.Common;
 using TriPos.Shared.Exceptions;
 using TriPos.Shared.Extensions;

@@ -1,0 +1,189 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.Globalization;
+using System.Linq;
+using TriPos.Shared.Common;
+using TriPos.Shared.LocalStorage.Models;
+
+namespace TriPos.Shared.LocalStorage.Repositories
+{
+    /// <summary>
+    /// Keeps the transactions stored for forward submission in a SQLite file. The table is created
+    /// when absent; the request id is unique, so a second save of one request id fails with a
+    /// constraint error.
+    /// </summary>
+    public class StoredMessageRepository : IStoredMessageRepository
+    {
+        private const string Columns = "Id, RequestId, LastTouchedOnUtc, TriPosType, InstanceAsJson, TransactionType, TransactionId, CreatedDate, TotalAmount, State, OriginalRequestId, Response";
+
+        private readonly string connectionString;
+
+        public StoredMessageRepository(string databaseFileName)
+        {
+            connectionString = new SQLiteConnectionStringBuilder { DataSource = databaseFileName }.ConnectionString;
+
+            Execute("CREATE TABLE IF NOT EXISTS StoredTransaction (" +
+                    "Id INTEGER PRIMARY KEY AUTOINCREMENT, RequestId TEXT NOT NULL UNIQUE, LastTouchedOnUtc TEXT, TriPosType TEXT, " +
+                    "InstanceAsJson TEXT, TransactionType TEXT, TransactionId TEXT, CreatedDate TEXT, TotalAmount TEXT, State TEXT, " +
+                    "OriginalRequestId TEXT, Response TEXT)");
+        }
+
+        public bool Save(StoredTransaction entity)
+        {
+            if (!entity.IsValidForSave())
+            {
+                return false;
+            }
+
+            entity.LastTouchedOnUtc = DateTime.UtcNow;
+            var values = new Dictionary<string, object>
+            {
+                { "@Id", entity.Id },
+                { "@RequestId", entity.RequestId.ToString() },
+                { "@LastTouchedOnUtc", ToText(entity.LastTouchedOnUtc) },
+                { "@TriPosType", entity.TriPosType },
+                { "@InstanceAsJson", entity.InstanceAsJson },
+                { "@TransactionType", entity.TransactionType },
+                { "@TransactionId", entity.TransactionId },
+                { "@CreatedDate", ToText(entity.CreatedDate) },
+                { "@TotalAmount", entity.TotalAmount.ToString(CultureInfo.InvariantCulture) },
+                { "@State", entity.State },
+                { "@OriginalRequestId", entity.OriginalRequestId },
+                { "@Response", entity.Response }
+            };
+
+            if (entity.Id != 0)
+            {
+                return Execute("UPDATE StoredTransaction SET RequestId = @RequestId, LastTouchedOnUtc = @LastTouchedOnUtc, TriPosType = @TriPosType, " +
+                               "InstanceAsJson = @InstanceAsJson, TransactionType = @TransactionType, TransactionId = @TransactionId, CreatedDate = @CreatedDate, " +
+                               "TotalAmount = @TotalAmount, State = @State, OriginalRequestId = @OriginalRequestId, Response = @Response WHERE Id = @Id", values) > 0;
+            }
+
+            values.Remove("@Id");
+            using (var connection = Open())
+            using (var command = CreateCommand(connection,
+                       "INSERT INTO StoredTransaction (" + Columns.Substring("Id, ".Length) + ") VALUES (@RequestId, @LastTouchedOnUtc, @TriPosType, " +
+                       "@InstanceAsJson, @TransactionType, @TransactionId, @CreatedDate, @TotalAmount, @State, @OriginalRequestId, @Response)", values))
+            {
+                var saved = command.ExecuteNonQuery() > 0;
+                entity.Id = (int)connection.LastInsertRowId;
+                return saved;
+            }
+        }
+
+        public int Delete(int id)
+        {
+            return Execute("DELETE FROM StoredTransaction WHERE Id = @Id", new Dictionary<string, object> { { "@Id", id } });
+        }
+
+        public int Delete(Guid requestId)
+        {
+            return Execute("DELETE FROM StoredTransaction WHERE RequestId = @RequestId", new Dictionary<string, object> { { "@RequestId", requestId.ToString() } });
+        }
+
+        public StoredTransaction Read(int id)
+        {
+            return Query("WHERE Id = @Id", new Dictionary<string, object> { { "@Id", id } }).FirstOrDefault();
+        }
+
+        public StoredTransaction Read(Guid requestId)
+        {
+            return Query("WHERE RequestId = @RequestId", new Dictionary<string, object> { { "@RequestId", requestId.ToString() } }).FirstOrDefault();
+        }
+
+        public IEnumerable<StoredTransaction> GetStoredMessages()
+        {
+            return Query("ORDER BY Id", new Dictionary<string, object>());
+        }
+
+        public decimal GetUnprocessedTotalAmount()
+        {
+            // Processed and deleted records no longer count against the limit.
+            return Query("WHERE State NOT IN (@Processed, @Deleted)", new Dictionary<string, object>
+                {
+                    { "@Processed", StoredTransactionState.Processed.ToString() },
+                    { "@Deleted", StoredTransactionState.Deleted.ToString() }
+                })
+                .Sum(x => x.TotalAmount);
+        }
+
+        public StoredTransaction GetOldestTransactionWithStateOfStored()
+        {
+            return Query("WHERE State = @State ORDER BY CreatedDate, Id LIMIT 1",
+                new Dictionary<string, object> { { "@State", StoredTransactionState.Stored.ToString() } }).FirstOrDefault();
+        }
+
+        public IEnumerable<StoredTransaction> GetTransactionDetailsOfOriginalRequestId(string OriginalRequestId)
+        {
+            return Query("WHERE OriginalRequestId = @OriginalRequestId", new Dictionary<string, object> { { "@OriginalRequestId", OriginalRequestId } });
+        }
+
+        private List<StoredTransaction> Query(string condition, Dictionary<string, object> values)
+        {
+            var result = new List<StoredTransaction>();
+            using (var connection = Open())
+            using (var command = CreateCommand(connection, "SELECT " + Columns + " FROM StoredTransaction " + condition, values))
+            using (var reader = command.ExecuteReader())
+            {
+                while (reader.Read())
+                {
+                    result.Add(new StoredTransaction
+                    {
+                        Id = Convert.ToInt32(reader["Id"]),
+                        RequestId = Guid.Parse((string)reader["RequestId"]),
+                        LastTouchedOnUtc = FromText(reader["LastTouchedOnUtc"]),
+                        TriPosType = reader["TriPosType"] as string,
+                        InstanceAsJson = reader["InstanceAsJson"] as string,
+                        TransactionType = reader["TransactionType"] as string,
+                        TransactionId = reader["TransactionId"] as string,
+                        CreatedDate = FromText(reader["CreatedDate"]),
+                        TotalAmount = decimal.Parse((string)reader["TotalAmount"], CultureInfo.InvariantCulture),
+                        State = reader["State"] as string,
+                        OriginalRequestId = reader["OriginalRequestId"] as string,
+                        Response = reader["Response"] as string
+                    });
+                }
+            }
+
+            return result;
+        }
+
+        private int Execute(string sql, Dictionary<string, object> values = null)
+        {
+            using (var connection = Open())
+            using (var command = CreateCommand(connection, sql, values))
+            {
+                return command.ExecuteNonQuery();
+            }
+        }
+
+        private SQLiteConnection Open()
+        {
+            var connection = new SQLiteConnection(connectionString);
+            connection.Open();
+            return connection;
+        }
+
+        private static SQLiteCommand CreateCommand(SQLiteConnection connection, string sql, Dictionary<string, object> values)
+        {
+            var command = new SQLiteCommand(sql, connection);
+            foreach (var value in values ?? new Dictionary<string, object>())
+            {
+                command.Parameters.AddWithValue(value.Key, value.Value ?? DBNull.Value);
+            }
+
+            return command;
+        }
+
+        private static string ToText(DateTime value)
+        {
+            return value.ToString("o", CultureInfo.InvariantCulture);
+        }
+
+        private static DateTime FromText(object value)
+        {
+            return value is string text ? DateTime.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind) : default(DateTime);
+        }
+    }
+}

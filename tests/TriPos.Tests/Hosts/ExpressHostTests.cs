@@ -1,0 +1,146 @@
+using System;
+using System.Configuration;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using PaymentGatewayStub;
+using TriPos.Hosts.Common;
+using TriPos.Hosts.Events;
+using TriPos.Hosts.Express;
+using TriPos.Shared.Common;
+using TriPos.Shared.Configuration;
+using TriPos.Shared.Mapper;
+using TriPos.Shared.Messaging;
+using TriPos.Shared.Models;
+using TriPos.Shared.Requests;
+using Xunit;
+
+namespace TriPos.Tests.Hosts
+{
+    /// <summary>The payment gateway stand-in, listening on the app setting HostUrl for the tests of this class.</summary>
+    public sealed class GatewayFixture : IDisposable
+    {
+        public string Prefix { get; } = ConfigurationManager.AppSettings["HostUrl"];
+        public PaymentGateway Gateway { get; } = new PaymentGateway();
+
+        public GatewayFixture()
+        {
+            Gateway.Start(Prefix);
+            TriPOSMapper.RegisterMaps();
+        }
+
+        public void Dispose() => Gateway.Stop();
+    }
+
+    /// <summary>
+    /// The Express host against the stand-in (testMode APPCONFIG, HostUrl from TriPos.Tests.dll.config); the
+    /// stand-in answers by amount: 9000 + n gives ExpressResponseCode n, 9000 or more with cents a body that is not XML.
+    /// </summary>
+    public class ExpressHostTests : IClassFixture<GatewayFixture>
+    {
+        private readonly GatewayFixture fixture;
+
+        public ExpressHostTests(GatewayFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        private static ExpressHost NewHost()
+        {
+            var master = new MasterConfig();
+            master.Application.TestModeBacking = "APPCONFIG";
+            return new ExpressHost(1, master, new HostConnectionStatus());
+        }
+
+        private static HostData Sale(decimal amount, PaymentType paymentType) => new HostData
+        {
+            TransactionType = TransactionType.Sale,
+            PaymentType = paymentType,
+            TotalAmount = amount,
+            SubtotalAmount = amount,
+            ReferenceNumber = "R1",
+            CardData = new SwipedCardData { Track2 = ";4111111111111111=25121010000000000000?" },
+            PinData = new PinData("1234567890ABCDEF", "FFFF9876543210E00001"),
+            Application = new ApplicationSection(),
+            Credentials = new CredentialsSection { AcceptorId = "1", AccountId = "2", AccountToken = "3", TerminalId = "4" }
+        };
+
+        private static async Task<EventArgs> SendAsync(ExpressHost host, HostData hostData)
+        {
+            EventArgs result = null;
+            host.HostCompleted += (sender, e) => result = e;
+            host.HostError += (sender, e) => result = e;
+            await host.ProcessTransactionAsync(hostData);
+            return result;
+        }
+
+        [Fact]
+        public async Task DebitSale_IsApprovedWithTheGatewaysAnswer()
+        {
+            var result = Assert.IsType<HostCompletedEventArgs>(await SendAsync(NewHost(), Sale(12.34m, PaymentType.Debit)));
+
+            Assert.Equal(TriPosHostResponseCode.Approved, result.TriPosHostResponseCode);
+            Assert.Equal(12.34m, result.HostApprovedAmount);
+            Assert.False(string.IsNullOrEmpty(result.TransactionId));
+            Assert.False(string.IsNullOrEmpty(result.ApprovalNumber));
+            Assert.Equal("R1", result.ReferenceNumber);
+            Assert.Equal("************1111", result.HostCardNumberMasked);
+            Assert.Equal(DateTime.Now.Date, result.HostTransactionDateTime.Date);
+        }
+
+        [Theory]
+        [InlineData(9020, TriPosHostResponseCode.Decline)]
+        [InlineData(9023, TriPosHostResponseCode.Duplicate)]
+        [InlineData(9101, TriPosHostResponseCode.InvalidData)]
+        [InlineData(9090, TriPosHostResponseCode.Unknown)]
+        public async Task ResponseCodes_AreMapped(int amount, TriPosHostResponseCode expected)
+        {
+            var result = Assert.IsType<HostCompletedEventArgs>(await SendAsync(NewHost(), Sale(amount, PaymentType.Credit)));
+
+            Assert.Equal(expected, result.TriPosHostResponseCode);
+            Assert.Equal(0m, result.HostApprovedAmount);
+        }
+
+        [Theory]
+        [InlineData("10001.00")]
+        [InlineData("9000.50")]
+        public async Task CommunicationErrorOrUnreadableAnswer_SendsASystemReversal(string amount)
+        {
+            var sale = Sale(decimal.Parse(amount, System.Globalization.CultureInfo.InvariantCulture), PaymentType.Credit);
+            sale.ReferenceNumber = "REV" + amount;
+
+            var result = Assert.IsType<HostErrorEventArgs>(await SendAsync(NewHost(), sale));
+            Assert.Equal(HostErrorCode.NeedsReversal, result.HostErrorCode);
+
+            // The reversal follows after Express.SystemReversalWaitTime.
+            string reversal = null;
+            for (var waited = 0; reversal == null && waited < Express.SystemReversalWaitTime + 5000; waited += 250)
+            {
+                await Task.Delay(250);
+                reversal = fixture.Gateway.Requests.FirstOrDefault(r => r.StartsWith("<CreditCardReversal") && r.Contains("<ReferenceNumber>" + sale.ReferenceNumber + "<"));
+            }
+
+            Assert.NotNull(reversal);
+            Assert.Contains("<ReversalType>0</ReversalType>", reversal);
+            Assert.Contains("<TransactionAmount>" + amount + "</TransactionAmount>", reversal);
+        }
+
+        [Fact]
+        public async Task HostStatus_IsOnlineWhileTheGatewayAnswersAndOfflineWhenItIsStopped()
+        {
+            var request = new HostStatusRequestDto { AcceptorId = "1", AccountId = "2", AccountToken = "3", RequestId = Guid.NewGuid().ToString() };
+
+            Assert.Equal(HostStatus.Online, (await NewHost().GetHostStatusAsync(request)).HostStatus);
+
+            fixture.Gateway.Stop();
+            try
+            {
+                Assert.Equal(HostStatus.Offline, (await NewHost().GetHostStatusAsync(request)).HostStatus);
+            }
+            finally
+            {
+                fixture.Gateway.Start(fixture.Prefix);
+            }
+        }
+    }
+}
