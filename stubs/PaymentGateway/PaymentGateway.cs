@@ -2,7 +2,8 @@
 // Express.SendRequestAsync) posts its XML to; the processor's gateway cannot be had here. It is no processor:
 // every answer is made up locally from the request.
 //
-// Command line:  mono PaymentGatewayStub.exe [prefix]      (default prefix http://127.0.0.1:8089/; Enter stops it)
+// Command line:  mono PaymentGatewayStub.exe [prefix]      (default prefix http://127.0.0.1:8089/; Enter stops it,
+//                without console input it runs until ended)
 // Point the service at it: app.config appSettings HostUrl = the prefix, triPOS.config <application><testMode>APPCONFIG.
 // Tests start it in-process: new PaymentGateway().Start(prefix) ... Stop().
 //
@@ -43,7 +44,12 @@ namespace PaymentGatewayStub
             var gateway = new PaymentGateway();
             gateway.Start(prefix);
             Console.WriteLine("Payment gateway stand-in listening on " + prefix + " (Enter stops it)");
-            Console.ReadLine();
+            if (Console.ReadLine() == null)
+            {
+                // No console input (started in the background): run until the process is ended.
+                Thread.Sleep(Timeout.Infinite);
+            }
+
             gateway.Stop();
         }
 

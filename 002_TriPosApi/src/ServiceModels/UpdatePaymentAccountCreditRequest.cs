@@ -2,7 +2,6 @@ namespace TriPos.Api.ServiceModels
 {
     using System.Runtime.Serialization;
     using Common;
-    using Pipeline.AppProcessRequests;
     using SelfHostService.swagger;
     using ServiceStack;
     using ServiceStack.DataAnnotations;

@@ -364,7 +364,7 @@ namespace TriPos.Pipeline.Pipelines
                 // and skips the other prompts.
                 if (data.CardData != null && data.NonFinancialExpected && !data.CardData.IsEncrypted)
                 {
-                    await PinPadHelper.DisplayTimedMessageAsync(prompts.Processing, displayTimedMessageAsOperation: false, data.Lane, 1000).ConfigureAwait(false);
+                    await PinPadHelper.DisplayTimedMessageAsync(prompts.Processing, resetPinPad: false, data.Lane, 1000).ConfigureAwait(false);
                     return;
                 }
 
@@ -376,21 +376,21 @@ namespace TriPos.Pipeline.Pipelines
 
                 if (!data.Lane.PinPad.CanDoKeyedCardEntry && data.InvokeManualEntry)
                 {
-                    await PinPadHelper.DisplayTimedMessageAsync(prompts.ManualEntryNotAllowed, displayTimedMessageAsOperation: true, data.Lane, transactionTime).ConfigureAwait(false);
+                    await PinPadHelper.DisplayTimedMessageAsync(prompts.ManualEntryNotAllowed, resetPinPad: true, data.Lane, transactionTime).ConfigureAwait(false);
                 }
                 else if (exception.Message == blockedCardErr && data.Lane.PinPad.Type == PinPadType.VX805 && data.Lane.Config.Host.Processor == ProcessorName.Propel)
                 {
-                    await PinPadHelper.DisplayTimedMessageAsync(prompts.TryAnotherCard, displayTimedMessageAsOperation: false, data.Lane, 1000).ConfigureAwait(false);
+                    await PinPadHelper.DisplayTimedMessageAsync(prompts.TryAnotherCard, resetPinPad: false, data.Lane, 1000).ConfigureAwait(false);
                     await SetEmvTDataToResumeEmvAsync(data).ConfigureAwait(false);
                 }
                 else if (exception.Message == notSupportedCardErr && data.Lane.PinPad.Type == PinPadType.VX805)
                 {
-                    await PinPadHelper.DisplayTimedMessageAsync(prompts.TryAnotherCard, displayTimedMessageAsOperation: false, data.Lane, 1000).ConfigureAwait(false);
+                    await PinPadHelper.DisplayTimedMessageAsync(prompts.TryAnotherCard, resetPinPad: false, data.Lane, 1000).ConfigureAwait(false);
                     await SetEmvTDataToResumeEmvAsync(data).ConfigureAwait(false);
                 }
                 else if (data.Lane.PinPad.Type != PinPadType.VX520 || (data.Lane.PinPad.Type == PinPadType.VX520 && data.CardData != null || CheckTimeoutStatus(exception)))
                 {
-                    await PinPadHelper.DisplayTimedMessageAsync(prompts.Cancelled, displayTimedMessageAsOperation: false, data.Lane, 1000).ConfigureAwait(false);
+                    await PinPadHelper.DisplayTimedMessageAsync(prompts.Cancelled, resetPinPad: false, data.Lane, 1000).ConfigureAwait(false);
                     await SetEmvTDataToResumeEmvAsync(data).ConfigureAwait(false);
                 }
             }
@@ -412,13 +412,13 @@ namespace TriPos.Pipeline.Pipelines
 
         private static async Task CreditOnlyEndPointAsync(TData data, Exception exception, PinPadPromptMessagesLocalized prompts)
         {
-            await PinPadHelper.DisplayTimedMessageAsync(prompts.DebitNotAllowed, displayTimedMessageAsOperation: false, data.Lane, 1000);
-            await PinPadHelper.DisplayTimedMessageAsync(prompts.Declined, displayTimedMessageAsOperation: false, data.Lane, 1000);
+            await PinPadHelper.DisplayTimedMessageAsync(prompts.DebitNotAllowed, resetPinPad: false, data.Lane, 1000);
+            await PinPadHelper.DisplayTimedMessageAsync(prompts.Declined, resetPinPad: false, data.Lane, 1000);
 
             if (data.Lane.PinPad.Type == PinPadType.VX805 && data.Lane.Config.Host.Processor == ProcessorName.Propel)
             {
                 await data.Lane.PinPad.SoftResetAsync().ConfigureAwait(false);
-                await PinPadHelper.DisplayTimedMessageAsync(prompts.RemoveCard, displayTimedMessageAsOperation: false, data.Lane, 1000);
+                await PinPadHelper.DisplayTimedMessageAsync(prompts.RemoveCard, resetPinPad: false, data.Lane, 1000);
 
                 // This polls with no delay or limit until the pad reports no card inserted. A pad
                 // that keeps reporting a card keeps this loop running.

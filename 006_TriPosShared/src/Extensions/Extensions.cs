@@ -580,7 +580,7 @@ namespace TriPos.Shared.Extensions
         }
 
         /// <remarks>May throw ArgumentNullException, ArgumentOutOfRangeException, or ApplicationException</remarks>
-        public static byte[] GetBytes(this short value, bool bigEndian)
+        public static byte[] GetBytes(this short value, bool bigEndian = false)
         {
             // Reverse order of bytes if endianness doesn't match this system.
             if (BitConverter.IsLittleEndian == bigEndian)
@@ -594,7 +594,7 @@ namespace TriPos.Shared.Extensions
         }
 
         /// <remarks>May throw ArgumentNullException, ArgumentOutOfRangeException, or ApplicationException</remarks>
-        public static byte[] GetBytes(this int value, bool bigEndian)
+        public static byte[] GetBytes(this int value, bool bigEndian = false)
         {
             // Reverse order of bytes if endianness doesn't match this system.
             if (BitConverter.IsLittleEndian == bigEndian)
@@ -606,7 +606,7 @@ namespace TriPos.Shared.Extensions
         }
 
         /// <remarks>May throw ArgumentNullException, ArgumentOutOfRangeException, or ApplicationException</remarks>
-        public static byte[] GetBytes(this long value, bool bigEndian)
+        public static byte[] GetBytes(this long value, bool bigEndian = false)
         {
             // Reverse order of bytes if endianness doesn't match this system.
             if (BitConverter.IsLittleEndian == bigEndian)
@@ -655,7 +655,7 @@ namespace TriPos.Shared.Extensions
             }
         }
 
-        public static string IntToHex(this int value, int numBytes)
+        public static string IntToHex(this int value, int numBytes = 1)
         {
             // Negative values give 8 hex digits of two's complement. Values wider than numBytes
             // are not cut. For 255 with 2 bytes the result is "00FF".
@@ -785,6 +785,14 @@ namespace TriPos.Shared.Extensions
             }
 
             return retval;
+        }
+
+        /// <summary>
+        /// Keeps the first and last digits in the clear and masks the others with '*'.
+        /// </summary>
+        public static string Mask(this string data, int firstDigitsToDisplay = 0, int lastDigitsToDisplay = 4)
+        {
+            return data.Mask(firstDigitsToDisplay, lastDigitsToDisplay, '*');
         }
 
         /// <remarks>May throw ArgumentNullException, ArgumentOutOfRangeException, or ApplicationException</remarks>
@@ -984,7 +992,7 @@ namespace TriPos.Shared.Extensions
         /// <param name="defaultValue">The desired result when parsing the string value fails</param>
         /// <returns>The string converted to a int value, or default value if an error
         /// was encountered.</returns>
-        public static int ToIntWithDefault(this string value, int defaultValue)
+        public static int ToIntWithDefault(this string value, int defaultValue = 0)
         {
             int result;
             if (!Int32.TryParse(value, out result))
@@ -1043,7 +1051,7 @@ namespace TriPos.Shared.Extensions
         /// <param name="defaultValue">The desired result when parsing the string value fails</param>
         /// <returns>The string converted to a decimal value, or default value if an error
         /// was encountered.</returns>
-        public static decimal ToDecimalWithDefault(this string value, decimal defaultValue)
+        public static decimal ToDecimalWithDefault(this string value, decimal defaultValue = 0m)
         {
             decimal result;
             // Parsed with the current culture's number format.
@@ -1062,7 +1070,7 @@ namespace TriPos.Shared.Extensions
         /// <param name="defaultValue">The desired result when parsing the string value fails</param>
         /// <returns>The string converted to a decimal value, or default value if an error
         /// was encountered.</returns>
-        public static decimal ToPositiveDecimalWithDefault(this string value, decimal defaultValue)
+        public static decimal ToPositiveDecimalWithDefault(this string value, decimal defaultValue = 0m)
         {
             decimal result;
             if (!decimal.TryParse(value, out result))

@@ -33,5 +33,6 @@ namespace TriPos.PinPads.Exceptions
         PinRequiredAndCancelled = 20,
         ModelAndDriverMismatch = 21,
         ProgrammaticallyCancelled = 22,
+        InvalidResponse = 23,
     }
 }

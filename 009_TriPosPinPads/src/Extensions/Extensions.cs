@@ -15,7 +15,7 @@ namespace TriPos.PinPads.Extensions
         /// </summary>
         public static string ToRbaConfigString(this Enum value)
         {
-            return Convert.ToInt32(value).ToDelimitedString();
+            return Convert.ToInt32(value).ToString();
         }
 
         /// <summary>

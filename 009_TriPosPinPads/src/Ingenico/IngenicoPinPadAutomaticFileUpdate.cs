@@ -236,7 +236,7 @@ namespace TriPos.PinPads.Ingenico
                 // then resent after this firmware.
                 await this.ResetFilesVersionAsync().ConfigureAwait(false);
 
-                await this.fileDownloader.FileWriteAsync(fileCandidateNameBase, fileCandidateResourceStream);
+                await this.fileDownloader.FileWriteAsync(fileCandidateNameBase, fileCandidateResourceStream, false);
 
                 // The cached version is taken from the file just sent, so later P2PE and form
                 // checks compare against it rather than against the old pad version.
@@ -302,7 +302,7 @@ namespace TriPos.PinPads.Ingenico
 
                 if (this.PinPadNeedsP2PeUpdate(fileCandidateName))
                 {
-                    await this.fileDownloader.FileWriteAsync(fileCandidateNameBase, fileCandidateResourceStream);
+                    await this.fileDownloader.FileWriteAsync(fileCandidateNameBase, fileCandidateResourceStream, false);
                 }
             }
         }
@@ -358,7 +358,7 @@ namespace TriPos.PinPads.Ingenico
 
                 if (this.PinPadNeedsP2PeUpdate(fileCandidateName))
                 {
-                    await this.fileDownloader.FileWriteAsync(fileCandidateNameBase, fileCandidateResourceStream);
+                    await this.fileDownloader.FileWriteAsync(fileCandidateNameBase, fileCandidateResourceStream, false);
                 }
             }
         }
@@ -512,8 +512,9 @@ namespace TriPos.PinPads.Ingenico
                                                 fileInfo.Name,
                                                 fileInfo.Extension,
                                                 fileCandidateResourceStream,
-                                                fileCandidateNameBase: string.Empty,
-                                                setVariables: setVariables);
+                                                false,
+                                                useFileNameForDestination: string.Empty,
+                                                variables: setVariables);
                 }
             }
         }
@@ -1159,7 +1160,7 @@ namespace TriPos.PinPads.Ingenico
                     await this.pinPadConfiguration.SetConfigurationAsync(setVariables).ConfigureAwait(false);
                     this.OfflineAsync();
                 }
-                await this.fileDownloader.FileWriteAsync(fileCandidateNameBase, fileCandidateResourceStream, fileCandidateNameBase: string.Empty).ConfigureAwait(false);
+                await this.fileDownloader.FileWriteAsync(fileCandidateNameBase, fileCandidateResourceStream, false, useFileNameForDestination: string.Empty).ConfigureAwait(false);
             }
         }
         /// <summary>

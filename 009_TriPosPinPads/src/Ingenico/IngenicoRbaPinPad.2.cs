@@ -153,7 +153,7 @@ namespace TriPos.PinPads.Ingenico
             // nothing.
             if (CanDoBarcodeRead)
             {
-                Configuration.BarcodeConfig barcodeConfig = new Configuration.BarcodeConfig(Transport);
+                global::TriPos.PinPads.Configuration.BarcodeConfig barcodeConfig = new global::TriPos.PinPads.Configuration.BarcodeConfig(Transport);
                 await barcodeConfig.ConfigureBarcodeReader(RequestGuid,cancellationToken).ConfigureAwait(false);
             }
         }

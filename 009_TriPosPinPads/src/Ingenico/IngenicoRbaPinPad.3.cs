@@ -25,6 +25,8 @@ namespace TriPos.PinPads.Ingenico
 	/// </summary>
 	public partial class IngenicoRbaPinPad : PinPad
 	{
+		private const char FieldSeparator = (char)PinPadTransport.Fs;
+
 		/// <summary>
 		/// Setup the pin pad to read a card.
 		/// </summary>
@@ -125,10 +127,9 @@ namespace TriPos.PinPads.Ingenico
 		/// </returns>
 		public virtual async Task<CardData> GetSwipedCardDataAsync(string trackData)
 		{
-			// The separator is cast to byte and then widened to char for Split, so the same
-			// character is used as in the keyed path. The null-conditional leaves fields null for
-			// null input, which the guard below rejects.
-			var fields = trackData?.Split((byte)FieldSeparator);
+			// The same separator character is used as in the keyed path. The null-conditional leaves
+			// fields null for null input, which the guard below rejects.
+			var fields = trackData?.Split(FieldSeparator);
 			if (fields.IsEmptyOrNull() || fields.Length < 2)
 			{
 				throw new PinPadException(PinPadErrorCode.Error, "IngenicoRBA  card data response data has to few fields count=" + fields?.Length);
@@ -640,7 +641,7 @@ namespace TriPos.PinPads.Ingenico
 				await this.WaitFor33EMVFlowSuspendedResponse().ConfigureAwait(false);
 
 				// Fetch the list of Aids
-				var aidDetails = this.GetAidsFromExternalAidList(aidsOnCard);
+				var aidDetails = GetAidsFromExternalAidList(aidsOnCard);
 
 				if (aidDetails.Count == 0)
 				{

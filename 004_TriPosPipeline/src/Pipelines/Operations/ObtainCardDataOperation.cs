@@ -292,6 +292,31 @@ namespace TriPos.Pipeline.Pipelines.Operations
         }
 
         /// <summary>
+        /// A swiped card has a chip when the service code on its track 2 starts with 2 or 6.
+        /// Encrypted swipes are read from their masked track 2.
+        /// </summary>
+        /// <param name="data">The data transfer object for obtaining card data.</param>
+        /// <returns>True if the swiped card is chip capable, otherwise false.</returns>
+        protected internal virtual bool IsChipCapableSwipedCard(IObtainCardDataDto data)
+        {
+            var swipedCardData = data.CardData as SwipedCardData;
+            if (swipedCardData == null)
+            {
+                return false;
+            }
+
+            try
+            {
+                var serviceCode = FinancialTrack2Data.Parse((swipedCardData as EncryptedSwipedCardData)?.MaskedTrack2 ?? swipedCardData.Track2).ServiceCode;
+                return !string.IsNullOrEmpty(serviceCode) && (serviceCode[0] == '2' || serviceCode[0] == '6');
+            }
+            catch (FormatException)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
         /// Determines whether we should continue if we successfully read the card.
         /// </summary>
         /// <param name="allowedEntryMethods">The allowed payment card entry methods.</param>

@@ -56,7 +56,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
                 if (data.TipOptions.IsTipAllowed && data.Lane.Config.Transaction.IsTipPromptAllowed && !string.IsNullOrEmpty(data.TipOptions.TipSelections))
                 {
                     NumberFormatInfo numberFormatInfo =
-                        CultureInfoUtility.Create(data.Lane.Config.Transaction.CurrencyCode).NumberFormat;
+                        CultureInfoUtility.Create(data.Lane.Config.Transaction.CurrencyCode, LanguageCode.English).NumberFormat;
 
                     // Grouping is removed so the amount fits the pad prompt; for example 1234.5
                     // shows as $1234.50 rather than $1,234.50 under a US currency code.

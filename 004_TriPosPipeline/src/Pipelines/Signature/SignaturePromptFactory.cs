@@ -22,6 +22,11 @@ namespace TriPos.Pipeline.Pipelines.Signature
         private readonly TransactionType[] transactionTypesThatLooksAtCVM = { TransactionType.Credit, TransactionType.Debit, TransactionType.Void, TransactionType.Return, TransactionType.Sale, TransactionType.PartialRefund };
         private readonly PaymentType[] paymentTypesThatDontPromptForSig = new[] { PaymentType.None, PaymentType.Cash, PaymentType.Discover, PaymentType.Gift, PaymentType.Loyalty, PaymentType.PrivateLabel};
 
+        public SignaturePromptFactory(ILaneContext laneContext)
+        {
+            LaneContext = laneContext;
+        }
+
         /// <summary>
         /// CVM-aware overload; payment type is not checked here, unlike the other overload.
         /// </summary>

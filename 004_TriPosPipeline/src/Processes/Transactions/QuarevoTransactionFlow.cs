@@ -37,7 +37,7 @@ namespace TriPos.Pipeline.Processes.Transactions
                 throw new TransactionFlowException($"{data.Lane.PinPad.Type } Pinpad does not support EMV Contactless for processor {data.Lane.Config.Host.Processor}");
             }
             
-            if (data.Lane.Config.Transaction.CurrencyCode != CurrencyCode.US)
+            if (data.Lane.Config.Transaction.CurrencyCode != CurrencyCodeDto.Usd)
             {
                 // The message shows the currency both by name and by its numeric enum value.
                 throw new CustomTransactionFlowException($"currency currently not supported: {data.Lane.Config.Transaction.CurrencyCode} [{(int)data.Lane.Config.Transaction.CurrencyCode}]");                }

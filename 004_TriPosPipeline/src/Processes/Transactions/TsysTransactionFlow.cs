@@ -30,7 +30,7 @@ namespace TriPos.Pipeline.Processes.Transactions
                 throw new PinPadException(PinPadErrorCode.CardMustBeSwiped, @"A debit only card was keyed in on the PIN pad. Debit cards must be swiped.");
             }
 
-            if (data.Lane.Config.Transaction.CurrencyCode != CurrencyCode.US)
+            if (data.Lane.Config.Transaction.CurrencyCode != CurrencyCodeDto.Usd)
             {
                 // The message shows the currency both by name and by its numeric enum value.
                 throw new CustomTransactionFlowException($"currency currently not supported: {data.Lane.Config.Transaction.CurrencyCode} [{(int)data.Lane.Config.Transaction.CurrencyCode}]");

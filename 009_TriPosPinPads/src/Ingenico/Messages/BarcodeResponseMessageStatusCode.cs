@@ -29,7 +29,15 @@ namespace TriPos.PinPads.Ingenico.Messages
             /// InvalidResponse is used here for a reply whose header doesn't match the one
             /// expected.
             /// </summary>
-            InvalidResponse = 0x47
+            InvalidResponse = 0x47,
+
+            /// <summary>
+            /// The read returned more data than fits in one reply. No device code for these two is
+            /// known here, so they hold values a one-byte device reply cannot carry.
+            /// </summary>
+            BarcodeDataOverflow = 0x100,
+
+            BarcodeDataOverflowAfterBuild = 0x101
         }
     }
 }

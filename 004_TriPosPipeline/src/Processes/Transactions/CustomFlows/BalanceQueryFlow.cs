@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using TriPos.Shared.Extensions;
 
 namespace TriPos.Pipeline.Processes.Transactions.CustomFlows;
 

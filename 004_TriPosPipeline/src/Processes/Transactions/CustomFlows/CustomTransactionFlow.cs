@@ -534,7 +534,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 
             // Group separators are removed so the amount fits the pad line. For example, 1234.5
             // shows as "$1234.50" rather than "$1,234.50" in a dollar culture.
-            var info = CultureInfoUtility.Create(transactionData.CustomFlow.LaneContext.Config.Transaction.CurrencyCode).NumberFormat;
+            var info = CultureInfoUtility.Create(transactionData.CustomFlow.LaneContext.Config.Transaction.CurrencyCode, LanguageCode.English).NumberFormat;
 
             info.CurrencyGroupSeparator = string.Empty;
 

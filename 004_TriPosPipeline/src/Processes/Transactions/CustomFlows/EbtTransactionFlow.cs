@@ -78,10 +78,28 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
         {
             // Cash back is confirmed only for EMV transactions; any other kind only logs a
             // warning, and the cash-back amount is left as it is.
-            if (TransactionData.IsEmv)
+            if (TransactionData.CardData is IIccCardData)
             {
                 //Allow Cashback for EBT
                 await ConfirmCashbackAmountAsync().ConfigureAwait(false);
+
+                return;
+            }
+            Log.Warn("This flow received transaction Data with the incorrect lane configuration. You should use FSA UseType with the FSA Flow.", TransactionData);
+        }
+
+        public async Task StandardUserPinInteractionAsync()
+        {
+            Log.Debug("Initiating standard user device flow for Ebt transaction", TransactionData);
+            TransactionData.CardPinData = await GetEbtPinAsync().ConfigureAwait(false);
+        }
+
+        public async Task StandardUserOtherAmountsInteractionAsync()
+        {
+            // Same rule as UserOtherAmountsInteractionAsync, through the standard cash-back check.
+            if (TransactionData.CardData is IIccCardData)
+            {
+                await StandardConfirmCashbackAmountAsync().ConfigureAwait(false);
 
                 return;
             }

@@ -38,7 +38,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
         {
             Log.Debug($"No user flow for gift card", TransactionData);
 
-            await CheckCashback(TransactionData).ConfigureAwait(false);
+            await CheckCashback(TransactionData, false).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -49,7 +49,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
         {
             Log.Debug($"No user flow for gift card", TransactionData);
 
-            await StandardCheckCashback(TransactionData).ConfigureAwait(false);
+            await StandardCheckCashback(TransactionData, false).ConfigureAwait(false);
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
+using TriPos.Shared.Extensions;
 
 namespace TriPos.Pipeline.Processes.Transactions.CustomFlows;
 
@@ -163,7 +164,7 @@ internal abstract class MsrTransactionFlow : CustomTransactionFlow
 				{
 					var pinPadPromptMessages = new PinPads.Resources.PinPadPromptMessagesLocalized (LaneContext.PinPad.CultureInfo);
 
-					_ = await Common.PinPadHelper.DisplayTimedMessageAsync
+					await Common.PinPadHelper.DisplayTimedMessageAsync
 					(
 						hostResponse.IsApproved
 							? pinPadPromptMessages.Approved

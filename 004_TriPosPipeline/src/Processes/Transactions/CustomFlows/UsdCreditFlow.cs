@@ -116,7 +116,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 TransactionData.Address.BillingPostalCode = postalCode;
             }
 
-            await CheckCashback(TransactionData).ConfigureAwait(false);
+            await CheckCashback(TransactionData, false).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -206,7 +206,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 TransactionData.Address.BillingPostalCode = postalCode;
             }
 
-            await StandardCheckCashback(TransactionData).ConfigureAwait(false);
+            await StandardCheckCashback(TransactionData, false).ConfigureAwait(false);
             await FleetPromptAsync(TransactionData).ConfigureAwait(false);
         }
 
