@@ -161,7 +161,7 @@ namespace TriPos.SelfHostService
 
         /// <summary>
         /// Subscribes every [SubscribeHandlerToChannels] class of the parts (distributed-only ones not in cloud mode)
-        /// to its channels; a subscriber whose dependencies aren't registered is logged and left out.
+        /// to its channels; a subscriber that can't be made (dependencies not registered or failing) is logged and left out.
         /// </summary>
         private ChannelMessageService ConfigureMessaging(Container container)
         {
@@ -183,9 +183,9 @@ namespace TriPos.SelfHostService
                 {
                     subscriber = (IChannelSubscriber)container.CreateInstance(type);
                 }
-                catch (ResolutionException e)
+                catch (Exception e)
                 {
-                    Log.Error($"Channel subscriber {type.FullName} is left out: {e.Message}");
+                    Log.Error($"Channel subscriber {type.FullName} is left out: {e.Message}", e);
                     continue;
                 }
 

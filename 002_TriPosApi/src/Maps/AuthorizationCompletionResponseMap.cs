@@ -28,7 +28,7 @@ namespace TriPos.Api.Maps
             CreateMap<TransactionProcessResponse, AuthorizationCompletionResponse>()
                 .ForMember(dest => dest.Signature, opt => opt.MapFrom(src => src.SignatureData))
                 .ForMember(dest => dest.EntryMode, opt => opt.MapFrom(src => src.EntryMode.ToString()))
-                .ForMember(dest => dest.Logs, opt => opt.MapFrom(src => new Logs(src.Processor.Logs)))
+                .ForMember(dest => dest.Logs, opt => opt.MapFrom(src => new ServiceModels.Logs(src.Processor.Logs)))
                 .ForAllOtherMembers(opt => opt.UseDestinationValue())
                 ;
 

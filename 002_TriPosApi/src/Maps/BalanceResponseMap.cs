@@ -22,7 +22,7 @@ namespace TriPos.Api.Maps
                 .ForMember(dest => dest.EntryMode,
                     opt => opt.MapFrom(src => src.EntryMode.ToString()))
                 .ForMember(dest => dest.Logs,
-                    opt => opt.MapFrom(src => new Logs(src.Processor.Logs)))
+                    opt => opt.MapFrom(src => new ServiceModels.Logs(src.Processor.Logs)))
                 .ForAllOtherMembers(opt => opt.UseDestinationValue());
 
             // Only terminal and merchant ids come from lane settings; all other members keep their

@@ -32,7 +32,7 @@ namespace TriPos.Api.Maps
                 .ForMember(dest => dest.Lodging, opt =>
                 {
                     // Lodging goes through a custom resolver rather than a straight member copy.
-                    opt.ResolveUsing<LodgingIncrementalAuthorizationResolver>();
+                    opt.MapFrom<LodgingIncrementalAuthorizationResolver>();
                 })
                 .ForMember(dest => dest.AutoRental, opt =>
                 {

@@ -23,34 +23,34 @@ namespace TriPos.Api.Maps
 			// Lodging details always come through OptionsLodgingResolver rather than a direct
 			// property copy.
 			CreateMap<AuthorizationCompletionRequest, ITransactionData>()
-				.ForMember(dest => dest.Lodging, opt => opt.MapFrom<OptionsLodgingResolver, LodgingDto>())
+				.ForMember(dest => dest.Lodging, opt => opt.MapFrom<OptionsLodgingResolver>())
 				.ForAllOtherMembers(opt => opt.UseDestinationValue());
 
 			CreateMap<AuthorizationRequest, ITransactionData>()
-				.ForMember(dest => dest.Lodging, opt => opt.MapFrom<OptionsLodgingResolver, LodgingDto>())
+				.ForMember(dest => dest.Lodging, opt => opt.MapFrom<OptionsLodgingResolver>())
 				.ForAllOtherMembers(opt => opt.UseDestinationValue());
 
 			// RequestId is taken from the Guid form of the request id.
 			CreateMap<SaleRequest, ITransactionData>()
 				.ForMember(dest => dest.RequestId, opt => opt.MapFrom(src => src.RequestIdAsGuid))
-				.ForMember(dest => dest.Healthcare, opt => opt.MapFrom<OptionsHealthcareResolver, HealthcareDto>())
-				.ForMember(dest => dest.Lodging, opt => opt.MapFrom<OptionsLodgingResolver, LodgingDto>())
+				.ForMember(dest => dest.Healthcare, opt => opt.MapFrom<OptionsHealthcareResolver>())
+				.ForMember(dest => dest.Lodging, opt => opt.MapFrom<OptionsLodgingResolver>())
 				.ForMember(dest => dest.Action, opt => opt.MapFrom(src => src.Action == null ? string.Empty : src.Action))
 				.ForAllOtherMembers(opt => opt.UseDestinationValue());
 
 			CreateMap<ReturnRequest, ITransactionData>()
-				.ForMember(dest => dest.Lodging, opt => opt.MapFrom<OptionsLodgingResolver, LodgingDto>())
+				.ForMember(dest => dest.Lodging, opt => opt.MapFrom<OptionsLodgingResolver>())
 				.ForAllOtherMembers(opt => opt.UseDestinationValue());
 
 			CreateMap<ForceCreditRequest, ITransactionData>()
-				.ForMember(dest => dest.Lodging, opt => opt.MapFrom<OptionsLodgingResolver, LodgingDto>())
+				.ForMember(dest => dest.Lodging, opt => opt.MapFrom<OptionsLodgingResolver>())
 				.ForAllOtherMembers(opt => opt.UseDestinationValue());
 
 			// A missing duplicate check or partial approval flag counts as false.
 			CreateMap<RequestConfiguration, ITransactionData>()
 				.ForMember(dest => dest.CheckForDuplicateTransactions, opt => opt.MapFrom(src => src.CheckForDuplicateTransactions ?? false))
 				.ForMember(dest => dest.AllowPartialApprovals, opt => opt.MapFrom(src => src.AllowPartialApprovals ?? false))
-				.ForMember(dest => dest.MarketCode, opt => opt.Condition(src => src.MarketCode != MarketCode.None))
+				.ForMember(dest => dest.MarketCode, opt => opt.Condition(src => src.MarketCode != MarketCode.Default))
 				.ForAllOtherMembers(opt => opt.UseDestinationValue());
 
 			CreateMap<SaleRequestConfiguration, ITransactionData>()
@@ -58,7 +58,7 @@ namespace TriPos.Api.Maps
 				.ForAllOtherMembers(opt => opt.UseDestinationValue());
 
 			CreateMap<RefundRequest, ITransactionData>()
-				.ForMember(dest => dest.Lodging, opt => opt.MapFrom<OptionsLodgingResolver, LodgingDto>())
+				.ForMember(dest => dest.Lodging, opt => opt.MapFrom<OptionsLodgingResolver>())
 				.ForMember(dest => dest.ConvenienceFeeAmount, opt => opt.MapFrom(src => src.ConvenienceFeeAmount))
 				.ForAllOtherMembers(opt => opt.UseDestinationValue());
 		}

@@ -155,11 +155,11 @@ namespace TriPos.Api.ServiceModels
 
             // The two status checks are independent. When neither status applies, QuickChipMessage
             // keeps whatever value it had.
-            if (transactionResponse.StatusCode == TransactionFlowStatus.Cancelled)
+            if (transactionResponse.StatusCode == Shared.Common.TransactionFlowStatus.Cancelled)
             {
                 QuickChipMessage = "Cancelled by Card Holder...";
             }
-            if (transactionResponse.StatusCode == TransactionFlowStatus.InitiatingTransaction)
+            if (transactionResponse.StatusCode == Shared.Common.TransactionFlowStatus.InitiatingTransaction)
             {
                 QuickChipMessage = "Card Data collected: Waiting for final Amount";
             }
@@ -228,8 +228,7 @@ namespace TriPos.Api.ServiceModels
             // logo.
             var lodgingAndIndustries = new[]
             {
-                MarketCode.Lodging,
-                MarketCode.Restaurant,
+                MarketCode.FoodRestaurant,
                 MarketCode.AutoRental,
                 MarketCode.HotelLodging
             };

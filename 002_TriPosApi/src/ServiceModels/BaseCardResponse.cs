@@ -255,7 +255,7 @@ namespace TriPos.Api.ServiceModels
             // Foreign-currency fields are filled only when DCC was accepted and all three values
             // are present, so a partial DCC reply leaves them all null. A DCCRequested value that
             // is not a number throws FormatException.
-            if (!string.IsNullOrEmpty(transactionResponse.DCCRequested) && Convert.ToInt32(transactionResponse.DCCRequested) == (int)DCCRequestedDto.Accepted &&
+            if (!string.IsNullOrEmpty(transactionResponse.DCCRequested) && Convert.ToInt32(transactionResponse.DCCRequested) == (int)DCCRequestStatus.OptIn &&
                 !string.IsNullOrEmpty(transactionResponse.ForeignCurrencyCode) &&
                 !string.IsNullOrEmpty(transactionResponse.ForeignTransactionAmount) &&
                 !string.IsNullOrEmpty(transactionResponse.ConversionRate))

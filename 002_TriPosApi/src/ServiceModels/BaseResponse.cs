@@ -82,7 +82,7 @@ namespace TriPos.Api.ServiceModels
 
             ApprovalNumber = transactionResponse.ApprovalNumber;
             IsApproved = transactionResponse.IsApproved;
-            StatusCode = transactionResponse.StatusCode;
+            StatusCode = transactionResponse.StatusCode.ParseToEnum<TransactionFlowStatus>();
             TransactionDateTime = transactionResponse.TransactionDateTime;
             TransactionId = transactionResponse.TransactionId;
             MerchantId = hostConfig.AcceptorId;

@@ -46,10 +46,10 @@ namespace TriPos.Api.ServiceModels
             // QuickChipMessage as it was, which is null unless it was set earlier.
             switch (transactionResponse.StatusCode)
             {
-                case TransactionFlowStatus.CardDataCollectedPendingApproval:
+                case Shared.Common.TransactionFlowStatus.CardDataCollectedPendingApproval:
                     QuickChipMessage = "Card Data collected: Waiting for final Amount";
                     break;
-                case TransactionFlowStatus.CancelledByCardHolder:
+                case Shared.Common.TransactionFlowStatus.CancelledByCardholder:
                     QuickChipMessage = "Cancelled by Card Holder...";
                     break;
             }

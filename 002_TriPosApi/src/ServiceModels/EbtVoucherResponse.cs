@@ -32,7 +32,7 @@ namespace TriPos.Api.ServiceModels
             // Follow-up links are offered only for an approved sale that has a transaction ID and
             // a known payment type, since return and reversal links need both.
             if (this.IsApproved && !string.IsNullOrEmpty(this.TransactionId)
-                && this.PaymentType != Shared.Common.TransactionPaymentType.None)
+                && this.PaymentType != PaymentType.None)
             {
                 // Return and reversal links carry the payment type, while the void link below uses
                 // only the transaction ID.

@@ -112,10 +112,10 @@ namespace TriPos.Api.ServiceModels
                     LineItemTotalAmount = (decimal)x.LineItemTotalAmount,
                     AlternateTaxIdentifier = x.AlternateTaxIdentifier,
                     VATType = x.VatType,
-                    DiscountCode = x.DiscountCode.Value,
-                    NetGrossCode = x.NetGrossCode.Value,
+                    DiscountCode = (Shared.Models.FleetDiscountCodeDto)x.DiscountCode.Value,
+                    NetGrossCode = (Shared.Models.FleetNetGrossCodeDto)x.NetGrossCode.Value,
                     ExtendedItemAmount = decimal.Parse(x.ExtendedItemAmount),
-                    DebitCreditCode = x.DebitCreditCode.Value,
+                    DebitCreditCode = (Shared.Models.FleetDebitCreditCodeDto)x.DebitCreditCode.Value,
                     ItemDiscountRate = x.ItemDiscountRate
                 }).ToList();
             }

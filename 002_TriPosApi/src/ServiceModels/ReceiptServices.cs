@@ -242,14 +242,14 @@ namespace TriPos.Api.ServiceModels
         /// A null input gives an empty list, never null. Keys and values are copied one for one in
         /// order, and duplicate keys are kept as they are.
         /// </summary>
-        private List<TagDto> MapEmvTagDto(List<EmvTagKeyValue> tagsList)
+        private List<SharedModels.TagDto> MapEmvTagDto(List<EmvTagKeyValue> tagsList)
         {
-            List<TagDto> tagDtoList = new List<TagDto>();
+            List<SharedModels.TagDto> tagDtoList = new List<SharedModels.TagDto>();
             if (tagsList != null)
             {
                 foreach(EmvTagKeyValue tag in tagsList)
                 {
-                   var tagDto = new TagDto()
+                   var tagDto = new SharedModels.TagDto()
                     {
                         Key = tag.Key,
                         Value = tag.Value

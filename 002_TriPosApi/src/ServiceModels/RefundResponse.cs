@@ -98,12 +98,12 @@ namespace TriPos.Api.ServiceModels
             // unchanged.
             switch (transactionResponse.StatusCode)
             {
-                case TransactionFlowStatus.CancelledByCardholder:
+                case Shared.Common.TransactionFlowStatus.CancelledByCardholder:
                     QuickChipMessage = "Cancelled by Card Holder...";
                     break;
                 // Swiped here means the pre-read has collected card data and a later call must
                 // supply the final amount.
-                case TransactionFlowStatus.Swiped:
+                case Shared.Common.TransactionFlowStatus.Swiped:
                     QuickChipMessage = "Card Data collected: Waiting for final Amount";
                     break;
             }

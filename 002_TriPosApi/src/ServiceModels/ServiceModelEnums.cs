@@ -65,7 +65,11 @@ namespace TriPos.Api.ServiceModels
         Credit,
         Debit,
         Gift,
-        Ebt
+        Ebt,
+        NoAction,
+        NotApplicable,
+        NotSet,
+        Unknown
     }
 
     public enum ProcessorResponseCode

@@ -11,6 +11,7 @@ using ServiceStack.FluentValidation.Results;
 using TriPos.Shared.Configuration;
 using TriPos.Shared.Exceptions;
 using TriPos.Shared.Extensions;
+using TriPos.Shared.Mapper;
 using TriPos.Shared.Models;
 using TriPos.Shared.Resources;
 using TriPos.Shared.Requests;

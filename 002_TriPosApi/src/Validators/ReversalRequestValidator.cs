@@ -3,6 +3,8 @@ using ServiceStack;
 using ServiceStack.FluentValidation;
 using TriPos.Api.ServiceModels;
 using TriPos.Shared.Common;
+using PaymentType = TriPos.Api.ServiceModels.PaymentType;
+using EbtTypeSelection = TriPos.Api.ServiceModels.EbtTypeSelection;
 using ExceptionMessages = TriPos.Shared.Resources.ExceptionMessages;
 
 namespace TriPos.Api.Validators

@@ -6,6 +6,7 @@ using TriPos.Shared;
 using TriPos.Shared.Common;
 using TriPos.Shared.Configuration;
 using TriPos.Shared.Resources;
+using PaymentType = TriPos.Api.ServiceModels.PaymentType;
 
 namespace TriPos.Api.Validators
 {

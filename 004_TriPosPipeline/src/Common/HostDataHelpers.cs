@@ -52,7 +52,7 @@ namespace TriPos.Pipeline.Common
                 EmvFallback = data.EmvFallback,
                 ClerkNumber = string.IsNullOrWhiteSpace(data.ClerkNumber) ? null : data.ClerkNumber,
                 ShiftId = string.IsNullOrWhiteSpace(data.ShiftId) ? null : data.ShiftId,
-                TaxAmount = data.SalesTaxAmount,
+                TaxAmount = data.SalesTaxAmount ?? 0,
                 TicketNumber = string.IsNullOrWhiteSpace(data.TicketNumber) ? null : data.TicketNumber,
                 TerminalEMVKernelVersion = KernelVersion(data),
                 TerminalModel = data.Lane.PinPad.Model,                     
@@ -163,7 +163,7 @@ namespace TriPos.Pipeline.Common
             }
 
             // An unknown or empty configured terminal type leaves TerminalType at its default.
-            if (System.Enum.TryParse(data.Lane.Config.PinPad.TerminalType, out TerminalType terminalType))
+            if (System.Enum.TryParse(data.Lane.Config.PinPad.TerminalType, out TriPos.Shared.Common.TerminalType terminalType))
                 hd.TerminalType = terminalType;
             
             if(data.Address != null)

@@ -583,7 +583,7 @@ namespace TriPos.Pipeline.Common
         /// <param name="message">The message.</param>
         /// <param name="laneContext">Information about the current request.</param>
         /// <returns>An task object for managing the task status.</returns>
-        public static async Task ShowPinPadMessageAsync(string message, ILaneContext laneContext)
+        public static async Task ShowPinPadMessageAsync(this string message, ILaneContext laneContext)
         {
             if (laneContext.PinPad != null)
             {

@@ -85,7 +85,7 @@ namespace TriPos.Pipeline.Messaging
 
             Log.Error("triPOS was unable to successfully reverse this transaction. Please contact customer care or the cardholder may be charged.\n " +
                      $"Details of transaction that needs to be reversed: transactionId: {transactionId}, transactionAmount: {transactionAmount}, requestId: {requestId}",
-                instanceDataMessage: reversalRequestDto);
+                request: reversalRequestDto);
             channelMessageRepository.Delete(message.Id);
         }
 

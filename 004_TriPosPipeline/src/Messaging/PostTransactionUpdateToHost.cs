@@ -91,7 +91,7 @@ namespace TriPos.Pipeline.Messaging
 
             Log.Error("triPOS was unable to successfully post a transaction update for this transaction. \n "
                 + $"Details of transaction update: transactionId: {transactionId}, requestId: {requestId}",
-                instanceDataMessage: transactionUpdateRequestDto);
+                request: transactionUpdateRequestDto);
             _channelMessageRepository.Delete(message.Id);
         }
 

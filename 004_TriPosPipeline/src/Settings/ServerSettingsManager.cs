@@ -110,7 +110,7 @@ namespace TriPos.Pipeline.Settings
             catch (Exception ex)
             {
                 // Failures are logged at trace level only and reported to the caller as false.
-                Log.Trace("An error occurred while trying to update the server settings in the config file: [{0}].".F(triPosConfigLocation), ex);
+                Log.Trace(string.Format("An error occurred while trying to update the server settings in the config file: [{0}].", triPosConfigLocation), ex);
                 return false;
             }
         }

@@ -877,6 +877,9 @@ namespace TriPos.Shared.Common
         Unknown,
         UnsupportedPaymentType,
         WaitingForCurrencySelection,
+        CardDataCollectedPendingApproval,
+        InitiatingTransaction,
+        Swiped,
         TimeOut = Timeout,
     };
 

@@ -7,6 +7,27 @@ namespace TriPos.PinPads.BeginningEvents
     {
         Skip,
         Continue,
-        Cancel
+        Cancel,
+
+        // Further actions the callers name.
+        Add,
+        Begin,
+        CacheKey,
+        CaptureIfRequired,
+        CardEntry,
+        DefaultEmvResponse,
+        DeviceRequired,
+        Execute,
+        FilePut,
+        GetAction,
+        GetPinBeginningEvent,
+        Ignore,
+        LeaveTip,
+        Process,
+        Requested,
+        Scan,
+        Show,
+        Start,
+        StartProcessWithStagedBeginning
     }
 }

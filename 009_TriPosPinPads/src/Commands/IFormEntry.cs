@@ -11,7 +11,7 @@ namespace TriPos.PinPads.Commands
         /// Shows a named form on the device after applying the text updates; waitForInput decides
         /// whether the task waits for the customer to press something.
         /// </summary>
-        Task<string> FormEntryAsync(string formName, List<UpdateTextItem> updateTextItems, bool waitForInput);
+        Task<string> FormEntryAsync(string formName, List<UpdateTextItem> updateTextItems, bool waitForInput = false);
         Task<string> FormEntryAsync(string formName, List<UpdateTextItem> updateTextItems, bool waitForInput, CancellationToken cancellationToken);
         Task<string> FormEntryAsync(string formName, List<UpdateTextItem> formEntryTextItems, string[] hideButtonIds, string[] showButtonIds, bool waitForInput = false);
         /// <summary>

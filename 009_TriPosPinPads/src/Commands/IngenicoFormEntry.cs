@@ -28,7 +28,7 @@ namespace TriPos.PinPads.Commands
             GetIngenicoEMVTagResponse = new GetIngenicoEMVTagResponse(transport);
         }
 
-        public Task<string> FormEntryAsync(string formName, List<UpdateTextItem> updateTextItems, bool waitForInput)
+        public Task<string> FormEntryAsync(string formName, List<UpdateTextItem> updateTextItems, bool waitForInput = false)
         {
             return FormEntryAsync(formName, updateTextItems, waitForInput, CancellationToken.None);
         }

@@ -45,7 +45,7 @@ namespace TriPos.PinPads.Common
             return policyResult.Outcome == OutcomeType.Successful;
         }
 
-        private RetryPolicy CreateRetryPolicy()
+        private AsyncRetryPolicy CreateRetryPolicy()
         {
             return Policy.Handle<PinPadException>()
                 .Or<TimeoutException>()

@@ -31,6 +31,39 @@ namespace TriPos.PinPads.Display
             return DisplayTextAsync(text, -1, requestGuid);
         }
 
+        public virtual Task DisplayTextAsync(string text, Guid requestGuid)
+        {
+            return DisplayTextAsync(text, -1, requestGuid);
+        }
+
+        /// <summary>
+        /// Each entry goes on its own line; the screen takes four lines of 16 characters, so
+        /// longer lines are cut and lines past the fourth are dropped.
+        /// </summary>
+        public virtual async Task DisplayMultiLineTextAsync(List<string> text, int timeout, Guid requestGuid)
+        {
+            var request = new StringBuilder(S14Command);
+            int i;
+            for (i = 0; i < text.Count && i < 4; i++)
+            {
+                var line = SpacesForInvalidCharacters(text[i]) ?? " ";
+                request.Append(line.Length > 16 ? line.Substring(0, 16) : line);
+                request.Append(PinPadTransport.StringFs);
+            }
+            for (; i < 4; i++)
+            {
+                request.Append(" ");
+                request.Append(PinPadTransport.StringFs);
+            }
+            DetermineDisplayTimeout(timeout, request);
+            await Transport.WritePacketAsync(request.ToString());
+        }
+
+        public virtual Task ScrollAsync(ScrollingDisplayData scrollingData, Guid requestGuid)
+        {
+            throw new NotSupportedException("Scrolling display is not supported by the VeriFone XPI display.");
+        }
+
         public virtual async Task DisplayTextAsync(string text, int timeout, Guid requestGuid)
         {
             // The screen takes four lines of 16 characters; longer text is cut off by the split

@@ -40,7 +40,8 @@ namespace TriPos.PinPads.Ingenico
         L8000,
         L3600,
         S4000,
-        S3000
+        S3000,
+        Unknown
     }
 
     /// <summary>

@@ -50,7 +50,7 @@ namespace TriPos.PinPads.Ingenico
 			// insert - "Insert chip
 
 			// check the bitwise enum
-			if ((getCardEntryBeginningEventArgs.AllowedEntryMethods & CardEntryMethod.Manual) == 0)
+			if ((getCardEntryBeginningEventArgs.AllowedEntryMethods & CardDataEntryMethods.Manual) == 0)
 			{
 				displayEnterCardConfig = "0"; // external
 			}
@@ -446,10 +446,10 @@ namespace TriPos.PinPads.Ingenico
 			await WaitForEMVFlowSuspensionAsync().ConfigureAwait(false);
 
 			// Cancel the payment flow.
-			await this.SendEmvAuthorizationConfirmationAsync(string.Empty);
+			await this.SendEmvAuthorizationConfirmationAsync(new TlvCollection(), false, false, CardDataEntryMethods.Insert);
 
 			// Reset the pin pad and return a cancelled timeout result.
-			await this.ResetAsync(true).ConfigureAwait(false);
+			await this.ResetAsync().ConfigureAwait(false);
 		}
 
 		/// <summary>
@@ -666,7 +666,7 @@ namespace TriPos.PinPads.Ingenico
 					// selection proceeds with the empty list.
 					if (aidDetails.Count == 0 && strictPaymentType != PaymentType.Unspecified)
 					{
-						this.DisplayTimedMessageAsync(unSupportedPaymentTypeMsg).GetAwaiter().GetResult();
+						this.DisplayTimedMessageAsync(unSupportedPaymentTypeMsg, 1000, false).GetAwaiter().GetResult();
 						throw new PinPadException(TransactionFlowStatus.NotSupported, ExceptionMessages.ConfigurationNotAllowsPaymentTypes);
 					}
 

@@ -55,7 +55,7 @@ namespace TriPos.PinPads.Ingenico
             updateTextItems.Add(new UpdateTextItem() { Id = "HEADER1", Text = ingenicoPinPadDisplay.SpacesForInvalidCharacters(header), Type = UpdateTextItem.ControlType.TextField });
             updateTextItems.Add(new UpdateTextItem() { Id = "SUBHEADER1", Text = ingenicoPinPadDisplay.SpacesForInvalidCharacters(subHeader), Type = UpdateTextItem.ControlType.TextField });
             await Task.Delay(100).ConfigureAwait(false);
-            var selection = await this.ingenicoFormEntry.FormEntryAsync("tpselmulti.k3z", updateTextItems, showButtonIds: showButtonIds.ToArray(), resetTimeout: true).ConfigureAwait(false);
+            var selection = await this.ingenicoFormEntry.FormEntryAsync("tpselmulti.k3z", updateTextItems, null, showButtonIds.ToArray(), true).ConfigureAwait(false);
             switch (selection)
             {
                 case PinPadTransport.StringEsc:
@@ -90,7 +90,7 @@ namespace TriPos.PinPads.Ingenico
             }
             updateTextItems.Add(new UpdateTextItem() { Id = "promptline1", Text = ingenicoPinPadDisplay.SpacesForInvalidCharacters(prompt), Type = UpdateTextItem.ControlType.TextField });
             await Task.Delay(100).ConfigureAwait(false);
-            var selection = await this.ingenicoFormEntry.FormEntryAsync("tpsel.k3z", updateTextItems, showButtonIds: showButtonIds.ToArray(), resetTimeout: true).ConfigureAwait(false);
+            var selection = await this.ingenicoFormEntry.FormEntryAsync("tpsel.k3z", updateTextItems, null, showButtonIds.ToArray(), true).ConfigureAwait(false);
             switch (selection)
             {
                 case PinPadTransport.StringEsc:
@@ -120,7 +120,7 @@ namespace TriPos.PinPads.Ingenico
             {
                 new UpdateTextItem() { Id = "promptline1", Text = ingenicoPinPadDisplay.SpacesForInvalidCharacters(prompt), Type = UpdateTextItem.ControlType.TextField }
             };
-            var result = await this.ingenicoFormEntry.FormEntryAsync("tpyesno.k3z", updateTextItems, resetTimeout: true);
+            var result = await this.ingenicoFormEntry.FormEntryAsync("tpyesno.k3z", updateTextItems, true);
             switch (result)
             {
                 case PinPadTransport.StringEsc:
@@ -144,7 +144,7 @@ namespace TriPos.PinPads.Ingenico
                 new UpdateTextItem() { Id = "subheader1", Text = ingenicoPinPadDisplay.SpacesForInvalidCharacters(subheader), Type = UpdateTextItem.ControlType.TextField },
                 new UpdateTextItem() { Id = IsUppDevice() ? "SELECTTEXT" : "linedisplay2", Text = ingenicoPinPadDisplay.SpacesForInvalidCharacters(text), Type = UpdateTextItem.ControlType.TextField }
             };
-            var result = await this.ingenicoFormEntry.FormEntryAsync("yesnotext.k3z", updateTextItems, resetTimeout: true).ConfigureAwait(false);
+            var result = await this.ingenicoFormEntry.FormEntryAsync("yesnotext.k3z", updateTextItems, true).ConfigureAwait(false);
             // Unlike GetYesNoAsync, an Esc reply is not turned into a cancellation here. It simply
             // returns false.
             return result == "Y" || result == enterButtonValue;
@@ -480,7 +480,7 @@ namespace TriPos.PinPads.Ingenico
             // some other key is returned.
             while (yesNoButtonValue == "\x8")
             {
-                yesNoResponse = await this.ingenicoFormEntry.FormEntryAsync("SIGNTEXT.K3Z", textList,  resetTimeout: true).ConfigureAwait(false);
+                yesNoResponse = await this.ingenicoFormEntry.FormEntryAsync("SIGNTEXT.K3Z", textList, true).ConfigureAwait(false);
                 yesNoButtonValue = yesNoResponse;
             }
             if (yesNoButtonValue == PinPadTransport.StringEsc)

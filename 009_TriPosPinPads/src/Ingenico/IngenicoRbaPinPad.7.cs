@@ -33,7 +33,7 @@ namespace TriPos.PinPads.Ingenico
             await this.SetAmountAsync(continueEmvTransactionBeginningEventArgs.TotalAmount, continueEmvTransactionBeginningEventArgs.OtherAmount).ConfigureAwait(false);
             GetEmvResponseWithTagsResponse emvResponse;
 
-            emvResponse = await this.GetEmvResponseWithTagsAsync(new[] { Common.EmvResponseWithTagsType.AuthorizationRequest, Common.EmvResponseWithTagsType.AuthorizationConfirmation }, this.UserPinEntryTimeout, cardEntryMethods: CardDataEntryMethods.Chip).ConfigureAwait(false);
+            emvResponse = await this.GetEmvResponseWithTagsAsync(new[] { Common.EmvResponseWithTagsType.AuthorizationRequest, Common.EmvResponseWithTagsType.AuthorizationConfirmation }, this.UserPinEntryTimeout, cardDataEntryMethod: CardDataEntryMethods.Chip).ConfigureAwait(false);
 
             result.Tags = emvResponse.Tags; // BIN001677
 
@@ -100,9 +100,9 @@ namespace TriPos.PinPads.Ingenico
             if (offlineStatus == OfflineProcessingResult.Completed)
             {
                 bool isSignatureRequired = false;
-                // The signature flag passed by ref is not read afterwards; only the returned CVM
+                // The signature flag passed out is not read afterwards; only the returned CVM
                 // decides whether a signature is captured.
-                var currentCvm = EmvUtility.GetCvmPerformed(result.Tags, ref isSignatureRequired, false);
+                var currentCvm = EmvUtility.GetCvmPerformed(result.Tags, out isSignatureRequired, false);
 
                 if (this.CvmPerformedIncludesSignature(currentCvm))
                 {

@@ -140,8 +140,8 @@ namespace TriPos.PinPads.Ingenico
         private async Task ProcessOfflineUpdateEmvParameters(BeginningEventArgs beginEventArgs, OfflineProcessingResult offlineProcessingResult)
         {
             string rebootRequired = await this.SendStatusMessage(
-                sectionIndex: StatusRequestEmvFlowSuspendedIndex,
-                statusIndex: 1).ConfigureAwait(false);
+                flagIndex: StatusRequestEmvFlowSuspendedIndex,
+                flagValueLength: 1).ConfigureAwait(false);
 
             // Any reply other than exactly "1", including null, skips the reboot handling and goes
             // straight to the prompt.

@@ -137,7 +137,7 @@ namespace TriPos.PinPads.Ingenico
                     {
                         Value = value,
                         Length = Convert.ToInt32(responseAid[1], 16),
-                        Label = (value.IsDebitAid() ? "Debit" : "Credit")
+                        Label = (EmvUtility.IsDebitAid(value) ? "Debit" : "Credit")
                     });
                 }
             }

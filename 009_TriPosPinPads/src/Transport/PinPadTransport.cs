@@ -45,7 +45,7 @@ namespace TriPos.PinPads.Transport
 
         public static readonly string StringEot = new[] { Eot }.ToAsciiString();      // End of transmission
         public static readonly string StringSub = new[] { Sub }.ToAsciiString();      // Substitute
-        public static readonly string StringEsc = new[] { Esc }.ToAsciiString();      // Escape
+        public const string StringEsc = "\u001B";      // Escape
         public static readonly string StringFs = new[] { Fs }.ToAsciiString();        // File Separator
         public static readonly string StringGs = new[] { Gs }.ToAsciiString();        // Group Separator
         public static readonly string StringRs = new[] { Rs }.ToAsciiString();        // Record Separator

@@ -1022,6 +1022,22 @@ namespace TriPos.PinPads.VeriFone
             await Task.FromResult(0).ConfigureAwait(false);
         }
 
+        /// <summary>
+        /// No reboot time is kept on XPI (S00 is not supported), so zero is returned.
+        /// </summary>
+        public override Task<TimeSpan> GetRebootTimeAsync()
+        {
+            return Task.FromResult(TimeSpan.Zero);
+        }
+
+        /// <summary>
+        /// XPI keeps no suspended EMV data to resume, so there is nothing to set.
+        /// </summary>
+        public override Task SetEmvTDataToResumeEmvAsync()
+        {
+            return Task.FromResult(0);
+        }
+
         public override Task<FleetDto> GetFleetPromptsAsync(List<SupportedFleetPrompts> fleetPromptList)
         {
             throw new NotSupportedException();

@@ -86,6 +86,14 @@ namespace TriPos.PinPads.VeriFone
             }
         }
         
+        /// <summary>
+        /// An XPI variable is set the same way as a configuration variable.
+        /// </summary>
+        public Task SetVariable(string variableKey, string variableValue)
+        {
+            return SetConfigurationAsync(variableKey, variableValue);
+        }
+
         public async Task SetDateTime()
         {
             // The request is sent with no values set by this code.

@@ -44,14 +44,26 @@ namespace TriPos.Hosts.Express
                     {TransactionType.BalanceInquiry, SetBalanceInquiry},
                     {TransactionType.BalanceTransfer, SetBalanceTransferRequestMessage},
                     {TransactionType.Close, SetCloseRequestMessage},
-                    {TransactionType.Authcomp, SetAuthorizationCompletionRequestMessage},
+                    {TransactionType.AuthorizationCompletion, SetAuthorizationCompletionRequestMessage},
                     {TransactionType.Reload, SetReloadRequestMessage},
                     {TransactionType.Report, SetReportRequestMessage},
                     {TransactionType.Unload, SetUnloadRequestMessage},
                     {TransactionType.Void, SetVoidRequestMessage},
                     {TransactionType.Unknown,UnKnownRequestMessage },
                     {TransactionType.TransactionUpdate, SetTransactionUpdateMessage},
-                    {TransactionType.CardRead,CardReadRequestMessage }
+                    {TransactionType.CardRead,CardReadRequestMessage },
+                    {TransactionType.TransactionQuery, SetTransactionQueryMessage},
+                    // The names the pipelines send for the same messages.
+                    {TransactionType.CreditSale, SetSaleRequestMessage},
+                    {TransactionType.CardSale, SetSaleRequestMessage},
+                    {TransactionType.CardForce, SetForcePostRequestMessage},
+                    {TransactionType.Return, SetRefundRequestMessage},
+                    {TransactionType.BalanceQuery, SetBalanceInquiry},
+                    {TransactionType.GiftCardActivate, SetActivateRequestMessage},
+                    {TransactionType.GiftCardReload, SetReloadRequestMessage},
+                    {TransactionType.GiftCardUnload, SetUnloadRequestMessage},
+                    {TransactionType.GiftCardClose, SetCloseRequestMessage},
+                    {TransactionType.GiftCardBalanceTransfer, SetBalanceTransferRequestMessage}
 
 
                 };
@@ -386,6 +398,27 @@ namespace TriPos.Hosts.Express
 
             Log.Enter(hostData);
             express.RequestMessage = new TransactionUpdateMessage(credentials, application);
+            Log.Exit(hostData);
+        }
+        /// <summary>
+        /// A reporting query; the filters the host data carries go in its Parameters.
+        /// </summary>
+        public void SetTransactionQueryMessage(Express express, HostData hostData, Credentials credentials, Application application)
+        {
+            express.ThrowIfArgIsNull();
+            hostData.ThrowIfArgIsNull();
+
+            Log.Enter(hostData);
+            express.RequestMessage = new TransactionQueryMessage(credentials, application)
+            {
+                Parameters = new Parameters
+                {
+                    TransactionId = hostData.TransactionId,
+                    ReferenceNumber = hostData.ReferenceNumber,
+                    ApprovalNumber = hostData.ApprovalNumber,
+                    ShiftId = hostData.ShiftId
+                }
+            };
             Log.Exit(hostData);
         }
         public void SetRefundRequestMessage(Express express, HostData hostData, Credentials credentials, Application application)

@@ -22,6 +22,7 @@ namespace TriPos.Hosts.Maps
             CreateMap<HostCompletedEventArgs, TransactionQueryResponseDto>()
                 .ForMember(dest => dest.ReportingDataItems, opt => opt.MapFrom(src => src.ReportingDataItems))
                 .ForAllOtherMembers(opt => opt.UseDestinationValue());
+            CreateMap<ReportingDataItem, ReportingDataItemDto>();
 
             CreateMap<TransactionQueryRequestDto, TransactionQueryResponseDto>()
                 .ForMember(dest => dest.RequestId, opt => opt.MapFrom(src => src.RequestId))

@@ -286,6 +286,8 @@ namespace TriPos.Pipeline.Pipelines.Dto
 
     ///<inheritdoc/>
     public string TicketNumber { get; set; }
+    public bool IsAmountNotRequired => TransactionType == TransactionType.BalanceInquiry || TransactionType == TransactionType.StandAloneBalance;
+    public bool IsPinRequired => TransactionType != TransactionType.ManualLater;
 
     ///<inheritdoc/>
     public decimal TipAmount { get; set; }

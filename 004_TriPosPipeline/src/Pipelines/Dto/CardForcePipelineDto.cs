@@ -60,6 +60,8 @@ namespace TriPos.Pipeline.Pipelines.Dto
         public SecurityCodeData CardSecurityCodeData { get; set; }
         public decimal CashbackAmount { get; set; }
         public string TicketNumber { get; set; }
+        public bool IsAmountNotRequired => TransactionType == TransactionType.BalanceInquiry || TransactionType == TransactionType.StandAloneBalance;
+        public bool IsPinRequired => TransactionType != TransactionType.ManualLater;
         public decimal RequestedCashbackAmount { get; set; }
         public CashbackOptionsDto CashbackOptions { get; set; }
         public string ApprovalNumber { get; set; }

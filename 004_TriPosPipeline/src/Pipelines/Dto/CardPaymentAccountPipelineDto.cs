@@ -163,6 +163,8 @@ namespace TriPos.Pipeline.Pipelines.Dto
         public string ShiftId { get; set; }
 
         public string TicketNumber { get; set; }
+        public bool IsAmountNotRequired => TransactionType == TransactionType.BalanceInquiry || TransactionType == TransactionType.StandAloneBalance;
+        public bool IsPinRequired => TransactionType != TransactionType.ManualLater;
 
         /// <summary>
         /// Requires both the card's debit capability and a debit payment type. Setting PaymentType

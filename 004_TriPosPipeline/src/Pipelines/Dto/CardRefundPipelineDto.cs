@@ -53,6 +53,8 @@ namespace TriPos.Pipeline.Pipelines.Dto
         public BinFlag BinFlags { get; set; }
         public AddressDto Address { get; set; }
         public string TicketNumber { get; set; }
+        public bool IsAmountNotRequired => TransactionType == TransactionType.BalanceInquiry || TransactionType == TransactionType.StandAloneBalance;
+        public bool IsPinRequired => TransactionType != TransactionType.ManualLater;
         public bool AllowPartialApprovals { get; set; }
         public string BinValue { get; set; }
         public CardData CardData { get; set; }

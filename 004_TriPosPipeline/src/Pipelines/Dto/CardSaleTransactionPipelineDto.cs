@@ -166,6 +166,8 @@ namespace TriPos.Pipeline.Pipelines.Dto
         public TransactionDataSignaturePromptOptionDto PromptForSignature { get; set; }
         public string ShiftId { get; set; }
         public string TicketNumber { get; set; }
+        public bool IsAmountNotRequired => TransactionType == TransactionType.BalanceInquiry || TransactionType == TransactionType.StandAloneBalance;
+        public bool IsPinRequired => TransactionType != TransactionType.ManualLater;
         public decimal RequestedCashbackAmount { get; set; }
         public bool NonFinancialExpected { get; set; }
         public NonFinancialCardDto NonFinancialCard { get; set; }

@@ -163,6 +163,8 @@ namespace TriPos.Pipeline.Pipelines.Dto
     /// Ticket number/identifier to tie the batch to the ticket
     /// </summary>
     public string TicketNumber { get; set; }
+    public bool IsAmountNotRequired => TransactionType == TransactionType.BalanceInquiry || TransactionType == TransactionType.StandAloneBalance;
+    public bool IsPinRequired => TransactionType != TransactionType.ManualLater;
 
     ///<inheritdoc/>
     public string ApprovalNumber { get; set; }

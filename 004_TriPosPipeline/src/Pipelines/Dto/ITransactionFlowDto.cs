@@ -72,5 +72,13 @@ namespace TriPos.Pipeline.Pipelines.Dto {
         /// Settable, so a step can refuse an approval granted offline.
         /// </summary>
         bool RejectOfflineApproval { get; set; }
+        /// <summary>
+        /// A balance inquiry carries no amount to prompt for.
+        /// </summary>
+        bool IsAmountNotRequired { get; }
+        /// <summary>
+        /// Every EBT request takes a PIN except a manual-later voucher.
+        /// </summary>
+        bool IsPinRequired { get; }
     }
 }

@@ -113,7 +113,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
                 {
                     // The amount chosen on the PIN pad overwrites TipAmount and so feeds the later
                     // total prompt.
-                    data.TipAmount = await PinPadHelper.GetTipAmountAsync(data.TipOptions.TipSelections,
+                    data.TipAmount = await PinPadHelper.GetTipAmountAsync(data.TipOptions,
                         data.OriginalAmount, data.Lane);
 
                     if (data.TipAmount > 0)

@@ -28,7 +28,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
         {
             Log.Trace(
                 LogMessages.PreProcessCardInfo, 
-                requestId: data);
+                request: data);
 
             if (CheckForTransactionIdBasedTransaction(data))
             { 
@@ -60,7 +60,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
 
             Log.Debug(
                 "Looking up account in standard BIN table.",
-                requestId: data);
+                request: data);
             var binEntry = BinTable.Instance(
                 data.BinFileName,
                 false,
@@ -121,11 +121,11 @@ namespace TriPos.Pipeline.Pipelines.Operations
 
             if (string.IsNullOrWhiteSpace(data.TransactionId))
             {
-                Log.Debug("No card data was present when trying to process card data and there is no existing track data or transaction ID for the current TransactionData", requestId: data);
+                Log.Debug("No card data was present when trying to process card data and there is no existing track data or transaction ID for the current TransactionData", request: data);
                 throw new ArgumentNullException("cardData", "Expected CardData to be present when calling ProcessCardData because no track data or transaction ID is present which would have been populated by the initial request.");
             }
 
-            Log.Debug("No card data is present because most likely a card swipe did not occur. Transaction ID is present in the current transaction data and will be passed onto the host.", requestId: data);
+            Log.Debug("No card data is present because most likely a card swipe did not occur. Transaction ID is present in the current transaction data and will be passed onto the host.", request: data);
             // With no card present, the entry mode is recorded as Swipe, and BinFlags come only
             // from the requested payment type.
             data.EntryMode = TransactionDataEntryModeDto.Swipe;
@@ -172,49 +172,49 @@ namespace TriPos.Pipeline.Pipelines.Operations
             // Swipe instead of EncryptedContactlessSwipe.
             if (data.CardData is EncryptedContactlessMagneticStripeCardData)
             {
-                Log.Debug("Card data is EncryptedContactlessMagneticStripeCardData", requestId: data);
+                Log.Debug("Card data is EncryptedContactlessMagneticStripeCardData", request: data);
                 ParseEncryptedSwipedCardData((EncryptedSwipedCardData)data.CardData, data);
                 data.EntryMode = TransactionDataEntryModeDto.EncryptedContactlessSwipe;
             }
             else if (data.CardData is EncryptedSwipedCardData)
             {
-                Log.Debug("Card data is EncryptedSwipedCardData", requestId: data);
+                Log.Debug("Card data is EncryptedSwipedCardData", request: data);
                 ParseEncryptedSwipedCardData((EncryptedSwipedCardData)data.CardData, data);
                 data.EntryMode = TransactionDataEntryModeDto.Swipe;
             }
             else if (data.CardData is EncryptedKeyedCardData)
             {
-                Log.Debug("Card data is EncryptedKeyedCardData", requestId: data);
+                Log.Debug("Card data is EncryptedKeyedCardData", request: data);
                 ParseEncryptedKeyedCardData((EncryptedKeyedCardData)data.CardData, data);
                 data.EntryMode = TransactionDataEntryModeDto.Key;
             }
             else if (data.CardData is EncryptedContactlessIccCardData)
             {
-                Log.Debug("Card data is ContactlessIccCardData", requestId: data);
+                Log.Debug("Card data is ContactlessIccCardData", request: data);
                 ParseContactlessIccCardData((ContactlessIccCardData)data.CardData, data);
                 data.EntryMode = TransactionDataEntryModeDto.EncryptedContactlessIcc;
             }
             else if (data.CardData is ContactlessMagneticStripeCardData)
             {
-                Log.Debug("Card data is ContactlessMagneticStripeCardData", requestId: data);
+                Log.Debug("Card data is ContactlessMagneticStripeCardData", request: data);
                 ParseUnencryptedSwipedCardData((SwipedCardData)data.CardData, data);
                 data.EntryMode = TransactionDataEntryModeDto.EncryptedContactlessSwipe;
             }
             else if (data.CardData is SwipedCardData)
             {
-                Log.Debug("Card data is SwipedCardData", requestId: data);
+                Log.Debug("Card data is SwipedCardData", request: data);
                 ParseUnencryptedSwipedCardData((SwipedCardData)data.CardData, data);
                 data.EntryMode = TransactionDataEntryModeDto.Swipe;
             }
             else if (data.CardData is KeyedCardData)
             {
-                Log.Debug("Card data is KeyedCardData", requestId: data);
+                Log.Debug("Card data is KeyedCardData", request: data);
                 ParseKeyedCardData((KeyedCardData)data.CardData, data);
                 data.EntryMode = TransactionDataEntryModeDto.Key;
             }
             else if (data.CardData is ContactIccCardData)
             {
-                Log.Debug("Card data is ContactIccCardData", requestId: data);
+                Log.Debug("Card data is ContactIccCardData", request: data);
                 ParseIccCardData((ContactIccCardData)data.CardData, data);
                 data.EntryMode = TransactionDataEntryModeDto.Emv;
             }
@@ -254,7 +254,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
                 Log.Debug(string.Format(
                     "Aid:  {0}, Canadian Interac Debit Card:  false, PaymentType:  {1}",
                     contactIccData.ApplicationIdentifier, 
-                    data.BinFlags), requestId: data);
+                    data.BinFlags), request: data);
             }
             else if (ebtAids.Any(contactIccData.ApplicationIdentifier.StartsWith))
             {
@@ -262,7 +262,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
                 Log.Debug(string.Format(
                     "Aid:  {0}, EBT Card:  true, PaymentType:  {1}",
                     contactIccData.ApplicationIdentifier,
-                    data.BinFlags), requestId: data);
+                    data.BinFlags), request: data);
             }
             else if (EmvUtility.IsCadDebitAid(contactIccData.ApplicationIdentifier))
             {
@@ -270,7 +270,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
                 Log.Debug(string.Format(
                     "Aid:  {0}, Canadian Debit Card:  true, PaymentType:  {1}",
                     contactIccData.ApplicationIdentifier,
-                    data.BinFlags), requestId: data);
+                    data.BinFlags), request: data);
             }
             else
             {
@@ -281,7 +281,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
                     ? BinFlag.DebitCard
                     : BinFlag.CreditCard;
 
-                Log.Debug(string.Format("IsDebitAllowed:  {0}, isIccCardDebit:  {1}, PaymentType:  {2}", data.IsDebitAllowed, isCardDebit, data.BinFlags), requestId: data);
+                Log.Debug(string.Format("IsDebitAllowed:  {0}, isIccCardDebit:  {1}, PaymentType:  {2}", data.IsDebitAllowed, isCardDebit, data.BinFlags), request: data);
             }
 
             // This block runs only when Amex debit is disabled. A debit Amex card with this AID
@@ -334,14 +334,14 @@ namespace TriPos.Pipeline.Pipelines.Operations
                 data.BinFlags = BinFlag.DebitCard;
                 Log.Debug(string.Format("Aid:  {0}, Canadian Debit Card:  true, PaymentType:  {1}", 
                     contactlessIccData.ApplicationIdentifier, 
-                    data.BinFlags), requestId: data);
+                    data.BinFlags), request: data);
             }
             else if (ebtAids.Any(contactlessIccData.ApplicationIdentifier.StartsWith))
             {
                 data.BinFlags = BinFlag.Ebt;
                 Log.Debug(string.Format("Aid:  {0}, EBT Card:  true, PaymentType:  {1}", 
                     contactlessIccData.ApplicationIdentifier,
-                    data.BinFlags), requestId: data);
+                    data.BinFlags), request: data);
             }
             else
             {
@@ -350,7 +350,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
                     ? BinFlag.DebitCard
                     : BinFlag.CreditCard;
 
-                Log.Debug(string.Format("IsDebitAllowed:  {0}, isIccCardDebit:  {1}, PaymentType:  {2}", data.IsDebitAllowed, isCardDebit, data.BinFlags), requestId: data);
+                Log.Debug(string.Format("IsDebitAllowed:  {0}, isIccCardDebit:  {1}, PaymentType:  {2}", data.IsDebitAllowed, isCardDebit, data.BinFlags), request: data);
             }
 
             // This follows the same Amex debit rule as the contact chip path: reject a card with
@@ -392,7 +392,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
 
         private void ParseEncryptedSwipedCardData(EncryptedSwipedCardData cardData, IProcessCardDataDto data)
         {
-            Log.Debug("Parsing EncryptedSwipedCardData", requestId: data);
+            Log.Debug("Parsing EncryptedSwipedCardData", request: data);
 
             // Sentinels are stripped only from tracks that are present, so blank tracks reach the
             // parser unchanged and fail there with FormatException.
@@ -411,7 +411,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
 
         private void ParseKeyedCardData(KeyedCardData cardData, IProcessCardDataDto data)
         {
-            Log.Debug("Parsing KeyedCardData", requestId: data);
+            Log.Debug("Parsing KeyedCardData", request: data);
             data.CardHolderName = string.Empty;
             data.AccountNumber = cardData.AccountNumber;
             data.ExpirationMonth = cardData.ExpirationDate.Substring(2, 2);
@@ -476,7 +476,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
 
         private void ParseIccCardData(ContactIccCardData cardData, IProcessCardDataDto data)
         {
-            Log.Debug("Parsing ContactIccCardData", requestId: data);
+            Log.Debug("Parsing ContactIccCardData", request: data);
             FinancialTrack2Data track2Data;
             try
             {
@@ -596,7 +596,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
 
         private void ParseUnencryptedSwipedCardData(SwipedCardData cardData, IProcessCardDataDto data)
         {
-            Log.Debug("Parsing SwipedCardData", requestId: data);
+            Log.Debug("Parsing SwipedCardData", request: data);
             if (!string.IsNullOrWhiteSpace(cardData.Track1))
             {
                 cardData.Track1 = FinancialTrack1Data.RemoveSentinels(cardData.Track1);

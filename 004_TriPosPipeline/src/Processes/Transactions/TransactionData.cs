@@ -311,6 +311,8 @@ namespace TriPos.Pipeline.Processes.Transactions
 
         /// <inheritdoc />
         public string TicketNumber { get; set; }
+        public bool IsAmountNotRequired => TransactionType == TransactionType.BalanceInquiry || TransactionType == TransactionType.StandAloneBalance;
+        public bool IsPinRequired => TransactionType != TransactionType.ManualLater;
 
         /// <summary>
         /// Tip added to the sale.

@@ -54,7 +54,7 @@ namespace TriPos.PinPads.Ingenico.Messages
         /// The action code is "0" followed by a bit sum: scan lights add 1 and aimer lights add 2.
         /// For example, both on gives 1 + 2 = 3, which is sent as "03".
         /// </summary>
-        public async Task<BarcodeResponseMessageStatusCode.StatusCode> ConfigureIllumination(bool scanLightsOn, bool aimerLightsOn, CancellationToken cancellationToken)
+        public async Task<BarcodeResponseMessageStatusCode.StatusCode> ConfigureIllumination(bool scanLightsOn, bool aimerLightsOn, CancellationToken cancellationToken = default(CancellationToken))
         {
             var byteValue = (scanLightsOn ? 1 : 0) + ((aimerLightsOn ? 1 : 0) * 2);
             var result = await this.SendSetMessage(IlluminationMessageCode, ActionCodePrefix + byteValue.ToString(), cancellationToken).ConfigureAwait(false);
@@ -62,13 +62,13 @@ namespace TriPos.PinPads.Ingenico.Messages
         }
 
 
-        public async Task<BarcodeResponseMessageStatusCode.StatusCode> ConfigureImage(BarcodeImageMode imageMode, CancellationToken cancellationToken)
+        public async Task<BarcodeResponseMessageStatusCode.StatusCode> ConfigureImage(BarcodeImageMode imageMode, CancellationToken cancellationToken = default(CancellationToken))
         {
             var result = await this.SendSetMessage(ImageMessageCode, ActionCodePrefix + (int)imageMode, cancellationToken).ConfigureAwait(false);
             return result;
         }
 
-        public async Task<BarcodeResponseMessageStatusCode.StatusCode> ConfigureLighting(BarcodeLightingMode lightingMode, CancellationToken cancellationToken)
+        public async Task<BarcodeResponseMessageStatusCode.StatusCode> ConfigureLighting(BarcodeLightingMode lightingMode, CancellationToken cancellationToken = default(CancellationToken))
         {
             var result = await this.SendSetMessage(LightingMessageCode, ActionCodePrefix + (int)lightingMode, cancellationToken).ConfigureAwait(false);
             return result;
@@ -150,7 +150,7 @@ namespace TriPos.PinPads.Ingenico.Messages
             return result;
         }
 
-        public async Task<BarcodeResponseMessageStatusCode.StatusCode> SetScanLights(bool scanLightsOn, CancellationToken cancellationToken)
+        public async Task<BarcodeResponseMessageStatusCode.StatusCode> SetScanLights(bool scanLightsOn, CancellationToken cancellationToken = default(CancellationToken))
         {
             var currentIllumination = await this.GetIllumination(cancellationToken).ConfigureAwait(false);
             // This is read-modify-write: the current state is fetched so that the aimer setting is
@@ -165,7 +165,7 @@ namespace TriPos.PinPads.Ingenico.Messages
             return BarcodeResponseMessageStatusCode.StatusCode.NoError;
         }
 
-        public async Task<BarcodeResponseMessageStatusCode.StatusCode> SetAimerLights(bool aimerLightsOn, CancellationToken cancellationToken)
+        public async Task<BarcodeResponseMessageStatusCode.StatusCode> SetAimerLights(bool aimerLightsOn, CancellationToken cancellationToken = default(CancellationToken))
         {
             var currentIllumination = await this.GetIllumination(cancellationToken).ConfigureAwait(false);
             this.ConvertIlluminationActionCodeToBools(currentIllumination.ActionCode, out var currentScanLightsOn, out var currentAimerLightsOn);
@@ -187,21 +187,21 @@ namespace TriPos.PinPads.Ingenico.Messages
             scanLightsOn = (actionCode == PowerMessageCode) || (actionCode == ScanAndPowerMessageCode);
         }
 
-        public async Task<BarcodeResponseMessageStatusCode.StatusCode> SetPowerAsync(bool on, CancellationToken cancellationToken)
+        public async Task<BarcodeResponseMessageStatusCode.StatusCode> SetPowerAsync(bool on, CancellationToken cancellationToken = default(CancellationToken))
         {
             var result = await this.SendSetMessage(PowerMessageCode, on ? PowerMessageCode : ResetMessageCode, cancellationToken).ConfigureAwait(false);
 
             return result;
         }
 
-        public async Task<BarcodeResponseMessageStatusCode.StatusCode> SetTriggerAsync(bool enable, CancellationToken cancellationToken)
+        public async Task<BarcodeResponseMessageStatusCode.StatusCode> SetTriggerAsync(bool enable, CancellationToken cancellationToken = default(CancellationToken))
         {
             var result = await this.SendSetMessage(TriggerMessageCode, enable ? PowerMessageCode : ResetMessageCode, cancellationToken).ConfigureAwait(false);
 
             return result;
         }
 
-        public async Task<BarcodeResponseMessageStatusCode.StatusCode> SetScanAsync(bool start, CancellationToken cancellationToken)
+        public async Task<BarcodeResponseMessageStatusCode.StatusCode> SetScanAsync(bool start, CancellationToken cancellationToken = default(CancellationToken))
         {
             var result = await this.SendSetMessage(ScanMessageCode, start ? PowerMessageCode : ResetMessageCode, cancellationToken).ConfigureAwait(false);
 

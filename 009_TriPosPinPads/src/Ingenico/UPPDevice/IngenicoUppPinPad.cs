@@ -574,7 +574,7 @@ namespace TriPos.PinPads.Ingenico.UPPDevice
 
                 await this.emvConfiguration.ConfigEmvAsync(configurationBeginningEventArgs, Guid.NewGuid(), ingenicoContract).ConfigureAwait(false);
 
-                await this.SetRebootTimeAsync(configurationBeginningEventArgs.RebootTime, isConfigPass: true).ConfigureAwait(false);
+                await this.SetRebootTimeAsync(configurationBeginningEventArgs.RebootTime).ConfigureAwait(false);
 
                 await this.ConfigureBarcodeReader(configurationBeginningEventArgs.CancellationToken).ConfigureAwait(false);
 
@@ -606,7 +606,7 @@ namespace TriPos.PinPads.Ingenico.UPPDevice
                 if (!string.IsNullOrEmpty(this.IdleScreen.Image))
                 {
                     // The image name is replaced by whatever the file updater returns for it.
-                    this.IdleScreen.Image = await this.ingenicoUppPinPadAutomaticFile.LoadIdleImage(this.IdleScreen.Image).ConfigureAwait(false);
+                    this.IdleScreen.Image = await this.ingenicoUppPinPadAutomaticFile.LoadIdleImage(this.IdleScreen.Image, configurationBeginningEventArgs.UnitTest).ConfigureAwait(false);
                 }
 
                 await this.ingenicoUppPinPadIdle.GoIdleAsync(this.RequestGuid, this.IdleScreen).ConfigureAwait(false);
@@ -685,7 +685,7 @@ namespace TriPos.PinPads.Ingenico.UPPDevice
                 // Hence skip this check if Full Refund present on the Issuer/Merchant account type mapping is true
                 if (!getCardEntryBeginningEventArgs.IsCanadaProcessor && getCardEntryBeginningEventArgs.TransactionType == TransactionType.Refund && !getCardEntryBeginningEventArgs.IsFullRefundEnabled)
                 {
-                    emvResponseTags = await this.GetEmvResponseWithTagsAsync(new EmvResponseWithTagsType[] { EmvResponseWithTagsType.Track2EquivalentData, EmvResponseWithTagsType.AuthorizationConfirmation }, timeout: UserInputTimeout, newAllowedEntryMethods: CardDataEntryMethods.IccContactless, isCanadaProcessor: getCardEntryBeginningEventArgs.IsCanadaProcessor, transactionType: TransactionType.Refund).ConfigureAwait(false);
+                    emvResponseTags = await this.GetEmvResponseWithTagsAsync(new EmvResponseWithTagsType[] { EmvResponseWithTagsType.Track2EquivalentData, EmvResponseWithTagsType.AuthorizationConfirmation }, initialTimeout: UserInputTimeout, cardDataEntryMethod: CardDataEntryMethods.IccContactless, isCanadaProcessor: getCardEntryBeginningEventArgs.IsCanadaProcessor, transactionType: TransactionType.Refund).ConfigureAwait(false);
                     if (emvResponseTags.Type != EmvResponseWithTagsType.Track2EquivalentData && emvResponseTags.Type != EmvResponseWithTagsType.AuthorizationConfirmation)
                     {
                         throw new PinPadException(PinPadErrorCode.Error, "IngenicoUpp invalid response type returned for GetIccContactlessCardData");
@@ -693,7 +693,7 @@ namespace TriPos.PinPads.Ingenico.UPPDevice
                 }
                 else
                 {
-                    emvResponseTags = await this.GetEmvResponseWithTagsAsync(new EmvResponseWithTagsType[] { EmvResponseWithTagsType.AuthorizationRequest, EmvResponseWithTagsType.AuthorizationConfirmation }, timeout: UserInputTimeout, newAllowedEntryMethods: CardDataEntryMethods.IccContactless, isCanadaProcessor: getCardEntryBeginningEventArgs.IsCanadaProcessor, transactionType: TransactionType.Undefined).ConfigureAwait(false);
+                    emvResponseTags = await this.GetEmvResponseWithTagsAsync(new EmvResponseWithTagsType[] { EmvResponseWithTagsType.AuthorizationRequest, EmvResponseWithTagsType.AuthorizationConfirmation }, initialTimeout: UserInputTimeout, cardDataEntryMethod: CardDataEntryMethods.IccContactless, isCanadaProcessor: getCardEntryBeginningEventArgs.IsCanadaProcessor, transactionType: TransactionType.Undefined).ConfigureAwait(false);
                     if (emvResponseTags.Type != EmvResponseWithTagsType.AuthorizationRequest && emvResponseTags.Type != EmvResponseWithTagsType.AuthorizationConfirmation)
                     {
                         throw new PinPadException(PinPadErrorCode.Error, "IngenicoUpp invalid response type returned for GetIccContactlessCardData");
@@ -830,7 +830,7 @@ namespace TriPos.PinPads.Ingenico.UPPDevice
                 }
 
                 // 3. send 33.00.If (or .00.If), wait for 33.02.(Track2) then wait for 33.01.(error) or 33.00.(AID)
-                GetEmvResponseWithTagsResponse emvResponseWithTags = await this.GetEmvResponseWithTagsAsync(new EmvResponseWithTagsType[] { EmvResponseWithTagsType.Track2EquivalentData, EmvResponseWithTagsType.AuthorizationConfirmation }, timeout: UserInputTimeout, newAllowedEntryMethods: CardDataEntryMethods.IccContact, isCanadaProcessor: getCardEntryBeginningEventArgs.IsCanadaProcessor, transactionType: TransactionType.Undefined).ConfigureAwait(false);
+                GetEmvResponseWithTagsResponse emvResponseWithTags = await this.GetEmvResponseWithTagsAsync(new EmvResponseWithTagsType[] { EmvResponseWithTagsType.Track2EquivalentData, EmvResponseWithTagsType.AuthorizationConfirmation }, initialTimeout: UserInputTimeout, cardDataEntryMethod: CardDataEntryMethods.IccContact, isCanadaProcessor: getCardEntryBeginningEventArgs.IsCanadaProcessor, transactionType: TransactionType.Undefined).ConfigureAwait(false);
 
                 // Fleet terminal capability changes apply only to non-Canada processors on
                 // application major version 7 or later. The AID tag must be present in the card
@@ -1032,7 +1032,7 @@ namespace TriPos.PinPads.Ingenico.UPPDevice
             await this.SendInitiateEmvTransactionAsync();
 
             // On 33.09 for an EMV card, get the appropriate EMV response
-            await this.GetEmvResponseWithTagsAsync(new EmvResponseWithTagsType[] { EmvResponseWithTagsType.AuthorizationConfirmation }, timeout: NonUserInputTimeout, newAllowedEntryMethods: CardDataEntryMethods.IccContact, isCanadaProcessor: false, transactionType: TransactionType.Undefined).ConfigureAwait(false);
+            await this.GetEmvResponseWithTagsAsync(new EmvResponseWithTagsType[] { EmvResponseWithTagsType.AuthorizationConfirmation }, initialTimeout: NonUserInputTimeout, cardDataEntryMethod: CardDataEntryMethods.IccContact, isCanadaProcessor: false, transactionType: TransactionType.Undefined).ConfigureAwait(false);
         }
 
         protected override async Task CheckContactlessFinalizedTrack(FinalizeTransactionBeginningEventArgs finalizeTransactionEventArgs, GetSignatureEntryBeginningEventArgs getSignatureEntryBeginningEventArgs, FinalizedTransactionData returnValue)
@@ -1041,7 +1041,7 @@ namespace TriPos.PinPads.Ingenico.UPPDevice
             if (!finalizeTransactionEventArgs.QuickChipEnabled)
             {
                 await this.SendEmvAuthorizationConfirmationAsync(finalizeTransactionEventArgs.ResponseTags, finalizeTransactionEventArgs.ProcessedOnline, finalizeTransactionEventArgs.Approved, finalizeTransactionEventArgs.CardDataEntryMethod).ConfigureAwait(false);
-                var finalEmvReponseWithTags = await GetEmvResponseWithTagsAsync(new EmvResponseWithTagsType[] { EmvResponseWithTagsType.AuthorizationConfirmation }, timeout: NonUserInputTimeout, newAllowedEntryMethods: finalizeTransactionEventArgs.CardDataEntryMethod, isCanadaProcessor: false, transactionType: TransactionType.Undefined).ConfigureAwait(false);
+                var finalEmvReponseWithTags = await GetEmvResponseWithTagsAsync(new EmvResponseWithTagsType[] { EmvResponseWithTagsType.AuthorizationConfirmation }, initialTimeout: NonUserInputTimeout, cardDataEntryMethod: finalizeTransactionEventArgs.CardDataEntryMethod, isCanadaProcessor: false, transactionType: TransactionType.Undefined).ConfigureAwait(false);
                 returnValue.Tags = finalEmvReponseWithTags.Tags;
             }
 
@@ -1407,7 +1407,7 @@ namespace TriPos.PinPads.Ingenico.UPPDevice
             // caller then retries another interface.
             if (source == "C" && status == SwitchInterface)
             {
-                await RestoreAndClearStateEmvFlow(false).ConfigureAwait(false);
+                await RestoreAndClearStateEmvFlow(false, TransactionType.Undefined).ConfigureAwait(false);
                 await DisplaySwitchInterfaceForm(status, SwitchInterface).ConfigureAwait(false);
                 return true;
             }
@@ -1456,7 +1456,7 @@ namespace TriPos.PinPads.Ingenico.UPPDevice
                 if (this.isResponseTimeout)
                 {
                     this.isResponseTimeout = false;
-                    await this.Transport?.WritePacketAsync("15.6", throwExceptionWhenInvalidPacket: true);
+                    await this.Transport?.WritePacketAsync("15.6");
                     await WaitForCardToBeRemovedAsync();
                 }
                 else

@@ -219,7 +219,7 @@ namespace TriPos.PinPads.Ingenico.UPPDevice
 						// after a newer resource is never returned.
 						if (!string.IsNullOrWhiteSpace(rbaResourceName)
 							&& (ingenicoUppApplicationVersion?.AppVersion
-									<= rbaResourceName.Substring(resourcePrefix.Length + fileNameBase.Length + 1).ToIntWithDefault()))
+									<= rbaResourceName.Substring(resourcePrefix.Length + fileNameBase.Length + 1).ToIntWithDefault(0)))
 						{
 							continue;
 						}

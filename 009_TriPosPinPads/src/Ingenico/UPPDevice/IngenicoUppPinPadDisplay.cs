@@ -64,7 +64,7 @@ namespace TriPos.PinPads.Ingenico.UPPDevice
 
 			await this._formEntry.FormEntryAsync(
 						IngenicoUppPinPadDisplay.FormName,
-						_ignoredIds: ignoredIds,
+						null, null, null, false,
 						updateTextItems: updateTextItems).ConfigureAwait(false);
 			}
 			else
@@ -93,9 +93,8 @@ namespace TriPos.PinPads.Ingenico.UPPDevice
 				await this._formEntry.FormEntryAsync(
 					IngenicoUppPinPadDisplay.FormName,
 					rbaIdleImage,
-					updateTextItems: rbaIdlePrompt,
-					_ignoredIds: clearIgnoreVariable11,
-					_includedIds: ignoreLogo).ConfigureAwait(false);
+					null, null, false,
+					updateTextItems: rbaIdlePrompt).ConfigureAwait(false);
 			}
 		}
 		#endregion

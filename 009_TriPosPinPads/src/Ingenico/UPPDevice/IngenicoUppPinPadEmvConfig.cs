@@ -181,13 +181,13 @@ namespace TriPos.PinPads.Ingenico.UPPDevice
 		/// <exception cref="TriPos.PinPads.Exceptions.PinPadException">Missing P2PE key, cannot proceed with PINpad configuration.</exception>
 		protected override async Task CheckForValidPinPadP2peKeyAsync(System.Guid requestGuid, IngenicoPinPadEmvContract ingenicoContract)
 		{
-			var ksnResult = await this.GetVariableAsync(this.KsnKeysVariable);
+			var ksnResult = await this.GetVariableAsync(KsnKeysVariable);
 
 			Log.Debug("Injected KSNs: " + ksnResult, requestGuid);
 
 			// A key counts as present only when the device returns exactly "1".
-			ingenicoContract.IsP2peEncryptionKeyInIndex4 = await this.GetVariableAsync(this.P2peKeyPresenceIndex4Variable) == "1";
-			ingenicoContract.IsP2peEncryptionKeyInIndex5 = await this.GetVariableAsync(this.P2peKeyPresenceIndex5Variable) == "1";
+			ingenicoContract.IsP2peEncryptionKeyInIndex4 = await this.GetVariableAsync(P2peKeyPresenceIndex4Variable) == "1";
+			ingenicoContract.IsP2peEncryptionKeyInIndex5 = await this.GetVariableAsync(P2peKeyPresenceIndex5Variable) == "1";
 
 			Log.Debug($"P2PE Key in Index 4: {ingenicoContract.IsP2peEncryptionKeyInIndex4}, P2PE Key in Index 5: {ingenicoContract.IsP2peEncryptionKeyInIndex5}", requestGuid);
 

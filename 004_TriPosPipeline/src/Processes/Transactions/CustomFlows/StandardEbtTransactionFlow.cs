@@ -63,6 +63,15 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             TransactionData.CardPinData = await GetEbtPinAsync();
         }
 
+        /// <summary>
+        /// The ticket number from the POS ties the EBT transaction to its ticket in the batch.
+        /// </summary>
+        public Task UserTicketInteractionAsync()
+        {
+            Log.Debug($"EBT transaction tied to ticket [{TransactionData.TicketNumber}]", TransactionData);
+            return Task.FromResult(0);
+        }
+
         public async Task UserOtherAmountsInteractionAsync()
         {
             Log.Debug("Initiating user device interaction for Other Amounts", TransactionData, null);

@@ -70,7 +70,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Fleet
             if (transactionData.CardData.EntryMode == TransactionDataEntryModeDto.Swiped)
             {
                 // The tag check below can overwrite this value.
-                transactionData.Fleet.FleetVehicleNumber = await laneContext.PinPad.GetFleetPDSeqNumberAsync(userPromptedForFleetData: true).ConfigureAwait(false);
+                transactionData.Fleet.FleetVehicleNumber = await laneContext.PinPad.GetFleetPDSeqNumberAsync(isFleetEnabled: true).ConfigureAwait(false);
             }
 
             if ((tags?.ContainsKey(EmvTag.FleetPDSequenceNumber) ?? false))

@@ -816,7 +816,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
 
             // TerminalType is set only when the configured text parses as an enum name or number.
             // Otherwise the HostData default is kept.
-            if (System.Enum.TryParse(LaneContext.Config.PinPad.TerminalType, out TerminalType terminalType))
+            if (System.Enum.TryParse(LaneContext.Config.PinPad.TerminalType, out TriPos.Shared.Common.TerminalType terminalType))
             {
                 hostData.TerminalType = terminalType;
             }
@@ -842,7 +842,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
             // or HostError handlers, which set hostEventReceived.
             await Host.ProcessTransactionAsync(hostData, capability).ConfigureAwait(false);
 
-            var hostResponse = new HostResponse();
+            var hostResponse = new TriPos.Hosts.HostResponse();
             // If no completion event was received, either because an error event came or nothing
             // came at all, the response is reported as a CommError.
             if (hostEventReceived.IsCompleted)

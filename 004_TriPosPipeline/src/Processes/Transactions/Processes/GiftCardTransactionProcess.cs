@@ -690,7 +690,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
 
             // An unrecognised TerminalType string is ignored, and the TerminalType property keeps
             // its default value.
-            if (Enum.TryParse(this.LaneContext.Config.PinPad.TerminalType, out TerminalType terminalType))
+            if (Enum.TryParse(this.LaneContext.Config.PinPad.TerminalType, out TriPos.Shared.Common.TerminalType terminalType))
             {
                 hostData.TerminalType = terminalType;
             }
@@ -701,11 +701,11 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
                 new PinPadPromptMessagesLocalized(this.LaneContext.PinPad.CultureInfo).Processing, this.LaneContext);
 
             var pinPadCapability = new PinPadCapability(
-                contactlessEmvRead: this.LaneContext.PinPad.CanDoContactlessIccCardEntry,
-                contactEmvRead: this.LaneContext.PinPad.CanDoContactIccCardEntry,
-                contactlessMsdRead: this.LaneContext.PinPad.CanDoContactlessMsdCardEntry,
-                msrRead: this.LaneContext.PinPad.CanDoSwipedCardEntry,
-                manualCardDataEntry: this.LaneContext.PinPad.CanDoKeyedCardEntry);
+                canDoContactlessIccCardEntry: this.LaneContext.PinPad.CanDoContactlessIccCardEntry,
+                canDoContactIccCardEntry: this.LaneContext.PinPad.CanDoContactIccCardEntry,
+                canDoContactlessMsdCardEntry: this.LaneContext.PinPad.CanDoContactlessMsdCardEntry,
+                canDoSwipedCardEntry: this.LaneContext.PinPad.CanDoSwipedCardEntry,
+                canDoKeyedCardEntry: this.LaneContext.PinPad.CanDoKeyedCardEntry);
 
             // The Host reports its outcome through the HostCompleted and HostError events, not
             // through a return value. The handlers store the event args in hostEventReceived

@@ -1,0 +1,122 @@
+using System;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+using TriPos.PinPads;
+using TriPos.PinPads.BeginningEvents;
+using TriPos.PinPads.Common;
+using TriPos.PinPads.Test;
+using TriPos.Shared.Common;
+using TriPos.Shared.Configuration;
+using TriPos.Shared.Models;
+using Xunit;
+
+namespace TriPos.Tests.PinPads
+{
+    /// <summary>The program's own test PIN pads, built by DistributedPinPadFactory from a lane's pinpad settings.</summary>
+    public class NullPinPadTests
+    {
+        private sealed class ConfigFactory : IConfigFactory
+        {
+            private readonly MasterConfig masterConfig;
+
+            public ConfigFactory(string driver)
+            {
+                masterConfig = new MasterConfig();
+                masterConfig.Lanes.SerialLanes.Add(new LaneConfig
+                {
+                    LaneId = 1,
+                    PinPad = new PinPadConfig { Driver = driver, ComPort = "COM1", Parity = "None", StopBits = "One", Handshake = "None" }
+                });
+            }
+
+            public MasterConfig GetMasterConfig() => masterConfig;
+
+            public void Dispose()
+            {
+            }
+        }
+
+        private static async Task<IPinPad> CreateConnectedConfiguredPadAsync(string driver)
+        {
+            var pinPad = new DistributedPinPadFactory(new ConfigFactory(driver)).Create(new RequestBaseDto { LaneId = 1 });
+            pinPad.StartConnection();
+            await pinPad.ConfigureAsync(new ConfigurationEvent());
+            return pinPad;
+        }
+
+        [Theory]
+        [InlineData("Null", typeof(SwipedCardData), "4895280000000006=2512101", true)]
+        [InlineData("DebitNull", typeof(SwipedCardData), "4111111111111111=0909123123", true)]
+        [InlineData("GiftNull", typeof(KeyedCardData), "4895280000000006", true)]
+        [InlineData("FinancialCardReadNull", typeof(SwipedCardData), "4895280000000006=2512101", true)]
+        [InlineData("NullDoesNotSupportSignature", typeof(SwipedCardData), "4895280000000006=2512101", false)]
+        [InlineData("NullReturnsContactlessMsd", typeof(ContactlessMagneticStripeCardData), "4895280000000006=2512101", true)]
+        [InlineData("NullReturnsEncryptedContactlessMsd", typeof(EncryptedContactlessMagneticStripeCardData), "2670B6370D5DD2D067DC9AEE22C22AECC88B221219AA48DCA6259F122444141EF5B9A677270D7A7C", true)]
+        public async Task Lane_driver_gives_a_connected_configured_pad_whose_card_PIN_and_signature_carry_its_values(
+            string driver, Type cardDataType, string cardValue, bool canSign)
+        {
+            var pinPad = await CreateConnectedConfiguredPadAsync(driver);
+
+            Assert.True(pinPad.IsConnected);
+            Assert.True(pinPad.IsConfigured);
+            Assert.False(string.IsNullOrEmpty(pinPad.Model));
+            Assert.False(string.IsNullOrEmpty(pinPad.SerialNumber));
+
+            var cardData = await pinPad.GetCardEntryAsync(new GetCardEntryBeginningEventArgs(BeginningEventAction.Start));
+            Assert.IsType(cardDataType, cardData);
+            var value = cardData is EncryptedSwipedCardData encrypted ? encrypted.EncryptedTrack2
+                : cardData is SwipedCardData swiped ? swiped.Track2
+                : ((KeyedCardData)cardData).AccountNumber;
+            Assert.Equal(cardValue, value);
+
+            var pinData = await pinPad.GetPinEntryAsync(new GetPinEntryBeginningEventArgs(BeginningEventAction.Start));
+            Assert.Equal("0123456789ABCDEF", pinData.PinBlock);
+            Assert.Equal("B08B000C000000000000", pinData.KeySerialNumber);
+
+            Assert.Equal(canSign, pinPad.CanDoSignatureEntry);
+            var signature = await pinPad.GetSignatureEntryAsync(new GetSignatureEntryBeginningEventArgs(BeginningEventAction.Start) { Format = SignatureFormat.PointsBigEndian });
+            Assert.Equal(SignatureFormat.PointsBigEndian, signature.Format);
+            Assert.NotEmpty(signature.Data);
+        }
+
+        [Fact]
+        public async Task Prompts_answer_with_the_values_the_pipeline_hands_the_null_pad()
+        {
+            var pinPad = await CreateConnectedConfiguredPadAsync("Null");
+
+            Assert.Equal(20m, await pinPad.GetTipSelectionAsync(new GetTipSelectionBeginningEventArgs(BeginningEventAction.Start)
+            {
+                Amounts = new[] { 10m, 20m },
+                NullPinPadGetTipSelectionBeginningEventArgs = new NullPinPadGetTipSelectionBeginningEventArgs { SelectedAmountIndex = 1 }
+            }));
+            Assert.Equal("85226", await pinPad.GetPostalCodeEntryAsync(new GetPostalCodeEntryBeginningEventArgs(BeginningEventAction.Start)));
+            Assert.False(await pinPad.GetTotalConfirmationAsync(new GetTotalConfirmationBeginningEventArgs(BeginningEventAction.Start)
+            {
+                NullPinPadGetTotalConfirmationBeginningEventArgs = new NullPinPadGetTotalConfirmationBeginningEventArgs { ConfirmAmount = false }
+            }));
+        }
+
+        [Fact]
+        public async Task ConfigurableNull_takes_card_data_over_its_http_port()
+        {
+            var pinPad = (ConfigurableNullPinPad)await CreateConnectedConfiguredPadAsync("ConfigurableNull");
+            try
+            {
+                using (var client = new HttpClient())
+                {
+                    var body = new StringContent("{\"pinPadCardInputType\":\"Swiped\",\"track2\":\"5413330089010608=2512101\"}", Encoding.UTF8, "application/json");
+                    var response = await client.PutAsync("http://127.0.0.1:7000/carddata", body);
+                    Assert.Equal(System.Net.HttpStatusCode.OK, response.StatusCode);
+                }
+
+                var cardData = await pinPad.GetCardEntryAsync(new GetCardEntryBeginningEventArgs(BeginningEventAction.Start));
+                Assert.Equal("5413330089010608=2512101", Assert.IsType<SwipedCardData>(cardData).Track2);
+            }
+            finally
+            {
+                pinPad.Dispose();
+            }
+        }
+    }
+}

@@ -1,0 +1,82 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using TriPos.PinPads.Transport;
+using TriPos.Shared.Common;
+using Xunit;
+
+namespace TriPos.Tests.PinPads
+{
+    /// <summary>The TCP transport stack the factory builds (length prefix, STX/ETX/LRC, ACK) against a loopback socket.</summary>
+    public class TransportFramingTests
+    {
+        private static byte[] Frame(string payload, bool goodLrc = true)
+        {
+            var data = Encoding.ASCII.GetBytes(payload);
+            var framed = new byte[data.Length + 5];
+            framed[0] = (byte)((data.Length + 3) >> 8);
+            framed[1] = (byte)(data.Length + 3);
+            framed[2] = 0x02;
+            data.CopyTo(framed, 3);
+            framed[framed.Length - 2] = 0x03;
+            byte lrc = 0;
+            for (var i = 3; i < framed.Length - 1; i++)
+            {
+                lrc ^= framed[i];
+            }
+            framed[framed.Length - 1] = goodLrc ? lrc : (byte)(lrc ^ 0xFF);
+            return framed;
+        }
+
+        private static byte[] Read(NetworkStream stream, int count)
+        {
+            var buffer = new byte[count];
+            var read = 0;
+            while (read < count)
+            {
+                read += stream.Read(buffer, read, count - read);
+            }
+            return buffer;
+        }
+
+        [Fact]
+        public async Task Written_packet_is_framed_and_acked_and_a_received_packet_is_unframed_and_acked()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+                var transport = PinPadTransportFactory.Create(PinPadType.IngenicoUpp, "127.0.0.1", port);
+                Assert.True(transport.Connect());
+                using (var server = listener.AcceptTcpClient())
+                {
+                    var stream = server.GetStream();
+
+                    var write = transport.WritePacketAsync(Encoding.ASCII.GetBytes("01.0000"), true);
+                    Assert.Equal(Frame("01.0000"), Read(stream, 12));
+                    stream.Write(new byte[] { 0, 1, 0x06 }, 0, 3);
+                    await write;
+
+                    var reply = Frame("01.1");
+                    stream.Write(reply, 0, reply.Length);
+                    var received = await transport.ReadPacketAsync(5000, true);
+                    Assert.Equal("01.1", Encoding.ASCII.GetString(received));
+                    Assert.Equal(new byte[] { 0, 1, 0x06 }, Read(stream, 3));
+
+                    var corrupt = Frame("01.1", goodLrc: false);
+                    stream.Write(corrupt, 0, corrupt.Length);
+                    await Assert.ThrowsAsync<ArgumentException>(() => transport.ReadPacketAsync(5000, true));
+                }
+                transport.StopConnection();
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+    }
+}
