@@ -13,7 +13,8 @@
 //   Transaction: a new TransactionID and ApprovalNumber, ApprovedAmount = TransactionAmount, ReferenceNumber sent back;
 //   Card: CardNumberMasked and CardLogo from the CardNumber, Track2Data or Track1Data sent, expiration sent back;
 //   PaymentAccount...: PaymentAccountID (the one sent or a new one); TokenCreate...: a new TokenID;
-//   EnhancedBINQuery: EnhancedBIN Status Found, a credit card (CreditCard Y, DebitCard N).
+//   EnhancedBINQuery: EnhancedBIN Status Found, a credit card (CreditCard Y, DebitCard N);
+//   TransactionQuery: Response/Items with one approved Item for the Parameters' TransactionID (or a new one).
 // The request's TransactionAmount picks other answers (reversals are always approved):
 //   9000.00 + n (whole amount)        -> ExpressResponseCode n  (9020.00 decline 20, 9101.00 invalid data 101, 10001.00 -> 1001)
 //   9000.00 or more with cents         -> a body that is not XML
@@ -185,6 +186,17 @@ namespace PaymentGatewayStub
                     new XElement(ns + "Status", "Found"),
                     new XElement(ns + "CreditCard", "Y"),
                     new XElement(ns + "DebitCard", "N")));
+            }
+
+            if (method == "TransactionQuery")
+            {
+                // One reporting item: the transaction the query names (or a new id), approved.
+                response.Add(new XElement(ns + "Items", new XElement(ns + "Item",
+                    new XElement(ns + "TransactionID", get("Parameters", "TransactionID") ?? id.ToString(CultureInfo.InvariantCulture)),
+                    get("Parameters", "ReferenceNumber") != null ? new XElement(ns + "ReferenceNumber", get("Parameters", "ReferenceNumber")) : null,
+                    new XElement(ns + "ExpressResponseCode", 0),
+                    new XElement(ns + "ExpressResponseMessage", Message(0)),
+                    new XElement(ns + "TransactionStatus", "Approved"))));
             }
 
             return new XElement(ns + (method + "Response"), response).ToString(SaveOptions.DisableFormatting);

@@ -55,7 +55,7 @@ namespace TriPos.Api.Services
 
                     if (appSettings == null)
                     {
-                        Log.Error(message: "Unable to retrieve application settings", requestId: request);
+                        Log.Error(message: "Unable to retrieve application settings", request: request);
                     }
 
                     response.PopulateUsing(appSettings);
@@ -104,7 +104,7 @@ namespace TriPos.Api.Services
 
                     if (appSettings == null)
                     {
-                        Log.Error(message: "Unable to retrieve application settings", requestId: request);
+                        Log.Error(message: "Unable to retrieve application settings", request: request);
                     }
 
                     response.PopulateUsing(appSettings);

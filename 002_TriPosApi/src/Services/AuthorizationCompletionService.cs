@@ -208,7 +208,7 @@ namespace TriPos.Api.Services
             {
                 Log.Warn(
                     message: LogMessages.AllowPartialApprovalsFalseForHealthcareTransaction,
-                    requestId: request);
+                    request: request);
             }
         }
 

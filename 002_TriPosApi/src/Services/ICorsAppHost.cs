@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace TriPos.Api.Services
 {
-    public interface ICorsAppHost
+    public interface ICorsAppHost : IAppHost
     {
         IList<IPlugin> ServiceStackPlugins { get; }
 

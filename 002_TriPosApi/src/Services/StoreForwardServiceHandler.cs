@@ -13,6 +13,7 @@ namespace TriPos.Api.Services
     using TriPos.Shared.Extensions;
     using TriPos.Shared.LocalStorage.Models;
 using StoredTransaction = TriPos.Shared.LocalStorage.Models.StoredTransaction;
+using TransactionFlowStatus = TriPos.Api.ServiceModels.TransactionFlowStatus;
     using TriPos.Shared.LocalStorage.Repositories;
     using TriPos.Shared.Logging;
     using TriPos.Shared.Utilities;

@@ -187,7 +187,7 @@ namespace TriPos.Pipeline.Common
             
             // Only the provider name is passed on; any other token fields in the request are not
             // copied here.
-            if (!string.IsNullOrEmpty(data.Token?.TokenProvider))
+            if (data.Token != null)
             {
                 hd.Token = new TokenWithVaultId();
                 hd.Token.TokenProvider = data.Token.TokenProvider;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Threading.Tasks;
-using TriPos.Contracts.Responses;
 using TriPos.PinPads.BeginningEvents;
 using TriPos.PinPads.Common;
 using TriPos.PinPads.Display;

@@ -1,4 +1,3 @@
-using TriPos.PinPads.ContactlessSubdevices;
 using TriPos.PinPads.Display;
 using TriPos.PinPads.Transport;
 

@@ -25,7 +25,6 @@ namespace TriPos.PinPads.PaymentDevices
     using TriPos.Shared.Exceptions;
     using TriPos.Shared.Logging;
     using TriPos.Shared.Models;
-    using TriPos.Shared.Result;
 
     /// <summary>
     /// Adapter class that is a liason between class that derive from PaymentDevice.

@@ -17,7 +17,6 @@ namespace TriPos.PinPads.VeriFone
     using TriPos.PinPads.Display;
     using TriPos.PinPads.Exceptions;
     using TriPos.PinPads.Transport;
-    using TriPos.PinPads.VeriFone.Configuration.Xpi;
     using TriPos.PinPads.VeriFone.Requests.FormAgent;
     using TriPos.PinPads.VeriFone.Responses.FormAgent;
     using TriPos.PinPads.VeriFone.Responses.Xpi;

@@ -11,7 +11,6 @@ namespace TriPos.PinPads.VeriFone
     using Shared.Logging;
     using Shared.Extensions;
 
-    using Transport.UsbCdc;
     using System.Threading.Tasks;
     using Transport;
     using System.Collections.Specialized;

@@ -5,9 +5,8 @@ namespace TriPos.PinPads.VeriFone
     using System.IO;
     using System.Text;
     using System.Threading.Tasks;
-    using Core;
     using Extensions;
-    using Models;
+    using Shared.Models;
     using Newtonsoft.Json;
     using Exceptions;
     using log4net;

@@ -8,7 +8,6 @@ using TriPos.PinPads.Commands.Reboot;
 using TriPos.PinPads.Configuration;
 using TriPos.PinPads.Display;
 using TriPos.PinPads.Exceptions;
-using TriPos.PinPads.Models;
 using TriPos.PinPads.Transport;
 using TriPos.Shared.Common;
 using TriPos.Shared.Configuration;
@@ -18,8 +17,6 @@ using TriPos.Shared.Models;
 using TriPos.Shared.Resources;
 using TriPos.Shared.Utilities;
 using static TriPos.PinPads.BeginningEvents.BeginningEventArgs;
-using static TriPos.Shared.Common.Enums;
-using TextInputArea = TriPos.PinPads.Common.Display.TextInputArea;
 
 namespace TriPos.PinPads.VeriFone
 {

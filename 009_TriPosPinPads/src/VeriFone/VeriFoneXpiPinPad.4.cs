@@ -14,45 +14,24 @@ using TriPos.PinPads.Transport;
 namespace TriPos.PinPads.VeriFone
 {
     using Common;
-    using Commands.Prompts;
-    using Commands.Display;
-    using Commands.CaptureSignature;
-    using Commands.Signature;
     using Commands.Reset;
     using Commands.Reboot;
-    using Commands.Configuration;
-    using Commands.Security;
-    using Commands.ManualEntry;
-    using Commands.Beep;
-    using Commands.Reset.Result;
-    using Commands.Generic;
 
     using Display;
 
     using Configuration;
 
     using Exceptions;
-    using CreditAgent.Models;
     using Shared.Logging;
     using Shared.Extensions;
     using Shared.Models;
-    using Shared.Transactions;
     using Shared.Resources;
     using Shared.Exceptions;
     using BeginningEvents;
-    using Calculator.Models;
-    using Shared.Models.Dynamic;
-    using Common.Extensions;
     using Shared.Security;
     using Shared.Common;
     using Shared;
-    using Shared.Helpers;
     using Shared.Configuration;
-
-    using Rkl;
-    using ParameterLoad = Shared.Models.ParameterLoad;
-    using Parameter = Shared.Models.Parameter;
-    using BeginningEventArgs = Shared.Models.BeginningEventArgs;
 
     public partial class VeriFoneXpiPinPad : PinPad
     {

@@ -1,7 +1,6 @@
 namespace TriPos.PinPads.VeriFone
 {
     using Common;
-    using Commands.Prompts;
 
     /// <summary>
     /// Prompt settings used for XPI text entry: the text shown, whether input is echoed, and a

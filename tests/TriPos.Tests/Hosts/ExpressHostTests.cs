@@ -125,6 +125,47 @@ namespace TriPos.Tests.Hosts
             Assert.Contains("<TransactionAmount>" + amount + "</TransactionAmount>", reversal);
         }
 
+        /// <summary>The message built for each transaction type and payment type the pipelines send to the host.</summary>
+        [Theory]
+        [InlineData(TransactionType.CreditSale, PaymentType.Credit, null, "CreditCardSale")]
+        [InlineData(TransactionType.CreditSale, PaymentType.Debit, null, "DebitCardSale")]
+        [InlineData(TransactionType.CardSale, PaymentType.Gift, null, "GiftCardSale")]
+        [InlineData(TransactionType.CardForce, PaymentType.Credit, null, "CreditCardForce")]
+        [InlineData(TransactionType.Return, PaymentType.Credit, "1", "CreditCardReturn")]
+        [InlineData(TransactionType.Return, PaymentType.Debit, "1", "DebitCardReturn")]
+        [InlineData(TransactionType.Return, PaymentType.Gift, "1", "GiftCardReturn")]
+        [InlineData(TransactionType.Refund, PaymentType.Credit, null, "CreditCardCredit")]
+        [InlineData(TransactionType.BalanceQuery, PaymentType.Gift, null, "GiftCardBalanceInquiry")]
+        [InlineData(TransactionType.GiftCardActivate, PaymentType.Gift, null, "GiftCardActivate")]
+        [InlineData(TransactionType.GiftCardReload, PaymentType.Gift, null, "GiftCardReload")]
+        [InlineData(TransactionType.GiftCardUnload, PaymentType.Gift, null, "GiftCardUnload")]
+        [InlineData(TransactionType.GiftCardClose, PaymentType.Gift, null, "GiftCardClose")]
+        [InlineData(TransactionType.GiftCardBalanceTransfer, PaymentType.Gift, null, "GiftCardBalanceTransfer")]
+        [InlineData(TransactionType.AuthorizationCompletion, PaymentType.Gift, "1", "GiftCardAuthorizationCompletion")]
+        [InlineData(TransactionType.TransactionQuery, PaymentType.None, null, "TransactionQuery")]
+        public void RequestMessage_IsChosenByTransactionAndPaymentType(TransactionType transactionType, PaymentType paymentType, string transactionId, string expected)
+        {
+            var hostData = new HostData { TransactionType = transactionType, PaymentType = paymentType, TransactionId = transactionId };
+
+            var express = new RequestMessageFactory().SetRequestMessage(new Express(Guid.Empty), hostData, new Credentials(), new Application());
+
+            Assert.Equal(expected + "Message", express.RequestMessage.GetType().Name);
+        }
+
+        [Fact]
+        public async Task TransactionQuery_SendsTheFiltersAndReturnsTheItems()
+        {
+            var request = new TransactionQueryRequestDto { AcceptorId = "1", AccountId = "2", AccountToken = "3", TransactionId = "4242", RequestId = Guid.NewGuid().ToString() };
+
+            var response = await NewHost().ProcessTransactionQueryAsync(request);
+
+            Assert.Contains(fixture.Gateway.Requests, r => r.StartsWith("<TransactionQuery") && r.Contains("<TransactionID>4242</TransactionID>"));
+            var item = Assert.Single(response.ReportingDataItems);
+            Assert.Equal("4242", item.TransactionId);
+            Assert.Equal("Approved", item.TransactionStatus);
+            Assert.Equal(Guid.Parse(request.RequestId), response.RequestId);
+        }
+
         [Fact]
         public async Task HostStatus_IsOnlineWhileTheGatewayAnswersAndOfflineWhenItIsStopped()
         {

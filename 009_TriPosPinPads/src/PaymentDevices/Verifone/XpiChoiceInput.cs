@@ -5,7 +5,6 @@ using ServiceStack;
 using TriPos.PinPads.BeginningEvents;
 using TriPos.PinPads.Display;
 using TriPos.PinPads.Exceptions;
-using TriPos.PinPads.Tax;
 using TriPos.PinPads.Transport;
 using TriPos.Shared.Common;
 using TriPos.Shared.Extensions;
