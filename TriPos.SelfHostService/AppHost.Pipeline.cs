@@ -2,16 +2,14 @@ using Funq;
 using TriPos.PinPads.Common;
 using TriPos.Pipeline;
 using TriPos.Pipeline.Common;
-using TriPos.Pipeline.Pipelines;
-using TriPos.Pipeline.Services;
 using TriPos.Pipeline.Settings;
 using TriPos.Shared.Utilities;
 
 namespace TriPos.SelfHostService
 {
     /// <summary>
-    /// Classes of TriPos.Pipeline the services take: lanes and their PIN pad connections, lane settings, store and forward,
-    /// the sale / authorization pipeline factories (one per use, as their pipelines) and the triPOS set-up run at start.
+    /// Classes of TriPos.Pipeline the services take: the lanes, their PIN pad connections and contexts, lane settings, and the
+    /// triPOS set-up run at start (the rest is in AppHost.Pipeline.2.cs).
     /// </summary>
     public partial class AppHost
     {
@@ -24,15 +22,8 @@ namespace TriPos.SelfHostService
             container.RegisterAutoWiredAs<LaneContextProvider, ILaneContextProvider>();
             container.RegisterAutoWiredAs<LaneSettingRepository, ILaneSettingRepository>();
             container.RegisterAutoWiredAs<LaneSettingsPipeline, ILaneSettingsPipeline>();
-            container.RegisterAutoWiredAs<StoreAndForwardService, IStoreAndForwardService>();
-            container.RegisterAutoWiredAs<SalePipelineFactory, ISalePipelineFactory>().ReusedWithin(ReuseScope.None);
-            container.RegisterAutoWiredAs<AuthorizationPipelineFactory, IAuthorizationPipelineFactory>().ReusedWithin(ReuseScope.None);
 
-            if (EnvironmentUtility.IsCloud())
-            {
-                container.RegisterAutoWiredAs<CloudTriPosSetup, ITriPosSetup>();
-            }
-            else
+            if (!EnvironmentUtility.IsCloud())
             {
                 container.RegisterAutoWiredAs<TriPosSetup, ITriPosSetup>();
             }

@@ -20,10 +20,12 @@ using TriPos.Pipeline.Processes.Transactions.Processes;
 using TriPos.Pipeline.Settings;
 using TriPos.Shared.Common;
 using TriPos.Shared.Configuration;
+using TriPos.Shared.Host;
 using TriPos.Shared.LocalStorage.Models;
 using TriPos.Shared.LocalStorage.Repositories;
 using TriPos.Shared.Logging;
 using TriPos.Shared.Mapper;
+using TriPos.Shared.Requests;
 using TriPos.Shared.Messaging;
 using TriPos.Shared.Services;
 using TriPos.Shared.Utilities;
@@ -34,7 +36,7 @@ namespace TriPos.SelfHostService
     /// The triPOS web service host. Configure loads triPOS.config, sets up logging, the mappings and the container,
     /// subscribes the channel handlers and runs the triPOS set-up; the services of TriPos.Api then answer under /api.
     /// Registrations of classes that belong to one part are in the partial files AppHost.Cors.cs, AppHost.Exceptions.cs,
-    /// AppHost.Filters.cs, AppHost.Api.cs (TriPos.Api), AppHost.Pipeline.cs (TriPos.Pipeline) and AppHost.PinPads.cs (TriPos.PinPads).
+    /// AppHost.Filters.cs, AppHost.Api.cs (TriPos.Api), AppHost.Pipeline.cs and AppHost.Pipeline.2.cs (TriPos.Pipeline) and AppHost.PinPads.cs (TriPos.PinPads).
     /// </summary>
     public partial class AppHost : AppHostHttpListenerBase
     {
@@ -103,9 +105,15 @@ namespace TriPos.SelfHostService
             container.Register<ITriPOSMapper>(new TriPOSMapper());
             container.Register(new HostConnectionStatus());
             container.RegisterAutoWired<HostFactory>();
+            container.Register<IHostFactory>(c => c.Resolve<HostFactory>());
             container.Register(c => c.Resolve<HostFactory>().GetHost()).ReusedWithin(ReuseScope.None);
-            container.Register<IStoredMessageRepository>(c => new StoredMessageRepository(
-                Path.Combine(Path.GetDirectoryName(masterConfig.TriPosConfigLocation), "StoredTransactions.db")));
+            container.Register<IVerificationAgent<ExpressHostConnectivityVerificationResult>>(c => new ExpressHostConnectivityVerificationAgent(
+                HostUrlFactory.GetHostUrl(HostUrlFactory.TransactionNamespace, c.Resolve<MasterConfig>().Application.TestMode)));
+
+            // Stored transactions and channel messages are kept in one SQLite file beside triPOS.config.
+            var localStorageFile = Path.Combine(Path.GetDirectoryName(masterConfig.TriPosConfigLocation), "triPOS.db");
+            container.Register<IStoredMessageRepository>(c => new StoredMessageRepository(localStorageFile));
+            container.Register<IChannelMessageRepository>(c => new ChannelMessageRepository(localStorageFile));
             container.RegisterAutoWiredAs<NullPreReadQuickChipDataService, IPreReadQuickChipDataService>();
             if (EnvironmentUtility.IsCloud())
             {
@@ -131,6 +139,7 @@ namespace TriPos.SelfHostService
             ConfigureFilters(container);
             ConfigureApi(container);
             ConfigurePipeline(container);
+            ConfigurePipelineFactories(container);
             ConfigurePinPads(container);
 
             var channelMessageService = ConfigureMessaging(container);
@@ -157,6 +166,8 @@ namespace TriPos.SelfHostService
 
         partial void ConfigurePipeline(Container container);
 
+        partial void ConfigurePipelineFactories(Container container);
+
         partial void ConfigurePinPads(Container container);
 
         /// <summary>
@@ -182,6 +193,11 @@ namespace TriPos.SelfHostService
                 try
                 {
                     subscriber = (IChannelSubscriber)container.CreateInstance(type);
+                }
+                catch (ResolutionException e)
+                {
+                    Log.Error($"Channel subscriber {type.FullName} is left out: {e.Message}");
+                    continue;
                 }
                 catch (Exception e)
                 {

@@ -21,7 +21,7 @@ namespace TriPos.Pipeline
 
             // PIN pads are not loaded here, so this configuration covers only the default
             // processor's chip-card settings.
-            this._emvConfig = emvConfigFactory.GetEmvConfiguration(ProcessorName.Default, loadPinPads: false);
+            this._emvConfig = emvConfigFactory.GetEmvConfiguration(ProcessorName.Default);
         }
 
         /// <summary>

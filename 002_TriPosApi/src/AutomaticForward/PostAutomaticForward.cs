@@ -12,6 +12,7 @@ using TriPos.Shared.Configuration;
 using TriPos.Shared.Exceptions;
 using TriPos.Shared.LocalStorage.Models;
 using StoredTransaction = TriPos.Shared.LocalStorage.Models.StoredTransaction;
+using TransactionFlowStatus = TriPos.Shared.Common.TransactionFlowStatus;
 using TriPos.Shared.LocalStorage.Repositories;
 using TriPos.Shared.Logging;
 using TriPos.Shared.Messaging;

@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Welsavo.TriPos.Validation.Contracts.Logic;
 using Newtonsoft.Json;
+using ServiceStack;
 using TriPos.Api.ServiceModels;
 using TriPos.Hosts.Common;
 using TriPos.Pipeline.Common;

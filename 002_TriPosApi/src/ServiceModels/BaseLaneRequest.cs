@@ -1,6 +1,7 @@
 using TriPos.Api.Common;
 using TriPos.Api.Exceptions;
 using TriPos.Pipeline.Settings.Models;
+using TriPos.Shared.Common;
 using TriPos.Shared.Configuration;
 using TriPos.Shared.Extensions;
 using TriPos.SelfHostService.swagger;
@@ -13,7 +14,7 @@ using System.Runtime.Serialization;
 namespace TriPos.Api.ServiceModels
 {
     [DataContract(Name = "baseLaneRequest")]
-    public class BaseLaneRequest : ApiRequest
+    public class BaseLaneRequest : ApiRequest, ILaneIdentifier
     {
         /// <summary>
         /// Store starts as a new LaneStore, so the mapping builds a LaneStoreConfig unless a client

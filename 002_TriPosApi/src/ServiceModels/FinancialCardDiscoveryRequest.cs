@@ -15,7 +15,7 @@ namespace TriPos.Api.ServiceModels
     [TriPosRoute("/v1/pinpad/card/financial", "GET", "financialCard", Summary = "[Deprecated] Use /v1/card/financial instead")]
     [TriPosRoute("/v1/card/financial", "GET", "financialCard", Summary = "Return a list of the triPOS FinancialCard endpoints")]
     [DataContract(Name = "financialCardDiscoveryRequest")]
-    public class FinancialCardDiscoveryRequest : ApiRequest, IReturn<FinancialCardResponse>
+    public class FinancialCardDiscoveryRequest : ApiRequest, IReturn<FinancialCardResponse>, ILaneIdentifier
     {
             /// <summary>
             /// The lane ID.

@@ -15,7 +15,7 @@ namespace TriPos.Api.ServiceModels
     [TriPosRoute("/v1/pinpad/card/nonfinancial", "GET", "nonFinancialCard", Summary = "[Deprecated] Use /v1/card/nonfinancial instead")]
     [TriPosRoute("/v1/card/nonfinancial", "GET", "nonFinancialCard", Summary = "Return a list of the triPOS NonFinancialCard endpoints")]
     [DataContract(Name = "nonFinancialCardDiscoveryRequest")]
-    public class NonFinancialCardDiscoveryRequest : ApiRequest, IReturn<NonFinancialCardResponse>
+    public class NonFinancialCardDiscoveryRequest : ApiRequest, IReturn<NonFinancialCardResponse>, ILaneIdentifier
     {
             /// <summary>
             /// The lane ID.

@@ -17,7 +17,7 @@ namespace TriPos.Api.ServiceModels
         Summary = "Creates a new card refund using a token based on the passed in amounts", 
         Notes = "See <a href='../help/kb/omniToken.html'>OmniToken documentation</a> for more information.")]
     [ApiResponse(System.Net.HttpStatusCode.Unauthorized, "Returned if the AcceptorId, AccountId, AccountToken and TerminalId (config file only) are not provided in the HTTP request header or in the config file.")]
-    public class TokenRefundRequest : ApiRequest, IReturn<TokenRefundResponse>, ITokenTransactionRequest
+    public class TokenRefundRequest : ApiRequest, IReturn<TokenRefundResponse>, ITokenTransactionRequest, ILaneIdentifier
     {
         /// <summary>
         /// Configuration is created up front so handlers can read it without a null check when the

@@ -141,7 +141,7 @@ namespace TriPos.Api.Services
                 request.Configuration.AllowPartialApprovals = initializeDto.Lane.Config.Transaction.AllowPartialApprovals;
             }
 
-            initializeDto.PromptForSignature = request.Configuration.PromptForSignature;
+            initializeDto.PromptForSignature = request.Configuration.PromptForSignature.ParseToEnum<TransactionDataSignaturePromptOptionDto>();
 
             // Runs after the lane credentials were copied, so complete header credentials take
             // precedence over them.

@@ -13,6 +13,7 @@ using TriPos.Pipeline.Pipelines.Dto;
 using TriPos.Pipeline.Processes.Transactions.Processes;
 using TriPos.Shared;
 using TriPos.Shared.Common;
+using TransactionFlowStatus = TriPos.Shared.Common.TransactionFlowStatus;
 using TriPos.Shared.Configuration;
 using TriPos.Shared.Exceptions;
 using TriPos.Shared.Extensions;
@@ -104,8 +105,8 @@ namespace TriPos.Api.Services
                         {
                             // When an exception occurs during quick chip transaction, clear persisted data from both pre-read and regular quick chip transactions
                             // since we're now in authorization (transitioning from pre-read to regular quick chip)
-                            // Treat this as SDK endpoint failure (failEndpointData: true) - if exception is thrown before mFD is called, EEnd not sent, so consider SDK endpoint failed
-                            await QuickChipPreReadLogic.ClearPersistedQuickChipDataAsync(this.DataService, laneContext, request, quickChipDataNotEmpty, failEndpointData: true)
+                            // Treat this as SDK endpoint failure (okToReset: true) - if exception is thrown before mFD is called, EEnd not sent, so consider SDK endpoint failed
+                            await QuickChipPreReadLogic.ClearPersistedQuickChipDataAsync(this.DataService, laneContext, request, quickChipDataNotEmpty, okToReset: true)
                                 .ConfigureAwait(false);
                         }
 
@@ -138,9 +139,9 @@ namespace TriPos.Api.Services
                 out string quickChipMessage,
                 laneContext,
                 response,
-                requestTypeForErrorMessage: "authorization",
-                transactionTypeForErrorMessage: QuickChipTransactionType.Authorization,
-                sessionId: request.PreReadId);
+                transactionRequest: "authorization",
+                transactionType: QuickChipTransactionType.Authorization,
+                PreReadId: request.PreReadId);
 
             // The pre-read state check reports problems as errors on the response rather than
             // throwing, so the pipeline is skipped and the response goes back as is.
@@ -155,7 +156,7 @@ namespace TriPos.Api.Services
                 // At this point the pipeline hasn't been executed so we shouldn't be dealing with
                 // an error that would come from persisted QuickChip data info.
                 // we still clear if present but don't fail so that on next request we start anew.
-                await QuickChipPreReadLogic.ClearPersistedQuickChipDataAsync(this.DataService, laneContext, request, failData: false, failEndpointData: false)
+                await QuickChipPreReadLogic.ClearPersistedQuickChipDataAsync(this.DataService, laneContext, request, fromPreReadTimeout: false, okToReset: false)
                             .ConfigureAwait(false);
                 return response;
             }
@@ -264,9 +265,9 @@ namespace TriPos.Api.Services
             // marking the SDK endpoint data failed at the end of the flow.
             if (quickChipEnabled && laneContext.QuickChipData.QuickChip && !laneContext.QuickChipData.PreRead)
             {
-                // In authorization, set failData to false, because no failed responses would be returned from mFD.
-                // failEndpointData=true at the end of the flow.
-                await QuickChipPreReadLogic.ClearPersistedQuickChipDataAsync(this.DataService, laneContext, request, failData: false, failEndpointData: true)
+                // In authorization, set fromPreReadTimeout to false, because no failed responses would be returned from mFD.
+                // okToReset=true at the end of the flow.
+                await QuickChipPreReadLogic.ClearPersistedQuickChipDataAsync(this.DataService, laneContext, request, fromPreReadTimeout: false, okToReset: true)
                         .ConfigureAwait(true);
             }
 
@@ -432,7 +433,7 @@ namespace TriPos.Api.Services
                 request.Configuration.AllowPartialApprovals = initializeDto.Lane.Config.Transaction.AllowPartialApprovals;
             }
 
-            initializeDto.PromptForSignature = request.Configuration.PromptForSignature;
+            initializeDto.PromptForSignature = request.Configuration.PromptForSignature.ParseToEnum<TransactionDataSignaturePromptOptionDto>();
             // Header credentials replace the lane credentials only when all three headers are
             // present and not blank.
             this.RetrieveCredentialsFromHeader(initializeDto.Credentials);

@@ -105,7 +105,7 @@ namespace TriPos.Api.Services
                     pipelineRequestDto.ClerkNumber = request.ClerkNumber;
                     pipelineRequestDto.RequestId = request.RequestId;
                     pipelineRequestDto.TicketNumber = request.TicketNumber;
-                    pipelineRequestDto.MarketCode = request.Configuration.MarketCode;
+                    pipelineRequestDto.MarketCode = request.Configuration.MarketCode.ParseToEnum<MarketCodeDto>();
                     // An empty or missing IsCscSupported leaves the lane setting alone; any other
                     // text must parse as a bool, for example "true" or "False", or the request is
                     // rejected.

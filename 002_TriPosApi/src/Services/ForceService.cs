@@ -265,14 +265,14 @@ namespace TriPos.Api.Services
             // A request value overrides the lane default only when it is supplied.
             initializeDto.AllowPartialApprovals = request.Configuration.AllowPartialApprovals ?? initializeDto.Lane.Config.Transaction.AllowPartialApprovals;
             initializeDto.CheckForDuplicateTransactions = request.Configuration.CheckForDuplicateTransactions ?? initializeDto.Lane.Config.Transaction.CheckForDuplicateTransactions;
-            initializeDto.PromptForSignature = request.Configuration.PromptForSignature;
+            initializeDto.PromptForSignature = request.Configuration.PromptForSignature.ParseToEnum<TransactionDataSignaturePromptOptionDto>();
 
-            if (request.Configuration.MarketCode == MarketCode.Unknown)
+            if (request.Configuration.MarketCode == MarketCode.Default)
             {
-                // An Unknown market code falls back to the lane's configured code. If that also
-                // resolves to Unknown, the request fails with ArgumentException.
+                // An unset (Default) market code falls back to the lane's configured code. If that also
+                // resolves to Default, the request fails with ArgumentException.
                 request.Configuration.MarketCode = initializeDto.Lane.Config.Transaction.MarketCode.ParseToEnum<MarketCode>();
-                if (request.Configuration.MarketCode == MarketCode.Unknown)
+                if (request.Configuration.MarketCode == MarketCode.Default)
                 {
                     throw new ArgumentException("Market code must be a non default value", "MarketCode");
                 }
@@ -329,7 +329,7 @@ namespace TriPos.Api.Services
             initializeDto.RequestId = request.RequestId;
             initializeDto.ShiftId = request.ShiftId;
             initializeDto.TicketNumber = request.TicketNumber;
-            initializeDto.MarketCode = request.Configuration.MarketCode;
+            initializeDto.MarketCode = request.Configuration.MarketCode.ParseToEnum<MarketCodeDto>();
             // A missing AutoRental block leaves the DTO's value null.
             initializeDto.AutoRental = request.AutoRental?.ToDto();
             initializeDto.InvokeManualEntry = request.InokeManualEntry;

@@ -1,6 +1,7 @@
 using System;
 using System.Security.Authentication;
 using System.Threading.Tasks;
+using ServiceStack;
 using TriPos.Api.Common;
 using TriPos.Api.Exceptions;
 using TriPos.Api.ServiceModels;

@@ -290,8 +290,8 @@ namespace TriPos.Api.Services
             if (CheckForNullAddressValues(pipelineRequest.Address)) { Log.Warn(ExceptionMessages.NullAddressOverridingExistingAddress, apiRequest); }
 
             // Only the credentials are taken from the headers on this path, with no application
-            // info, unlike Delete.
-            ParseHttpHeaderCredentialsAndValidate(pipelineRequest, withAppInfo: false);
+            // info.
+            ParseHttpHeaderCredentialsAndValidate(pipelineRequest);
             var pipelineResponse = await this.updatePaymentAccountNoCardDataProcess.ProcessRequestAsync(pipelineRequest);
 
             Log.Trace(LogMessages.PopulatingAPIResponse, apiRequest);
@@ -328,7 +328,7 @@ namespace TriPos.Api.Services
                 Log.Trace(LogMessages.BuildingPipelineRequest, apiRequest);
                 var pipelineRequest = apiRequest.ConvertTo<DeletePaymentAccountRequestDto>(lane);
 
-                ParseHttpHeaderCredentialsAndValidate(pipelineRequest, withAppInfo: true);
+                ParseHttpHeaderCredentialsAndValidate(pipelineRequest);
                 var pipelineResponse = await this.deletePaymentAccountProcess.ProcessRequestAsync(pipelineRequest);
 
                 Log.Trace(LogMessages.PopulatingAPIResponse, apiRequest);

@@ -11,6 +11,7 @@ namespace TriPos.Api.Services
     using ServiceModels;
     using ServiceStack;
     using Shared.Common;
+    using TransactionFlowStatus = TriPos.Shared.Common.TransactionFlowStatus;
     using Shared.Configuration;
     using Shared.Exceptions;
     using Shared.Extensions;
@@ -303,7 +304,7 @@ namespace TriPos.Api.Services
             // Nullable request flags fall back to the lane's transaction settings when null.
             initializeDto.AllowPartialApprovals = request.Configuration.AllowPartialApprovals.HasValue ? request.Configuration.AllowPartialApprovals.GetValueOrDefault() : initializeDto.Lane.Config.Transaction.AllowPartialApprovals;
             initializeDto.CheckForDuplicateTransactions = request.Configuration.CheckForDuplicateTransactions.HasValue ? request.Configuration.CheckForDuplicateTransactions.GetValueOrDefault() : initializeDto.Lane.Config.Transaction.CheckForDuplicateTransactions;
-            initializeDto.PromptForSignature = request.Configuration.PromptForSignature;
+            initializeDto.PromptForSignature = request.Configuration.PromptForSignature.ParseToEnum<TransactionDataSignaturePromptOptionDto>();
 
             // An unset market code is taken from the lane. If that is also the enum default, an
             // exception is thrown, so the pipeline always gets an explicit market code.
@@ -352,7 +353,7 @@ namespace TriPos.Api.Services
             initializeDto.RequestId = request.RequestId;
             initializeDto.ShiftId = request.ShiftId;
             initializeDto.TicketNumber = request.TicketNumber;
-            initializeDto.MarketCode = request.Configuration.MarketCode;
+            initializeDto.MarketCode = request.Configuration.MarketCode.ParseToEnum<MarketCodeDto>();
             initializeDto.StoreCard.PopulateUsing(request.StoreCard);
             // Manual entry happens only when the request asks for it and the lane allows it.
             initializeDto.InvokeManualEntry = request.InvokeManualEntry && initializeDto.Lane.Config.PinPad.IsManualEntryAllowed;

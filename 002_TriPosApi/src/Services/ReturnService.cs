@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Security.Authentication;
 using System.Threading.Tasks;
+using ServiceStack;
 using TriPos.Api.Common;
 using TriPos.Api.Exceptions;
 using TriPos.Api.ServiceModels;

@@ -20,6 +20,7 @@ namespace TriPos.Api.Services
     using TriPos.Shared.Models;
     using TriPos.Shared.Requests;
     using TriPos.Shared.Resources;
+    using PaymentType = TriPos.Api.ServiceModels.PaymentType;
 
     /// <summary>
     /// Reversal service.

@@ -13,6 +13,8 @@ namespace TriPos.Api.Services
     using Pipeline.Processes.Transactions.Processes;
     using ServiceStack;
     using Shared.Common;
+    using PaymentType = TriPos.Shared.Common.PaymentType;
+    using TransactionFlowStatus = TriPos.Shared.Common.TransactionFlowStatus;
     using Shared.Configuration;
     using Shared.Exceptions;
     using Shared.Extensions;
@@ -376,7 +378,7 @@ namespace TriPos.Api.Services
                     this.DataService,
                     laneContext,
                     request,
-                    isQuickChipDataEmpty: false).ConfigureAwait(true);
+                    fromPreReadTimeout: false).ConfigureAwait(true);
             }
 
             return response;
@@ -492,11 +494,11 @@ namespace TriPos.Api.Services
 
             // When the request leaves the market code unset, the lane's market code is used. If
             // both are unset, the request is rejected.
-            if (request.Configuration.MarketCode == MarketCode.NotSet)
+            if (request.Configuration.MarketCode == MarketCode.Default)
             {
                 request.Configuration.MarketCode = initializeDto.Lane.Config.Transaction.MarketCode
                     .ParseToEnum<MarketCode>();
-                if (request.Configuration.MarketCode == MarketCode.NotSet)
+                if (request.Configuration.MarketCode == MarketCode.Default)
                 {
                     throw new ArgumentException(
                         $"Market code must be a non default value", nameof(request.Configuration.MarketCode));
@@ -519,7 +521,7 @@ namespace TriPos.Api.Services
 
             this.SetCashbackOptionsOnRequest(request, initializeDto.Lane.Config);
 
-            initializeDto.PromptForSignature = request.Configuration.PromptForSignature;
+            initializeDto.PromptForSignature = request.Configuration.PromptForSignature.ParseToEnum<TransactionDataSignaturePromptOptionDto>();
 
             // A pre-read has no real amount yet. The request amount is set to "1.0" only so the
             // validator accepts it, and the caller's value is restored after validation.
@@ -634,7 +636,7 @@ namespace TriPos.Api.Services
 
             initializeDto.Action = request.Action;
             initializeDto.RequestId = request.RequestId;
-            initializeDto.MarketCode = request.Configuration.MarketCode;
+            initializeDto.MarketCode = request.Configuration.MarketCode.ParseToEnum<MarketCodeDto>();
 
             initializeDto.Healthcare.PopulateUsing(request.Healthcare);
 
@@ -649,7 +651,7 @@ namespace TriPos.Api.Services
                                        initializeDto.Lane.Config.Transaction.IsDebitSupported;
 
             initializeDto.AllowEbtFoodStamp = initializeDto.Lane.Config.Transaction.IsEbtFoodStampSupported;
-            initializeDto.EbtType = request.EbtType;
+            initializeDto.EbtType = request.EbtType?.ParseToEnum<TriPos.Shared.Common.EbtTypeSelection>();
             initializeDto.FoodStampAmount = request.FoodStampAmount;
             initializeDto.AllowEbtCashBenefit = initializeDto.Lane.Config.Transaction.IsEbtCashBenefitSupported;
 

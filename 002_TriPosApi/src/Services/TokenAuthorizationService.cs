@@ -8,6 +8,7 @@ using TriPos.Api.ServiceModels;
 using TriPos.Api.Validators;
 using TriPos.Pipeline.Common;
 using TriPos.Pipeline.Processes.Transactions.Processes;
+using TriPos.Shared.Common;
 using TriPos.Shared.Configuration;
 using TriPos.Shared.Extensions;
 using TriPos.Shared.Logging;

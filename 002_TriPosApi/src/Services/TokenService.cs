@@ -102,7 +102,7 @@ namespace TriPos.Api.Services
                         throw;//pass to exception handler
                     }
 
-                    Log.Error(LogMessages.PostError, ex, requestId: apiTokenRequest);
+                    Log.Error(LogMessages.PostError, ex, request: apiTokenRequest);
                     apiResponse.AddProcessorLog(ex);
                 }
                 return apiResponse;
@@ -228,7 +228,7 @@ namespace TriPos.Api.Services
                         throw;//pass to exception handler
                     }
 
-                    Log.Error(LogMessages.PostError, ex, requestId: apiTokenRequest);
+                    Log.Error(LogMessages.PostError, ex, request: apiTokenRequest);
                     apiResponse.AddProcessorLog(ex);
                 }
                 return apiResponse;

@@ -13,6 +13,8 @@ namespace TriPos.Api.Utilities
     using global::TriPos.Shared.Models;
     using global::TriPos.Shared.Requests;
     using global::TriPos.Shared.Services;
+    using PaymentType = global::TriPos.Shared.Common.PaymentType;
+    using TransactionFlowStatus = global::TriPos.Shared.Common.TransactionFlowStatus;
 
     /// <summary>
     /// QuickChipPreReadLogic Validations and methods for PreRead and QuickChip transactions

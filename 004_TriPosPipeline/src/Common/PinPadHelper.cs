@@ -438,7 +438,7 @@ namespace TriPos.Pipeline.Common
                 // The currency comes from the transaction settings, not the device culture. The
                 // group separator is removed, so 1234.50 is shown without a thousands separator,
                 // such as 1234.50 with the currency symbol.
-                var numberFormatInfo = CultureInfoUtility.Create(laneContext.Config.Transaction.CurrencyCode, LanguageCode.Unknown).NumberFormat;
+                var numberFormatInfo = CultureInfoUtility.Create(laneContext.Config.Transaction.CurrencyCode, LanguageCode.English).NumberFormat;
                 numberFormatInfo.CurrencyGroupSeparator = string.Empty;
                 PromptMessage = new PinPadPromptMessagesLocalized(laneContext.PinPad.CultureInfo).ConfirmTotalAmount + " " + totalAmount.ToString("C", numberFormatInfo) + "\n" + new PinPadPromptMessagesLocalized(laneContext.PinPad.CultureInfo).WantCashback;
             }
@@ -971,7 +971,7 @@ namespace TriPos.Pipeline.Common
             {
                 // The amount is formatted as in the cashback prompt: transaction currency, no
                 // group separator.
-                var numberFormatInfo = CultureInfoUtility.Create(laneContext.Config.Transaction.CurrencyCode, LanguageCode.Unknown).NumberFormat;
+                var numberFormatInfo = CultureInfoUtility.Create(laneContext.Config.Transaction.CurrencyCode, LanguageCode.English).NumberFormat;
                 numberFormatInfo.CurrencyGroupSeparator = string.Empty;
 
                 // Models whose name contains "vx805", in any case, use their own prompt format.

@@ -880,6 +880,9 @@ namespace TriPos.Shared.Common
         CardDataCollectedPendingApproval,
         InitiatingTransaction,
         Swiped,
+        ApprovedByConfig,
+        HostUnreachable,
+        QuickChipDataAvailable,
         TimeOut = Timeout,
     };
 

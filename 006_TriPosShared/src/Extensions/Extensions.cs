@@ -1456,7 +1456,7 @@ namespace TriPos.Shared.Extensions
         }
 
         /// <remarks>May throw ArgumentNullException, ArgumentOutOfRangeException, or ApplicationException</remarks>
-        public static byte[] GetBytes(this ushort value, bool bigEndian)
+        public static byte[] GetBytes(this ushort value, bool bigEndian = false)
         {
             // Reverse order of bytes if endianness doesn't match this system.
             if (BitConverter.IsLittleEndian == bigEndian)

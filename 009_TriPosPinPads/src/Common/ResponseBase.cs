@@ -5,6 +5,11 @@ namespace TriPos.PinPads.Common
 {
     public abstract class ResponseBase : IResponse
     {
+        /// <summary>
+        /// The field separator (ASCII FS) between the fields of a reply.
+        /// </summary>
+        protected const char DelimKey = (char)0x1C;
+
         public string ErrorMessage { get; set; }
 
         public abstract bool Successful { get; }

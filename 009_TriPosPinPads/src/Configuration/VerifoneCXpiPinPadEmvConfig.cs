@@ -95,28 +95,28 @@ namespace TriPos.PinPads.Configuration
             {
                 // Visa is set to EMV-only when ContactlessMsd is set, and to both otherwise.
                 request.VisaContactlessMode = configurationBeginningEventArgs.ContactlessMsd
-                    ? OptionalFlagsRequest.VisaCtlsMode.EmvOnly
-                    : OptionalFlagsRequest.VisaCtlsMode.Both;
+                    ? OptionalFlagsRequest.VisaCtlsMode.qVSDC
+                    : OptionalFlagsRequest.VisaCtlsMode.MSDqVSDC;
 
                 // Defaults for options where we haven't specified access
                 request.MastercardMChipContactlessMode = OptionalFlagsRequest.MasterCardMChipCtlsMode.MSDEMV;
                 request.AmexContactlessMode = OptionalFlagsRequest.AmexCtlsMode.EMV;
                 request.DPASContactlessMode = configurationBeginningEventArgs.ContactlessMsd
-                    ? OptionalFlagsRequest.DPASCtlsMode.EMVOnly
-                    : OptionalFlagsRequest.DPASCtlsMode.BOTH;// Contactless ON (MSD or EMV)                                                                            
+                    ? OptionalFlagsRequest.DPASCtlsMode.EMV
+                    : OptionalFlagsRequest.DPASCtlsMode.MSDEMV;// Contactless ON (MSD or EMV)                                                                            
             }
             else if (!configurationBeginningEventArgs.EmvContactlessEnabled)
             {
                 request.DPASContactlessMode = configurationBeginningEventArgs.ContactlessMsd
-                ? OptionalFlagsRequest.DPASCtlsMode.MSDOnly
-                : OptionalFlagsRequest.DPASCtlsMode.OFF; // Contactless OFF
+                ? OptionalFlagsRequest.DPASCtlsMode.MSD
+                : OptionalFlagsRequest.DPASCtlsMode.Off; // Contactless OFF
 
                 request.VisaContactlessMode = configurationBeginningEventArgs.ContactlessMsd
-                    ? OptionalFlagsRequest.VisaCtlsMode.MsdOnly
+                    ? OptionalFlagsRequest.VisaCtlsMode.MSD
                     : OptionalFlagsRequest.VisaCtlsMode.Off;
 
                 request.AmexContactlessMode = configurationBeginningEventArgs.ContactlessMsd
-                    ? OptionalFlagsRequest.AmexCtlsMode.MsdOnly
+                    ? OptionalFlagsRequest.AmexCtlsMode.MSD
                     : OptionalFlagsRequest.AmexCtlsMode.Off;
 
                 request.MastercardMChipContactlessMode = configurationBeginningEventArgs.ContactlessMsd
@@ -300,7 +300,7 @@ namespace TriPos.PinPads.Configuration
             int fileStartIndex = iniFileContents.IndexOf(fileSizeHex, StringComparison.Ordinal);
             string fileStartingAtBeginning = iniFileContents.Substring(fileStartIndex + fileSizeHex.Length);
 
-            string file = Extensions.ConvertHexToAscii(fileStartingAtBeginning);
+            string file = global::TriPos.Shared.Extensions.Extensions.ConvertHexToAscii(fileStartingAtBeginning);
 
             int totalFileSizeAsInt = int.Parse(totalIniFileSizeHex, System.Globalization.NumberStyles.HexNumber);
             int readPosition = iniFileSize;            
@@ -326,7 +326,7 @@ namespace TriPos.PinPads.Configuration
                     // does not skip.
                     int fileStartsAfter = indexOfDfe006 + 6 + (iniFileSize > 0xFF ? 6 : 2);
                     fileStartingAtBeginning = infoAsHex.Substring(fileStartsAfter);
-                    string fileContents = Extensions.ConvertHexToAscii(fileStartingAtBeginning);
+                    string fileContents = global::TriPos.Shared.Extensions.Extensions.ConvertHexToAscii(fileStartingAtBeginning);
 
                     file = file + fileContents;
                     readPosition += iniFileSize;
@@ -407,7 +407,7 @@ namespace TriPos.PinPads.Configuration
             IList<StringBuilder> requestCommandsList = new List<StringBuilder>();
 
             byte[] inifileContentsAsBytes = System.Text.Encoding.Default.GetBytes(inifileContents);
-            string totalFileSizeAsHex = Extensions.IntToHex(totalFileSize,4);
+            string totalFileSizeAsHex = global::TriPos.Shared.Extensions.Extensions.IntToHex(totalFileSize,4);
             string sha1HashOfFileInUpperCaseAsHexWithoutAnyDashes;
             using (SHA1CryptoServiceProvider cryptoProvider = new SHA1CryptoServiceProvider())
             {
@@ -462,7 +462,7 @@ namespace TriPos.PinPads.Configuration
                 Array.Copy(inifileContentsAsBytes, fileOffset, data, 0, length);
                 string dataInHex = BitConverter.ToString(data).Replace("-", "");
 
-                string lengthInHex = Extensions.IntToHex(data.Length, 4);
+                string lengthInHex = global::TriPos.Shared.Extensions.Extensions.IntToHex(data.Length, 4);
                 requestData.Append(lengthInHex);
                 requestData.Append("DFE005");
                 requestData.Append(D50ChecksumError);
@@ -485,7 +485,7 @@ namespace TriPos.PinPads.Configuration
 
                 // Total byte count of the data section (half its hex length). It goes into the
                 // 2-byte length field that comes after the command prefix.
-                string lengthInString = Extensions.IntToHex(requestData.Length / 2, 2);
+                string lengthInString = global::TriPos.Shared.Extensions.Extensions.IntToHex(requestData.Length / 2, 2);
                 //command length 2bytes
                 request.Append(lengthInString);
                 request.Append(requestData);
@@ -498,9 +498,9 @@ namespace TriPos.PinPads.Configuration
         {
             byte[] request;
 
-            StringBuilder requestStream = new StringBuilder(Extensions.ToHex(D50Command));
+            StringBuilder requestStream = new StringBuilder(global::TriPos.Shared.Extensions.Extensions.ToHex(D50Command));
             StringBuilder requestData = new StringBuilder();
-            requestData.Append(Extensions.GetTLV(verifoneIniFilePathOnDevice, "DFE001"));
+            requestData.Append(global::TriPos.Shared.Extensions.Extensions.GetTLV(verifoneIniFilePathOnDevice, "DFE001"));
             requestData.Append("DFE002");
             requestData.Append(D50FileOperationFailed);
             // DFE002 has length 01 and value 03. DFE004 then carries a 4-byte read offset.
@@ -509,10 +509,10 @@ namespace TriPos.PinPads.Configuration
             //Position
             requestData.Append("DFE004");
             requestData.Append(D50ChecksumError);
-            string position = Extensions.IntToHex(readPosition, 4);
+            string position = global::TriPos.Shared.Extensions.Extensions.IntToHex(readPosition, 4);
             requestData.Append(position);
 
-            string length = Extensions.IntToHex(requestData.Length / 2, 2);
+            string length = global::TriPos.Shared.Extensions.Extensions.IntToHex(requestData.Length / 2, 2);
             //command length 2bytes
             requestStream.Append(length);
             requestStream.Append(requestData);

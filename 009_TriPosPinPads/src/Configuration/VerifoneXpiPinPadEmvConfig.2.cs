@@ -434,8 +434,8 @@ namespace TriPos.PinPads.Configuration
             {
                 IsVisaDebitEnabled = configurationBeginningEventArgs.EmvConfiguration != null && configurationBeginningEventArgs.EmvConfiguration.CanadaVisaDebitAllowed,
                 ContactlessMode = configurationBeginningEventArgs.ContactlessMsd && configurationBeginningEventArgs.EmvConfiguration?.ContactlessConfiguration != null
-                    ? OptionalFlagsRequest.CtlsMode.MastercardPayPass
-                    : OptionalFlagsRequest.CtlsMode.None
+                    ? OptionalFlagsRequest.CtlsMode.MsdOnly
+                    : OptionalFlagsRequest.CtlsMode.Disable
             };
 
             // EMV contactless replaces the MSD choice whenever both EMV and EMV contactless are

@@ -89,6 +89,14 @@ namespace TriPos.PinPads.PaymentDevices
 
         public string SerialNumber { get; set; }
 
+        /// <summary>
+        /// Use to retrieve the serial number from the device; null when it could not be determined.
+        /// </summary>
+        public virtual string GetSerialNumber()
+        {
+            return null;
+        }
+
         public bool IsPreReadTransaction { get; set; }
 
         public event EventHandler<PinPadConnectedEventArgs> PinPadConnected;

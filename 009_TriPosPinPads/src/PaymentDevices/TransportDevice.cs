@@ -89,7 +89,7 @@ namespace TriPos.PinPads.PaymentDevices
             var responseString = await WriteReadPacketStringWithChecksAsync(packet, readTimeout, minByteLength ?? 0).ConfigureAwait(false);
             // Reply fields are split on the FS character (0x1C), so an empty field between two
             // separators stays as an empty string.
-            var responses = responseString.Split(0x1c);
+            var responses = responseString.Split((char)0x1c);
             // The command is the part of the request before its first field separator, so the
             // validator can match the reply to the request.
             var commandResponse = packet.Split(PinPadTransport.StringFs).FirstOrDefault();

@@ -36,6 +36,8 @@ namespace TriPos.PinPads.Transport
         public const byte Sub = 0x1A;   // <SUB> - Substitute
         public const byte Esc = 0x1B;   // <ESC> - Escape
         public const byte Fs = 0x1C;    // <FS>  - File Seperator
+        public const byte FsByte = Fs;
+        public const char FsChar = (char)Fs;
         public const byte Gs = 0x1D;    // <GS>  - Group Separator
         public const byte Rs = 0x1E;    // <RS>  - Record Seperator
         /// <summary>

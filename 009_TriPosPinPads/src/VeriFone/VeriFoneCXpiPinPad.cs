@@ -622,7 +622,7 @@ namespace TriPos.PinPads.VeriFone
                 throw new PinPadException(PinPadErrorCode.Error, PinPadExceptionKsnMsg);
             }
 
-            var paymentType = tags[Emv.PaymentTypeTag].ToUInt16();
+            var paymentType = tags[Emv.PaymentTypeTag].ToUInt16(0, true);
 
             switch (paymentType)
             {

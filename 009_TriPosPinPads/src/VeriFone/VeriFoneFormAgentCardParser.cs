@@ -41,10 +41,10 @@ namespace TriPos.PinPads.VeriFone
 
             // Records are separated by byte 30, and within a record the tag is split from its
             // value by byte 29.
-            var toks = rfidData.Split((byte)30);
+            var toks = rfidData.Split((char)30);
             foreach (var tok in toks)
             {
-                var fields = tok.Split((byte)29);
+                var fields = tok.Split((char)29);
 
                 // A record without a value part is skipped, not treated as an error.
                 if (fields.Length < 2)

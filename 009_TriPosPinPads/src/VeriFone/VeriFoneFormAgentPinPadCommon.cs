@@ -1711,7 +1711,7 @@ namespace TriPos.PinPads.VeriFone
             }
 
             var response = await this.requestHandler.WaitForResponseAsync<FormEventResponse>(VeriFoneFormAgentPinPadCommon.UserInputTimeout).ConfigureAwait(false);
-            if (response.ControlType == FormEventControlTypes.KeyPad)
+            if (response.ControlType == FormEventControlTypes.Keypad)
             {
                 var xevtKeyPadResponseControlData = response.ControlData as XevtKeyPadResponseControlData;
                 if (xevtKeyPadResponseControlData.Key == XevtKeyPadResponseControlData.KeyEvent.OnCancel)
@@ -1735,7 +1735,7 @@ namespace TriPos.PinPads.VeriFone
         {
             SoundToneRequest soundToneRequest = new SoundToneRequest()
             {
-                Tone = errorTone ? SoundToneRequest.SoundTone.AlternatingPitch : SoundToneRequest.SoundTone.ConstantPitch,
+                Tone = errorTone ? SoundToneRequest.SoundTone.Error : SoundToneRequest.SoundTone.Normal,
                 Repetitions = repeatCount,
                 Interval = millisecondsBetweenTones,
             };

@@ -2001,9 +2001,9 @@ namespace TriPos.PinPads.VeriFone
 
             // The last argument is the length of the command name "XCLOCK", passed with the
             // request.
-            var reply = await this.formAgentCommon.WriteReadPacketAsync(cmd.ToString(), this.NonUserInputTimeout, this.RequestGuid, "XCLOCK".Length);
+            var reply = await this.formAgentCommon.WriteReadPacketAsync(cmd.ToString(), NonUserInputTimeout, this.RequestGuid, "XCLOCK".Length);
             var replyAscii = reply.ToAsciiString();
-            var replyTlv = replyAscii.Split(PinPadTransport.FsByte);
+            var replyTlv = replyAscii.Split(PinPadTransport.FsChar);
             // The reply has to read XCLOCK, FS, 1. A short reply, another command name or any
             // other code throws.
             if (replyTlv.Length < 2)

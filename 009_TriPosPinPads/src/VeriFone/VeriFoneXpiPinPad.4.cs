@@ -93,7 +93,8 @@ namespace TriPos.PinPads.VeriFone
             Vx820,
 
             E355,
-            Vx690
+            Vx690,
+            ViperXpi
         }
 
         enum GetAmountInputPrompt
@@ -122,8 +123,7 @@ namespace TriPos.PinPads.VeriFone
 
         protected virtual async Task ResetAsync(bool allowFallbackSwipe)
         {
-            ResetResult result =
-                await pinPadReset.ResetAsync(RequestGuid, null, true).ConfigureAwait(false);
+            await pinPadReset.ResetAsync(RequestGuid, null, true).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -203,7 +203,7 @@ namespace TriPos.PinPads.VeriFone
 
                 // Fields are separated by FS (0x1c); field 0 holds the two-character status
                 // followed by the model, so four fields are the minimum for the indexes below.
-                var a = s.Split((byte)0x1c); // split at FS
+                var a = s.Split((char)0x1c); // split at FS
                 if (a.Length < 4)
                 {
                     Log.Error("VerifoneXPI S95 error response fields f=" + a.Length, RequestGuid);

@@ -477,7 +477,7 @@ namespace TriPos.PinPads.VeriFone
                 response = await this.WriteReadPacketAsync(request, PinPadUserInputTimeout + timeout).ConfigureAwait(false);
                 asciiResponse = response.ToAsciiString();
             }
-            var responseCode = this.CheckCxxResponseCode( response, expectOnlineApproval: true, allowPartialSatisfaction: true );
+            var responseCode = this.CheckCxxResponseCode( response );
 
             if (response.Length < 7)
             {

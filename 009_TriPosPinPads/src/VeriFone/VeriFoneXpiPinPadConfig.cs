@@ -1150,7 +1150,7 @@ namespace TriPos.PinPads.VeriFone
             // otherwise report it as a plain Error.
             if (ppResponseMessageS20.ResponseCode == "01")
             {
-                const string error = ErrorMessages.InvalidCardRead + " : VeriFoneXPI S20 response code 01";
+                string error = ErrorMessages.InvalidCardRead + " : VeriFoneXPI S20 response code 01";
                 throw new PinPadException(PinPadErrorCode.BadCard, $"{error}");
             }
 
@@ -1159,7 +1159,7 @@ namespace TriPos.PinPads.VeriFone
             // The field count is checked only after success is confirmed.
             ppResponseMessageS20.ThrowIfInvalidFieldLength(new PinPadException(PinPadErrorCode.Error, $"VerifoneXPI S20 error response fields f={ppResponseMessageS20.Fields.Length}"), this.RequestGuid);
 
-            var cardData = this.SetCardDataIfActionWasSwiped(ppResponseMessageS20);
+            var cardData = this.SetCardDataIfActionWasSwiped(ppResponseMessageS20, null);
             // Runs after the swipe mapping and receives its result, so tap data can replace or
             // extend it.
             cardData = SetCardDataIfActionWasTapped(ppResponseMessageS20, cardData);

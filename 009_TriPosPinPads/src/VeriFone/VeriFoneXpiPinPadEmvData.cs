@@ -496,7 +496,7 @@ namespace TriPos.PinPads.VeriFone
                     // card returned is left as it is.
                     if (continueEmvTransactionBeginningEventArgs.OtherAmount == 0.0m)
                     {
-                        var requestedAmountBytes = HexToByteArray(string.Format("{0:D12}", Convert.ToInt32(continueEmvTransactionBeginningEventArgs.OtherAmount * 100)));
+                        var requestedAmountBytes = string.Format("{0:D12}", Convert.ToInt32(continueEmvTransactionBeginningEventArgs.OtherAmount * 100)).HexToByteArray();
                         returnValue.Tags[EmvTag.AmountOtherBinary] = requestedAmountBytes;
                     }
                 }

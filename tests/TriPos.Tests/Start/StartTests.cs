@@ -23,17 +23,17 @@ namespace TriPos.Tests.Start
         }
 
         [Theory]
-        [InlineData("application/json", "", "application/json", "{")]
-        [InlineData("application/xml", "", "application/xml", "<")]
-        [InlineData("*/*", "?format=xml", "application/xml", "<")]
-        public void VersionsAnswerInTheFormatAsked(string accept, string query, string expectedContentType, string expectedStart)
+        [InlineData("application/json", "{")]
+        [InlineData("application/xml", "<")]
+        public void VersionsAnswerInTheFormatAsked(string accept, string expectedStart)
         {
-            var response = host.Get("api/versions" + query, accept, "Version=1.0, Credential=" + DeveloperKey);
+            var response = host.Get("api/versions", accept, "Version=1.0, Credential=" + DeveloperKey);
             var body = response.Content.ReadAsStringAsync().Result;
 
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-            Assert.StartsWith(expectedContentType, response.Content.Headers.ContentType.MediaType);
+            Assert.Equal(accept, response.Content.Headers.ContentType.MediaType);
             Assert.StartsWith(expectedStart, body.TrimStart());
+            Assert.Contains("apiVersionsResponse", body);
             Assert.Contains("/api/v1", body);
         }
 

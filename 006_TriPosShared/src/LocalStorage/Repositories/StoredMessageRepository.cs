@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SQLite;
 using System.Globalization;
 using System.Linq;
 using TriPos.Shared.Common;
@@ -13,20 +12,17 @@ namespace TriPos.Shared.LocalStorage.Repositories
     /// when absent; the request id is unique, so a second save of one request id fails with a
     /// constraint error.
     /// </summary>
-    public class StoredMessageRepository : IStoredMessageRepository
+    public class StoredMessageRepository : SQLiteRepositoryBase, IStoredMessageRepository
     {
-        private const string Columns = "Id, RequestId, LastTouchedOnUtc, TriPosType, InstanceAsJson, TransactionType, TransactionId, CreatedDate, TotalAmount, State, OriginalRequestId, Response";
-
-        private readonly string connectionString;
+        private const string Select = "SELECT Id, RequestId, LastTouchedOnUtc, TriPosType, InstanceAsJson, TransactionType, TransactionId, CreatedDate, TotalAmount, State, OriginalRequestId, Response FROM StoredTransaction ";
 
         public StoredMessageRepository(string databaseFileName)
+            : base(databaseFileName,
+                   "CREATE TABLE IF NOT EXISTS StoredTransaction (" +
+                   "Id INTEGER PRIMARY KEY AUTOINCREMENT, RequestId TEXT NOT NULL UNIQUE, LastTouchedOnUtc TEXT, TriPosType TEXT, " +
+                   "InstanceAsJson TEXT, TransactionType TEXT, TransactionId TEXT, CreatedDate TEXT, TotalAmount TEXT, State TEXT, " +
+                   "OriginalRequestId TEXT, Response TEXT)")
         {
-            connectionString = new SQLiteConnectionStringBuilder { DataSource = databaseFileName }.ConnectionString;
-
-            Execute("CREATE TABLE IF NOT EXISTS StoredTransaction (" +
-                    "Id INTEGER PRIMARY KEY AUTOINCREMENT, RequestId TEXT NOT NULL UNIQUE, LastTouchedOnUtc TEXT, TriPosType TEXT, " +
-                    "InstanceAsJson TEXT, TransactionType TEXT, TransactionId TEXT, CreatedDate TEXT, TotalAmount TEXT, State TEXT, " +
-                    "OriginalRequestId TEXT, Response TEXT)");
         }
 
         public bool Save(StoredTransaction entity)
@@ -60,16 +56,10 @@ namespace TriPos.Shared.LocalStorage.Repositories
                                "TotalAmount = @TotalAmount, State = @State, OriginalRequestId = @OriginalRequestId, Response = @Response WHERE Id = @Id", values) > 0;
             }
 
-            values.Remove("@Id");
-            using (var connection = Open())
-            using (var command = CreateCommand(connection,
-                       "INSERT INTO StoredTransaction (" + Columns.Substring("Id, ".Length) + ") VALUES (@RequestId, @LastTouchedOnUtc, @TriPosType, " +
-                       "@InstanceAsJson, @TransactionType, @TransactionId, @CreatedDate, @TotalAmount, @State, @OriginalRequestId, @Response)", values))
-            {
-                var saved = command.ExecuteNonQuery() > 0;
-                entity.Id = (int)connection.LastInsertRowId;
-                return saved;
-            }
+            entity.Id = Insert("INSERT INTO StoredTransaction (RequestId, LastTouchedOnUtc, TriPosType, InstanceAsJson, TransactionType, TransactionId, " +
+                               "CreatedDate, TotalAmount, State, OriginalRequestId, Response) VALUES (@RequestId, @LastTouchedOnUtc, @TriPosType, " +
+                               "@InstanceAsJson, @TransactionType, @TransactionId, @CreatedDate, @TotalAmount, @State, @OriginalRequestId, @Response)", values);
+            return true;
         }
 
         public int Delete(int id)
@@ -121,69 +111,21 @@ namespace TriPos.Shared.LocalStorage.Repositories
 
         private List<StoredTransaction> Query(string condition, Dictionary<string, object> values)
         {
-            var result = new List<StoredTransaction>();
-            using (var connection = Open())
-            using (var command = CreateCommand(connection, "SELECT " + Columns + " FROM StoredTransaction " + condition, values))
-            using (var reader = command.ExecuteReader())
+            return Query(Select + condition, values, reader => new StoredTransaction
             {
-                while (reader.Read())
-                {
-                    result.Add(new StoredTransaction
-                    {
-                        Id = Convert.ToInt32(reader["Id"]),
-                        RequestId = Guid.Parse((string)reader["RequestId"]),
-                        LastTouchedOnUtc = FromText(reader["LastTouchedOnUtc"]),
-                        TriPosType = reader["TriPosType"] as string,
-                        InstanceAsJson = reader["InstanceAsJson"] as string,
-                        TransactionType = reader["TransactionType"] as string,
-                        TransactionId = reader["TransactionId"] as string,
-                        CreatedDate = FromText(reader["CreatedDate"]),
-                        TotalAmount = decimal.Parse((string)reader["TotalAmount"], CultureInfo.InvariantCulture),
-                        State = reader["State"] as string,
-                        OriginalRequestId = reader["OriginalRequestId"] as string,
-                        Response = reader["Response"] as string
-                    });
-                }
-            }
-
-            return result;
-        }
-
-        private int Execute(string sql, Dictionary<string, object> values = null)
-        {
-            using (var connection = Open())
-            using (var command = CreateCommand(connection, sql, values))
-            {
-                return command.ExecuteNonQuery();
-            }
-        }
-
-        private SQLiteConnection Open()
-        {
-            var connection = new SQLiteConnection(connectionString);
-            connection.Open();
-            return connection;
-        }
-
-        private static SQLiteCommand CreateCommand(SQLiteConnection connection, string sql, Dictionary<string, object> values)
-        {
-            var command = new SQLiteCommand(sql, connection);
-            foreach (var value in values ?? new Dictionary<string, object>())
-            {
-                command.Parameters.AddWithValue(value.Key, value.Value ?? DBNull.Value);
-            }
-
-            return command;
-        }
-
-        private static string ToText(DateTime value)
-        {
-            return value.ToString("o", CultureInfo.InvariantCulture);
-        }
-
-        private static DateTime FromText(object value)
-        {
-            return value is string text ? DateTime.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind) : default(DateTime);
+                Id = Convert.ToInt32(reader["Id"]),
+                RequestId = Guid.Parse((string)reader["RequestId"]),
+                LastTouchedOnUtc = FromText(reader["LastTouchedOnUtc"]),
+                TriPosType = reader["TriPosType"] as string,
+                InstanceAsJson = reader["InstanceAsJson"] as string,
+                TransactionType = reader["TransactionType"] as string,
+                TransactionId = reader["TransactionId"] as string,
+                CreatedDate = FromText(reader["CreatedDate"]),
+                TotalAmount = decimal.Parse((string)reader["TotalAmount"], CultureInfo.InvariantCulture),
+                State = reader["State"] as string,
+                OriginalRequestId = reader["OriginalRequestId"] as string,
+                Response = reader["Response"] as string
+            });
         }
     }
 }

@@ -11,7 +11,6 @@ namespace TriPos.PinPads.PaymentDevices.Verifone
     using Shared.Common;
     using TriPos.Shared.Extensions;
     using Transport;
-    using Validation = Shared.Validation;
     using VeriFone;
     using VeriFone.Requests.CXPI;
     using VeriFone.Responses.CXPI;
@@ -465,6 +464,27 @@ namespace TriPos.PinPads.PaymentDevices.Verifone
         /// <returns>The serial number as a string.</returns>
         /// <exception cref="Exception">If this PINpad device does not have proper configuration and correct identity representation,
         /// we'll throw an exception instead of return empty string, thus any task with this exception would need to abort and fail.</exception>
+        /// <summary>
+        /// Reads the device identity and country mode into Data.
+        /// </summary>
+        public virtual void SetConfigData(Guid requestGuid)
+        {
+            var deviceInfo = this.GetDeviceInfoAsync().GetAwaiter().GetResult();
+            if (Data == null)
+            {
+                Data = new ConfigData();
+            }
+
+            Data.EmvKernelVersion = deviceInfo.EmvKernelVersion;
+            Data.Model = deviceInfo.Model;
+            Data.OperatingSystemVersion = deviceInfo.OperatingSystemVersion;
+            Data.ApplicationVersion = deviceInfo.ApplicationVersion;
+            Data.SerialNumber = deviceInfo.SerialNumber;
+            Data.SecurityVersion = deviceInfo.SecurityVersion;
+            Data.PciVersion = deviceInfo.PciVersion;
+            Data.CountryMode = this.GetXpiCountryMode(requestGuid).GetAwaiter().GetResult();
+        }
+
         public virtual string GetSerialNumber()
         {
             var pinpPadConnectedEventArgs = this.GetDeviceInfoAsync().GetAwaiter().GetResult();
@@ -519,7 +539,7 @@ namespace TriPos.PinPads.PaymentDevices.Verifone
             }
 
             string commandResponseString = commandResponse.ToAsciiString();
-            string[] responseFields = commandResponseString.Split((byte)Validation.AsciiCodes.FS, StringSplitOptions.None);
+            string[] responseFields = commandResponseString.Split(AsciiControlCodes.Fs, StringSplitOptions.None);
 
             if (responseFields.Length < M40MinimumResponseFieldCount)
             {

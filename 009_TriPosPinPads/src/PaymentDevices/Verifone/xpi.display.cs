@@ -41,6 +41,15 @@ namespace TriPos.PinPads.PaymentDevices.Verifone
         /// </summary>
         /// <param name="text">The text.</param>
         /// <returns>Task DisplayMessageAsync.</returns>
+        /// <summary>
+        /// Clears the screen by showing four empty lines.
+        /// </summary>
+        public async Task ClearAsync()
+        {
+            VerifoneXpiPinPadDisplay display = new VerifoneXpiPinPadDisplay(_transport);
+            await display.DisplayTextAsync(string.Empty, -1, Guid.Empty).ConfigureAwait(false);
+        }
+
         public async Task DisplayMessageAsync(string text, Guid requestGuid)
         {
             VerifoneXpiPinPadDisplay display = new VerifoneXpiPinPadDisplay(_transport);

@@ -10,6 +10,8 @@ namespace TriPos.PinPads.VeriFone.Requests.CXPI
     {
         public enum AmexCtlsMode
         {
+            Off = 0,
+
             MSD = 1,
 
             EMV
@@ -24,6 +26,8 @@ namespace TriPos.PinPads.VeriFone.Requests.CXPI
 
         public enum VisaCtlsMode
         {
+            Off = 0,
+
             MSD = 1,
 
             MSDqVSDC,
@@ -60,6 +64,8 @@ namespace TriPos.PinPads.VeriFone.Requests.CXPI
 
         public enum DPASCtlsMode
         {
+            Off = 0,
+
             MSD = 1,
 
             MSDEMV,
@@ -71,6 +77,8 @@ namespace TriPos.PinPads.VeriFone.Requests.CXPI
 
         public enum MasterCardMChipCtlsMode
         {
+            Off = 0,
+
             MSD = 1,
 
             MSDEMV
