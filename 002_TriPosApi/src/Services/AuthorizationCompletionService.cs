@@ -76,9 +76,9 @@ namespace TriPos.Api.Services
                     pipelineReponse.Response.Language = laneContext.Config.Application.Language;
 
                     BuildApiResponseFromPipelineResponse(
-                        responseToFillOut: response,
-                        pipelineResponseDto: pipelineReponse.Response,
-                        laneConfiguration: pipelineReponse.Lane.Config);
+                        response: response,
+                        pipelineProcessResponse: pipelineReponse.Response,
+                        laneConfig: pipelineReponse.Lane.Config);
 
                     response.MarketCode = pipelineReponse.MarketCode.ParseToEnum<MarketCode>();
                     response.MerchantId = pipelineReponse.Credentials.AcceptorId;

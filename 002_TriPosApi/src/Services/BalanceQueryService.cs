@@ -122,7 +122,7 @@ namespace TriPos.Api.Services
                         process.TicketNumber = request.TicketNumber;
                         process.TransactionData.StoreCard = new StoreCardDto().PopulateUsing(request.StoreCard);
                         process.InvokeManualEntry = request.InokeManualEntry;
-                        process.EbtType = request.EbtType;
+                        process.EbtType = request.EbtType?.ParseToEnum<TriPos.Shared.Common.EbtTypeSelection>();
 
                         process.GiftProgramType = request.GiftProgramType;
                         process.GiftCardProgram= request.GiftCardProgram;

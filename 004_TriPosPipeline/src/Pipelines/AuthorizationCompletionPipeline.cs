@@ -32,9 +32,9 @@ namespace TriPos.Pipeline.Pipelines
 
         protected override void InitializePipelineData(AuthorizationCompletionPipelineDto data)
         {
-            // The completion is sent as a Sale transaction type, using the approval number and
-            // reference from the earlier authorization.
-            data.TransactionType = TransactionType.Sale;
+            // The completion is sent as a Capture of the earlier authorization's transaction,
+            // with its approval number and reference.
+            data.TransactionType = TransactionType.Capture;
             data.ApplicationSection = InitializationData.Application;
             data.Credentials = InitializationData.Credentials;
             data.Lane = InitializationData.Lane;

@@ -38,9 +38,9 @@ namespace TriPos.Pipeline.Pipelines
 
         protected override void InitializePipelineData(CardPaymentAccountPipelineDto data)
         {
-            // An empty or null PaymentAccountId makes this a pre-auth capture. A supplied account
-            // makes it a credit payment.
-            data.TransactionType = string.IsNullOrEmpty(InitializationData.PaymentAccountId) ? TransactionType.CreditPreAuthCapture : TransactionType.CreditPayment;
+            // An empty or null PaymentAccountId creates a payment account. A supplied account
+            // updates it.
+            data.TransactionType = string.IsNullOrEmpty(InitializationData.PaymentAccountId) ? TransactionType.PaymentAccountCreate : TransactionType.UpdateToken;
             data.ApplicationSection = InitializationData.Application;
             data.Credentials = InitializationData.Credentials;
             data.Lane = InitializationData.Lane;

@@ -48,7 +48,28 @@ namespace TriPos.Hosts.Common
         /// <summary>
         /// The approved except cashback
         /// </summary>
-        ApprovedExceptCashback
+        ApprovedExceptCashback,
+        ApprovedWithAdjustments,
+        TRANS_OK_WITH_ERROR,
+        /// <summary>
+        /// Responses the pipeline builds itself: stored or forced offline, quick chip pre-read,
+        /// and the failures of those paths.
+        /// </summary>
+        Success,
+        Offline,
+        PreReadTransaction,
+        Failed,
+        Rejected,
+        Error,
+        CommunicationError,
+        /// <summary>
+        /// Other names the callers use for the codes above; each has that code's value.
+        /// </summary>
+        Approval = Approved,
+        TRANS_OK = Approved,
+        ApprovedCashbackNotProcessed = ApprovedExceptCashback,
+        Declined = Decline,
+        None = Unknown
     }
 
     /// <summary>

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using AutoMapper;
 using TriPos.Hosts.Express;
 using TriPos.Shared.Common;
@@ -274,6 +275,111 @@ namespace TriPos.Hosts.Common
         public bool IsStoreCardTransaction => PaymentType == PaymentType.StoreCard &&
                                                StoreCard?.Id != null &&
                                                StoreCard.Password != null;
+
+        /// <summary>
+        /// Gets or sets the BIN attributes of the card, each with whether it applies.
+        /// </summary>
+        public Dictionary<string, bool> BinAttributes { get; set; } = new Dictionary<string, bool>();
+        /// <summary>
+        /// Gets or sets the dynamic currency conversion request status.
+        /// </summary>
+        public string DCCRequested { get; set; }
+        /// <summary>
+        /// Gets or sets a value indicating whether this is a deferred (stored and forwarded) authorization.
+        /// </summary>
+        public bool DeferredAuthIndicator { get; set; }
+        /// <summary>
+        /// Gets or sets the Express EBT type index.
+        /// </summary>
+        public int EbtTypeIndex { get; set; }
+        /// <summary>
+        /// Gets or sets the raw request sent to the host.
+        /// </summary>
+        public string RawRequest { get; set; }
+        /// <summary>
+        /// Gets or sets the conversion rate.
+        /// </summary>
+        public string ConversionRate { get; set; }
+        /// <summary>
+        /// Gets or sets the currency code.
+        /// </summary>
+        public CurrencyCodeDto CurrencyCode { get; set; }
+        /// <summary>
+        /// Gets or sets the current environment.
+        /// </summary>
+        public TestModeDto CurrentEnvironment { get; set; }
+        /// <summary>
+        /// Gets or sets the debit account type.
+        /// </summary>
+        public DebitAccountType DebitAccountType { get; set; }
+        /// <summary>
+        /// Gets or sets the EBT voucher number.
+        /// </summary>
+        public string EbtVoucherNumber { get; set; }
+        /// <summary>
+        /// Gets or sets the estimated amount indicator.
+        /// </summary>
+        public string EstimatedAmountIndicator { get; set; }
+        /// <summary>
+        /// Gets or sets the fleet data.
+        /// </summary>
+        public FleetDto Fleet { get; set; }
+        /// <summary>
+        /// Gets or sets the foreign currency code.
+        /// </summary>
+        public string ForeignCurrencyCode { get; set; }
+        /// <summary>
+        /// Gets or sets the foreign transaction amount.
+        /// </summary>
+        public string ForeignTransactionAmount { get; set; }
+        /// <summary>
+        /// Gets or sets the gift card.
+        /// </summary>
+        public GiftCardDto GiftCard { get; set; }
+        /// <summary>
+        /// Gets or sets the gift card program.
+        /// </summary>
+        public string GiftCardProgram { get; set; }
+        /// <summary>
+        /// Gets or sets the gift program type.
+        /// </summary>
+        public GiftProgramTypes GiftProgramType { get; set; }
+        /// <summary>
+        /// Gets or sets a value indicating whether manual entry was invoked.
+        /// </summary>
+        public bool InvokeManualEntry { get; set; }
+        /// <summary>
+        /// Gets or sets the network transaction identifier.
+        /// </summary>
+        public string NetworkTransactionID { get; set; }
+        /// <summary>
+        /// Gets or sets the pinless POS conversion indicator.
+        /// </summary>
+        public string PinlessPosConversionIndicator { get; set; }
+        /// <summary>
+        /// Gets or sets a value indicating whether quick chip is enabled.
+        /// </summary>
+        public bool QuickChip { get; set; }
+        /// <summary>
+        /// Gets or sets the recurring payment type.
+        /// </summary>
+        public RecurringPaymentType? RecurringPaymentType { get; set; }
+        /// <summary>
+        /// Gets or sets the submission type.
+        /// </summary>
+        public SubmissionType? SubmissionType { get; set; }
+        /// <summary>
+        /// Gets or sets the credit surcharge amount.
+        /// </summary>
+        public decimal SurchargeAmount { get; set; }
+        /// <summary>
+        /// Gets or sets the terminal application version.
+        /// </summary>
+        public string TerminalApplicationVersion { get; set; }
+        /// <summary>
+        /// Gets or sets a value indicating whether the terminal can take a PIN.
+        /// </summary>
+        public bool TerminalPinCapability { get; set; }
 
         /// <summary>
         /// Identifier required by IRequestId, so host data can be correlated with the request that

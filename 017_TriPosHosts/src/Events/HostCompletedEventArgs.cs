@@ -163,6 +163,25 @@ namespace TriPos.Hosts.Events
         public ReportingDataItem[] ReportingDataItems { get; set; }
 
         /// <summary>
+        /// Network, gift and dynamic currency conversion details of the response.
+        /// </summary>
+        public string NetworkTransactionId { get; set; }
+
+        public string NetworkLabel { get; set; }
+
+        public string GiftPointsBalance { get; set; }
+
+        public string GiftRewardLevel { get; set; }
+
+        public string ForeignTransactionAmount { get; set; }
+
+        public string ForeignCurrencyCode { get; set; }
+
+        public string ConversionRate { get; set; }
+
+        public string DCCRequested { get; set; }
+
+        /// <summary>
         /// Member option for a response's Processor: it is filled from the whole event through
         /// the HostCompletedEventArgs to ProcessorDto map.
         /// </summary>

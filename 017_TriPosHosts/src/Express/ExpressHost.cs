@@ -446,6 +446,7 @@ namespace TriPos.Hosts.Express
                 SetPin(express.RequestMessage, hostData);
             }
 
+            hostData.RawRequest = express.RequestMessage?.ToString();
             Log.Exit(hostData);
 
             return SendRequestAsync(express);

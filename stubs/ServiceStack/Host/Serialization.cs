@@ -81,9 +81,9 @@ namespace ServiceStack.Host
 
             dto = dto ?? NewInstance(dtoType);
             if (queryString != null) PopulateFromStrings(dto, queryString.ToPairs(), errors);
-            if (pathVariables != null) PopulateFromStrings(dto, pathVariables, errors);
             // A required member the route path supplies is not missing from the body.
             if (pathVariables != null) errors.RemoveAll(e => pathVariables.Keys.Any(k => string.Equals(k, e.PropertyName, StringComparison.OrdinalIgnoreCase)));
+            if (pathVariables != null) PopulateFromStrings(dto, pathVariables, errors);
 
             if (errors.Count > 0)
             {

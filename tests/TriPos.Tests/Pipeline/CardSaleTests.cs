@@ -1,0 +1,101 @@
+using System;
+using System.Configuration;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using PaymentGatewayStub;
+using TriPos.SelfHostService;
+using Xunit;
+
+namespace TriPos.Tests.Pipeline
+{
+    /// <summary>
+    /// The started program (its AppHost with the triPOS.config beside it: lane 1 on the Null PIN pad, testMode APPCONFIG)
+    /// and the payment gateway stand-in on the app setting HostUrl. Runs alone, after the parallel tests, since the app
+    /// host and the stand-in's address are one per process.
+    /// </summary>
+    [CollectionDefinition(Name, DisableParallelization = true)]
+    public sealed class StartedProgram : IDisposable, ICollectionFixture<StartedProgram>
+    {
+        public const string Name = "Started program with the gateway stand-in";
+        private const string DeveloperKey = "0b5e7b51-2b4a-4f3c-9d1e-7a6c3f2e1d09";
+
+        private readonly AppHost appHost = new AppHost();
+        private readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(60) };
+
+        public PaymentGateway Gateway { get; } = new PaymentGateway();
+
+        public StartedProgram()
+        {
+            Gateway.Start(ConfigurationManager.AppSettings["HostUrl"]);
+
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+
+            client.BaseAddress = new Uri($"http://127.0.0.1:{port}/");
+            appHost.Init();
+            appHost.Start(client.BaseAddress.ToString());
+        }
+
+        /// <summary>Posts the JSON body with the headers a client application sends; returns the status and the body.</summary>
+        public Tuple<HttpStatusCode, string> Post(string path, string json)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Post, path) { Content = new StringContent(json, Encoding.UTF8, "application/json") };
+            request.Headers.TryAddWithoutValidation("Accept", "application/json");
+            request.Headers.TryAddWithoutValidation("tp-application-id", "1234");
+            request.Headers.TryAddWithoutValidation("tp-application-name", "TriPos.Tests");
+            request.Headers.TryAddWithoutValidation("tp-application-version", "1.0.0");
+            request.Headers.TryAddWithoutValidation("tp-authorization", "Version=1.0, Credential=" + DeveloperKey);
+            var response = client.SendAsync(request).Result;
+            return Tuple.Create(response.StatusCode, response.Content.ReadAsStringAsync().Result);
+        }
+
+        public void Dispose()
+        {
+            client.Dispose();
+            appHost.Dispose();
+            Gateway.Stop();
+        }
+    }
+
+    /// <summary>
+    /// Job: a card sale on lane 1 (Null PIN pad) through the sale pipeline the program builds, to the gateway stand-in,
+    /// which declines an amount of 9000 + n with code n.
+    /// </summary>
+    [Collection(StartedProgram.Name)]
+    public class CardSaleTests
+    {
+        private readonly StartedProgram program;
+
+        public CardSaleTests(StartedProgram program)
+        {
+            this.program = program;
+        }
+
+        [Theory]
+        [InlineData("1.00", true, "\"statusCode\":\"Approved\"")]
+        [InlineData("9020.00", false, "\"statusCode\":\"Declined\"")]
+        public void SaleOnTheNullLaneReachesTheGatewayStandIn(string amount, bool approved, string expectedStatus)
+        {
+            var sent = program.Gateway.Requests.Count;
+
+            // The lane's PIN pad is connected by the connection monitor of the start, about a second after it.
+            var answer = program.Post("api/v1/sale", "{\"laneId\":1,\"transactionAmount\":\"" + amount + "\"}");
+            for (var i = 0; i < 20 && answer.Item2.Contains("not connected"); i++)
+            {
+                Thread.Sleep(500);
+                answer = program.Post("api/v1/sale", "{\"laneId\":1,\"transactionAmount\":\"" + amount + "\"}");
+            }
+
+            Assert.True(answer.Item1 == HttpStatusCode.OK, answer.Item2);
+            Assert.Contains("\"isApproved\":" + (approved ? "true" : "false"), answer.Item2);
+            Assert.Contains(expectedStatus, answer.Item2);
+            Assert.Contains(program.Gateway.Requests.Skip(sent), r => r.Contains("<CreditCardSale") && r.Contains(amount));
+        }
+    }
+}
