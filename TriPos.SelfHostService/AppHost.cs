@@ -126,10 +126,11 @@ namespace TriPos.SelfHostService
             container.Register(new RejectOfflineApprovalFeatureFlag(false));
             container.Register(new StandarizedFlowFeatureFlag(masterConfig.Application.GetEnableStandardizeTransactionFeatureFromAppConfig()));
 
-            // Every closed implementation in the parts: processes and pipelines are stateful, so one per use;
+            // Every closed implementation in the parts: processes, pipelines and their operations are stateful, so one per use;
             // validators (IValidator<T> per AbstractValidator<T>) and settings managers are shared.
             RegisterClosedImplementations(container, typeof(IProcessRequest<,>), ReuseScope.None);
             RegisterClosedImplementations(container, typeof(IPipeline<,>), ReuseScope.None);
+            RegisterClosedImplementations(container, typeof(IOperation<>), ReuseScope.None);
             RegisterClosedImplementations(container, typeof(ISettingsManager<>), ReuseScope.Container);
             RegisterClosedImplementations(container, typeof(IConfigBuilder<,,>), ReuseScope.Container);
             RegisterClosedImplementations(container, typeof(IValidator<>), ReuseScope.Container);

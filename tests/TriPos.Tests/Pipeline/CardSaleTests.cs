@@ -39,6 +39,7 @@ namespace TriPos.Tests.Pipeline
 
             client.BaseAddress = new Uri($"http://127.0.0.1:{port}/");
             appHost.Init();
+            ZzScratch.Register(appHost.Container); appHost.Config.DebugMode = true;
             appHost.Start(client.BaseAddress.ToString());
         }
 
@@ -83,16 +84,17 @@ namespace TriPos.Tests.Pipeline
         public void SaleOnTheNullLaneReachesTheGatewayStandIn(string amount, bool approved, string expectedStatus)
         {
             var sent = program.Gateway.Requests.Count;
+            var body = "{\"laneId\":1,\"transactionAmount\":\"" + amount + "\",\"configuration\":{\"marketCode\":\"Retail\",\"tipOptions\":{}}}";
 
             // The lane's PIN pad is connected by the connection monitor of the start, about a second after it.
-            var answer = program.Post("api/v1/sale", "{\"laneId\":1,\"transactionAmount\":\"" + amount + "\"}");
-            for (var i = 0; i < 20 && answer.Item2.Contains("not connected"); i++)
+            var answer = program.Post("api/v1/sale", body);
+            for (var i = 0; i < 20 && answer.Item2.Contains("Could not find a PIN pad"); i++)
             {
                 Thread.Sleep(500);
-                answer = program.Post("api/v1/sale", "{\"laneId\":1,\"transactionAmount\":\"" + amount + "\"}");
+                answer = program.Post("api/v1/sale", body);
             }
 
-            Assert.True(answer.Item1 == HttpStatusCode.OK, answer.Item2);
+            Assert.True(answer.Item1 == HttpStatusCode.OK && false, answer.Item2);
             Assert.Contains("\"isApproved\":" + (approved ? "true" : "false"), answer.Item2);
             Assert.Contains(expectedStatus, answer.Item2);
             Assert.Contains(program.Gateway.Requests.Skip(sent), r => r.Contains("<CreditCardSale") && r.Contains(amount));

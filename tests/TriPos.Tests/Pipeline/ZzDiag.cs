@@ -1,23 +1,22 @@
 using System;
 using System.Linq;
+using System.Reflection;
+using Funq;
 using ServiceStack;
 using Xunit;
 namespace TriPos.Tests.Pipeline
 {
-    [Collection(StartedProgram.Name)]
-    public class ZzDiag
+    public static class ZzScratch
     {
-        public ZzDiag(StartedProgram p) { }
-        [Fact]
-        public void Diag()
+        public static void Register(Container c)
         {
-            var msg = "";
-            foreach (var t in typeof(TriPos.Api.Services.SaleService).GetConstructors()[0].GetParameters().Select(p => p.ParameterType))
-            {
-                try { var o = HostContext.Container.Resolve(t); msg += t.Name + ": " + (o == null ? "null" : "ok") + "\n"; }
-                catch (Exception e) { msg += t.Name + ": " + e.GetType().Name + " " + e.Message + " " + e.InnerException?.Message + "\n"; }
-            }
-            Assert.Fail(msg);
+            var fa = new log4net.Appender.FileAppender { File = "/tmp/pipeline2_scratch/log.txt", AppendToFile = false, Layout = new log4net.Layout.PatternLayout("%date %level %logger %message %exception%newline") };
+            fa.ActivateOptions();
+            log4net.Config.BasicConfigurator.Configure(fa);
+            var m = typeof(TriPos.SelfHostService.AppHost).GetMethod("RegisterClosedImplementations", BindingFlags.NonPublic | BindingFlags.Static);
+            m.Invoke(null, new object[] { c, typeof(TriPos.Pipeline.Pipelines.IOperation<>), ReuseScope.None });
+            c.RegisterAutoWired<TriPos.Pipeline.Processes.Transactions.TransactionFlowFactory>().ReusedWithin(ReuseScope.None);
+            c.RegisterAutoWiredAs<TriPos.Pipeline.Processes.CardRead.CardDataProvider, TriPos.Pipeline.Processes.CardRead.ICardDataProvider>();
         }
     }
 }

@@ -26,7 +26,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
         {
             switch (data.Lane.Config.Host.Processor)
             {
-                case ProcessorName.Direct:
+                case ProcessorName.Gallaria:
                     new BaseTransactionFlow(_host, _transactionFlowFactory).ExecuteAsync(data);
                     break;
                 case ProcessorName.GallariaCanada:
