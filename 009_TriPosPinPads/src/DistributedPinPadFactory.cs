@@ -131,7 +131,7 @@ namespace TriPos.PinPads
         /// Maps a driver type onto its concrete pad over an already built transport; retired vendor
         /// types throw NotSupportedException instead of falling to default.
         /// </summary>
-        private IPinPad Create(PinPadType type, IPinPadTransport transport)
+        internal IPinPad Create(PinPadType type, IPinPadTransport transport)
         {
             IPinPad pinPad = null;
             switch (type)

@@ -8,6 +8,7 @@ using TriPos.PinPads;
 using TriPos.Shared.Common;
 using TriPos.Shared.Configuration;
 using TriPos.Shared.Exceptions;
+using TriPos.Shared.Utilities;
 
 namespace TriPos.Pipeline.Common
 {
@@ -17,6 +18,7 @@ namespace TriPos.Pipeline.Common
 
         private readonly IConfigFactory _configFactory;
         private readonly IPinPadProvider _pinPadProvider;
+        private readonly ILaneConfigurationSettingsRetriever _laneConfigurationSettingsRetriever;
 
         private readonly ConcurrentDictionary<int, ILaneContext> _laneContexts;
 
@@ -34,10 +36,12 @@ namespace TriPos.Pipeline.Common
             IConfigFactory configFactory,
             IPinPadProvider pinPadProvider,
             ILaneLockNotifier laneLockNotifier = null,
-            ILaneStatusNotifier laneStatusNotifier = null)
+            ILaneStatusNotifier laneStatusNotifier = null,
+            ILaneConfigurationSettingsRetriever laneConfigurationSettingsRetriever = null)
         {
             _configFactory = configFactory;
             _pinPadProvider = pinPadProvider;
+            _laneConfigurationSettingsRetriever = laneConfigurationSettingsRetriever;
 
             if (laneLockNotifier != null)
             {
@@ -96,7 +100,12 @@ namespace TriPos.Pipeline.Common
 
             laneContext = CreateOrGetLaneContext(laneIdentifier.LaneId);
 
-            laneContext.Initialize(laneIdentifier, merchantConfig, new LaneConfigurationSettings());
+            // In the cloud the lane's settings come from the lane configuration service.
+            var laneConfigurationSettings = EnvironmentUtility.IsCloud()
+                ? _laneConfigurationSettingsRetriever.GetLaneConfigurationSettingsAsync(laneIdentifier).ConfigureAwait(false).GetAwaiter().GetResult()
+                : new LaneConfigurationSettings();
+
+            laneContext.Initialize(laneIdentifier, merchantConfig, laneConfigurationSettings);
 
             laneContext.PinPad = pinPad;
             laneContext.PinPad.RequestGuid = string.IsNullOrEmpty(laneIdentifier.RequestId) ? Guid.Empty : Guid.Parse(laneIdentifier.RequestId);

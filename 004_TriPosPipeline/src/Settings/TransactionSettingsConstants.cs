@@ -64,11 +64,7 @@ namespace TriPos.Pipeline.Settings
         internal const string IsEbtRefundSupported = "descendant::isEbtRefundSupported";
         internal const string IsEmvSupportedXmlPath = "descendant::isEmvSupported";
         internal const string IsGiftSupportedXmlPath = "descendant::isGiftSupported";
-        /// <summary>
-        /// The spelling of this path differs from IsEbtFoodStampSupportedNode, which is the name
-        /// written on save. A value saved under that name may therefore not be found here on read.
-        /// </summary>
-        internal const string IsEbtFoodStampSupportedXmlPath = "descendant::isEbtFoodStampSuppported";
+        internal const string IsEbtFoodStampSupportedXmlPath = "descendant::isEbtFoodStampSupported";
         internal const string IsEbtCashBenefitSupportedXmlPath = "descendant::isEbtCashBenefitSupported";
         internal const string IsHealthcareSupportedXmlPath = "descendant::isHealthcareSupported";
         internal const string IsTipAllowedXmlPath = "descendant::isTipAllowed";

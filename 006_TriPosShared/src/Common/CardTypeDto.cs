@@ -16,10 +16,6 @@ namespace TriPos.Shared.Common
 
         Financial,
 
-        NonFinancial,
-
-        // Further names the callers use.
-        Encrypted,
-        Unencrypted,
+        NonFinancial
     }
 }

@@ -114,6 +114,11 @@ namespace ServiceStack.Host
                 ObjectCreationHandling = JsonSettings.ObjectCreationHandling,
                 MissingMemberHandling = JsonSettings.MissingMemberHandling,
                 DateParseHandling = JsonSettings.DateParseHandling,
+                // Like ServiceStack.Text, a [DataMember(IsRequired = true)] left out of the body is not a binding error:
+                // the request's validator reports it.
+                ContractResolver = NotRequiredContractResolver.Instance,
+                // Like ServiceStack.Text, a JSON true/false read into a string property keeps its text ("true", "false").
+                Converters = { BoolTextConverter.Instance },
                 Error = (sender, args) =>
                 {
                     // Only the innermost failure is recorded; the same error bubbles up through every parent object.
@@ -130,6 +135,35 @@ namespace ServiceStack.Host
                 },
             };
             return root.ToObject(type, JsonSerializer.Create(settings));
+        }
+
+        private sealed class NotRequiredContractResolver : Newtonsoft.Json.Serialization.DefaultContractResolver
+        {
+            public static readonly NotRequiredContractResolver Instance = new NotRequiredContractResolver();
+
+            protected override Newtonsoft.Json.Serialization.JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+            {
+                var property = base.CreateProperty(member, memberSerialization);
+                property.Required = Required.Default;
+                return property;
+            }
+        }
+
+        private sealed class BoolTextConverter : JsonConverter<string>
+        {
+            public static readonly BoolTextConverter Instance = new BoolTextConverter();
+
+            public override bool CanWrite => false;
+
+            public override string ReadJson(JsonReader reader, Type objectType, string existingValue, bool hasExistingValue, JsonSerializer serializer)
+            {
+                if (reader.TokenType == JsonToken.Boolean) return (bool)reader.Value ? "true" : "false";
+                if (reader.TokenType == JsonToken.StartObject || reader.TokenType == JsonToken.StartArray)
+                    throw new JsonSerializationException("Unexpected " + reader.TokenType + " for a string.");
+                return reader.Value == null ? null : Convert.ToString(reader.Value, CultureInfo.InvariantCulture);
+            }
+
+            public override void WriteJson(JsonWriter writer, string value, JsonSerializer serializer) => throw new NotSupportedException();
         }
 
         /// <summary>Sets properties from name/value pairs, matching [DataMember(Name)] or the property name, ignoring case.</summary>

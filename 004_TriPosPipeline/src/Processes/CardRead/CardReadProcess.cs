@@ -74,8 +74,8 @@ namespace TriPos.Pipeline.Processes.CardRead
 
             // Encryption decides the path: unencrypted cards are treated as possibly
             // non-financial, encrypted ones as financial.
-            CardTypeDto cardType = cardData.IsEncrypted ? CardTypeDto.Encrypted : CardTypeDto.Unencrypted;
-            if (cardType == CardTypeDto.Unencrypted)
+            CardTypeDto cardType = cardData.IsEncrypted ? CardTypeDto.Financial : CardTypeDto.NonFinancial;
+            if (cardType == CardTypeDto.NonFinancial)
             {
                 // May return null when the card is not swiped or is a financial card in the BIN
                 // table, leaving both cards null in the response.
