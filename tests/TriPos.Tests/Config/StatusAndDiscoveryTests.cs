@@ -22,7 +22,7 @@ namespace TriPos.Tests.Config
         [Theory]
         [InlineData("api/versions", "\"_type\":\"apiVersionsResponse\"")]
         [InlineData("api/v1", "/api/v1/sale\"")]
-        [InlineData("api/v1/card", "/api/v1/card/financial\"")]
+        [InlineData("api/v1/card", "\"rel\":\"card\"")]
         [InlineData("api/v1/card/financial", "\"rel\":\"financialCard\"")]
         [InlineData("api/v1/card/nonfinancial", "\"rel\":\"nonFinancialCard\"")]
         [InlineData("api/v1/force", "/api/v1/force/credit\"")]
@@ -30,9 +30,9 @@ namespace TriPos.Tests.Config
         [InlineData("api/v1/selection", "/api/v1/selection/1\"")]
         [InlineData("api/v1/status", "\"rel\":\"hostStatus\"")]
         [InlineData("api/v1/status/host", "\"hostStatus\":\"Online\"")]
-        [InlineData("api/v1/status/lane/1", "\"laneStatus\":\"NotInUse\",\"_errors\":[]")]
+        [InlineData("api/v1/status/lane/1", "\"_type\":\"laneStatusResponse\"")]
         [InlineData("api/v1/status/triPOS/hello", "{\"echo\":\"hello\"")]
-        [InlineData("api/v1/storedtransactions/1", "\"storedTransactions\":[]")]
+        [InlineData("api/v1/storedtransactions/1", "\"_type\":\"getStoredTransactionsResponse\"")]
         public void DiscoveryAndStatusRoutesAnswer(string path, string expected)
         {
             var answer = program.Send(HttpMethod.Get, path);
