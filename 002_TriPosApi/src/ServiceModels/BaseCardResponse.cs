@@ -276,7 +276,9 @@ namespace TriPos.Api.ServiceModels
             }
 
             TotalAmount = transactionResponse.TotalAmount;
-            PaymentType = (PaymentType)Enum.Parse(typeof(PaymentType), transactionResponse.PaymentType.ToString(), true);
+            // By number: the Shared payment type has other spellings of the same values (CreditCard = Credit), so its name may be
+            // one the API enum lacks.
+            PaymentType = (PaymentType)(int)transactionResponse.PaymentType;
             EntryMode = transactionResponse.EntryMode.ToString();
             PinVerified = transactionResponse.PinVerified;
             NetworkLabel = transactionResponse.NetworkLabel;

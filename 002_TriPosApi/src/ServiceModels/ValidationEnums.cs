@@ -79,6 +79,11 @@ namespace TriPos.Api.ServiceModels
         ContactlessEmvDisabled,
         ContactlessMsdNotSupported,
         ProgrammaticallyCancelled,
-        DccRequested
+        DccRequested,
+        Successful,
+        PartialTransactionSuccess,
+        SystemFailure,
+        DeclinePostOffline,
+        DeclineAddTerminal
     }
 }
