@@ -13,6 +13,7 @@
 //   Transaction: a new TransactionID and ApprovalNumber, ApprovedAmount = TransactionAmount, ReferenceNumber sent back;
 //   Card: CardNumberMasked and CardLogo from the CardNumber, Track2Data or Track1Data sent, expiration sent back;
 //   PaymentAccount...: PaymentAccountID (the one sent or a new one); TokenCreate...: a new TokenID;
+//   GiftCard...: BalanceAmount = TransactionAmount (0.00 for GiftCardClose or without an amount), BalanceCurrencyCode sent back;
 //   EnhancedBINQuery: EnhancedBIN Status Found, a credit card (CreditCard Y, DebitCard N);
 //   TransactionQuery: Response/Items with one approved Item for the Parameters' TransactionID (or a new one).
 // The request's TransactionAmount picks other answers (reversals are always approved):
@@ -152,6 +153,8 @@ namespace PaymentGatewayStub
                     code == 0 ? new XElement(ns + "ApprovalNumber", (100000 + id % 900000).ToString(CultureInfo.InvariantCulture)) : null,
                     code == 0 && hasAmount ? new XElement(ns + "ApprovedAmount", amount.ToString(CultureInfo.InvariantCulture)) : null,
                     get("Transaction", "ReferenceNumber") != null ? new XElement(ns + "ReferenceNumber", get("Transaction", "ReferenceNumber")) : null,
+                    code == 0 && method.StartsWith("GiftCard") ? new XElement(ns + "BalanceAmount", method == "GiftCardClose" || !hasAmount ? "0.00" : amount.ToString(CultureInfo.InvariantCulture)) : null,
+                    code == 0 && method.StartsWith("GiftCard") ? new XElement(ns + "BalanceCurrencyCode", get("Transaction", "CurrencyCode")) : null,
                     new XElement(ns + "ProcessorName", "NULL_PROCESSOR_TEST")));
 
             var pan = get("Card", "CardNumber")
@@ -196,7 +199,8 @@ namespace PaymentGatewayStub
                     get("Parameters", "ReferenceNumber") != null ? new XElement(ns + "ReferenceNumber", get("Parameters", "ReferenceNumber")) : null,
                     new XElement(ns + "ExpressResponseCode", 0),
                     new XElement(ns + "ExpressResponseMessage", Message(0)),
-                    new XElement(ns + "TransactionStatus", "Approved"))));
+                    new XElement(ns + "TransactionStatus", "Approved"),
+                    new XElement(ns + "TransactionStatusCode", 1))));
             }
 
             return new XElement(ns + (method + "Response"), response).ToString(SaveOptions.DisableFormatting);

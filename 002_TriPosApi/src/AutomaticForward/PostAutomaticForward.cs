@@ -207,6 +207,7 @@ namespace TriPos.Api.AutomaticForward
             switch (transactionType.ToString().ToLower())
             {
                 case "sale":
+                case "cardsale":
                     var saleResponse = new SaleResponse(null);
                     saleResponse.UpdateResult(response, hostData.Credentials);
                     // MerchantId is filled from the stored AcceptorId, so it matches the

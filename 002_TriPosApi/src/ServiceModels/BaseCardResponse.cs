@@ -276,9 +276,7 @@ namespace TriPos.Api.ServiceModels
             }
 
             TotalAmount = transactionResponse.TotalAmount;
-            // By number: the Shared payment type has other spellings of the same values (CreditCard = Credit), so its name may be
-            // one the API enum lacks.
-            PaymentType = (PaymentType)(int)transactionResponse.PaymentType;
+            PaymentType = transactionResponse.PaymentType.ParseToEnum<PaymentType>();
             EntryMode = transactionResponse.EntryMode.ToString();
             PinVerified = transactionResponse.PinVerified;
             NetworkLabel = transactionResponse.NetworkLabel;

@@ -189,8 +189,8 @@ namespace TriPos.Api.ServiceModels
                 CurrencyCode = !string.IsNullOrWhiteSpace(CurrencyCode) ?
                     (Enum.IsDefined(typeof(CurrencyCode), CurrencyCode.FirstCharToUpper()) ?
                     (CurrencyCodeDto)Enum.Parse(typeof(CurrencyCodeDto), CurrencyCode.FirstCharToUpper(),true)
-                    : CurrencyCodeDto.UnitedStatesDollar)
-                        : CurrencyCodeDto.UnitedStatesDollar,
+                    : CurrencyCodeDto.Usd)
+                        : CurrencyCodeDto.Usd,
                 CustomTemplate = CustomTemplate,
                 Emv = ReceiptEmvDtoInitialize(Emv),
                 EntryMode = EntryMode != null ? (TransactionDataEntryModeDto?)EntryMode : null,

@@ -84,6 +84,23 @@ namespace TriPos.Api.ServiceModels
         PartialTransactionSuccess,
         SystemFailure,
         DeclinePostOffline,
-        DeclineAddTerminal
+        DeclineAddTerminal,
+        CommError,
+        Completed,
+        ErrorSent,
+        ExceptionEncountered,
+        GatewayError,
+        Good,
+        HostRequestFailed,
+        NoResponseReceived,
+        Offline,
+        OfflineDeclined,
+        OnlineForced,
+        Processed,
+        QuickChip,
+        RequestError,
+        SourceSystemError,
+        UnableToGoOnline,
+        Unknown
     }
 }

@@ -401,8 +401,8 @@ namespace TriPos.Api.Services
             request.Configuration.OverwriteRequestConfigWithLaneConfigIfNull(laneConfig);
 
             var pipelineRequest = request.ConvertTo<ForwardRequestDto>(laneConfig);
-            // Stored refunds are always replayed as freestanding refunds.
-            pipelineRequest.TransactionType = TransactionType.FreestandingRefund;
+            // The type must match the one the refund was stored under.
+            pipelineRequest.TransactionType = TransactionType.Refund;
             pipelineRequest.IsUnattended = laneConfig.PinPad.IsUnattended;
 
             ParseHttpHeaderCredentialsAndValidate(pipelineRequest, false);

@@ -323,7 +323,7 @@ namespace TriPos.Api.Services
             // data, and it happens at most once.
             if (this.masterConfig.Host.Processor == ProcessorName.WelsavoLite &&
                 pipelineProcessResponse.CardData.CardLogo == "Mastercard" &&
-                pipelineProcessResponse.CardData.EntryMode == TransactionDataEntryModeDto.ContactlessEMV &&
+                pipelineProcessResponse.CardData.EntryMode == TransactionDataEntryModeDto.ContactlessIcc &&
                 pipelineProcessResponse.Response.Processor.HostResponseCode == hostResponseCode65)
             {
                 laneContext = await laneContextProvider.GetLane(request).ConfigureAwait(false);
@@ -430,7 +430,7 @@ namespace TriPos.Api.Services
 
             var pipelineRequest = request.ConvertTo<ForwardRequestDto>(laneConfig);
 
-            pipelineRequest.TransactionType = TransactionType.Forward;
+            pipelineRequest.TransactionType = TransactionType.CardSale;
 
             pipelineRequest.IsUnattended = laneConfig.PinPad.IsUnattended;
 

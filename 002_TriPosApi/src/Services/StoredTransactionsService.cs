@@ -75,11 +75,11 @@ namespace TriPos.Api.Services
 				{
 					var storedTransactions = storeForwardServiceHandler.GetStoredTransactions();
 
-					// Only an Active entry with this RequestId can be deleted; any other state is
+					// Only a Stored entry with this RequestId can be deleted; any other state is
 					// reported as not found.
-					if (storedTransactions.Any(x => x.State == StoredTransactionState.Active.ToString() && x.RequestId.Equals(Guid.Parse(request.RequestIdToDelete))))
+					if (storedTransactions.Any(x => x.State == StoredTransactionState.Stored.ToString() && x.RequestId.Equals(Guid.Parse(request.RequestIdToDelete))))
 					{
-						response.StoredTransaction = storedTransactions.Where(x => x.State == StoredTransactionState.Active.ToString() && x.RequestId.Equals(requestGuid)).Select(x => new ServiceModels.StoredTransaction
+						response.StoredTransaction = storedTransactions.Where(x => x.State == StoredTransactionState.Stored.ToString() && x.RequestId.Equals(requestGuid)).Select(x => new ServiceModels.StoredTransaction
 						{
 							RequestId = x.RequestId,
 							State = x.State.ToEnumOrDefault<StoredTransactionState>(StoredTransactionState.Active),

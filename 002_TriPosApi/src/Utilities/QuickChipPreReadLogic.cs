@@ -470,7 +470,7 @@ namespace TriPos.Api.Utilities
 
             switch (quickChipData.EntryMode)
             {
-                case TransactionDataEntryModeDto.Manual:
+                case TransactionDataEntryModeDto.Keyed:
                     quickChipData.EncryptedKeyedCardData = pipeLineResponse.CardData as EncryptedKeyedCardData;
                     if (quickChipData.EncryptedKeyedCardData is null)
                     {
@@ -487,7 +487,7 @@ namespace TriPos.Api.Utilities
                     }
 
                     break;
-                case TransactionDataEntryModeDto.InsertedContact:
+                case TransactionDataEntryModeDto.ContactIcc:
                     quickChipData.ContactIccCardData = pipeLineResponse.CardData as ContactIccCardData;
                     // An encrypted contact chip value is stored in both fields, because it passes
                     // both type checks.
@@ -500,7 +500,7 @@ namespace TriPos.Api.Utilities
                     }
 
                     break;
-                case TransactionDataEntryModeDto.Contactless:
+                case TransactionDataEntryModeDto.ContactlessIcc:
                     quickChipData.EncryptedContactlessMsdCardData = pipeLineResponse.CardData as EncryptedContactlessMagneticStripeCardData;
                     if (quickChipData.EncryptedContactlessMsdCardData is null)
                     {
@@ -627,7 +627,7 @@ namespace TriPos.Api.Utilities
 
             // An inserted contact card gets no timer unless the PIN pad waits for card removal; in
             // that case the stored data stays until it is cleared elsewhere.
-            if (pipeLineResponse.CardData.EntryMode != TransactionDataEntryModeDto.InsertedContact ||
+            if (pipeLineResponse.CardData.EntryMode != TransactionDataEntryModeDto.ContactIcc ||
                 pipeLineResponse.Lane.PinPad.WaitForCardToBeRemoved)
             {
                 var timer = new Timer(async state =>

@@ -15,7 +15,7 @@ namespace TriPos.Api.Validators
             CascadeMode = CascadeMode.StopOnFirstFailure;
 
             // Loyalty requires a program; for other types the program stays optional.
-            When(request => request.GiftProgramType == GiftProgramTypes.Loyalty, () =>
+            When(request => request.GiftProgramType == GiftProgramTypes.loyalty, () =>
             {
                 RuleFor(request => request.GiftCardProgram)
                 .Must(val => !string.IsNullOrWhiteSpace(val))

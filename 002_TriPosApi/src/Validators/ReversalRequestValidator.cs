@@ -14,7 +14,7 @@ namespace TriPos.Api.Validators
   /// </summary>
   public class ReversalRequestValidator : AbstractValidator<ReversalRequest>
   {
-    public ReversalRequestValidator(ReversalRequest request)
+    public ReversalRequestValidator()
     {
       CascadeMode = CascadeMode.StopOnFirstFailure;
       

@@ -137,7 +137,7 @@ namespace TriPos.Api.Validators
 
             // A loyalty gift program must come with a gift card program value. Its format is
             // checked by the rule below.
-            When(request => request.GiftProgramType == GiftProgramTypes.Loyalty, () =>
+            When(request => request.GiftProgramType == GiftProgramTypes.loyalty, () =>
             {
                 RuleFor(request => request.GiftCardProgram)
                     .Must(val => !string.IsNullOrWhiteSpace(val))

@@ -18,10 +18,9 @@ namespace TriPos.Api.Validators
 
         public ValidationResult Validate<T>(T instance)
         {
-            // TryResolve returns null when no validator is registered for T, so the next line then
-            // throws.
+            // TryResolve returns null when no validator is registered for T; the result is then null.
             var validator = container.TryResolve<IValidator<T>>();
-            return validator.Validate(instance);
+            return validator?.Validate(instance);
         }
     }
 }

@@ -17,7 +17,7 @@ namespace TriPos.Pipeline.Common
         /// </summary>
         public CardDataEntryMethods GetAllowedEntryMethods(ILaneContext laneContext)
         {
-            var allowedEntryMethods = CardDataEntryMethods.NotSpecified;
+            var allowedEntryMethods = CardDataEntryMethods.None;
             allowedEntryMethods = AddKeyedIfAllowed(allowedEntryMethods, laneContext);
             allowedEntryMethods = AddContactIccIfAllowed(allowedEntryMethods, laneContext);
             allowedEntryMethods = AddContactlessMsdIfAllowed(allowedEntryMethods, laneContext);
@@ -43,7 +43,7 @@ namespace TriPos.Pipeline.Common
             {
                 if (laneContext.PinPad.CanDoContactIccCardEntry || laneContext.PinPad.CanDoContactlessIccCardEntry)
                 {
-                    allowedEntryMethods |= CardDataEntryMethods.ContactICC;
+                    allowedEntryMethods |= CardDataEntryMethods.ContactIcc;
                 }
             }
 
@@ -54,7 +54,7 @@ namespace TriPos.Pipeline.Common
         {
             if (laneContext.Config.PinPad.IsContactlessMsdEntryAllowed && laneContext.PinPad.CanDoContactlessMsdCardEntry)
             {
-                allowedEntryMethods |= CardDataEntryMethods.ContactlessMSD;
+                allowedEntryMethods |= CardDataEntryMethods.ContactlessMsd;
             }
 
             return allowedEntryMethods;
@@ -69,7 +69,7 @@ namespace TriPos.Pipeline.Common
                 if (laneContext.Config.PinPad.IsContactlessEmvEntryAllowed ||
                     laneContext.StoreConfiguration.ContactlessEmvEnabled.GetValueOrDefault())
                 {
-                    allowedEntryMethods |= CardDataEntryMethods.ContactlessICC;
+                    allowedEntryMethods |= CardDataEntryMethods.ContactlessIcc;
                 }
 
             }

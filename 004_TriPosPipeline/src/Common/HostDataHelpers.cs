@@ -57,7 +57,7 @@ namespace TriPos.Pipeline.Common
                 TerminalEMVKernelVersion = KernelVersion(data),
                 TerminalModel = data.Lane.PinPad.Model,                     
                 //Set Terminal to UnAttended if specified in terminal config otherwise Attended
-                TerminalEnvironmentCode = data.Lane.Config.PinPad.IsUnattended ? TerminalEnvironmentCode.UnAttended : TerminalEnvironmentCode.Attended,
+                TerminalEnvironmentCode = data.Lane.Config.PinPad.IsUnattended ? TerminalEnvironmentCode.LocalUnattended : TerminalEnvironmentCode.LocalAttended,
                 TerminalPinCapability = new TerminalCapabilities(data.Lane.Config.Emv.TerminalCapability).CvmCapability.IsPinCapable,
                 Healthcare = new HealthcareDto(),
                 CommercialCardCustomerCode = data.CommercialCardCustomerCode,
@@ -226,7 +226,7 @@ namespace TriPos.Pipeline.Common
         private static string KernelVersion(IHostDataDto data)
         {
             var kernelVersion = string.Empty;
-            if (data.EntryMode == TransactionDataEntryModeDto.Tapped && data.Lane.PinPad is PinPad tapPad)
+            if (data.EntryMode == TransactionDataEntryModeDto.ContactlessIcc && data.Lane.PinPad is PinPad tapPad)
             {
                 // Matching is exact and case-sensitive, so an unknown or differently cased logo
                 // uses the fallback.

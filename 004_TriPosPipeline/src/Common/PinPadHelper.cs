@@ -268,11 +268,11 @@ namespace TriPos.Pipeline.Common
             {
                 // Chip or contactless wins over swipe. For example, Chip|Swiped gets the
                 // insert/slide/tap prompt, and only a swipe-only set gets insert/slide.
-                if ((allowedEntryMethods & CardDataEntryMethods.ChipCard) != 0 || (allowedEntryMethods & CardDataEntryMethods.ContactlessCard) != 0)
+                if ((allowedEntryMethods & CardDataEntryMethods.ContactIcc) != 0 || (allowedEntryMethods & CardDataEntryMethods.ContactlessIcc) != 0)
                 {
                     prompt = promptMessages.InsertOrSlideOrTapCard;
                 }
-                else if ((allowedEntryMethods & CardDataEntryMethods.SwipedCard) != 0)
+                else if ((allowedEntryMethods & CardDataEntryMethods.Swiped) != 0)
                 {
                     prompt = promptMessages.InsertOrSlideCard;
                 }
@@ -288,11 +288,11 @@ namespace TriPos.Pipeline.Common
             }
             else
             {
-                if ((allowedEntryMethods & CardDataEntryMethods.ChipCard) != 0 || (allowedEntryMethods & CardDataEntryMethods.ContactlessCard) != 0)
+                if ((allowedEntryMethods & CardDataEntryMethods.ContactIcc) != 0 || (allowedEntryMethods & CardDataEntryMethods.ContactlessIcc) != 0)
                 {
                     prompt = promptMessages.InsertOrSlideOrTapCard;
                 }
-                else if ((allowedEntryMethods & CardDataEntryMethods.SwipedCard) != 0)
+                else if ((allowedEntryMethods & CardDataEntryMethods.Swiped) != 0)
                 {
                     prompt = promptMessages.InsertOrSlideCard;
                 }
@@ -327,9 +327,9 @@ namespace TriPos.Pipeline.Common
                 IsPreReadTransaction = laneContext.QuickChipData?.PreRead == true,
                 IsCanadaProcessor = laneContext.Config.Host.Processor == ProcessorName.Chase_Canada,
                 LanguageCode = laneContext.Config.Application.Language,
-                IsEmvFallback = laneContext.Config.Transaction.IsEmvSupported && allowedEntryMethods != CardDataEntryMethods.ManualEntry
+                IsEmvFallback = laneContext.Config.Transaction.IsEmvSupported && allowedEntryMethods != CardDataEntryMethods.Keyed
                     && (laneContext.Config.PinPad.IsContactlessEmvEntryAllowed || laneContext.Config.PinPad.IsContactlessMsdEntryAllowed)
-                    && (allowedEntryMethods & CardDataEntryMethods.SwipedCard) == 0,
+                    && (allowedEntryMethods & CardDataEntryMethods.Swiped) == 0,
                 CardRetryCount = cardRetryCount,
                 IsContactlessEmvEntryAllowed = laneContext.Config.PinPad.IsContactlessEmvEntryAllowed,
                 TerminalCapability = laneContext.Config.Emv?.TerminalCapability,
@@ -954,7 +954,7 @@ namespace TriPos.Pipeline.Common
                 await DisplayTimedMessageAsync(new PinPadPromptMessagesLocalized(laneContext.PinPad.CultureInfo).ManualEntryNotAllowed, true, laneContext, 3000);
                 await laneContext.PinPad.ResetAsync().ConfigureAwait(false);
 
-                throw new PinPadException(PinPadErrorCode.KeyedEntryDisabled, ExceptionMessages.ManualEntryNotSupported);
+                throw new PinPadException(PinPadErrorCode.Error, ExceptionMessages.ManualEntryNotSupported);
             }
         }
 

@@ -115,7 +115,7 @@ namespace TriPos.Pipeline.Pipelines
             data.Fleet = InitializationData.Fleet;
             // A token object is created only when a token type was requested. Otherwise Token
             // keeps the DTO default, and the enum value is stored as its integer.
-            if (InitializationData.GetTokenType != TransactionTokenTypeDto.Unspecified)
+            if (InitializationData.GetTokenType != TransactionTokenTypeDto.None)
             {
                 data.Token = new Token();
                 data.Token.TokenProvider = (Int32)InitializationData.GetTokenType;

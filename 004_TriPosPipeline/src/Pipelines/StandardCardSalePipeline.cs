@@ -118,7 +118,7 @@ namespace TriPos.Pipeline.Pipelines
 
       // A token object is created only when a token type is requested, and the numeric enum value
       // is stored as the provider; with NoToken, data.Token keeps whatever value it already had.
-      if (InitializationData.GetTokenType != Shared.Models.TransactionTokenTypeDto.NoToken)
+      if (InitializationData.GetTokenType != Shared.Models.TransactionTokenTypeDto.None)
       {
         data.Token = new Shared.Common.Token();
         data.Token.TokenProvider = (int) InitializationData.GetTokenType;

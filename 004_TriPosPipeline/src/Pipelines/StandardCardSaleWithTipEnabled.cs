@@ -111,7 +111,7 @@ namespace TriPos.Pipeline.Pipelines
       data.RejectOfflineApproval = InitializationData.RejectOfflineApproval;
 
       // A token is created only when one is requested; its provider is the enum value cast to int.
-      if (InitializationData.GetTokenType != Shared.Models.TransactionTokenTypeDto.NoToken)
+      if (InitializationData.GetTokenType != Shared.Models.TransactionTokenTypeDto.None)
       {
         data.Token = new Shared.Common.Token();
         data.Token.TokenProvider = (int)InitializationData.GetTokenType;

@@ -108,7 +108,7 @@ namespace TriPos.Pipeline.Pipelines
       data.Fleet = InitializationData.Fleet;
       data.RejectOfflineApproval = InitializationData.RejectOfflineApproval;
 
-      if (InitializationData.GetTokenType != Shared.Models.TransactionTokenTypeDto.NoToken)
+      if (InitializationData.GetTokenType != Shared.Models.TransactionTokenTypeDto.None)
       {
         data.Token = new Shared.Common.Token();
         data.Token.TokenProvider = (int)InitializationData.GetTokenType;

@@ -404,7 +404,7 @@ namespace TriPos.Pipeline.Pipelines
         private static async Task SetEmvTDataToResumeEmvAsync(TData data)
         {
             // Resuming EMV is done only for chip entry on a VX805. Every other case is a no-op.
-            if (data.Lane.PinPad.Type == PinPadType.VX805 && data.EntryMode == TransactionDataEntryModeDto.Chip)
+            if (data.Lane.PinPad.Type == PinPadType.VX805 && data.EntryMode == TransactionDataEntryModeDto.ContactIcc)
             {
                 await data.Lane.PinPad.SetEmvTDataToResumeEmvAsync().ConfigureAwait(false);
             }
@@ -491,7 +491,7 @@ namespace TriPos.Pipeline.Pipelines
                 else
                 {
                     await PinPadHelper.RemoveCardAsync(data.Lane).ConfigureAwait(false);
-                    if (data?.EntryMode != TransactionDataEntryModeDto.Keyed && data?.EntryMode != TransactionDataEntryModeDto.ManualInput || data.Lane.PinPad.WaitForCardToBeRemoved)
+                    if (data?.EntryMode != TransactionDataEntryModeDto.Keyed && data?.EntryMode != TransactionDataEntryModeDto.Keyed || data.Lane.PinPad.WaitForCardToBeRemoved)
                     {
                         await data?.Lane?.PinPad.ResetAsync();
                     }

@@ -49,7 +49,7 @@ namespace TriPos.Pipeline.Services
             transactionData.IsHostOnline = IsHostOnline;
 
             // A manual "Store" request is checked whether or not the host is online. Without one,
-            // storing only happens in Fallback mode while the host is offline.
+            // storing only happens in Automatic store mode while the host is offline.
             if (IsManualStoreTransaction(transactionData))
             {
                 // The checks run in this order and stop at the first failure, so later checks,
@@ -63,7 +63,7 @@ namespace TriPos.Pipeline.Services
                     throw new NonStorableTransactionException("The transaction cannot be stored. Please check the logs for more details.");
                 }
             }
-            else if (masterConfig.Transaction.Store?.StoreMode == StoreForwardModeDto.Fallback && !IsHostAvailable())
+            else if (masterConfig.Transaction.Store?.StoreMode == StoreForwardModeDto.Automatic && !IsHostAvailable())
             {
                shouldStoreTransaction = !IsTransactionEmvWithOnlinePin(transactionData) &&
                     !IsTransactionOverLaneLimit(transactionData) &&
@@ -101,11 +101,11 @@ namespace TriPos.Pipeline.Services
         public bool DeleteStoredTransactionFromDatabase(Guid requestID)
         {
             var isStoredTransactionDeleted = false;
-            // Only a record still in the WaitingForCommand state can be deleted. The state match
+            // Only a record still in the Stored state can be deleted. The state match
             // ignores case. If there is no match, the method returns false and nothing is written.
             var storedTransaction = GetStoredTransactions()
                 .Where(x => x.RequestId.Equals(requestID) &&
-                            String.Compare(x.State, StoredTransactionState.WaitingForCommand.ToString(), ignoreCase: true) == 0)
+                            String.Compare(x.State, StoredTransactionState.Stored.ToString(), ignoreCase: true) == 0)
                 .FirstOrDefault();
 
             if (storedTransaction != null)
@@ -131,7 +131,7 @@ namespace TriPos.Pipeline.Services
                 InstanceAsJson = hostDataMessageAsJson,
                 TriPosType = typeof(HostData).AssemblyQualifiedName,
                 RequestId = new Guid(transactionData.RequestId),
-                State = StoredTransactionState.WaitingForCommand.ToString(),
+                State = StoredTransactionState.Stored.ToString(),
                 TotalAmount = transactionData.TotalAmount,
                 TransactionType = transactionData.TransactionType.ToString(),
                 OriginalRequestId = string.Empty
@@ -156,6 +156,7 @@ namespace TriPos.Pipeline.Services
             List<TransactionType> validTransactionList = new List<TransactionType>
             {
                     TransactionType.Sale,
+                    TransactionType.CardSale,
                     TransactionType.Refund,
                     TransactionType.PreAuthorization,
                     TransactionType.Completion
@@ -165,7 +166,7 @@ namespace TriPos.Pipeline.Services
             // once could each pass the limit check, and together they would go over the limit.
             lock (locker)
             {
-                if (storeAndForwardMode == StoreForwardModeDto.Fallback && !IsManualStoreTransaction(transactionData))
+                if (storeAndForwardMode == StoreForwardModeDto.Automatic && !IsManualStoreTransaction(transactionData))
                 {
                     try
                     {
@@ -318,7 +319,7 @@ namespace TriPos.Pipeline.Services
         {
             // An EMV chip transaction that carries PIN data cannot be stored, because its PIN has
             // to be verified online.
-            var isTransactionEmvWithOnlinePin = transactionData.EntryMode == TransactionDataEntryModeDto.EmvChip &&
+            var isTransactionEmvWithOnlinePin = transactionData.EntryMode == TransactionDataEntryModeDto.ContactIcc &&
                 transactionData.CardPinData != null;
 
             if (isTransactionEmvWithOnlinePin)

@@ -32,8 +32,5 @@ namespace TriPos.Shared.Common
         /// 2D with shiny surface Image mode selected.
         /// </summary>
         _2DforShinySurfaces = 4,
-
-        // Further names the callers use.
-        NONE = None,
     }
 }

@@ -11,14 +11,6 @@ namespace TriPos.Shared.Common
         /// Values are ISO 3166-1 numeric codes, e.g. 840 for the United States.
         /// </summary>
         Can = 124,
-        Usa = 840,
-
-        // Further names the callers use.
-        Canada = Can,
-        Default = Usa,
-        US = Usa,
-        USA = Usa,
-        UnitedStates = Usa,
-        UnitedStatesOfAmerica = Usa,
+        Usa = 840
     }
 }

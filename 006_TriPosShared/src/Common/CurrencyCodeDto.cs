@@ -23,13 +23,6 @@ namespace TriPos.Shared.Common
         /// <summary>
         /// EUR currency code
         /// </summary>
-        Eur = 978,
-
-        // Further names the callers use.
-        CA = Cad,
-        CAD = Cad,
-        CanadianDollar = Cad,
-        USD = Usd,
-        UnitedStatesDollar = Usd,
+        Eur = 978
     }
 }

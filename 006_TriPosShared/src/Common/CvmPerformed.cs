@@ -30,11 +30,7 @@ namespace TriPos.Shared.Common
 
         // Further names the callers use.
         NoCvmRequired = 8,
-        Offline = OfflinePin,
-        Online = OnlinePin,
-        Pin = OnlinePin,
         PinAndSignature = OnlinePin | Signature,
         PinVerified = OfflinePin | OnlinePin,
-        SignatureRequired = Signature,
     }
 }

@@ -100,6 +100,5 @@ namespace TriPos.Shared.Common
         Unionpay,
         VisaVsdc,
         Zip,
-        JCB = Jcb,
     }
 }

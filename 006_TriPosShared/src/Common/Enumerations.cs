@@ -78,10 +78,6 @@ namespace TriPos.Shared.Common
         UserIdNumber,
         Vin,
         ZipCode,
-        DriverId = DriverID,
-        IdNumber = IDNumber,
-        PoNumber = PONumber,
-        VehicleId = VehicleID,
     }
 
     public enum InputFormatType
@@ -186,7 +182,6 @@ namespace TriPos.Shared.Common
         Unimatrix,
         WelsavoLite,
         Worldpay,
-        Tsys = TSYS,
     }
 
     public enum SubmissionType
@@ -223,17 +218,7 @@ namespace TriPos.Shared.Common
         MagneticStripeIntact = 90,
         ContactlessMagneticStripe = 91,
         Biometrics = 94,
-        ChipCardCvvUnreliable = 95,
-
-        // Further names the callers use.
-        DipWithOfflinePinData = 5,
-        IccChip = 5,
-        IccContaclessChip = 7,
-        ReceivedByContactReaderMagstripe = 90,
-        ReceivedByContactlessReaderMagStripe = 91,
-        Swipe = 90,
-        TapAsMsd = 91,
-        TapWithOfflinePinData = 7,
+        ChipCardCvvUnreliable = 95
     }
 
     public enum StoredTransactionState
@@ -326,23 +311,6 @@ namespace TriPos.Shared.Common
         /// "9" = Cardholder states there is no value on the card
         /// </summary>
         NotOnCard = 9,
-
-        // Further names the callers use.
-        ApplicationReceived = Provided,
-        ByCardholder = NotOnCard,
-        BypassPrompt = NotProvided,
-        Cid = Provided,
-        FailedReading = Illegible,
-        IllegibleSecurityCode = Illegible,
-        ManuallyEntered = Provided,
-        NotIndicated = Default,
-        NotNotPresent = Provided,
-        NotPresent = NotProvided,
-        Owner = NotOnCard,
-        PindPadDoesntSupportSecurityCode = NotProvided,
-        Present = Provided,
-        SecurityCodeNotPresentOnDevice = NotProvided,
-        ValueProvided = Provided,
     }
 
     public enum SignatureStatusCodeDto
@@ -377,69 +345,7 @@ namespace TriPos.Shared.Common
 
         SignatureNotRequiredByTransactionType = 202,
 
-        SignatureNotRequiredByUnattendedPinPad = 204,
-
-        // Further names the callers use.
-        Accept = SignaturePresent,
-        Cancelled = SignatureRequiredCancelledByCardholder,
-        CancelledByCardholder = SignatureRequiredCancelledByCardholder,
-        CancelledByCustomer = SignatureRequiredCancelledByCardholder,
-        CancelledByUser = SignatureRequiredCancelledByCardholder,
-        Captured = SignaturePresent,
-        CapturedAndTransferred = SignaturePresent,
-        CardholderCancelSignature = SignatureRequiredCancelledByCardholder,
-        CustomerIndicatedNoSignatureAllowed = SignatureNotRequiredByPaymentType,
-        DeviceCommunicationError = SignatureRequiredPinPadError,
-        EmvSignatureBypassed = SignatureNotRequiredByPaymentType,
-        HardwareFailure = SignatureRequiredPinPadError,
-        NA = SignatureNotRequiredByTransactionType,
-        NoSignature = SignatureNotRequiredByPaymentType,
-        NoSignatureDevice = SignatureRequiredNotSupportedByPinPad,
-        NoSignatureDeviceError = SignatureRequiredPinPadError,
-        NoSignatureDeviceOnline = SignatureNotRequiredByPaymentType,
-        NoSignatureRequired = SignatureNotRequiredByThresholdAmount,
-        NoThresholdNotMetSuccess = SignatureNotRequiredByThresholdAmount,
-        NotApplicable = SignatureNotRequiredByTransactionType,
-        NotCapableOfCapturingSignature = SignatureRequiredNotSupportedByPinPad,
-        NotCaptured = SignatureRequiredPinPadError,
-        NotCapturedByPinPad = SignatureRequiredNotSupportedByPinPad,
-        NotCapturedDueToError = SignatureRequiredPinPadError,
-        NotPerformed = SignatureNotRequiredByTransactionType,
-        NotProvided = SignatureRequiredNotSupportedByPinPad,
-        NotRequired = SignatureNotRequiredByThresholdAmount,
-        NotSigned = SignatureRequiredCancelledByCardholder,
-        PinPadCommunicationError = SignatureRequiredPinPadError,
-        PinPadInputError = SignatureRequiredPinPadError,
-        PostHostProcessingError = SignatureRequiredPinPadError,
-        Provided = SignaturePresent,
-        Signature = SignaturePresent,
-        SignatureCollected = SignaturePresent,
-        SignatureEntryInProgress = SignatureRequiredPinPadError,
-        SignatureEntryNotSupported = SignatureRequiredNotSupportedByPinPad,
-        SignatureNotCapturedDueToFailure = SignatureRequiredPinPadError,
-        SignatureNotCapturedDueToPinPadError = SignatureRequiredPinPadError,
-        SignatureNotNeasssaryDueToMarketDescionTableSetting = SignatureNotRequiredByPaymentType,
-        SignatureNotRequired = SignatureNotRequiredByThresholdAmount,
-        SignatureNotRequiredCreditCardOnly = SignatureNotRequiredByPaymentType,
-        SignatureRefused = SignatureRequiredCancelledByCardholder,
-        SignatureRequiredAsked = SignatureRequired,
-        SignatureRequiredByMarketCodeDescription = SignatureRequired,
-        SignatureSecondTap = SignatureRequired,
-        SignatureTimedOut = SignatureRequiredPinPadError,
-        Signed = SignaturePresent,
-        Skipped = SignatureRequiredCancelledByCardholder,
-        StatusAbortedByCustomer = SignatureRequiredCancelledByCardholder,
-        StatusAbortedByMerchant = SignatureRequiredButPromptSuppressedByMerchant,
-        StatusDeviceNotSupportContracts = SignatureRequiredNotSupportedByPinPad,
-        StatusFailedRetryWithHopper = SignatureRequiredPinPadError,
-        StatusOk = SignaturePresent,
-        Success = SignaturePresent,
-        TimedOut = SignatureRequiredPinPadError,
-        Timeout = SignatureRequiredPinPadError,
-        UnattendedPinPadDoesNotSupportSignatureCapture = SignatureNotRequiredByUnattendedPinPad,
-        UnsupportedLocationOrUnattended = SignatureNotRequiredByUnattendedPinPad,
-        UserCancelled = SignatureRequiredCancelledByCardholder,
-        VoidSale = SignatureNotRequiredByTransactionType,
+        SignatureNotRequiredByUnattendedPinPad = 204
     }
 
     /// <summary>
@@ -613,13 +519,6 @@ namespace TriPos.Shared.Common
         Undefined,
         Unknown,
         Unspecified,
-
-        // Other spellings of the same payment types (kept last so they shift no numbers).
-        CreditCard = Credit,
-        DebitCard = Debit,
-        EBT = Ebt,
-        GIFT = Gift,
-        GiftCard = Gift,
     }
 
     public enum PrintResult
@@ -695,7 +594,6 @@ namespace TriPos.Shared.Common
         FrenchCa,
         FrenchCanadian,
         Unknown,
-        ENGLISH = English,
     }
 
     public enum TransactionFlowStatus
@@ -883,7 +781,6 @@ namespace TriPos.Shared.Common
         ApprovedByConfig,
         HostUnreachable,
         QuickChipDataAvailable,
-        TimeOut = Timeout,
     };
 
     public enum OfflineProcessingResult
@@ -1040,9 +937,6 @@ namespace TriPos.Shared.Common
         RefBTankID,
         SiteNumber,
         Trip,
-        IdNumber = IDNumber,
-        UserId = UserID,
-        VehicleId = VehicleID,
     }
 
     public enum PinPadType
@@ -1102,8 +996,6 @@ namespace TriPos.Shared.Common
         VerifoneSapheIpp350,
         VerifoneXpiFormAgent,
         XPI,
-        VerifoneFormAgentXpi = VeriFoneFormAgentXpi,
-        VerifoneXpi = VeriFoneXpi,
     }
 
     public enum QuickChipStep

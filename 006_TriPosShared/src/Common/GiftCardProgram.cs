@@ -53,6 +53,5 @@ namespace TriPos.Shared.Common
 
         // Further names the callers use.
         SVDirect,
-        Loyalty = loyalty,
     }
 }

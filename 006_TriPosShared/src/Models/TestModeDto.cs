@@ -55,15 +55,6 @@ namespace TriPos.Shared.Models
         /// AppConfig
         /// </summary>
         [TriPosValue("APPCONFIG")]
-        APPCONFIG,
-
-        // Further names the callers use.
-        Cert = CERT,
-        Default = UKNOWN,
-        Dev = DEV,
-        DevEmv = DEVEMV,
-        Live = PROD,
-        Local = LOCAL,
-        LocalConfig = APPCONFIG,
+        APPCONFIG
     }
 }

@@ -12,7 +12,5 @@ namespace TriPos.Shared.Models
 
         // Further names the callers use.
         None = 0,
-        NoToken = None,
-        Unspecified = None,
     }
 }

@@ -17,9 +17,9 @@ namespace TriPos.PinPads.BeginningEvents
         protected BeginningEventArgs(BeginningEventAction action)
         {
             Action = action;
-            CountryCode = CountryCode.USA;
-            LanguageCode = LanguageCode.ENGLISH;
-            CurrencyCode = CurrencyCodeDto.USD;
+            CountryCode = CountryCode.Usa;
+            LanguageCode = LanguageCode.English;
+            CurrencyCode = CurrencyCodeDto.Usd;
         }
 
         /// <summary>

@@ -10,7 +10,7 @@ namespace TriPos.PinPads.BeginningEvents
         public GetTipSelectionBeginningEventArgs(BeginningEventAction action)
             : base(action)
         {
-            CurrencyCode = CurrencyCodeDto.USD;
+            CurrencyCode = CurrencyCodeDto.Usd;
         }
 
         /// <summary>

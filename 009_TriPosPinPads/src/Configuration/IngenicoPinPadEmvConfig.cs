@@ -714,7 +714,7 @@ namespace TriPos.PinPads.Configuration
             await this.ConfigureAutoRebootVariable(ingenicoContract, variables).ConfigureAwait(false);
 
             // setting the region of the pinpad by setting the country code
-            if (configurationBeginningEventArgs.CountryCode == CountryCode.Canada)
+            if (configurationBeginningEventArgs.CountryCode == CountryCode.Can)
             {
                 variables.Add(ConfigIdTerminalCountry, CountryCan);
             }

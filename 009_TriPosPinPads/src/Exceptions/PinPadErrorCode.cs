@@ -34,25 +34,5 @@ namespace TriPos.PinPads.Exceptions
         ModelAndDriverMismatch = 21,
         ProgrammaticallyCancelled = 22,
         InvalidResponse = 23,
-        /// <summary>
-        /// Names the callers use for existing codes; each shares that code's value, so it gets the
-        /// same status and text.
-        /// </summary>
-        UserCanceled = Cancelled,
-        TransactionCancelled = Cancelled,
-        UserAbortedTransaction = Cancelled,
-        OperationCancelled = Cancelled,
-        PinPadError = Error,
-        Failure = Error,
-        RetryExceeded = Error,
-        NotSupported = Error,
-        FunctionNotSupported = Error,
-        KeyedEntryDisabled = Error,
-        InsufficientSecurity = Error,
-        DeviceDisconnected = Error,
-        CardMustBeSwiped = KeyedDebitCard,
-        UserEntryError = KeyedDebitCard,
-        InvalidDataEntry = KeyedDebitCard,
-        CardTypeInvalid = CardNotSupported,
     }
 }

@@ -46,7 +46,7 @@ namespace TriPos.PinPads.Extensions
             switch ( value )
             {
                 case "ContactChip":
-                    return TransactionDataEntryModeDto.ChipCardEntry;
+                    return TransactionDataEntryModeDto.ContactIcc;
                 case "ContactlessChip":
                     return TransactionDataEntryModeDto.ContactlessChip;
                 default:

@@ -20,7 +20,7 @@ namespace TriPos.PinPads.Factories
             {
                 case PinPadType.IngenicoMoby5500UserProgrammed:
                     return new IngenicoPinPadDisplay(new IngenicoFormEntry(transport));
-                case PinPadType.VerifoneXpi:
+                case PinPadType.VeriFoneXpi:
                     return new VeriFoneCXpiPinPadDisplay(transport);
                 case PinPadType.VerifoneXpiFormAgent:
                     return new VerifoneFormAgentXpiPinPadDisplay(transport, packetValidator);

@@ -22,7 +22,7 @@ namespace TriPos.PinPads.Factories
             {
                 case PinPadType.IngenicoMoby5500UserProgrammed:
                     return new IngenicoPinPadEmvConfig(transport);
-                case PinPadType.VerifoneXpi:
+                case PinPadType.VeriFoneXpi:
                     return new VerifoneCXpiPinPadEmvConfig(transport, new VerifoneXpiPinPadDisplay(transport), packetValidator, requestHandler);
                 case PinPadType.VerifoneXpiFormAgent:
                     return new VeriFoneFormAgentXpiPinPadEmvConfig(transport, new VerifoneXpiPinPadDisplay(transport), packetValidator, requestHandler);

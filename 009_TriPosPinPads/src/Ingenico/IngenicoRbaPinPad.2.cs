@@ -276,7 +276,7 @@ namespace TriPos.PinPads.Ingenico
                     }
 
                 }
-                bool isChipOrContactless = ((getCardEntryBeginningEventArgs.AllowedEntryMethods & (CardDataEntryMethods.Chip | CardDataEntryMethods.Contactless)) != 0);
+                bool isChipOrContactless = ((getCardEntryBeginningEventArgs.AllowedEntryMethods & (CardDataEntryMethods.ContactIcc | CardDataEntryMethods.ContactlessIcc)) != 0);
                 // Models without keyed entry that are not UPP use the cancel form, and the keyed
                 // form is not offered.
                 if (!CanDoKeyedCardEntry && !IsUppDevice())
@@ -313,7 +313,7 @@ namespace TriPos.PinPads.Ingenico
 
                 // Each of M, C and S is appended when its method is allowed, so the set of letters
                 // mirrors AllowedEntryMethods.
-                if ((getCardEntryBeginningEventArgs.AllowedEntryMethods & CardDataEntryMethods.SwipedOnly) == CardDataEntryMethods.SwipedOnly)
+                if ((getCardEntryBeginningEventArgs.AllowedEntryMethods & CardDataEntryMethods.Swiped) == CardDataEntryMethods.Swiped)
                 {
                     request.Append("M");
                 }
@@ -321,13 +321,13 @@ namespace TriPos.PinPads.Ingenico
                 {
                     request.Append("C");
                 }
-                if ((getCardEntryBeginningEventArgs.AllowedEntryMethods & CardDataEntryMethods.SwipedCapable) == CardDataEntryMethods.SwipedCapable)
+                if ((getCardEntryBeginningEventArgs.AllowedEntryMethods & CardDataEntryMethods.Swiped) == CardDataEntryMethods.Swiped)
                 {
                     request.Append("S");
                 }
             }
 
-            if ((getCardEntryBeginningEventArgs.AllowedEntryMethods & CardDataEntryMethods.Contactless) != 0 || (getCardEntryBeginningEventArgs.AllowedEntryMethods & CardDataEntryMethods.Chip) != 0)
+            if ((getCardEntryBeginningEventArgs.AllowedEntryMethods & CardDataEntryMethods.ContactlessIcc) != 0 || (getCardEntryBeginningEventArgs.AllowedEntryMethods & CardDataEntryMethods.ContactIcc) != 0)
             {
                 await SetTransactionType(getCardEntryBeginningEventArgs.TransactionType);
                 // The amount becomes whole cents with the decimal point dropped, for example 12.5
@@ -517,14 +517,14 @@ namespace TriPos.PinPads.Ingenico
                             // into InvalidReadRetry so the caller asks again.
                             if (exception.Status == TransactionFlowStatus.CardInsertedRemoved && !WaitForCardToBeRemoved)
                             {
-                                throw new CardEntryException(PinPadErrorCode.BadCard, "IngenicoRBA or IngenicoUPP Unable to read EMV card. No Fall back allowed",TransactionDataEntryModeDto.ICC);
+                                throw new CardEntryException(PinPadErrorCode.BadCard, "IngenicoRBA or IngenicoUPP Unable to read EMV card. No Fall back allowed",TransactionDataEntryModeDto.ContactIcc);
                             }
                             if (exception.Status == TransactionFlowStatus.Timeout)
                             {
                                 throw new PinPadException(PinPadErrorCode.Timeout, ErrorMessages.TransactionTimeout);
                             }
 
-                            CardEntryException cardEntryException = new CardEntryException(exception.Status, exception.Message, TransactionDataEntryModeDto.ICC);
+                            CardEntryException cardEntryException = new CardEntryException(exception.Status, exception.Message, TransactionDataEntryModeDto.ContactIcc);
                             if (cardEntryException.Status == TransactionFlowStatus.CardInsertedRemoved)
                             {
                                 cardEntryException.Status = TransactionFlowStatus.InvalidReadRetry;
@@ -538,7 +538,7 @@ namespace TriPos.PinPads.Ingenico
                             errorMessage = ErrorMessages.NoSelectionMade;
                             pinPadErrorCode = PinPadErrorCode.Timeout;
                         }
-                        throw new CardEntryException(pinPadErrorCode, "IngenicoRBA GetIccCardData." + errorMessage,TransactionDataEntryModeDto.ICC);
+                        throw new CardEntryException(pinPadErrorCode, "IngenicoRBA GetIccCardData." + errorMessage,TransactionDataEntryModeDto.ContactIcc);
                     }
 
                 case "E":
@@ -632,8 +632,8 @@ namespace TriPos.PinPads.Ingenico
             // Chip alone is rejected; at least swipe, keyed or contactless has to be in the
             // allowed set.
             if ((getCardEntryBeginningEventArgs.AllowedEntryMethods &
-                 (CardDataEntryMethods.SwipedOnly | CardDataEntryMethods.Keyed | CardDataEntryMethods.SwipedCapable |
-                  CardDataEntryMethods.Contactless)) == 0)
+                 (CardDataEntryMethods.Swiped | CardDataEntryMethods.Keyed | CardDataEntryMethods.Swiped |
+                  CardDataEntryMethods.ContactlessIcc)) == 0)
             {
                 throw new PinPadException(PinPadErrorCode.Error,
                               "IngenicoRBA or IngenicoUPP does not support " +

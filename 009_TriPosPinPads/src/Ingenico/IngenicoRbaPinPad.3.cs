@@ -50,7 +50,7 @@ namespace TriPos.PinPads.Ingenico
 			// insert - "Insert chip
 
 			// check the bitwise enum
-			if ((getCardEntryBeginningEventArgs.AllowedEntryMethods & CardDataEntryMethods.Manual) == 0)
+			if ((getCardEntryBeginningEventArgs.AllowedEntryMethods & CardDataEntryMethods.Keyed) == 0)
 			{
 				displayEnterCardConfig = "0"; // external
 			}
@@ -246,13 +246,13 @@ namespace TriPos.PinPads.Ingenico
 					{
 						AccountNumber = track2Fields[0],
 						ExpirationDate = track2Fields[1],
-						SecurityCodeNotPresentReason = SecurityCodeNotPresentReason.PindPadDoesntSupportSecurityCode
+						SecurityCodeNotPresentReason = SecurityCodeNotPresentReason.NotProvided
 					};
 
 					if (track2Fields.Length > 2)
 					{
 						((KeyedCardData)returnValue).SecurityCode = track2Fields[2];
-						((KeyedCardData)returnValue).SecurityCodeNotPresentReason = SecurityCodeNotPresentReason.Owner;
+						((KeyedCardData)returnValue).SecurityCodeNotPresentReason = SecurityCodeNotPresentReason.NotOnCard;
 					}
 				}
 				else
@@ -264,7 +264,7 @@ namespace TriPos.PinPads.Ingenico
 						Encryption = CardDataEncryption.Ingenico_TDES_DUKPT,
 						ExpirationDate = commonCardData.ExpirationDate,
 						MaskedAccountNumber = commonCardData.AccountNumber,
-						SecurityCodeNotPresentReason = string.IsNullOrWhiteSpace(getKeyedCardEntryBeginningEventArgs.SecurityCodePrompt) ? SecurityCodeNotPresentReason.PindPadDoesntSupportSecurityCode : SecurityCodeNotPresentReason.Owner
+						SecurityCodeNotPresentReason = string.IsNullOrWhiteSpace(getKeyedCardEntryBeginningEventArgs.SecurityCodePrompt) ? SecurityCodeNotPresentReason.NotProvided : SecurityCodeNotPresentReason.NotOnCard
 					};
 				}
 			}
@@ -288,7 +288,7 @@ namespace TriPos.PinPads.Ingenico
 						Encryption = cardDataEncryption == CardDataEncryptionTdesDukpt ? CardDataEncryption.TdesDukpt : CardDataEncryption.Ingenico_Aes_Dukpt,
 						ExpirationDate = commonCardData.ExpirationDate,
 						MaskedAccountNumber = commonCardData.AccountNumber,
-						SecurityCodeNotPresentReason = string.IsNullOrWhiteSpace(getKeyedCardEntryBeginningEventArgs.SecurityCodePrompt) ? SecurityCodeNotPresentReason.PindPadDoesntSupportSecurityCode : SecurityCodeNotPresentReason.Owner
+						SecurityCodeNotPresentReason = string.IsNullOrWhiteSpace(getKeyedCardEntryBeginningEventArgs.SecurityCodePrompt) ? SecurityCodeNotPresentReason.NotProvided : SecurityCodeNotPresentReason.NotOnCard
 					};
 				}
 			}
@@ -446,7 +446,7 @@ namespace TriPos.PinPads.Ingenico
 			await WaitForEMVFlowSuspensionAsync().ConfigureAwait(false);
 
 			// Cancel the payment flow.
-			await this.SendEmvAuthorizationConfirmationAsync(new TlvCollection(), false, false, CardDataEntryMethods.Insert);
+			await this.SendEmvAuthorizationConfirmationAsync(new TlvCollection(), false, false, CardDataEntryMethods.ContactIcc);
 
 			// Reset the pin pad and return a cancelled timeout result.
 			await this.ResetAsync().ConfigureAwait(false);
@@ -498,7 +498,7 @@ namespace TriPos.PinPads.Ingenico
 		{
 			// The indexer throws if the tag is missing; callers check ContainsKey first.
 			byte[] value = tags[(EmvTag)IngenicoIssuerScriptResults];
-			tags.Add(new KeyValuePair<EmvTag, byte[]>((EmvTag)Shared.Common.EmvTag.ScriptResults, value));
+			tags.Add(new KeyValuePair<EmvTag, byte[]>((EmvTag)Shared.Common.EmvTag.IssuerScriptResults, value));
 			tags.Remove((EmvTag)IngenicoIssuerScriptResults);
 		}
 

@@ -61,7 +61,7 @@ namespace TriPos.PinPads.Ingenico
                     tagStringbuilder.Append(":");
                     // Only the response code and the online indicator are sent as ASCII text;
                     // every other tag is hex-encoded.
-                    if (tag.Key == EmvTag.AuthorizationResponseCode ||
+                    if (tag.Key == EmvTag.AuthorisationResponseCode ||
                         tag.Key == EmvTag.ProcessedOnlineIndicator)
                     {
                         tagStringbuilder.Append('a');
@@ -192,7 +192,7 @@ namespace TriPos.PinPads.Ingenico
             {
                 // Transaction type and amount are sent here only when neither tap nor manual entry
                 // is allowed.
-                if ((getCardEntryBeginningEventArgs.AllowedEntryMethods & (CardDataEntryMethods.Tap | CardDataEntryMethods.ManualEntered)) == 0)
+                if ((getCardEntryBeginningEventArgs.AllowedEntryMethods & (CardDataEntryMethods.Tap | CardDataEntryMethods.Keyed)) == 0)
                 {
                     await SetTransactionType(getCardEntryBeginningEventArgs.TransactionType).ConfigureAwait(false);
                     await SetAmountAsync(getCardEntryBeginningEventArgs.PurchaseAmount).ConfigureAwait(false);
@@ -306,9 +306,9 @@ namespace TriPos.PinPads.Ingenico
                 Encryption = EmvDataEncryption.Aes128
             };
 
-            if (tags.ContainsKey(EmvTag.TransactionPinData))
+            if (tags.ContainsKey(EmvTag.TransactionPersonalIdentificationNumberData))
             {
-                var encryptedPinData = tags[EmvTag.TransactionPinData].ToAsciiString();
+                var encryptedPinData = tags[EmvTag.TransactionPersonalIdentificationNumberData].ToAsciiString();
                 // The first 16 characters are taken as the PIN block and the rest as its KSN. Data
                 // shorter than 16 characters throws.
                 var encryptedPinBlock = encryptedPinData.Substring(0, 16);
@@ -352,7 +352,7 @@ namespace TriPos.PinPads.Ingenico
                 // indicator, so the terminal sees a decline. Any response code already in
                 // responseTags is replaced or kept according to TlvCollection.Add, which is not
                 // shown here.
-                emvConfirmationTags.Add(EmvTag.AuthorizationResponseCode, Encoding.ASCII.GetBytes("05"));
+                emvConfirmationTags.Add(EmvTag.AuthorisationResponseCode, Encoding.ASCII.GetBytes("05"));
             }
             else
             {
@@ -362,9 +362,9 @@ namespace TriPos.PinPads.Ingenico
 
             // The qualifier is checked after the decline code is added, so a tap decline's "05"
             // passes through the same qualification as a host-supplied code.
-            if (emvConfirmationTags.ContainsKey(EmvTag.AuthorizationResponseCode))
+            if (emvConfirmationTags.ContainsKey(EmvTag.AuthorisationResponseCode))
             {
-                var arcString = emvConfirmationTags[EmvTag.AuthorizationResponseCode].ToAsciiString();
+                var arcString = emvConfirmationTags[EmvTag.AuthorisationResponseCode].ToAsciiString();
 
                 if (!arcString.IsNullorWhitespace())
                 {
@@ -461,7 +461,7 @@ namespace TriPos.PinPads.Ingenico
             while (rbaEmvTags.Count > 0);
         }
 
-        protected async Task<GetEmvResponseWithTagsResponse> GetEmvResponseWithTagsAsync(EmvResponseWithTagsType[] allowedEmvResponseWithTagsTypes, int initialTimeout, CardDataEntryMethods cardDataEntryMethod = CardDataEntryMethods.Insert, bool isCanadaProcessor = false, TransactionType transactionType = default(TransactionType))
+        protected async Task<GetEmvResponseWithTagsResponse> GetEmvResponseWithTagsAsync(EmvResponseWithTagsType[] allowedEmvResponseWithTagsTypes, int initialTimeout, CardDataEntryMethods cardDataEntryMethod = CardDataEntryMethods.ContactIcc, bool isCanadaProcessor = false, TransactionType transactionType = default(TransactionType))
         {
             Log.Info($"IngenicoRBA or IngenicoUPP, receiving EMV response with tags");
 
@@ -582,7 +582,7 @@ namespace TriPos.PinPads.Ingenico
                     // 0 = first and last record, 3 = last record
                     // if it's the last record in this sequence exit
                     if ((response.StartsWith(EmvAuthorizationConfirmationResponse) || response.StartsWith(EmvAuthorizationRequest)) &&
-                        ((transactionType != TransactionType.Refund && cardDataEntryMethod == CardDataEntryMethods.Tap) || cardDataEntryMethod == CardDataEntryMethods.Insert))
+                        ((transactionType != TransactionType.Refund && cardDataEntryMethod == CardDataEntryMethods.Tap) || cardDataEntryMethod == CardDataEntryMethods.ContactIcc))
                     {
                         // the device will send the 'second half' of the 33 message, must read before continuing
                         await WaitFor33EMVFlowSuspendedResponse().ConfigureAwait(false);
@@ -613,8 +613,8 @@ namespace TriPos.PinPads.Ingenico
             // An offline decline, marked by response code Z1 and decision "D", has its cryptogram
             // information data forced to 0x00.
             if (returnValue.Type == EmvResponseWithTagsType.AuthorizationConfirmation &&
-                returnValue.Tags.ContainsKey(EmvTag.AuthorizationResponseCode) &&
-                returnValue.Tags[EmvTag.AuthorizationResponseCode].ToAsciiString() == "Z1" 
+                returnValue.Tags.ContainsKey(EmvTag.AuthorisationResponseCode) &&
+                returnValue.Tags[EmvTag.AuthorisationResponseCode].ToAsciiString() == "Z1" 
                 && returnValue.Tags.ContainsKey(EmvTag.TransactionDecision) &&
                 returnValue.Tags[EmvTag.TransactionDecision].ToAsciiString() == "D"  )
             {

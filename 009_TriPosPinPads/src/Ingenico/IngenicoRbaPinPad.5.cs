@@ -199,7 +199,7 @@ namespace TriPos.PinPads.Ingenico
             if (this.CanDoSignatureEntry == false)
             {
                 //if the device can't do signature entry, then set signature status code to skipped 
-                signatureResult.SignatureStatusCodeDto = SignatureStatusCodeDto.Skipped;
+                signatureResult.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredCancelledByCardholder;
                 return;
             }
             // A null args object is treated as Skip, so nothing is captured and the status code is
@@ -215,17 +215,17 @@ namespace TriPos.PinPads.Ingenico
                 // A null signature leaves SignatureStatusCodeDto unchanged.
                 if (signatureResult.Signature != null)
                 {
-                    signatureResult.SignatureStatusCodeDto = SignatureStatusCodeDto.CapturedAndTransferred;
+                    signatureResult.SignatureStatusCodeDto = SignatureStatusCodeDto.SignaturePresent;
                 }
             }
             catch (PinPadException pinPadException) when (pinPadException.Status == TransactionFlowStatus.SignatureCancelled)
             {
-                signatureResult.SignatureStatusCodeDto = SignatureStatusCodeDto.CancelledByUser;
+                signatureResult.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredCancelledByCardholder;
                 Log.Debug("Cardholder cancelled getting the signature", RequestGuid);
             }
             catch (TimeoutException)
             {
-                signatureResult.SignatureStatusCodeDto = SignatureStatusCodeDto.Timeout;
+                signatureResult.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError;
                 Log.Debug("PIN pad timed out while getting the signature", RequestGuid);
             }
             catch (PinPadException)

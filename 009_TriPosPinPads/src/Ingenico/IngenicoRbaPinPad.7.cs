@@ -33,13 +33,13 @@ namespace TriPos.PinPads.Ingenico
             await this.SetAmountAsync(continueEmvTransactionBeginningEventArgs.TotalAmount, continueEmvTransactionBeginningEventArgs.OtherAmount).ConfigureAwait(false);
             GetEmvResponseWithTagsResponse emvResponse;
 
-            emvResponse = await this.GetEmvResponseWithTagsAsync(new[] { Common.EmvResponseWithTagsType.AuthorizationRequest, Common.EmvResponseWithTagsType.AuthorizationConfirmation }, this.UserPinEntryTimeout, cardDataEntryMethod: CardDataEntryMethods.Chip).ConfigureAwait(false);
+            emvResponse = await this.GetEmvResponseWithTagsAsync(new[] { Common.EmvResponseWithTagsType.AuthorizationRequest, Common.EmvResponseWithTagsType.AuthorizationConfirmation }, this.UserPinEntryTimeout, cardDataEntryMethod: CardDataEntryMethods.ContactIcc).ConfigureAwait(false);
 
             result.Tags = emvResponse.Tags; // BIN001677
 
-            if (result.Tags.ContainsKey(EmvTag.TransactionPinData))
+            if (result.Tags.ContainsKey(EmvTag.TransactionPersonalIdentificationNumberData))
             {
-                string pinData = result.Tags[EmvTag.TransactionPinData].ToAsciiString();
+                string pinData = result.Tags[EmvTag.TransactionPersonalIdentificationNumberData].ToAsciiString();
                 // The tag value is split by position: the first 16 characters are the KSN and the
                 // remainder is the PIN block; a value shorter than 16 characters throws
                 // ArgumentOutOfRangeException.

@@ -33,7 +33,7 @@ namespace TriPos.PinPads.Ingenico
                     BarcodeMessages barcodeMessages = new BarcodeMessages(this.Transport);
 
                     // set images if given
-                    if (options.Image != null && options.Image != BarcodeImageMode.NONE)
+                    if (options.Image != null && options.Image != BarcodeImageMode.None)
                     {
                         await barcodeMessages.ConfigureImage(options.Image.Value);
                     }

@@ -115,7 +115,7 @@ namespace TriPos.PinPads.Ingenico
             {
                 // For manual or fallback credit entry a failed suspend read resets the device and
                 // stops here; other modes only log and go on.
-                if (transactionDataEntryMode == TransactionDataEntryModeDto.ManualEntry || transactionDataEntryMode == TransactionDataEntryModeDto.IcMagStripeFallback)
+                if (transactionDataEntryMode == TransactionDataEntryModeDto.Keyed || transactionDataEntryMode == TransactionDataEntryModeDto.MagStripeFallback)
                 {
                     if (transactionType == TransactionType.Credit)
                     {
@@ -137,7 +137,7 @@ namespace TriPos.PinPads.Ingenico
 
             // Chip flows mark authorization confirmed, then either defer the resume, saving state
             // for later, or resume now and wait for card removal.
-            if (!(transactionDataEntryMode == TransactionDataEntryModeDto.ManualEntry || transactionDataEntryMode == TransactionDataEntryModeDto.IcMagStripeFallback))
+            if (!(transactionDataEntryMode == TransactionDataEntryModeDto.Keyed || transactionDataEntryMode == TransactionDataEntryModeDto.MagStripeFallback))
             {
                 _isAuthorizationConfirmedReceived = true;
                 if (!WaitForCardToBeRemoved || IsStandAloneQuickChip)
@@ -155,7 +155,7 @@ namespace TriPos.PinPads.Ingenico
                 // Manual or fallback entry resumes the UPP flow for credit or debit, then resets
                 // the device.
                 IsEmvContactlessTransaction = true;
-                if (transactionDataEntryMode == TransactionDataEntryModeDto.ManualEntry || transactionDataEntryMode == TransactionDataEntryModeDto.IcMagStripeFallback)
+                if (transactionDataEntryMode == TransactionDataEntryModeDto.Keyed || transactionDataEntryMode == TransactionDataEntryModeDto.MagStripeFallback)
                 {
                     if (transactionType == TransactionType.Credit || transactionType == TransactionType.Debit)
                     {

@@ -33,7 +33,7 @@ namespace TriPos.PinPads.Ingenico
             // the same prompt is not shown a second time.
             bool offlineFinalizeTransaction = false;
 
-            if (finalizeTransactionEventArgs.CardDataEntryMethod == CardDataEntryMethods.Chip)
+            if (finalizeTransactionEventArgs.CardDataEntryMethod == CardDataEntryMethods.ContactIcc)
             {
                 try
                 {
@@ -58,7 +58,7 @@ namespace TriPos.PinPads.Ingenico
 
                     // Waits for the kernel's reply to the confirmation. The tags in that reply
                     // drive the offline decision and are returned to the caller.
-                    var getEmvResponseWithTagsResponse = await GetEmvResponseWithTagsAsync(new[] { EmvResponseWithTagsType.AuthorizationConfirmation }, NonUserInputTimeout, CardDataEntryMethods.Chip, false, TransactionType.Sale).ConfigureAwait(continueOnCapturedContext: false);
+                    var getEmvResponseWithTagsResponse = await GetEmvResponseWithTagsAsync(new[] { EmvResponseWithTagsType.AuthorizationConfirmation }, NonUserInputTimeout, CardDataEntryMethods.ContactIcc, false, TransactionType.Sale).ConfigureAwait(continueOnCapturedContext: false);
 
                     finalizedTransactionData.Tags = getEmvResponseWithTagsResponse.Tags;
 
@@ -68,7 +68,7 @@ namespace TriPos.PinPads.Ingenico
                     if (finalizeTransactionEventArgs.TransactionType == TransactionType.Refund
                         && !finalizeTransactionEventArgs.IsOfflineTransaction
                         && finalizeTransactionEventArgs.Approved
-                        && finalizedTransactionData.Tags.ContainsKey(EmvTag.AuthorizationResponseCode))
+                        && finalizedTransactionData.Tags.ContainsKey(EmvTag.AuthorisationResponseCode))
                     {
                         finalizedTransactionData.Tags[EmvTag.CryptogramInformationData] = new byte[] { 0x40 };
                     }
@@ -78,10 +78,10 @@ namespace TriPos.PinPads.Ingenico
                     bool isMasterCardRefundWithIssuerAuthenticationData = finalizeTransactionEventArgs.TransactionType == TransactionType.Credit
                         && !finalizeTransactionEventArgs.IsOfflineTransaction
                         && finalizeTransactionEventArgs.Approved
-                        && finalizedTransactionData.Tags.ContainsKey(EmvTag.AuthorizationResponseCode);
+                        && finalizedTransactionData.Tags.ContainsKey(EmvTag.AuthorisationResponseCode);
 
                     if (isMasterCardRefundWithIssuerAuthenticationData
-                        && finalizedTransactionData.Tags[EmvTag.AuthorizationResponseCode].ToAsciiString() == NoReasonToDecline)
+                        && finalizedTransactionData.Tags[EmvTag.AuthorisationResponseCode].ToAsciiString() == NoReasonToDecline)
                     {
                         finalizedTransactionData.Tags[EmvTag.CryptogramInformationData] = new byte[] { 0x40 };
                     }
@@ -177,7 +177,7 @@ namespace TriPos.PinPads.Ingenico
                     }
                 }
             }
-            else if (finalizeTransactionEventArgs.CardDataEntryMethod == CardDataEntryMethods.Contactless)
+            else if (finalizeTransactionEventArgs.CardDataEntryMethod == CardDataEntryMethods.ContactlessIcc)
             {
                 try
                 {
@@ -260,7 +260,7 @@ namespace TriPos.PinPads.Ingenico
                             // Unsuccessful signature data will result in null.
                             if (finalizedTransactionData.Signature != null)
                             {
-                                finalizedTransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.Success;
+                                finalizedTransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignaturePresent;
                             }
                         }
                         catch (PinPadException exception)
@@ -269,7 +269,7 @@ namespace TriPos.PinPads.Ingenico
                             // does not fail the transaction.
                             if (exception.Status == TransactionFlowStatus.SignatureEntryCancelled)
                             {
-                                finalizedTransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.CancelledByCustomer;
+                                finalizedTransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredCancelledByCardholder;
 
                                 Log.Debug("Cardholder cancelled getting the signature", RequestGuid);
                             }
@@ -306,7 +306,7 @@ namespace TriPos.PinPads.Ingenico
                     {
                         // The device cannot take a signature, so the status says so instead of
                         // being left unset.
-                        finalizedTransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.NotCapturedByPinPad;
+                        finalizedTransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredNotSupportedByPinPad;
                     }
                 }
             }
@@ -315,7 +315,7 @@ namespace TriPos.PinPads.Ingenico
             // excluded because its branch already showed the prompt.
             if (!finalizeTransactionEventArgs.IsOfflineTransaction)
             {
-                if (finalizeTransactionEventArgs.CardDataEntryMethod != CardDataEntryMethods.Chip)
+                if (finalizeTransactionEventArgs.CardDataEntryMethod != CardDataEntryMethods.ContactIcc)
                 {
                     try
                     {
@@ -391,7 +391,7 @@ namespace TriPos.PinPads.Ingenico
 
             // State is always cleared for non-chip entry. For chip it is cleared only when the
             // terminal is set to wait for card removal.
-            if (finalizeTransactionEventArgs.CardDataEntryMethod != CardDataEntryMethods.Chip || WaitForCardToBeRemoved)
+            if (finalizeTransactionEventArgs.CardDataEntryMethod != CardDataEntryMethods.ContactIcc || WaitForCardToBeRemoved)
             {
                await ClearStateAsync().ConfigureAwait(continueOnCapturedContext: false);
             }

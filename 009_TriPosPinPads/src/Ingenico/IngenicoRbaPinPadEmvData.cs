@@ -246,7 +246,7 @@ namespace TriPos.PinPads.Ingenico
                     EmvResponseWithTagsType.AuthorizationConfirmation,
                 },                          
                 UserPinEntryTimeout,
-                CardDataEntryMethods.Manual,
+                CardDataEntryMethods.Keyed,
                 false,
                 TransactionType.PreAuthCapture).ConfigureAwait(false);
 

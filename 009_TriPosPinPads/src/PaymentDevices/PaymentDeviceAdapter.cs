@@ -789,7 +789,7 @@ namespace TriPos.PinPads.PaymentDevices
             {
                 // Reading Result blocks the calling thread until finalization completes, so the
                 // status is written before the same task is handed back.
-                FinalizeTransactionTask.Result.SignatureStatusCodeDto = SignatureStatusCodeDto.NotPerformed;
+                FinalizeTransactionTask.Result.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureNotRequiredByTransactionType;
             }
 
             return FinalizeTransactionTask;
@@ -1495,7 +1495,7 @@ namespace TriPos.PinPads.PaymentDevices
         {
             // Only contactless entry resets the device here; approval and transaction type do not
             // change what happens.
-            if (transactionDataEntryMode == TransactionDataEntryModeDto.Contactless)
+            if (transactionDataEntryMode == TransactionDataEntryModeDto.ContactlessIcc)
             {
                 await this._paymentDevice.Reset.ResetAsync(this.RequestGuid).ConfigureAwait(false);
             }

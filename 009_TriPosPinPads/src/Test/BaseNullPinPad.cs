@@ -129,6 +129,7 @@ namespace TriPos.PinPads.Test
                         SecurityCodeNotPresentReason = NotPresentReason
                     };
                     break;
+                case NullPinPadCardInputType.Read:
                 case NullPinPadCardInputType.SwipedEncrypted:
                     cardData = FillEncryptedTracks(new EncryptedSwipedCardData());
                     break;

@@ -353,8 +353,8 @@ namespace TriPos.PinPads.Test
             {
                 Tags = new TlvCollection
                 {
-                    {EmvTag.AmountAuthorized, amountAuthorized},
-                    {EmvTag.AmountOther, amountOther},
+                    {EmvTag.AmountAuthorisedNumeric, amountAuthorized},
+                    {EmvTag.AmountOtherNumeric, amountOther},
                     {EmvTag.ApplicationCryptogram, applicationCryptogram},
                     {EmvTag.CardholderVerificationMethodResults, cardHolderVerificationResults},
                     {EmvTag.CryptogramInformationData, cryptogramInformationData},
@@ -431,7 +431,7 @@ namespace TriPos.PinPads.Test
                 {
                     {EmvTag.ApplicationCryptogram, applicationCryptogram},
                     {EmvTag.ApplicationTransactionCounter, VisaTags[EmvTag.ApplicationTransactionCounter]},
-                    {EmvTag.AuthorizationResponseCode, authorizationResponseCode},
+                    {EmvTag.AuthorisationResponseCode, authorizationResponseCode},
                     {EmvTag.CryptogramInformationData, cryptogramInformationData},
                     {EmvTag.IssuerApplicationData, issuerApplicationData},
                     {EmvTag.IssuerScriptResults, new byte[]{}},

@@ -27,8 +27,8 @@ namespace TriPos.PinPads.Utilities
                             ((uint)emvTag.Key).ToString("X2")));
                         break;
                     // The AID and PAN are traced as hexadecimal.
-                    case EmvTag.ApplicationIdentifier:
-                    case EmvTag.ApplicationPAN:
+                    case EmvTag.ApplicationIdentifierCard:
+                    case EmvTag.ApplicationPrimaryAccountNumber:
                         Trace.WriteLine(emvTag.Value.ToHexString(), string.Format("{0} ({1})", emvTag.Key.ToString(),
                             ((uint)emvTag.Key).ToString("X2")));
                         break;

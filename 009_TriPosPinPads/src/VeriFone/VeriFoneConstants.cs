@@ -7,7 +7,7 @@ namespace TriPos.PinPads.VeriFone
     /// </summary>
     public static class CountryCodes
     {
-        public const int USA = (int)CountryCode.USA;
+        public const int USA = (int)CountryCode.Usa;
     }
 
     /// <summary>

@@ -293,8 +293,8 @@ namespace TriPos.PinPads.VeriFone
                 // This is set only when the security code tag exists. A blank value counts as
                 // FailedReading, and any other value as NotPresent.
                 keyedCardData.SecurityCodeNotPresentReason = string.IsNullOrWhiteSpace(keyedCardData.SecurityCode)
-                    ? SecurityCodeNotPresentReason.FailedReading
-                    : SecurityCodeNotPresentReason.NotPresent;
+                    ? SecurityCodeNotPresentReason.Illegible
+                    : SecurityCodeNotPresentReason.NotProvided;
             }
         }
         #endregion

@@ -218,17 +218,17 @@ namespace TriPos.PinPads.VeriFone
                     returnValue.Signature = await this.GetSignatureEntryAsync(getSignatureEntryBeginningEventArgs ?? new GetSignatureEntryBeginningEventArgs(BeginningEventAction.Skip), requestGuid).ConfigureAwait(false);
                     if (returnValue.Signature != null)
                     {
-                        returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.Captured;
+                        returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.SignaturePresent;
                     }
                 }
                 catch (PinPadException ex) when (ex.Status == TransactionFlowStatus.Cancelled)
                 {
-                    returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.Cancelled;
+                    returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredCancelledByCardholder;
                     Log.Debug("Cardholder cancelled getting the signature", requestGuid);
                 }
                 catch (PinPadException ex) when (ex.Status == TransactionFlowStatus.Timeout)
                 {
-                    returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.TimedOut;
+                    returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError;
                     Log.Debug("Pin pad timed out getting the signature", requestGuid);
                 }
                 catch (Exception ex)
@@ -995,11 +995,11 @@ namespace TriPos.PinPads.VeriFone
 
                 if (string.IsNullOrEmpty(getManualCardDataResponse.Cvv))
                 {
-                    ((KeyedCardData)returnValue).SecurityCodeNotPresentReason = SecurityCodeNotPresentReason.SecurityCodeNotPresentOnDevice;
+                    ((KeyedCardData)returnValue).SecurityCodeNotPresentReason = SecurityCodeNotPresentReason.NotProvided;
                 }
                 else
                 {
-                    ((KeyedCardData)returnValue).SecurityCodeNotPresentReason = SecurityCodeNotPresentReason.NotNotPresent;
+                    ((KeyedCardData)returnValue).SecurityCodeNotPresentReason = SecurityCodeNotPresentReason.Provided;
                     ((KeyedCardData)returnValue).SecurityCode = getManualCardDataResponse.Cvv;
                 }
 

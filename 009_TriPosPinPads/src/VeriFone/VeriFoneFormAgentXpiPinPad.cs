@@ -63,7 +63,7 @@ namespace TriPos.PinPads.VeriFone
         private static readonly TriPos.Shared.Common.EmvTag[] E07PossibleClearEmvTags =
         {
             TriPos.Shared.Common.EmvTag.ApplicationExpirationDate,
-            TriPos.Shared.Common.EmvTag.PanEmv,
+            TriPos.Shared.Common.EmvTag.ApplicationPrimaryAccountNumber,
             TriPos.Shared.Common.EmvTag.Track1DiscretionaryData,
             TriPos.Shared.Common.EmvTag.Track2DiscretionaryData,
             TriPos.Shared.Common.EmvTag.Track2EquivalentData,
@@ -103,7 +103,7 @@ namespace TriPos.PinPads.VeriFone
         /// <summary>
         /// Gets the pin pad type.
         /// </summary>
-        public override TriPos.Shared.Common.PinPadType Type => TriPos.Shared.Common.PinPadType.VerifoneFormAgentXpi;
+        public override TriPos.Shared.Common.PinPadType Type => TriPos.Shared.Common.PinPadType.VeriFoneFormAgentXpi;
 
         #endregion
 
@@ -504,7 +504,7 @@ namespace TriPos.PinPads.VeriFone
                     // leaves the status as it was.
                     if (continueEmvTransactionData.Signature != null)
                     {
-                        continueEmvTransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.Signature;
+                        continueEmvTransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignaturePresent;
                     }
 
                     // The form agent signature situation is different; it will not be asked after transaction is approved
@@ -516,7 +516,7 @@ namespace TriPos.PinPads.VeriFone
                     // Any other pad error propagates.
                     if (ex.Status == TransactionFlowStatus.Cancelled)
                     {
-                        continueEmvTransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.Cancelled;
+                        continueEmvTransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredCancelledByCardholder;
                         Log.Debug("Cardholder cancelled getting the signature", this.RequestGuid);
                     }
                     else
@@ -556,7 +556,7 @@ namespace TriPos.PinPads.VeriFone
 
             // Only chip transactions go through the XPI finalize; every other entry method goes
             // straight to the form agent finalize below.
-            if (finalizeTransactionEventArgs.CardDataEntryMethod == CardDataEntryMethods.Chip)
+            if (finalizeTransactionEventArgs.CardDataEntryMethod == CardDataEntryMethods.ContactIcc)
             {
                 // EMV finalize
                 await this.SetXpiModeAsync(true);
@@ -584,7 +584,7 @@ namespace TriPos.PinPads.VeriFone
                 }
             }
 
-            if (finalizeTransactionEventArgs.CardDataEntryMethod == CardDataEntryMethods.Chip
+            if (finalizeTransactionEventArgs.CardDataEntryMethod == CardDataEntryMethods.ContactIcc
                 && !finalizeTransactionEventArgs.IsOfflineTransaction)
             {
                 // For online chip transactions the prompt is cleared before the form agent
@@ -609,7 +609,7 @@ namespace TriPos.PinPads.VeriFone
             FinalizedTransactionData formAgentReturnValue = await this.formAgentCommon.FinalizeTransactionAsync(finalizeTransactionEventArgs, formAgentSignatureEntryBeginningEventArgs, this.RequestGuid, this.IdleScreen);
 
             // The form agent signature situation is different; it will not be asked after transaction is approved
-            if (finalizeTransactionEventArgs.CardDataEntryMethod == CardDataEntryMethods.Chip
+            if (finalizeTransactionEventArgs.CardDataEntryMethod == CardDataEntryMethods.ContactIcc
                 && finalizeTransactionEventArgs.Approved == true &&
                 finalizeTransactionEventArgs.GetSignature)
             {
@@ -1273,20 +1273,20 @@ namespace TriPos.PinPads.VeriFone
                 AccountNumber = tags[EmvTag.CardNumber].ToAsciiString(),
             };
 
-            if (tags.ContainsKey(EmvTag.ExpirationDate))
+            if (tags.ContainsKey(EmvTag.ApplicationExpirationDate))
             {
-                keyedData.ExpirationDate = tags[EmvTag.ExpirationDate].ToAsciiString();
+                keyedData.ExpirationDate = tags[EmvTag.ApplicationExpirationDate].ToAsciiString();
             }
 
             // A missing security code is reported as illegible, not as not provided.
             if (!tags.ContainsKey(EmvTag.SecurityCode))
             {
-                keyedData.SecurityCodeNotPresentReason = SecurityCodeNotPresentReason.IllegibleSecurityCode;
+                keyedData.SecurityCodeNotPresentReason = SecurityCodeNotPresentReason.Illegible;
             }
             else
             {
                 keyedData.SecurityCode = tags[EmvTag.SecurityCode].ToAsciiString();
-                keyedData.SecurityCodeNotPresentReason = SecurityCodeNotPresentReason.Present;
+                keyedData.SecurityCodeNotPresentReason = SecurityCodeNotPresentReason.Provided;
             }
 
             return keyedData;
@@ -1366,14 +1366,14 @@ namespace TriPos.PinPads.VeriFone
                 FormAgentVersionInformation formAgentInfo = this.GetFormAgentVersionInformationAsync().GetAwaiter().GetResult();
                 XpiVersionInformation xpiInfo = this.GetXpiVersionInformationAsync().GetAwaiter().GetResult();
 
-                // The country mode is fixed to Default, so each capability below is always set to
+                // The country mode is fixed to Usa, so each capability below is always set to
                 // true.
-                this.XpiCountryMode = CountryCode.Default;
+                this.XpiCountryMode = CountryCode.Usa;
                 // This overrides the false value set in Initialize once the pad has connected.
-                this.CanDoSecurityCodeEntry = this.XpiCountryMode == CountryCode.Default;
-                this.CanDoPinEntry = this.XpiCountryMode == CountryCode.Default;
-                this.CanDoPostalCodeEntry = this.XpiCountryMode == CountryCode.Default;
-                this.CanDoContactlessMsdCardEntry = this.XpiCountryMode == CountryCode.Default;
+                this.CanDoSecurityCodeEntry = this.XpiCountryMode == CountryCode.Usa;
+                this.CanDoPinEntry = this.XpiCountryMode == CountryCode.Usa;
+                this.CanDoPostalCodeEntry = this.XpiCountryMode == CountryCode.Usa;
+                this.CanDoContactlessMsdCardEntry = this.XpiCountryMode == CountryCode.Usa;
 
                 this.ResetAsync().GetAwaiter().GetResult(); // should put us in idle
 
@@ -2236,7 +2236,7 @@ namespace TriPos.PinPads.VeriFone
             return pinPadDisplay.ScrollAsync(scrollingData, this.RequestGuid);
         }
 
-        public override async Task RestoreAndClearStateEmvFlow(bool isApproved, TransactionType transactionType, TransactionDataEntryModeDto transactionDataEntryMode = TransactionDataEntryModeDto.Chip)
+        public override async Task RestoreAndClearStateEmvFlow(bool isApproved, TransactionType transactionType, TransactionDataEntryModeDto transactionDataEntryMode = TransactionDataEntryModeDto.ContactIcc)
         {
             // Verifies whether card was removed by the customer and if not
             // card will be cancelled

@@ -46,7 +46,7 @@ namespace TriPos.PinPads.VeriFone
 
         internal virtual async Task<string> GetKeyboardInput(string prompt, bool echoInput, bool alphanumeric, int minimumEntries, int maximumEntries, int timeout)
         {
-            if (XpiCountryMode != CountryCode.US)
+            if (XpiCountryMode != CountryCode.Usa)
             {
                 throw new PinPadException(PinPadErrorCode.Error, "VerifoneXPI Canada mode does not allow keyboard input.");
             }
@@ -425,7 +425,7 @@ namespace TriPos.PinPads.VeriFone
             {
                 var securityCode = await GetKeyboardInput(XpiSecurityCodePrompt, false, false, getSecurityCodeEntryBeginningEventArgs.MinimumEntry, getSecurityCodeEntryBeginningEventArgs.MaximumEntry, UserInputTimeout).ConfigureAwait(false);
                 // An empty entry is reported as a bypassed prompt, not as a present code.
-                returnValue = new SecurityCodeData(string.IsNullOrEmpty(securityCode) ? SecurityCodeNotPresentReason.BypassPrompt : SecurityCodeNotPresentReason.Present, securityCode);
+                returnValue = new SecurityCodeData(string.IsNullOrEmpty(securityCode) ? SecurityCodeNotPresentReason.NotProvided : SecurityCodeNotPresentReason.Provided, securityCode);
             }
 
             return returnValue;

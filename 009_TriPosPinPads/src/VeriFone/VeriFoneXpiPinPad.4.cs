@@ -242,12 +242,12 @@ namespace TriPos.PinPads.VeriFone
                                    .GetResult();
 
                 //Security Code entry and PIN entry can only be done if country is 'USA'.
-                CanDoSecurityCodeEntry = XpiCountryMode == CountryCode.USA;
+                CanDoSecurityCodeEntry = XpiCountryMode == CountryCode.Usa;
                 // These overwrite the defaults set in Initialize, so any country other than USA
                 // turns all four features off.
-                CanDoPinEntry = XpiCountryMode == CountryCode.USA;
-                CanDoPostalCodeEntry = XpiCountryMode == CountryCode.USA;
-                CanDoContactlessMsdCardEntry = XpiCountryMode == CountryCode.USA;
+                CanDoPinEntry = XpiCountryMode == CountryCode.Usa;
+                CanDoPostalCodeEntry = XpiCountryMode == CountryCode.Usa;
+                CanDoContactlessMsdCardEntry = XpiCountryMode == CountryCode.Usa;
 
                 ResetAsync().GetAwaiter()
                             .GetResult();
@@ -281,7 +281,7 @@ namespace TriPos.PinPads.VeriFone
         /// </summary>
         protected async Task SetXpiCountryMode()
         {
-            XpiCountryMode = CountryCode.USA;
+            XpiCountryMode = CountryCode.Usa;
 
             try
             {
@@ -290,7 +290,7 @@ namespace TriPos.PinPads.VeriFone
                 switch (countryMode.ToUpper())
                 {
                     case "CANADA":
-                        XpiCountryMode = CountryCode.Canada;
+                        XpiCountryMode = CountryCode.Can;
                         break;
                 }
                 Log.Info($"VeriFoneXPI country mode set to {XpiCountryMode.ToString()}", RequestGuid);

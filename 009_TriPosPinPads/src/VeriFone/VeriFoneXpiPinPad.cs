@@ -507,16 +507,16 @@ namespace TriPos.PinPads.VeriFone
             CardData cardData;
             switch (entryMode)
             {
-                case PointOfServiceEntryMode.IccChip:
+                case PointOfServiceEntryMode.ChipCard:
                     cardData = await this.GetIccCardChipCardDataAsync(tags).ConfigureAwait(false);
                     break;
-                case PointOfServiceEntryMode.ReceivedByContactReaderMagstripe:
+                case PointOfServiceEntryMode.MagneticStripeIntact:
                     cardData = await this.GetIccCardMagneticStripeDataAsync(tags).ConfigureAwait(false);
                     break;
-                case PointOfServiceEntryMode.ReceivedByContactlessReaderMagStripe:
+                case PointOfServiceEntryMode.ContactlessMagneticStripe:
                     cardData = await this.GetIccCardContactlessMagneticStripeDataAsync(tags).ConfigureAwait(false);
                     break;
-                case PointOfServiceEntryMode.IccContaclessChip:
+                case PointOfServiceEntryMode.ContactlessChipCard:
                     cardData = await this.GetContactlessIccCardChipCardDataAsync(tags).ConfigureAwait(false);
                     break;
                 default:

@@ -549,17 +549,17 @@ namespace TriPos.PinPads.VeriFone
             finalizeTransactionEventArgs = finalizeTransactionEventArgs ?? new FinalizeTransactionBeginningEventArgs(BeginningEventAction.Continue);
             var returnValue = new FinalizedTransactionData()
             {
-                SignatureStatusCodeDto = finalizeTransactionEventArgs.GetSignature && !this.CanDoSignatureEntry ? SignatureStatusCodeDto.NotProvided : SignatureStatusCodeDto.Provided
+                SignatureStatusCodeDto = finalizeTransactionEventArgs.GetSignature && !this.CanDoSignatureEntry ? SignatureStatusCodeDto.SignatureRequiredNotSupportedByPinPad : SignatureStatusCodeDto.SignaturePresent
             };
 
-            if (finalizeTransactionEventArgs.CardDataEntryMethod == CardDataEntryMethods.Icc)
+            if (finalizeTransactionEventArgs.CardDataEntryMethod == CardDataEntryMethods.ContactIcc)
             {
                 if (finalizeTransactionEventArgs.ResponseTags != null)
                 {
                     // Issuer script and response data are pulled out and written to file before
                     // the C34 packet is built, so they are not sent again in the response tags.
                     // The write is made even when no values were present.
-                    foreach (var tag in new[] { EmvTag.ResponseTagsData, EmvTag.IssuerScriptResult })
+                    foreach (var tag in new[] { EmvTag.ResponseTagsData, EmvTag.IssuerScriptResults })
                     {
                         var issuerScripts = new List<byte[]>();
                         foreach (var s in finalizeTransactionEventArgs.ResponseTags.GetValues(tag))

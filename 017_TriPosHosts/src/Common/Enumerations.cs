@@ -62,14 +62,6 @@ namespace TriPos.Hosts.Common
         Rejected,
         Error,
         CommunicationError,
-        /// <summary>
-        /// Other names the callers use for the codes above; each has that code's value.
-        /// </summary>
-        Approval = Approved,
-        TRANS_OK = Approved,
-        ApprovedCashbackNotProcessed = ApprovedExceptCashback,
-        Declined = Decline,
-        None = Unknown
     }
 
     /// <summary>

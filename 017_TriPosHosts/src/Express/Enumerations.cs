@@ -1269,21 +1269,7 @@ namespace TriPos.Hosts.Express
         /// <summary>
         /// The eCommerce
         /// </summary>
-        ECommerce = 6,
-        /// <summary>
-        /// Names the pipeline uses; attended lanes are local attended, unattended lanes local
-        /// unattended.
-        /// </summary>
-        Attended = LocalAttended,
-        AttendedOrCashierPresentOnPremise = LocalAttended,
-        CardholderTerminalAttended = LocalAttended,
-        CustomerTerminalAttended = LocalAttended,
-        LocalAttendedMonitoredAutomatedTerminal = LocalAttended,
-        UnAttended = LocalUnattended,
-        Unattended = LocalUnattended,
-        UnattendedOrCustomerPresent = LocalUnattended,
-        CardholderTerminalUnattended = LocalUnattended,
-        LocalAttendedUnmonitoredAutomatedTerminal = LocalUnattended
+        ECommerce = 6
     }
 
     /// <summary>

@@ -56,16 +56,16 @@ namespace TriPos.Hosts.Express
                 new[]
                 {
                     EmvTag.AdditionalTerminalCapabilities,
-                    EmvTag.AmountAuthorized,
-                    EmvTag.AmountOther,
+                    EmvTag.AmountAuthorisedNumeric,
+                    EmvTag.AmountOtherNumeric,
                     EmvTag.ApplicationCryptogram,
-                    EmvTag.ApplicationIdentifier,
+                    EmvTag.ApplicationIdentifierCard,
                     EmvTag.ApplicationIdentifierTerminal,
                     EmvTag.ApplicationInterchangeProfile,
                     EmvTag.ApplicationLabel,
                     EmvTag.ApplicationPreferredName,
-                    EmvTag.ApplicationPan,
-                    EmvTag.ApplicationPanSequenceNumber,
+                    EmvTag.ApplicationPrimaryAccountNumber,
+                    EmvTag.ApplicationPrimaryAccountNumberSequenceNumber,
                     EmvTag.ApplicationPriorityIndicator,
                     EmvTag.ApplicationTransactionCounter,
                     EmvTag.ApplicationUsageControl,
@@ -84,7 +84,7 @@ namespace TriPos.Hosts.Express
                     EmvTag.IssuerCodeTableIndex,
                     EmvTag.IssuerCountryCode,
                     EmvTag.IssuerScriptResults,
-                    EmvTag.PosEntryMode,
+                    EmvTag.PointOfServiceEntryMode,
                     EmvTag.TerminalCapabilities,
                     EmvTag.TerminalCountryCode,
                     EmvTag.TerminalType,
@@ -1464,9 +1464,9 @@ namespace TriPos.Hosts.Express
             {
                 card.Track2Data = inCardData.Track2Equivalent;
             }
-            else if (inCardData.Tags.ContainsKey(EmvTag.TrackTwoEquivalentData))
+            else if (inCardData.Tags.ContainsKey(EmvTag.Track2EquivalentData))
             {
-                card.Track2Data = ContactIccCardData.ConvertIccTrack2EquivalentData(inCardData.Tags[EmvTag.TrackTwoEquivalentData]);
+                card.Track2Data = ContactIccCardData.ConvertIccTrack2EquivalentData(inCardData.Tags[EmvTag.Track2EquivalentData]);
             }
 
             SetTransactionEmvData(card, inCardData.Tags);
@@ -1585,7 +1585,7 @@ namespace TriPos.Hosts.Express
                 case SecurityCodeNotPresentReason.NotProvided:
                     terminal.CvvPresenceCode = TerminalCvvPresenceCode.NotProvided;
                     break;
-                case SecurityCodeNotPresentReason.ValueProvided:
+                case SecurityCodeNotPresentReason.Provided:
                     terminal.CvvPresenceCode = TerminalCvvPresenceCode.Provided;
                     break;
                 default:

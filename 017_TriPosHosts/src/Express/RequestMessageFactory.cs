@@ -92,10 +92,10 @@ namespace TriPos.Hosts.Express
             Log.Enter(hostData);
             switch (hostData.PaymentType)
             {
-                case PaymentType.CreditCard:
+                case PaymentType.Credit:
                     express.RequestMessage = new CreditCardAuthorizationMessage(credentials, application);
                     break;
-                case PaymentType.GiftCard:
+                case PaymentType.Gift:
                     express.RequestMessage = new GiftCardAuthorizationMessage(credentials, application);
                     break;
                 default:
@@ -109,7 +109,7 @@ namespace TriPos.Hosts.Express
             hostData.ThrowIfArgIsNull();
 
             Log.Enter(hostData);
-            if (hostData.PaymentType != PaymentType.CreditCard)
+            if (hostData.PaymentType != PaymentType.Credit)
             {
                 throw new InvalidDataException(String.Format("{0} is not supported for {1}", hostData.TransactionType, hostData.PaymentType));
             }
@@ -131,7 +131,7 @@ namespace TriPos.Hosts.Express
             hostData.ThrowIfArgIsNull();
 
             Log.Enter(hostData);
-            if (hostData.PaymentType != PaymentType.CreditCard)
+            if (hostData.PaymentType != PaymentType.Credit)
             {
                 throw new InvalidDataException(String.Format("{0} is not supported for {1}", hostData.TransactionType, hostData.PaymentType));
             }
@@ -159,7 +159,7 @@ namespace TriPos.Hosts.Express
             // without setting RequestMessage, so the caller keeps whatever message Express already
             // held. Only a credit card request with no token gets a new message, and any other
             // payment type with no token is rejected.
-            if (hostData.PaymentType == PaymentType.CreditCard && hostData.Token == null)
+            if (hostData.PaymentType == PaymentType.Credit && hostData.Token == null)
             {
                 express.RequestMessage = new PaymentAccountCreateMessage(credentials, application);
             }
@@ -175,7 +175,7 @@ namespace TriPos.Hosts.Express
             hostData.ThrowIfArgIsNull();
 
             Log.Enter(hostData);
-            if (hostData.PaymentType == PaymentType.CreditCard)
+            if (hostData.PaymentType == PaymentType.Credit)
             {
                 express.RequestMessage = new TokenCreateWithTransIdMessage(credentials, application);
             }
@@ -191,7 +191,7 @@ namespace TriPos.Hosts.Express
             hostData.ThrowIfArgIsNull();
 
             Log.Enter(hostData);
-            if (hostData.PaymentType != PaymentType.CreditCard)
+            if (hostData.PaymentType != PaymentType.Credit)
             {
                 throw new InvalidDataException(String.Format("{0} is not supported for {1}", hostData.TransactionType, hostData.PaymentType));
             }
@@ -208,9 +208,9 @@ namespace TriPos.Hosts.Express
             // default case. Only gift cards are accepted.
             switch (hostData.PaymentType)
             {
-                case PaymentType.CreditCard:
+                case PaymentType.Credit:
                     throw new InvalidDataException(string.Format("{0} is not supported for {1}", hostData.TransactionType, hostData.PaymentType));
-                case PaymentType.GiftCard:
+                case PaymentType.Gift:
                     express.RequestMessage = new GiftCardAuthorizationCompletionMessage(credentials, application);
                     break;
                 default:
@@ -226,9 +226,9 @@ namespace TriPos.Hosts.Express
             Log.Enter(hostData);
             switch (hostData.PaymentType)
             {
-                case PaymentType.CreditCard:
+                case PaymentType.Credit:
                     throw new InvalidDataException(String.Format("{0} is not supported for {1}", hostData.TransactionType, hostData.PaymentType));
-                case PaymentType.GiftCard:
+                case PaymentType.Gift:
                     express.RequestMessage = new GiftCardActivateMessage(credentials, application);
                     break;
                 default:
@@ -242,9 +242,9 @@ namespace TriPos.Hosts.Express
             Log.Enter(hostData);
             switch (hostData.PaymentType)
             {
-                case PaymentType.CreditCard:
+                case PaymentType.Credit:
                     throw new InvalidDataException(string.Format("{0} is not supported for {1}", hostData.TransactionType, hostData.PaymentType));
-                case PaymentType.GiftCard:
+                case PaymentType.Gift:
                     express.RequestMessage = new GiftCardBalanceInquiryMessage(credentials, application);
                     break;
                 default:
@@ -263,9 +263,9 @@ namespace TriPos.Hosts.Express
             switch (hostData.PaymentType)
             {
 
-                case PaymentType.CreditCard:
+                case PaymentType.Credit:
                     throw new InvalidDataException(string.Format("{0} is not supported for {1}", hostData.TransactionType, hostData.PaymentType));
-                case PaymentType.GiftCard:
+                case PaymentType.Gift:
                     express.RequestMessage = new GiftCardBalanceTransferMessage(credentials, application);
                     break;
                 default:
@@ -282,9 +282,9 @@ namespace TriPos.Hosts.Express
             Log.Enter(hostData);
             switch (hostData.PaymentType)
             {
-                case PaymentType.CreditCard:
+                case PaymentType.Credit:
                     throw new InvalidDataException(string.Format("{0} is not supported for {1}", hostData.TransactionType, hostData.PaymentType));
-                case PaymentType.GiftCard:
+                case PaymentType.Gift:
                     express.RequestMessage = new GiftCardCloseMessage(credentials, application);
                     break;
                 default:
@@ -301,9 +301,9 @@ namespace TriPos.Hosts.Express
             Log.Enter(hostData);
             switch (hostData.PaymentType)
             {
-                case PaymentType.CreditCard:
+                case PaymentType.Credit:
                     throw new InvalidDataException(String.Format("{0} is not supported for {1}", hostData.TransactionType, hostData.PaymentType));
-                case PaymentType.GiftCard:
+                case PaymentType.Gift:
                     express.RequestMessage = new GiftCardReloadMessage(credentials, application);
                     break;
 
@@ -322,10 +322,10 @@ namespace TriPos.Hosts.Express
             Log.Enter(hostData);
             switch (hostData.PaymentType)
             {
-                case PaymentType.CreditCard:
+                case PaymentType.Credit:
                     throw new InvalidDataException(String.Format("{0} is not supported for {1}", hostData.TransactionType, hostData.PaymentType));
 
-                case PaymentType.GiftCard:
+                case PaymentType.Gift:
 
                     express.RequestMessage = new GiftCardReportMessage(credentials, application);
                     break;
@@ -343,10 +343,10 @@ namespace TriPos.Hosts.Express
             Log.Enter(hostData);
             switch (hostData.PaymentType)
             {
-                case PaymentType.CreditCard:
+                case PaymentType.Credit:
                     throw new InvalidDataException(String.Format("{0} is not supported for {1}", hostData.TransactionType, hostData.PaymentType));
 
-                case PaymentType.GiftCard:
+                case PaymentType.Gift:
 
                     express.RequestMessage = new GiftCardUnloadMessage(credentials, application);
                     break;
@@ -375,7 +375,7 @@ namespace TriPos.Hosts.Express
             hostData.ThrowIfArgIsNull();
 
             Log.Enter(hostData);
-            if (hostData.PaymentType != PaymentType.CreditCard)
+            if (hostData.PaymentType != PaymentType.Credit)
             {
                 throw new InvalidDataException(String.Format("{0} is not supported for {1}", hostData.TransactionType, hostData.PaymentType));
             }
@@ -431,11 +431,11 @@ namespace TriPos.Hosts.Express
             // Debit card returns ignore TransactionId. For gift cards and the credit card
             // fallback, an empty or null TransactionId selects a standalone credit message, and a
             // present one selects a return against the earlier transaction.
-            if (hostData.PaymentType == PaymentType.DebitCard)
+            if (hostData.PaymentType == PaymentType.Debit)
             {
                 express.RequestMessage = new DebitCardReturnMessage(credentials, application);
             }
-            else if (hostData.PaymentType == PaymentType.GiftCard)
+            else if (hostData.PaymentType == PaymentType.Gift)
             {
                 if (string.IsNullOrEmpty(hostData.TransactionId))
                 {
@@ -492,13 +492,13 @@ namespace TriPos.Hosts.Express
             // fails before its transaction type is checked.
             switch (hostData.PaymentType)
             {
-                case PaymentType.CreditCard:
+                case PaymentType.Credit:
                     express.RequestMessage = new CreditCardReversalMessage(credentials, application);
                     break;
-                case PaymentType.DebitCard:
+                case PaymentType.Debit:
                     express.RequestMessage = new DebitCardReversalMessage(credentials, application);
                     break;
-                case PaymentType.GiftCard:
+                case PaymentType.Gift:
                     express.RequestMessage = new GiftCardReversalMessage(credentials, application);
                     break;
                 default:
@@ -537,7 +537,7 @@ namespace TriPos.Hosts.Express
             hostData.ThrowIfArgIsNull();
 
             Log.Enter(hostData);
-            if (hostData.PaymentType != PaymentType.CreditCard)
+            if (hostData.PaymentType != PaymentType.Credit)
             {
                 throw new InvalidDataException(String.Format("{0} is not supported for {1}", hostData.TransactionType, hostData.PaymentType));
             }
@@ -562,11 +562,11 @@ namespace TriPos.Hosts.Express
 
             // Credit card is the fallback here. Any payment type other than debit or gift,
             // including unknown ones, gets a credit card sale message.
-            if (hostData.PaymentType == PaymentType.DebitCard)
+            if (hostData.PaymentType == PaymentType.Debit)
             {
                 express.RequestMessage = new DebitCardSaleMessage(credentials, application);
             }
-            else if (hostData.PaymentType == PaymentType.GiftCard)
+            else if (hostData.PaymentType == PaymentType.Gift)
             {
                 express.RequestMessage = new GiftCardSaleMessage(credentials, application);
             }
@@ -601,7 +601,7 @@ namespace TriPos.Hosts.Express
 
             Log.Enter(hostData);
 
-            if (hostData.PaymentType == PaymentType.CreditCard)
+            if (hostData.PaymentType == PaymentType.Credit)
             {
                 express.RequestMessage = new PaymentAccountUpdateMessage(credentials, application);
             }

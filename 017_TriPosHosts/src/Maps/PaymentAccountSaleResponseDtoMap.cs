@@ -30,15 +30,14 @@ namespace TriPos.Hosts.Maps
               .ForMember(dest => dest.IsApproved, opt => opt.MapFrom(src => GetTransactionResponseCode(src.TriPosHostResponseCode)))
               .ForMember(dest => dest.ApprovedAmount, opt => opt.MapFrom(src => src.HostApprovedAmount))
               .AfterMap((src, dest) => dest.StatusCode = dest.IsApproved ? TransactionFlowStatus.Completed : TransactionFlowStatus.CompletedWithError)
+              .AfterMap((src, dest) => dest.TotalAmount = GetApprovedAmount(dest.IsApproved, dest.TotalAmount))
               .ForAllMembers(opt => opt.Condition((src, dest, srcMember) => srcMember != null));
 
-            // TotalAmount is taken from the request but zeroed unless the response was already
-            // marked approved, so the host event map must be applied to the same destination
-            // before this one.
+            // TotalAmount is taken from the request; the host event map, applied to the same
+            // destination after this one, zeroes it unless the response is approved.
             Mapper.CreateMap<PaymentAccountSaleRequestDto, PaymentAccountSaleResponseDto>()
                 .ForMember(dest => dest.MerchantId, opt => opt.MapFrom(src => src.AcceptorId))
-                .ForMember(dest => dest.SubTotalAmount, opt => opt.MapFrom(src => src.TransactionAmount))
-                .AfterMap((src, dest) => dest.TotalAmount = GetApprovedAmount(dest.IsApproved, src.TotalAmount));
+                .ForMember(dest => dest.SubTotalAmount, opt => opt.MapFrom(src => src.TransactionAmount));
         }
 
         /// <summary>

@@ -44,7 +44,7 @@ namespace TriPos.Hosts.Test
                 EmvTag.ApplicationIdentifierCard,
                 EmvTag.IssuerCountryCode,
                 EmvTag.TransactionCurrencyCode,
-                EmvTag.ApplicationPanSequenceNumber,
+                EmvTag.ApplicationPrimaryAccountNumberSequenceNumber,
                 EmvTag.ApplicationInterchangeProfile,
                 EmvTag.DedicatedFileName,
                 EmvTag.ApplicationPriorityIndicator,
@@ -52,8 +52,8 @@ namespace TriPos.Hosts.Test
                 EmvTag.TransactionDate,
                 EmvTag.TransactionStatusInformation,
                 EmvTag.TransactionType,
-                EmvTag.AmountAuthorized,
-                EmvTag.AmountOther,
+                EmvTag.AmountAuthorisedNumeric,
+                EmvTag.AmountOtherNumeric,
                 EmvTag.ApplicationIdentifierTerminal,
                 EmvTag.ApplicationUsageControl,
                 EmvTag.ApplicationVersionNumberCard,
@@ -955,7 +955,7 @@ namespace TriPos.Hosts.Test
 
             hostCompletedEventArgs.HostEmvTags = new TlvCollection
             {
-                { EmvTag.AuthorizationResponseCode, simulatedHostResponseCode },
+                { EmvTag.AuthorisationResponseCode, simulatedHostResponseCode },
                 { EmvTag.IssuerAuthenticationData, simulatedIssuerAuthenticationData }
             };
         }

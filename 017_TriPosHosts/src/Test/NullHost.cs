@@ -28,8 +28,8 @@ namespace TriPos.Hosts.Test
         public NullHost(MasterConfig masterConfig, HostConnectionStatus hostConnectionStatus)
             : base(new[]
             {
-                EmvTag.AmountAuthorized,
-                EmvTag.AmountOther,
+                EmvTag.AmountAuthorisedNumeric,
+                EmvTag.AmountOtherNumeric,
                 EmvTag.ApplicationCryptogram,
                 EmvTag.ApplicationInterchangeProfile,
                 EmvTag.ApplicationTransactionCounter,

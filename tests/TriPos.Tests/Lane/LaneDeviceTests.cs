@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Threading;
@@ -20,11 +21,11 @@ namespace TriPos.Tests.Lane
             this.program = program;
         }
 
-        /// <summary>The lane's PIN pad is connected by the connection monitor about a second after the start.</summary>
+        /// <summary>The lane's PIN pad is connected and configured by the connection monitor about a second after the start (or a config read).</summary>
         private Tuple<HttpStatusCode, string> Send(string verb, string path, string json)
         {
             var answer = program.Send(new HttpMethod(verb), path, json);
-            for (var i = 0; i < 20 && answer.Item2.Contains("Could not find a PIN pad"); i++)
+            for (var i = 0; i < 20 && answer.Item2.Contains("Could not find a"); i++)
             {
                 Thread.Sleep(500);
                 answer = program.Send(new HttpMethod(verb), path, json);
@@ -48,6 +49,32 @@ namespace TriPos.Tests.Lane
 
             Assert.True(answer.Item1 == HttpStatusCode.OK, answer.Item2);
             Assert.Contains(expected, answer.Item2);
+        }
+
+        /// <summary>A lane added on the FinancialCardReadNull pad (the config is read again, then put back) reads its encrypted swipe as a financial card.</summary>
+        [Fact]
+        public void Financial_card_read_on_the_FinancialCardReadNull_lane_gives_the_masked_account()
+        {
+            var configPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "triPOS.config");
+            var original = File.ReadAllText(configPath);
+            var reload = "{\"listeningPort\":\"" + System.Text.RegularExpressions.Regex.Match(original, "<listeningPort>(\\d+)</listeningPort>").Groups[1].Value + "\"}";
+            try
+            {
+                program.Send(HttpMethod.Post, "api/v1/configuration/lanes/serial", "{\"laneId\":7,\"description\":\"Lane 7\",\"driver\":\"FinancialCardReadNull\",\"isContactlessMsdEntryAllowed\":false," +
+                    "\"isContactlessEmvEntryAllowed\":false,\"isManualEntryAllowed\":true,\"terminalId\":\"0007\",\"terminalType\":\"PointOfSale\",\"serial\":{\"comPort\":\"COM7\",\"dataBits\":\"8\",\"parity\":\"None\",\"stopBits\":\"One\",\"handshake\":\"None\",\"baudRate\":\"19200\"}}");
+                program.Send(HttpMethod.Put, "api/v1/configuration/server", reload);
+
+                var answer = Send("GET", "api/v1/card/financial/7", null);
+
+                Assert.True(answer.Item1 == HttpStatusCode.OK, answer.Item2);
+                Assert.Contains("\"accountNumber\":\"************0006\"", answer.Item2);
+            }
+            finally
+            {
+                File.WriteAllText(configPath, original);
+                program.Send(HttpMethod.Put, "api/v1/configuration/server", reload);
+                File.WriteAllText(configPath, original);
+            }
         }
 
         /// <summary>What the Null pad can't do is answered with the code's own error.</summary>

@@ -47,9 +47,9 @@ namespace TriPos.Tests.PinPads
 
         [Theory]
         [InlineData("Null", typeof(SwipedCardData), "4895280000000006=2512101", true)]
-        [InlineData("DebitNull", typeof(SwipedCardData), "4111111111111111=0909123123", true)]
+        [InlineData("DebitNull", typeof(EncryptedSwipedCardData), "2670B6370D5DD2D067DC9AEE22C22AECC88B221219AA48DCA6259F122444141EF5B9A677270D7A7C", true)]
         [InlineData("GiftNull", typeof(KeyedCardData), "4895280000000006", true)]
-        [InlineData("FinancialCardReadNull", typeof(SwipedCardData), "4895280000000006=2512101", true)]
+        [InlineData("FinancialCardReadNull", typeof(EncryptedSwipedCardData), "2670B6370D5DD2D067DC9AEE22C22AECC88B221219AA48DCA6259F122444141EF5B9A677270D7A7C", true)]
         [InlineData("NullDoesNotSupportSignature", typeof(SwipedCardData), "4895280000000006=2512101", false)]
         [InlineData("NullReturnsContactlessMsd", typeof(ContactlessMagneticStripeCardData), "4895280000000006=2512101", true)]
         [InlineData("NullReturnsEncryptedContactlessMsd", typeof(EncryptedContactlessMagneticStripeCardData), "2670B6370D5DD2D067DC9AEE22C22AECC88B221219AA48DCA6259F122444141EF5B9A677270D7A7C", true)]

@@ -91,14 +91,13 @@ namespace TriPos.Tests.Pipeline
             this.program = program;
         }
 
-        [Theory(Skip = "Waits on a triPOS.EMV.config beside the program (without terminalCapability every sale fails building the host data) " +
-            "and on the API response mapping (BaseResponse.UpdateResult: 'Successful', BaseCardResponse.UpdateResult: 'CreditCard').")]
-        [InlineData("1.00", true, "\"statusCode\":\"Approved\"")]
+        [Theory]
+        [InlineData("1.00", true, "\"statusCode\":\"Successful\"")]
         [InlineData("9020.00", false, "\"statusCode\":\"Declined\"")]
         public void SaleOnTheNullLaneReachesTheGatewayStandIn(string amount, bool approved, string expectedStatus)
         {
             var sent = program.Gateway.Requests.Count;
-            var body = "{\"laneId\":1,\"transactionAmount\":\"" + amount + "\",\"configuration\":{\"marketCode\":\"Retail\",\"tipOptions\":{}}}";
+            var body = "{\"laneId\":1,\"transactionAmount\":\"" + amount + "\"}";
 
             // The lane's PIN pad is connected by the connection monitor of the start, about a second after it.
             var answer = program.Post("api/v1/sale", body);

@@ -20,7 +20,9 @@ namespace TriPos.Pipeline.Pipelines.Dto
 		IEbtTypeDto, IGetPaymentTypeDto, ICompleteEmvTransactionDto,
 		IQuickChipPreReadDto, IConfirmCreditSurchargeAmountDto,
 		IConfirmAmountDto, IConfirmTotalAmountDto,
-		IInitializeSignatureStatusDto, IDynamicCurrencyConversionDto, ITransactionPipelineDto
+		IInitializeSignatureStatusDto, IDynamicCurrencyConversionDto, ITransactionPipelineDto,
+		IInitializePipelineDto, IProcessCardDataDto, IGetPaymentTypeForAuthorizationDto, ICheckCardTypeDto, ITransactionFlowDto,
+		IUserInteractionDto, IPreHostProcessingDto, IDelayedHostProcessingDto, IBuildTransactionProcessResponseDto
 	{
 		public TransactionRequestTransactionSection Transaction { get; set; }
 		public string Action { get; set; }
@@ -199,6 +201,8 @@ namespace TriPos.Pipeline.Pipelines.Dto
 		public bool AllowDebit { get; set; }
 		public bool AllowEbtFoodStamp { get; set; }
 		public string TicketNumber { get; set; }
+		public bool IsAmountNotRequired => TransactionType == TransactionType.BalanceInquiry || TransactionType == TransactionType.StandAloneBalance;
+		public bool IsPinRequired => TransactionType != TransactionType.ManualLater;
 		public decimal TipAmount { get; set; }
 		public decimal TransactionAmount { get; set; }
 		/// <summary>

@@ -12,7 +12,8 @@ namespace TriPos.Pipeline.Pipelines.Dto
 	/// Pipeline state for a card return. Every card capability flag here is a constant false, so
 	/// capability checks never steer a return toward debit, healthcare, fleet or credit-only paths.
 	/// </summary>
-	public class CardReturnPipelineDto : ITransactionPipelineDto
+	public class CardReturnPipelineDto : ITransactionPipelineDto, IInitializePipelineDto, IGetPaymentTypeForReturnDto, ITransactionFlowDto,
+		IUserInteractionDto, IPreHostProcessingDto, IHostProcessingDto, IPinPadPostHostProcessingDto, IBuildTransactionProcessResponseDto
 	{
 		public bool AllowPartialApprovals { get; set; }
 
@@ -94,6 +95,8 @@ namespace TriPos.Pipeline.Pipelines.Dto
 		public string RequestId { get; set; }
 		public string ShiftId { get; set; }
 		public string TicketNumber { get; set; }
+		public bool IsAmountNotRequired => TransactionType == TransactionType.BalanceInquiry || TransactionType == TransactionType.StandAloneBalance;
+		public bool IsPinRequired => TransactionType != TransactionType.ManualLater;
 		public string AccountNumber { get; set; }
 		public string BinValue { get; set; }
 		public CardData CardData { get; set; }

@@ -18,7 +18,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
 		/// <summary>
 		/// A card read for this query may be taken only by contactless chip or swipe.
 		/// </summary>
-		private const CardDataEntryMethods AllowedEntryMethods = CardDataEntryMethods.UseEmvContactless | CardDataEntryMethods.UseSwipe;
+		private const CardDataEntryMethods AllowedEntryMethods = CardDataEntryMethods.ContactlessIcc | CardDataEntryMethods.Swiped;
 
 		private readonly IHostFactory _hostFactory;
 		private readonly ICardDataProvider _cardDataProvider;

@@ -65,7 +65,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
             processResponse.CreditSaleSignatureThresholdAmount = data.CreditSaleSignatureThresholdAmount;
             // Processor Unimatrix always reports CA currency, whatever is configured.
             processResponse.CurrencyCode = data.Lane.Config.Host.Processor == ProcessorName.Unimatrix 
-                ? CurrencyCodeDto.CA
+                ? CurrencyCodeDto.Cad
                 : data.Lane.Config.Transaction.CurrencyCode;
             processResponse.CountryCode = data.Lane.Config.Transaction.CountryCode;
             processResponse.DebitAccountType = data.DebitAccountType;
@@ -168,7 +168,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
 
             //  Setting to fallback... if set to swipe, will be overwritten
 
-            var swipeVsFallback = TransactionDataEntryModeDto.SwipeFallback;
+            var swipeVsFallback = TransactionDataEntryModeDto.MagStripeFallback;
 
             // "Host Card Logo" is "Discover"
             
@@ -200,12 +200,12 @@ namespace TriPos.Pipeline.Pipelines.Operations
         /// </summary>
         private readonly List<EmvTag> _filteredTagList = new List<EmvTag>()
         {
-            EmvTag.APPLICATION_IDENTIFIER,
-            EmvTag.AUTHORIZATION_RESPONSE_CODE,
-            EmvTag.TERMINAL_VERIFICATION_RESULTS,
-            EmvTag.TRANSACTION_STATUS_INFORMATION,
-            EmvTag.ISSUER_APPLICATION_DATA,
-            EmvTag.CVM_RESULTS
+            EmvTag.ApplicationIdentifierCard,
+            EmvTag.AuthorisationResponseCode,
+            EmvTag.TerminalVerificationResults,
+            EmvTag.TransactionStatusInformation,
+            EmvTag.IssuerApplicationData,
+            EmvTag.CardholderVerificationMethodResults
         };
 
 

@@ -83,7 +83,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
                         // The pad is left ready for the amount unless the entry was by contact
                         // chip and the pad does not wait for card removal.
                         if (!(data is IHostDataDto &&
-                              ((IHostDataDto)data).EntryMode == TransactionDataEntryModeDto.Contact)
+                              ((IHostDataDto)data).EntryMode == TransactionDataEntryModeDto.ContactIcc)
                             ||
                             data.Lane.PinPad.WaitForCardToBeRemoved)
                         {
@@ -188,7 +188,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
                 // does not ask for a signature that cannot be taken.
                 if (data.SignatureStatusCodeDto.SignatureIsRequired())
                 {
-                    data.SignatureStatusCodeDto = SignatureStatusCodeDto.PinPadInputError;
+                    data.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError;
                 }
             }
         }
@@ -208,8 +208,8 @@ namespace TriPos.Pipeline.Pipelines.Operations
         {
             var emvTags = new TlvCollection
                               {
-                                  new KeyValuePair<EmvTag, byte[]>(EmvTag.AuthorizationCode, new byte[1]),
-                                  new KeyValuePair<EmvTag, byte[]>(EmvTag.AuthorizationResponseCode, new byte[] { 0x5a, 0x33 })
+                                  new KeyValuePair<EmvTag, byte[]>(EmvTag.AuthorisationCode, new byte[1]),
+                                  new KeyValuePair<EmvTag, byte[]>(EmvTag.AuthorisationResponseCode, new byte[] { 0x5a, 0x33 })
                               };
 
             return new HostResponse

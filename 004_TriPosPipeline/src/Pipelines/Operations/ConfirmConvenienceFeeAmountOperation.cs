@@ -66,7 +66,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
                 if (convenienceFeeConfirmed == false)
                 {
                     Log.Debug($"{TransactionIsBeingCancelled}{ConvenienceFeeNotConfirmed}", data);
-                    throw new PinPadException(PinPadErrorCode.UserAbortedTransaction, ConvenienceFeeNotConfirmed);
+                    throw new PinPadException(PinPadErrorCode.Cancelled, ConvenienceFeeNotConfirmed);
                 }
 
                 Log.Debug("Adding convenience fee to the running total.", data);

@@ -176,7 +176,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
             {
                 Log.Debug($"{TransactionIsBeingCancelled}{CreditSurchargeNotConfirmed}", data);
                 // A decline cancels the whole transaction rather than removing the surcharge.
-                throw new PinPadException(PinPadErrorCode.OperationCancelled, CreditSurchargeNotConfirmed);
+                throw new PinPadException(PinPadErrorCode.Cancelled, CreditSurchargeNotConfirmed);
             }
         }
     }

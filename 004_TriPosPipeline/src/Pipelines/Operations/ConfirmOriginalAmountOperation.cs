@@ -67,7 +67,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
                 else
                 {
                     Log.Debug("Transaction is being cancelled. The initial transaction amount was not confirmed.", data);
-                    throw new PinPadException(PinPads.Exceptions.PinPadErrorCode.UserCanceled, InitialTransactionAmountNotConfirmed);
+                    throw new PinPadException(PinPads.Exceptions.PinPadErrorCode.Cancelled, InitialTransactionAmountNotConfirmed);
                 }
             }
             else

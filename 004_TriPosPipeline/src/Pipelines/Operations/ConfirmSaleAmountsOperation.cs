@@ -74,7 +74,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
             else
             {
                 Log.Trace("Transaction is being cancelled. The convenience fee was not confirmed.", data);
-                throw new PinPadException(TriPos.PinPads.Exceptions.PinPadErrorCode.TransactionCancelled,
+                throw new PinPadException(TriPos.PinPads.Exceptions.PinPadErrorCode.Cancelled,
                     "The convenience fee was not confirmed.");
             }
         }
@@ -97,7 +97,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
             else
             {
                 Log.Trace("Transaction is being cancelled. The initial transaction amount was not confirmed.", data);
-                throw new PinPadException(TriPos.PinPads.Exceptions.PinPadErrorCode.TransactionCancelled,
+                throw new PinPadException(TriPos.PinPads.Exceptions.PinPadErrorCode.Cancelled,
                     "The initial transaction amount was not confirmed.");
             }
         }
@@ -141,7 +141,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
                     else
                     {
                         Log.Trace("Transaction is being cancelled. The passed in tip amount was not confirmed.", data);
-                        throw new PinPadException(TriPos.PinPads.Exceptions.PinPadErrorCode.TransactionCancelled,
+                        throw new PinPadException(TriPos.PinPads.Exceptions.PinPadErrorCode.Cancelled,
                             "The passed in tip amount was not confirmed.");
                     }
                 }
@@ -180,7 +180,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
                 else
                 {
                     Log.Trace("Transaction is being cancelled. The total amount was not confirmed.", data);
-                    throw new PinPadException(TriPos.PinPads.Exceptions.PinPadErrorCode.TransactionCancelled,
+                    throw new PinPadException(TriPos.PinPads.Exceptions.PinPadErrorCode.Cancelled,
                         "Total amount was not confirmed.");
                 }
             }

@@ -73,7 +73,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
                 {
                     Log.Debug("Transaction is being cancelled. The passed in tip amount was not confirmed.", data);
                     // Refusing the passed-in tip ends the sale as a user cancellation.
-                    throw new PinPadException(PinPadErrorCode.UserCanceled, TipAmountNotConfirmed);
+                    throw new PinPadException(PinPadErrorCode.Cancelled, TipAmountNotConfirmed);
                 }
             }
             else

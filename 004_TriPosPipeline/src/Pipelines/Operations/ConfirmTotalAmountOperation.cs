@@ -52,7 +52,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
                 {
                     Log.Debug("Transaction is being cancelled. Total amount was not confirmed.", data);
                     // A declined total cancels the sale as a user cancellation.
-                    throw new PinPadException(PinPads.Exceptions.PinPadErrorCode.UserCanceled, ErrorMessages.TransactionCancelled + " : " + TotalAmountNotConfirmed);
+                    throw new PinPadException(PinPads.Exceptions.PinPadErrorCode.Cancelled, ErrorMessages.TransactionCancelled + " : " + TotalAmountNotConfirmed);
                 }
             }
             else

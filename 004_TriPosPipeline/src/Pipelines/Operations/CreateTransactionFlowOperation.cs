@@ -35,7 +35,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
                 case ProcessorName.Quarevo:
                     new QuarevoTransactionFlow(_host, _transactionFlowFactory).ExecuteAsync(data);
                     break;
-                case ProcessorName.Tsys:
+                case ProcessorName.TSYS:
                     new TsysTransactionFlow(_host, _transactionFlowFactory).ExecuteAsync(data);
                     break;
                 case ProcessorName.Chase:

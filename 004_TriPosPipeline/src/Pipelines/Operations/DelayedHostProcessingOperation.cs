@@ -96,10 +96,10 @@ namespace TriPos.Pipeline.Pipelines.Operations {
                             var isQuickChip = data.CustomFlow.LaneContext.QuickChipData?.PreRead == true ||
                                               data.CustomFlow.LaneContext.QuickChipData?.QuickChip == true ||
                                               data.CustomFlow.LaneContext.QuickChipData?.WaitingForAmount == true ||
-                                              (data?.EntryMode == TransactionDataEntryModeDto.QuickChip && data.CustomFlow.LaneContext.QuickChipData?.IsQuickChipEnabledInConfig == true);
+                                              (data?.EntryMode == TransactionDataEntryModeDto.ContactIcc && data.CustomFlow.LaneContext.QuickChipData?.IsQuickChipEnabledInConfig == true);
 
                             if (isQuickChip) {
-                                bool isNonPreReadFallback = data?.CardData?.EntryMode == TransactionDataEntryModeDto.Fallback;
+                                bool isNonPreReadFallback = data?.CardData?.EntryMode == TransactionDataEntryModeDto.MagStripeFallback;
                                 // Fallback entry skips the reader query and treats the card as
                                 // already removed.
                                 bool cardStillPresent = !isNonPreReadFallback && await PinPadHelper.CheckIfACardIsInsertedAsync(data.Lane);
@@ -111,7 +111,7 @@ namespace TriPos.Pipeline.Pipelines.Operations {
                                 // Quick chip without waiting for removal skips the reset, because
                                 // the lane is reset elsewhere and a second reset can upset the
                                 // device.
-                                if (data?.EntryMode == TransactionDataEntryModeDto.QuickChip && !data.Lane.PinPad.WaitForCardToBeRemoved) {
+                                if (data?.EntryMode == TransactionDataEntryModeDto.ContactIcc && !data.Lane.PinPad.WaitForCardToBeRemoved) {
                                     // Don't call reset pinpad a second time.
                                 } else {
                                     await PinPadHelper.ResetPinPadAsync(data.Lane);
@@ -137,7 +137,7 @@ namespace TriPos.Pipeline.Pipelines.Operations {
                         var pinPadMessages = new PinPadPromptMessagesLocalized(data.Lane.PinPad.CultureInfo);
                         await PinPadHelper.ShowPinPadMessageAsync(data.HostResponse?.StatusCode == TransactionFlowStatus.Approved ? pinPadMessages.Approved : pinPadMessages.Declined, data.Lane);
                         await Task.Delay(2000);
-                        if (data?.EntryMode != TransactionDataEntryModeDto.QuickChip || data.Lane.PinPad.WaitForCardToBeRemoved) {
+                        if (data?.EntryMode != TransactionDataEntryModeDto.ContactIcc || data.Lane.PinPad.WaitForCardToBeRemoved) {
                             await PinPadHelper.ResetPinPadAsync(data.Lane);  // Synchs host at this point.
                         }
                     } else {
@@ -185,7 +185,7 @@ namespace TriPos.Pipeline.Pipelines.Operations {
                 await PinPadFinalizeOfflineProcessingAsync(data).ConfigureAwait(false);
             } else if (data.Lane != null) {
                 // ignore if quick chip since it's already called from operations and we don't want to run into lane reset synchronization issues.
-                if (data?.EntryMode != TransactionDataEntryModeDto.QuickChip || data.Lane.PinPad.WaitForCardToBeRemoved) {
+                if (data?.EntryMode != TransactionDataEntryModeDto.ContactIcc || data.Lane.PinPad.WaitForCardToBeRemoved) {
                     await PinPadHelper.ResetPinPadAsync(data.Lane).ConfigureAwait(false);
                 }
             }
@@ -222,9 +222,9 @@ namespace TriPos.Pipeline.Pipelines.Operations {
             }
 
             await _pinPadPostHostProcessingOperation.ExecuteAsync(data).ConfigureAwait(false);
-            // Storing happens only after post-host processing approves; any other result throws
-            // and nothing is stored.
-            if (data.PostHostProcessingResult == OfflineProcessingResult.Approved) {
+            // Storing happens only after post-host processing approves (the chip flows answer
+            // Approved, the swipe flow Successful); any other result throws and nothing is stored.
+            if (data.PostHostProcessingResult == OfflineProcessingResult.Approved || data.PostHostProcessingResult == OfflineProcessingResult.Successful) {
                 await _handleStoredTransactionOperation.ExecuteAsync(data).ConfigureAwait(false);
                 await PinPadFinalizeOfflineProcessingAsync(data).ConfigureAwait(false);
             } else {
@@ -242,7 +242,7 @@ namespace TriPos.Pipeline.Pipelines.Operations {
                 HostPaymentAccountReferenceNumber = string.Empty,
                 HostPaymentBrand = string.Empty,
                 HostRawResponse = string.Empty,
-                TriPosHostResponseCode = TriPosHostResponseCode.Success,
+                TriPosHostResponseCode = TriPosHostResponseCode.Approved,
                 HostResponseMessage = string.Empty,
                 HostTransactionDateTime = DateTime.UtcNow,
                 HostTransactionId = string.Empty,
@@ -267,7 +267,7 @@ namespace TriPos.Pipeline.Pipelines.Operations {
                 HostPaymentAccountReferenceNumber = string.Empty,
                 HostPaymentBrand = string.Empty,
                 HostRawResponse = string.Empty,
-                TriPosHostResponseCode = TriPosHostResponseCode.Failed,
+                TriPosHostResponseCode = TriPosHostResponseCode.Decline,
                 HostResponseMessage = string.Empty,
                 HostTransactionDateTime = DateTime.UtcNow,
                 HostTransactionId = string.Empty,
@@ -280,9 +280,9 @@ namespace TriPos.Pipeline.Pipelines.Operations {
 
         private async Task PinPadFinalizeOfflineProcessingAsync(IDelayedHostProcessingDto data) {
             // Deal with restart <Please remove card> on fallback request.
-            if (data.TransactionType == TransactionType.Refund && data.EntryMode == TransactionDataEntryModeDto.Fallback && !data.CustomFlow.IsQuickChip) {
+            if (data.TransactionType == TransactionType.Refund && data.EntryMode == TransactionDataEntryModeDto.MagStripeFallback && !data.CustomFlow.IsQuickChip) {
                 // Don't do anything since defines an additional quickchip screen. DO NOTHING - no lane reset.
-            } else if (data?.EntryMode == TransactionDataEntryModeDto.QuickChip && !data.Lane.PinPad.WaitForCardToBeRemoved) {
+            } else if (data?.EntryMode == TransactionDataEntryModeDto.ContactIcc && !data.Lane.PinPad.WaitForCardToBeRemoved) {
                 // Don't call reset lane a second time.
                 // This avoids a second lane reset which can cause problems depending on the device.
             } else {

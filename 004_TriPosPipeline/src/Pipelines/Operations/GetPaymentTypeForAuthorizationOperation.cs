@@ -32,7 +32,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
                 else
                 {
                     Log.Debug("An authorization may only be used with credit capable cards.", data);
-                    throw new PinPadException(PinPadErrorCode.CardTypeInvalid, "An authorization may only be used with credit capable cards.");
+                    throw new PinPadException(PinPadErrorCode.CardNotSupported, "An authorization may only be used with credit capable cards.");
                 }
             }
 

@@ -18,7 +18,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
             {
                 Log.Error("Ebt voucher cannot be supported as isEbtFoodStampSupported flag is not enabled in configuration.",data);
 
-                throw new PinPadException(PinPadErrorCode.InsufficientSecurity,
+                throw new PinPadException(PinPadErrorCode.Error,
                     "Ebt voucher cannot be supported as isEbtFoodStampSupported flag is not enabled in configuration.");
             }
 

@@ -22,7 +22,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
             else
             {
                 Log.Debug("A force can only be used with credit capable card.", data);
-                throw new PinPadException(PinPadErrorCode.CardTypeInvalid,"A force can only be used with credit capable card.");
+                throw new PinPadException(PinPadErrorCode.CardNotSupported,"A force can only be used with credit capable card.");
             }
 
             return Task.FromResult(0);

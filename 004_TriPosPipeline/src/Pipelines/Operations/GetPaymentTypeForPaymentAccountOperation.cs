@@ -19,7 +19,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
                 Log.Debug("A payment account can only be created with credit capable cards.", data);
 
                 throw new PinPadException(
-                    PinPadErrorCode.CardTypeInvalid,
+                    PinPadErrorCode.CardNotSupported,
                     "A payment account can only be created with credit capable cards.");
             }
 

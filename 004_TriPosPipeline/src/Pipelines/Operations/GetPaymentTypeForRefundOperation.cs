@@ -75,7 +75,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
                     if (!data.Lane.Config.Transaction.IsEbtRefundSupported)
                     {
                         Log.Error(ConfigurationSpecifiesThatEbtRefundIsSupported, data);
-                        throw new PinPadException(PinPadErrorCode.InsufficientSecurity, ConfigurationSpecifiesThatEbtRefundIsSupported);
+                        throw new PinPadException(PinPadErrorCode.Error, ConfigurationSpecifiesThatEbtRefundIsSupported);
                     }
 
                     data.PaymentType = PaymentType.Ebt;

@@ -57,7 +57,7 @@ namespace TriPos.Pipeline.Pipelines.Operations {
 
             // Quick chip is exempt from the PIN capability check; every other entry mode of a
             // debit-only card needs a PIN-capable reader.
-            if (data.EntryMode != TransactionDataEntryModeDto.QuickChip && data.IsCardDebitOnly) {
+            if (data.EntryMode != TransactionDataEntryModeDto.ContactIcc && data.IsCardDebitOnly) {
                 if (!data.Lane.PinPad.CanDoPinEntry) {
                     throw new PinPadException(TransactionFlowStatus.TransactionCancelled, PinPadDoesNotSupportPinEntry);
                 }
@@ -147,7 +147,7 @@ namespace TriPos.Pipeline.Pipelines.Operations {
             }
 
             // If the entry mode was quick chip or fallback and a payment type is already set, keep it without prompting.
-            if (data.EntryMode == TransactionDataEntryModeDto.QuickChip || data.EntryMode == TransactionDataEntryModeDto.Fallback) {
+            if (data.EntryMode == TransactionDataEntryModeDto.ContactIcc || data.EntryMode == TransactionDataEntryModeDto.MagStripeFallback) {
                 // Quick chip and fallback keep a payment type already chosen, but only once at
                 // least one type passed the filters above.
                 if (data.PaymentType != PaymentType.None) {
@@ -164,7 +164,7 @@ namespace TriPos.Pipeline.Pipelines.Operations {
                 if (!data.IsCardCreditCapable) {
                     // With several candidates and no selection support, credit is the only
                     // default; a card without credit is cancelled with a DeviceDisconnected code.
-                    throw new PinPadException(PinPadErrorCode.DeviceDisconnected, CardHasMultiplePaymentTypesButDeviceDoesntSupport);
+                    throw new PinPadException(PinPadErrorCode.Error, CardHasMultiplePaymentTypesButDeviceDoesntSupport);
                 }
 
                 paymentTypeResult = PaymentType.Credit;

@@ -210,7 +210,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
 
         internal bool ApprovedExceptCashback(HostResponse hostResponse)
         {
-            return hostResponse.TriPosHostResponseCode == TriPosHostResponseCode.ApprovedCashbackNotProcessed;
+            return hostResponse.TriPosHostResponseCode == TriPosHostResponseCode.ApprovedExceptCashback;
         }
 
         protected bool HostResponseWasApproved(TriPosHostResponseCode triPosHostResponseCode)
@@ -219,7 +219,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
             // the partial-success branch.
             return triPosHostResponseCode == TriPosHostResponseCode.Approved ||
                    triPosHostResponseCode == TriPosHostResponseCode.ApprovedWithAdjustments || 
-                   triPosHostResponseCode == TriPosHostResponseCode.ApprovedCashbackNotProcessed;
+                   triPosHostResponseCode == TriPosHostResponseCode.ApprovedExceptCashback;
         }
 
         public virtual void Dispose(bool disposing)

@@ -57,9 +57,9 @@ namespace TriPos.Pipeline.Pipelines.Operations
             // Manual entry narrows the choice to keyed only, but only if keyed entry survived the
             // filtering above. Otherwise the full set is kept, and the pin pad capability check
             // below decides.
-            if (data.InvokeManualEntry && (allowedEntryMethods & CardDataEntryMethods.KeyedPresent) != 0)
+            if (data.InvokeManualEntry && (allowedEntryMethods & CardDataEntryMethods.Keyed) != 0)
             {
-                allowedEntryMethods = CardDataEntryMethods.KeyedPresent;
+                allowedEntryMethods = CardDataEntryMethods.Keyed;
             }
 
             if (data.Lane.QuickChipData != null && data.Lane.QuickChipData.PreRead)
@@ -77,7 +77,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
 
             if (!data.Lane.PinPad.CanDoKeyedCardEntry && data.InvokeManualEntry)
             {
-                throw new PinPadException(PinPadErrorCode.NotSupported, ManualEntryNotSupported);
+                throw new PinPadException(PinPadErrorCode.Error, ManualEntryNotSupported);
             }
 
             if (data.Lane.Config.Transaction.PromptToRemoveCardAtTransactionStart &&
@@ -234,10 +234,10 @@ namespace TriPos.Pipeline.Pipelines.Operations
             // retryable or fallback error.
             if (data.Lane.QuickChipData != null && data.Lane.QuickChipData.PreRead)
             {
-                throw new PinPadException(PinPadErrorCode.NotSupported, "Unable to do quick chip pre-read");
+                throw new PinPadException(PinPadErrorCode.Error, "Unable to do quick chip pre-read");
             }
 
-            throw new PinPadException(PinPadErrorCode.NotSupported, UnableToObtainCardData);
+            throw new PinPadException(PinPadErrorCode.Error, UnableToObtainCardData);
         }
 
         /// <summary>
@@ -500,7 +500,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
         {
             if (laneContext.Config.PinPad.IsManualEntryAllowed && laneContext.PinPad.CanDoKeyedCardEntry)
             {
-                allowedEntryMethods |= CardDataEntryMethods.KeyedPresent;
+                allowedEntryMethods |= CardDataEntryMethods.Keyed;
             }
 
             return allowedEntryMethods;

@@ -52,7 +52,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
                     // A declined response never asks for a signature, so its status is forced to
                     // NotSigned.
                     if (!data.HostResponse.IsApproved && data.HostResponse.StatusCode == TransactionFlowStatus.Declined)
-                        data.SignatureStatusCodeDto = SignatureStatusCodeDto.NotSigned;
+                        data.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredCancelledByCardholder;
 
                     // Keeps the approved/declined message on screen for two seconds before any
                     // reset clears it.
@@ -60,11 +60,11 @@ namespace TriPos.Pipeline.Pipelines.Operations
 
                     // A chip entry leaves the pad alone unless the pad is set to wait for card
                     // removal; every other entry mode always resets.
-                    if (!(((IHostDataDto)data)?.EntryMode == TransactionDataEntryModeDto.Chip) || data.Lane.PinPad.WaitForCardToBeRemoved)
+                    if (!(((IHostDataDto)data)?.EntryMode == TransactionDataEntryModeDto.ContactIcc) || data.Lane.PinPad.WaitForCardToBeRemoved)
                     {
                         // On a V400c, contactless entry needs the EMV data set before the reset so
                         // EMV processing can resume.
-                        if (((IHostDataDto)data)?.EntryMode == TransactionDataEntryModeDto.Contactless && data.Lane.PinPad.Type == PinPadType.V400c)
+                        if (((IHostDataDto)data)?.EntryMode == TransactionDataEntryModeDto.ContactlessIcc && data.Lane.PinPad.Type == PinPadType.V400c)
                         {
                             await data.Lane.PinPad.SetEmvTDataToResumeEmvAsync().ConfigureAwait(false);
                         }
@@ -95,7 +95,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
 
                 if (preRead)
                 {
-                    if (!(((IHostDataDto)data)?.EntryMode == TransactionDataEntryModeDto.Chip) || data.Lane.PinPad.WaitForCardToBeRemoved)
+                    if (!(((IHostDataDto)data)?.EntryMode == TransactionDataEntryModeDto.ContactIcc) || data.Lane.PinPad.WaitForCardToBeRemoved)
                     {
                         // The waiting prompt is skipped after a failure because the pad was just
                         // reset.
@@ -112,7 +112,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
                 await PinPadHelper.CancelTransactionAsync(data.Lane, TransactionFlowStatus.Error);
                 // Only a signature still marked as required is overwritten, so Signed or NotSigned
                 // outcomes survive the error.
-                if (data.SignatureStatusCodeDto.SignatureIsRequired()) data.SignatureStatusCodeDto = SignatureStatusCodeDto.PostHostProcessingError;
+                if (data.SignatureStatusCodeDto.SignatureIsRequired()) data.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError;
             }
         }
 
@@ -173,7 +173,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
                 {
                     // Pads without signature capture record why no signature exists instead of
                     // prompting.
-                    TransactionData.SignatureStatusCodeDto = TransactionData.Lane.Config.PinPad.IsUnattended ? SignatureStatusCodeDto.UnattendedPinPadDoesNotSupportSignatureCapture : SignatureStatusCodeDto.NoSignature;
+                    TransactionData.SignatureStatusCodeDto = TransactionData.Lane.Config.PinPad.IsUnattended ? SignatureStatusCodeDto.SignatureNotRequiredByUnattendedPinPad : SignatureStatusCodeDto.SignatureNotRequiredByPaymentType;
                     return;
                 }
 
@@ -187,12 +187,12 @@ namespace TriPos.Pipeline.Pipelines.Operations
                     // A null result leaves the status as it was, so it stays required.
                     if (TransactionData.SignatureData != null)
                     {
-                        TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.Signed;
+                        TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignaturePresent;
                     }
                 }
                 catch (PinPadException ex) when (ex.Status == TransactionFlowStatus.SignatureEntryCanceled)
                 {
-                    TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.CardholderCancelSignature;
+                    TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredCancelledByCardholder;
                     Log.Debug("Cardholder cancelled getting the signature", TransactionData);
                 }
                 catch (PinPadException ex) when (ex.Status == TransactionFlowStatus.TimedOut)
@@ -216,7 +216,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
             }
             else if (!hostResponse.IsApproved)
             {
-                TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.NotSigned;
+                TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredCancelledByCardholder;
             }
         }
 

@@ -92,7 +92,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
 
                 // A chip card that reaches this point is never offered Gift or EBT. Every other
                 // entry mode may still be one of them.
-                if(data.EntryMode != TransactionDataEntryModeDto.Emv)
+                if(data.EntryMode != TransactionDataEntryModeDto.ContactIcc)
                 {
                     data.BinFlags |= BinFlag.GiftCard | BinFlag.Ebt;
                 }
@@ -128,11 +128,11 @@ namespace TriPos.Pipeline.Pipelines.Operations
             Log.Debug("No card data is present because most likely a card swipe did not occur. Transaction ID is present in the current transaction data and will be passed onto the host.", request: data);
             // With no card present, the entry mode is recorded as Swipe, and BinFlags come only
             // from the requested payment type.
-            data.EntryMode = TransactionDataEntryModeDto.Swipe;
+            data.EntryMode = TransactionDataEntryModeDto.Swiped;
 
             // An unspecified payment type defaults to credit, so BinFlags always gets set in the
             // branches below.
-            if (data.PaymentType == PaymentType.Unspecified)
+            if (data.PaymentType == PaymentType.None)
             {
                 data.PaymentType = PaymentType.Credit;
             }
@@ -143,7 +143,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
             {
                 data.BinFlags = BinFlag.CreditCard;
             }
-            else if (data.PaymentType == PaymentType.GiftCard)
+            else if (data.PaymentType == PaymentType.Gift)
             {
                 data.BinFlags = BinFlag.GiftCard;
             }
@@ -174,49 +174,49 @@ namespace TriPos.Pipeline.Pipelines.Operations
             {
                 Log.Debug("Card data is EncryptedContactlessMagneticStripeCardData", request: data);
                 ParseEncryptedSwipedCardData((EncryptedSwipedCardData)data.CardData, data);
-                data.EntryMode = TransactionDataEntryModeDto.EncryptedContactlessSwipe;
+                data.EntryMode = TransactionDataEntryModeDto.ContactlessMsd;
             }
             else if (data.CardData is EncryptedSwipedCardData)
             {
                 Log.Debug("Card data is EncryptedSwipedCardData", request: data);
                 ParseEncryptedSwipedCardData((EncryptedSwipedCardData)data.CardData, data);
-                data.EntryMode = TransactionDataEntryModeDto.Swipe;
+                data.EntryMode = TransactionDataEntryModeDto.Swiped;
             }
             else if (data.CardData is EncryptedKeyedCardData)
             {
                 Log.Debug("Card data is EncryptedKeyedCardData", request: data);
                 ParseEncryptedKeyedCardData((EncryptedKeyedCardData)data.CardData, data);
-                data.EntryMode = TransactionDataEntryModeDto.Key;
+                data.EntryMode = TransactionDataEntryModeDto.Keyed;
             }
             else if (data.CardData is EncryptedContactlessIccCardData)
             {
                 Log.Debug("Card data is ContactlessIccCardData", request: data);
                 ParseContactlessIccCardData((ContactlessIccCardData)data.CardData, data);
-                data.EntryMode = TransactionDataEntryModeDto.EncryptedContactlessIcc;
+                data.EntryMode = TransactionDataEntryModeDto.ContactlessIcc;
             }
             else if (data.CardData is ContactlessMagneticStripeCardData)
             {
                 Log.Debug("Card data is ContactlessMagneticStripeCardData", request: data);
                 ParseUnencryptedSwipedCardData((SwipedCardData)data.CardData, data);
-                data.EntryMode = TransactionDataEntryModeDto.EncryptedContactlessSwipe;
+                data.EntryMode = TransactionDataEntryModeDto.ContactlessMsd;
             }
             else if (data.CardData is SwipedCardData)
             {
                 Log.Debug("Card data is SwipedCardData", request: data);
                 ParseUnencryptedSwipedCardData((SwipedCardData)data.CardData, data);
-                data.EntryMode = TransactionDataEntryModeDto.Swipe;
+                data.EntryMode = TransactionDataEntryModeDto.Swiped;
             }
             else if (data.CardData is KeyedCardData)
             {
                 Log.Debug("Card data is KeyedCardData", request: data);
                 ParseKeyedCardData((KeyedCardData)data.CardData, data);
-                data.EntryMode = TransactionDataEntryModeDto.Key;
+                data.EntryMode = TransactionDataEntryModeDto.Keyed;
             }
             else if (data.CardData is ContactIccCardData)
             {
                 Log.Debug("Card data is ContactIccCardData", request: data);
                 ParseIccCardData((ContactIccCardData)data.CardData, data);
-                data.EntryMode = TransactionDataEntryModeDto.Emv;
+                data.EntryMode = TransactionDataEntryModeDto.ContactIcc;
             }
         }
 
@@ -504,9 +504,9 @@ namespace TriPos.Pipeline.Pipelines.Operations
             {
                 data.AccountNumber = track2Data.AccountNumber;
             }
-            else if (cardData.Tags.ContainsKey(EmvTag.PrimaryAccountNumber))
+            else if (cardData.Tags.ContainsKey(EmvTag.ApplicationPrimaryAccountNumber))
             {
-                data.AccountNumber = cardData.Tags[EmvTag.PrimaryAccountNumber].ToHexString();
+                data.AccountNumber = cardData.Tags[EmvTag.ApplicationPrimaryAccountNumber].ToHexString();
             }
 
             // The expiration date comes only from track 2. With no track 2, the expiry fields keep
@@ -518,9 +518,9 @@ namespace TriPos.Pipeline.Pipelines.Operations
             }
 
             // The service code tag on the chip takes priority over the service code from track 2.
-            if (cardData.Tags.ContainsKey(EmvTag.AdditionalServiceCode))
+            if (cardData.Tags.ContainsKey(EmvTag.ServiceCode))
             {
-                data.ServiceCode = cardData.Tags[EmvTag.AdditionalServiceCode].ToHexString();
+                data.ServiceCode = cardData.Tags[EmvTag.ServiceCode].ToHexString();
             }
             else if ((track2Data != null) && !string.IsNullOrWhiteSpace(track2Data.ServiceCode))
             {
@@ -564,9 +564,9 @@ namespace TriPos.Pipeline.Pipelines.Operations
             {
                 data.AccountNumber = track2Data.AccountNumber;
             }
-            else if (cardData.Tags.ContainsKey(EmvTag.PrimaryAccountNumber))
+            else if (cardData.Tags.ContainsKey(EmvTag.ApplicationPrimaryAccountNumber))
             {
-                data.AccountNumber = cardData.Tags[EmvTag.PrimaryAccountNumber].ToHexString();
+                data.AccountNumber = cardData.Tags[EmvTag.ApplicationPrimaryAccountNumber].ToHexString();
             }
 
             if (track2Data != null)
@@ -575,9 +575,9 @@ namespace TriPos.Pipeline.Pipelines.Operations
                 data.ExpirationYear = track2Data.ExpirationDate.Substring(0, 2);
             }
 
-            if (cardData.Tags.ContainsKey(EmvTag.AdditionalServiceCode))
+            if (cardData.Tags.ContainsKey(EmvTag.ServiceCode))
             {
-                data.ServiceCode = cardData.Tags[EmvTag.AdditionalServiceCode].ToHexString();
+                data.ServiceCode = cardData.Tags[EmvTag.ServiceCode].ToHexString();
             }
             else if ((track2Data != null) && !string.IsNullOrWhiteSpace(track2Data.ServiceCode))
             {

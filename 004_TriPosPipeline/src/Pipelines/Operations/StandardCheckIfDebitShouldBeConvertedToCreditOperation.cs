@@ -24,12 +24,12 @@ namespace TriPos.Pipeline.Pipelines.Operations
         {
             // Only contact and contactless EMV entry modes are ever changed; every other entry
             // mode keeps its payment type.
-            if (data.CardData.EntryMode == TransactionDataEntryModeDto.ContactEmv
-                || data.CardData.EntryMode == TransactionDataEntryModeDto.ContactlessEmv)
+            if (data.CardData.EntryMode == TransactionDataEntryModeDto.ContactIcc
+                || data.CardData.EntryMode == TransactionDataEntryModeDto.ContactlessIcc)
             {
                 TlvCollection tlvCollection = null;
                 string applicationIdentifier = null;
-                if (data.CardData.EntryMode == TransactionDataEntryModeDto.ContactEmv)
+                if (data.CardData.EntryMode == TransactionDataEntryModeDto.ContactIcc)
                 {
                     // Assumes a contact EMV entry always carries ContactIccCardData; any other
                     // type throws a NullReferenceException here.
@@ -37,7 +37,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
                     tlvCollection = contactIccCardData.Tags;
                     applicationIdentifier = contactIccCardData.ApplicationIdentifier;
                 }
-                else if (data.CardData.EntryMode == TransactionDataEntryModeDto.ContactlessEmv)
+                else if (data.CardData.EntryMode == TransactionDataEntryModeDto.ContactlessIcc)
                 {
                     var contactlessIccCardData = data.CardData as ContactlessIccCardData;
                     tlvCollection = contactlessIccCardData.Tags;

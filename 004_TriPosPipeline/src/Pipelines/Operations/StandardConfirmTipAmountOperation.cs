@@ -104,7 +104,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
                     Log.Debug("Transaction is being cancelled. The passed in tip amount was not confirmed.", data);
                     // Declining a passed-in tip cancels the whole sale as a user cancellation, not
                     // just the tip.
-                    throw new PinPadException(PinPadErrorCode.UserCanceled, TipAmountNotConfirmed);
+                    throw new PinPadException(PinPadErrorCode.Cancelled, TipAmountNotConfirmed);
                 }
             }
             else

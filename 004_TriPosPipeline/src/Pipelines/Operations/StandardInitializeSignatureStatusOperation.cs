@@ -13,7 +13,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
         /// <summary>
         /// List of transaction data entry modes that will be validated for a pin.
         /// </summary>
-        private static readonly TransactionDataEntryModeDto[] TransactionEntryModeThatRequirePin = { TransactionDataEntryModeDto.ContactEmv, TransactionDataEntryModeDto.ContactlessEmv };
+        private static readonly TransactionDataEntryModeDto[] TransactionEntryModeThatRequirePin = { TransactionDataEntryModeDto.ContactIcc, TransactionDataEntryModeDto.ContactlessIcc };
 
         /// <summary>
         /// Sets the Signature status to required

@@ -19,7 +19,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
         /// <summary>
         /// List of transaction data entry modes that will be validated for a pin.
         /// </summary>
-        private static readonly TransactionDataEntryModeDto[] TransactionEntryModeThatRequirePin = { TransactionDataEntryModeDto.ContactEmv, TransactionDataEntryModeDto.ContactlessEmv };
+        private static readonly TransactionDataEntryModeDto[] TransactionEntryModeThatRequirePin = { TransactionDataEntryModeDto.ContactIcc, TransactionDataEntryModeDto.ContactlessIcc };
 
         /// <summary>
         /// Process operation asynchronously.
@@ -102,7 +102,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
 
             data.CardPinData = cardPinData;
             // Marked as captured even when no PIN was obtained.
-            data.SignatureStatusCodeDto = SignatureStatusCodeDto.Captured;
+            data.SignatureStatusCodeDto = SignatureStatusCodeDto.SignaturePresent;
 
             return cardPinData;
         }
@@ -112,11 +112,11 @@ namespace TriPos.Pipeline.Pipelines.Operations
             if (data.CashbackAmount > 0)
             {
                 TlvCollection tags = null;
-                if (data.CardData.EntryMode == TransactionDataEntryModeDto.ContactEmv)
+                if (data.CardData.EntryMode == TransactionDataEntryModeDto.ContactIcc)
                 {
                     tags = (data.CardData as ContactIccCardData).Tags;
                 }
-                else if (data.CardData.EntryMode == TransactionDataEntryModeDto.ContactlessEmv)
+                else if (data.CardData.EntryMode == TransactionDataEntryModeDto.ContactlessIcc)
                 {
                     tags = (data.CardData as ContactlessIccCardData).Tags;
                 }

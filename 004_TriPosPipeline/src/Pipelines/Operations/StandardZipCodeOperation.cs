@@ -37,7 +37,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
             if (((EnvironmentUtility.IsCloud()
                     ? Convert.ToBoolean(data.CustomFlow.LaneContext.StoreConfiguration.QuickChipEnabled)
                     : data.Lane.Config.Application.QuickChip)
-                && data.PaymentType != PaymentType.GiftCard && data.PaymentType != PaymentType.PrivateLabel) &&
+                && data.PaymentType != PaymentType.Gift && data.PaymentType != PaymentType.PrivateLabel) &&
                 data.CustomFlow.LaneContext.PinPad.CanDoPostalCodeEntry && CreditAvsConditionIsSatisfied(data, isKeyed))
             {
                 // A postal code that is already present, even one from an earlier step, is never

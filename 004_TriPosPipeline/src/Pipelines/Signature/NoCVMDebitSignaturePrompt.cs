@@ -43,7 +43,7 @@ namespace TriPos.Pipeline.Pipelines.Signature
             {
                 // Options other than Auto always land here, whatever the amount, and
                 // ThresholdAmount is set only on this path.
-                DefaultStatusCode = SignatureStatusCodeDto.NoThresholdNotMetSuccess;
+                DefaultStatusCode = SignatureStatusCodeDto.SignatureNotRequiredByThresholdAmount;
                 ThresholdAmount = thresholdToUse;
             }
 

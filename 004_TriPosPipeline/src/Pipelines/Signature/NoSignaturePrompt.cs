@@ -13,7 +13,7 @@ namespace TriPos.Pipeline.Pipelines.Signature
     {
         private readonly ILaneContext LaneContext;
 
-        public SignatureStatusCodeDto DefaultStatusCode { get; set; } = SignatureStatusCodeDto.SignatureNotNeasssaryDueToMarketDescionTableSetting;
+        public SignatureStatusCodeDto DefaultStatusCode { get; set; } = SignatureStatusCodeDto.SignatureNotRequiredByPaymentType;
         public TransactionDataSignaturePromptOptionDto ConfigSignaturePromptOption { get; set; }
 
         public NoSignaturePrompt()

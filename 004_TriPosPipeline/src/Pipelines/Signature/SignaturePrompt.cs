@@ -46,7 +46,7 @@ namespace TriPos.Pipeline.Pipelines.Signature
                 case TransactionDataSignaturePromptOptionDto.UseMarketCodeDescriptionAllOrNone:
                     if (DefaultStatusCode.SignatureIsRequired())
                     {
-                        codeDto = SignatureStatusCodeDto.SignatureRequiredByMarketCodeDescription;
+                        codeDto = SignatureStatusCodeDto.SignatureRequired;
                     }
                     else
                     {

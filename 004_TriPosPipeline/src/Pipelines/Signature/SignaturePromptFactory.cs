@@ -44,7 +44,7 @@ namespace TriPos.Pipeline.Pipelines.Signature
             {
                 // Tests the SignatureRequired bit with a mask, so other CVM bits set alongside it
                 // do not change the outcome.
-                if ((cvmPerformed & CvmPerformed.SignatureRequired) == CvmPerformed.SignatureRequired)
+                if ((cvmPerformed & CvmPerformed.Signature) == CvmPerformed.Signature)
                 {
                     decoratedPrompt = new SigCVMSignaturePrompt(decoratedPrompt);
                 }
@@ -52,7 +52,7 @@ namespace TriPos.Pipeline.Pipelines.Signature
                 {
                     // When the card did not ask for a signature, the base prompt is discarded
                     // entirely, regardless of configuration.
-                    decoratedPrompt = new NoSignaturePrompt(SignatureStatusCodeDto.SignatureNotNeasssaryDueToMarketDescionTableSetting, LaneContext);
+                    decoratedPrompt = new NoSignaturePrompt(SignatureStatusCodeDto.SignatureNotRequiredByPaymentType, LaneContext);
                 }
             }
             return decoratedPrompt;
@@ -68,7 +68,7 @@ namespace TriPos.Pipeline.Pipelines.Signature
                 // type is considered.
                 if (paymentTypesThatDontPromptForSig.Contains(paymentType))
                 {
-                   ISignaturePrompt skipPrompt = new NoSignaturePrompt(SignatureStatusCodeDto.SignatureNotNeasssaryDueToMarketDescionTableSetting, LaneContext);
+                   ISignaturePrompt skipPrompt = new NoSignaturePrompt(SignatureStatusCodeDto.SignatureNotRequiredByPaymentType, LaneContext);
                     return skipPrompt;
                 }
 
@@ -86,13 +86,13 @@ namespace TriPos.Pipeline.Pipelines.Signature
                 case TransactionType.PreAuthorization: return new SignaturePromptWithThreshold(configPromptOption);
                 case TransactionType.Credit:
                 case TransactionType.Void:
-                    return new SignaturePrompt(configPromptOption, SignatureStatusCodeDto.SignatureNotRequiredCreditCardOnly,
+                    return new SignaturePrompt(configPromptOption, SignatureStatusCodeDto.SignatureNotRequiredByPaymentType,
                         LaneContext);
                 case TransactionType.Sale:
                     return new SignaturePrompt(configPromptOption,
                         SignatureStatusCodeDto.SignatureRequired, LaneContext);
                 default:
-                    return new NoSignaturePrompt(SignatureStatusCodeDto.SignatureNotRequiredCreditCardOnly, LaneContext);
+                    return new NoSignaturePrompt(SignatureStatusCodeDto.SignatureNotRequiredByPaymentType, LaneContext);
             }
         }
     }

@@ -18,7 +18,7 @@ namespace TriPos.Pipeline.Pipelines.Signature
         public SignaturePromptWithThreshold(TransactionDataSignaturePromptOptionDto configSignaturePromptOption)
         {
             ConfigSignaturePromptOption = configSignaturePromptOption;
-            DefaultStatusCode = SignatureStatusCodeDto.NoSignatureRequired;
+            DefaultStatusCode = SignatureStatusCodeDto.SignatureNotRequiredByThresholdAmount;
         }
 
         /// <summary>
@@ -38,7 +38,7 @@ namespace TriPos.Pipeline.Pipelines.Signature
                     // market-code driven and a non-required default passes through.
                     return thresholdExceeded ? SignatureStatusCodeDto.SignatureRequired :
                         DefaultStatusCode.SignatureIsRequired()
-                            ? SignatureStatusCodeDto.SignatureRequiredByMarketCodeDescription
+                            ? SignatureStatusCodeDto.SignatureRequired
                             : DefaultStatusCode;
 
                 case TransactionDataSignaturePromptOptionDto.Prompt:
@@ -48,7 +48,7 @@ namespace TriPos.Pipeline.Pipelines.Signature
                     // Returns the default only when neither the threshold nor the default asks for
                     // a signature.
                     return !thresholdExceeded && !DefaultStatusCode.SignatureIsRequired() ? DefaultStatusCode :
-                        SignatureStatusCodeDto.SignatureRequiredByMarketCodeDescription;
+                        SignatureStatusCodeDto.SignatureRequired;
 
                 default:
                     throw new ArgumentOutOfRangeException($"{ConfigSignaturePromptOption} is not a valid signature prompt for the transaction.");

@@ -48,7 +48,7 @@ namespace TriPos.Pipeline.Processes.CardRead
 
             // Done before the pad is touched, so a disallowed manual entry fails without leaving
             // the pad in a state that needs a reset.
-            await PinPadHelper.ThrowIfManualEntryNotAllowed(endpointAllowedEntryMethods == CardDataEntryMethods.Key, _laneContext);
+            await PinPadHelper.ThrowIfManualEntryNotAllowed(endpointAllowedEntryMethods == CardDataEntryMethods.Keyed, _laneContext);
 
             // An empty value leaves the lane's configured CSC setting unchanged; a non-empty one
             // overwrites it on the shared lane config.
@@ -91,7 +91,7 @@ namespace TriPos.Pipeline.Processes.CardRead
             // A null read becomes a PinPadException, so callers of this path never receive null.
             if (cardData == null)
             {
-                throw new PinPadException(PinPadErrorCode.Failure, UnableToObtainCardData);
+                throw new PinPadException(PinPadErrorCode.Error, UnableToObtainCardData);
             }
 
             return cardData;

@@ -178,10 +178,10 @@ namespace TriPos.Pipeline.Processes.CardRead
                 // Prefered method to obtain the account number is through track 2 equivalent.
                 cardInfo.AccountNumber = financialTrack2Data.AccountNumber;
             }
-            else if (cardData.Tags.ContainsKey(EmvTag.Asn1CardAccountNumber))
+            else if (cardData.Tags.ContainsKey(EmvTag.ApplicationPrimaryAccountNumber))
             {
                 // Otherwise, use the account number from the stored tag info, if present.
-                cardInfo.AccountNumber = cardData.Tags[EmvTag.Asn1CardAccountNumber].ToHexString();
+                cardInfo.AccountNumber = cardData.Tags[EmvTag.ApplicationPrimaryAccountNumber].ToHexString();
             }
 
             // Expiry comes only from track 2 equivalent; there is no tag fallback, so it stays
@@ -272,10 +272,10 @@ namespace TriPos.Pipeline.Processes.CardRead
                 // Prefered method to obtain the account number is through track 2 equivalent.
                 cardInfo.AccountNumber = financialTrack2Data.AccountNumber;
             }
-            else if (cardData.Tags.ContainsKey(EmvTag.Asn1CardAccountNumber))
+            else if (cardData.Tags.ContainsKey(EmvTag.ApplicationPrimaryAccountNumber))
             {
                 // Otherwise, use the account number from the stored tag info, if present.
-                cardInfo.AccountNumber = cardData.Tags[EmvTag.Asn1CardAccountNumber].ToHexString();
+                cardInfo.AccountNumber = cardData.Tags[EmvTag.ApplicationPrimaryAccountNumber].ToHexString();
             }
 
             if (cardData.Tags.ContainsKey(EmvTag.CardholderName))

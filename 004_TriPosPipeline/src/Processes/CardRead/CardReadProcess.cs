@@ -54,10 +54,10 @@ namespace TriPos.Pipeline.Processes.CardRead
 
             requestDto.ThrowIfArgIsNull(nameof(requestDto));
             // Swipe is the default; manual entry replaces it rather than adding to it.
-            CardDataEntryMethods cardDataEntryMethods = CardDataEntryMethods.Swipe;
+            CardDataEntryMethods cardDataEntryMethods = CardDataEntryMethods.Swiped;
             if (requestDto.InokeManualEntry)
             {
-                cardDataEntryMethods = CardDataEntryMethods.Key;
+                cardDataEntryMethods = CardDataEntryMethods.Keyed;
             }
 
             // The request is passed as the lane identifier.

@@ -36,13 +36,13 @@ namespace TriPos.Pipeline.Processes.Transactions
         {
             // This runs before the currency check, so a keyed debit-only card reports a PIN pad
             // error even on a lane in an unsupported currency.
-            if (data.IsCardDebitOnly && data.EntryMode == TransactionDataEntryModeDto.Manual)
+            if (data.IsCardDebitOnly && data.EntryMode == TransactionDataEntryModeDto.Keyed)
             {
-                throw new TriPos.PinPads.Exceptions.PinPadException(PinPadErrorCode.PinPadError, "A debit only card was keyed in on the PIN pad. Debit cards must be swiped.");
+                throw new TriPos.PinPads.Exceptions.PinPadException(PinPadErrorCode.Error, "A debit only card was keyed in on the PIN pad. Debit cards must be swiped.");
             }
             // Any currency other than US dollars is rejected here. The factory's Canadian branches
             // are reached only through subclasses such as the Canadian processor flow.
-            if (data.Lane.Config.Transaction.CurrencyCode != CurrencyCodeDto.UnitedStatesDollar)
+            if (data.Lane.Config.Transaction.CurrencyCode != CurrencyCodeDto.Usd)
             {
                 throw new CustomTransactionFlowException($"currency currently not supported: {data.Lane.Config.Transaction.CurrencyCode} [{(int)data.Lane.Config.Transaction.CurrencyCode}]");
             }
@@ -52,14 +52,14 @@ namespace TriPos.Pipeline.Processes.Transactions
                 case PaymentType.Credit:
                     // For chip entry, a dto that is not IEmvTransactionFlowDto is skipped silently
                     // rather than falling back to the swipe flow.
-                    if (data.EntryMode == TransactionDataEntryModeDto.Emv)
+                    if (data.EntryMode == TransactionDataEntryModeDto.ContactIcc)
                     {
                         if (data is IEmvTransactionFlowDto)
                         {
                             data.CustomFlow = _transactionFlowFactory.GetCreditEmvFlow(data.Lane.Config.Transaction.CurrencyCode, data as IEmvTransactionFlowDto, _host);
                         }
                     }
-                    else if (data.EntryMode == TransactionDataEntryModeDto.EmvContactless)
+                    else if (data.EntryMode == TransactionDataEntryModeDto.ContactlessIcc)
                     {
                         data.CustomFlow = _transactionFlowFactory.GetCreditContactlessEmvFlow(data.Lane.Config.Transaction.CurrencyCode, data as IEmvTransactionFlowDto, _host);
                     }
@@ -69,11 +69,11 @@ namespace TriPos.Pipeline.Processes.Transactions
                     }
                     break;
                 case PaymentType.Debit:
-                    if (data.EntryMode == TransactionDataEntryModeDto.Emv)
+                    if (data.EntryMode == TransactionDataEntryModeDto.ContactIcc)
                     {
                         data.CustomFlow = _transactionFlowFactory.GetDebitEmvFlow(data.Lane.Config.Transaction.CurrencyCode, data as IEmvTransactionFlowDto, _host);
                     }
-                    else if (data.EntryMode == TransactionDataEntryModeDto.EmvContactless)
+                    else if (data.EntryMode == TransactionDataEntryModeDto.ContactlessIcc)
                     {
                         data.CustomFlow = _transactionFlowFactory.GetDebitEmvContactlessFlow(data.Lane.Config.Transaction.CurrencyCode, data as IEmvTransactionFlowDto, _host);
                     }
@@ -83,20 +83,20 @@ namespace TriPos.Pipeline.Processes.Transactions
                     }
                     break;
                 // Gift cards ignore the entry mode and always get the plain gift flow.
-                case PaymentType.GiftCard:
+                case PaymentType.Gift:
                     data.CustomFlow = _transactionFlowFactory.GetGiftFlow(data.Lane.Config.Transaction.CurrencyCode, data, _host);
                     break;
-                case PaymentType.EBT:
+                case PaymentType.Ebt:
                     // EBT branches on entry mode the same way credit does, including the silent
                     // skip for a non-EMV chip dto.
-                    if (data.EntryMode == TransactionDataEntryModeDto.Emv)
+                    if (data.EntryMode == TransactionDataEntryModeDto.ContactIcc)
                     {
                         if (data is IEmvTransactionFlowDto)
                         {
                             data.CustomFlow = _transactionFlowFactory.GetEbtEmvFlow(data.Lane.Config.Transaction.CurrencyCode, data as IEmvTransactionFlowDto, _host);
                         }
                     }
-                    else if(data.EntryMode == TransactionDataEntryModeDto.EmvContactless)
+                    else if(data.EntryMode == TransactionDataEntryModeDto.ContactlessIcc)
                     {
                         data.CustomFlow = _transactionFlowFactory.GetEbtContactlessEmvFlow(data.Lane.Config.Transaction.CurrencyCode, data as IEmvTransactionFlowDto, _host);
                     }

@@ -27,7 +27,7 @@ namespace TriPos.Pipeline.Processes.Transactions
             // when the currency is also unsupported.
             if (data.IsCardDebitOnly && data.EntryMode == Shared.Models.TransactionDataEntryModeDto.Keyed)
             {
-                throw new PinPadException(PinPadErrorCode.CardMustBeSwiped, @"A debit only card was keyed in on the PIN pad. Debit cards must be swiped.");
+                throw new PinPadException(PinPadErrorCode.KeyedDebitCard, @"A debit only card was keyed in on the PIN pad. Debit cards must be swiped.");
             }
 
             if (data.Lane.Config.Transaction.CurrencyCode != CurrencyCodeDto.Usd)
@@ -39,7 +39,7 @@ namespace TriPos.Pipeline.Processes.Transactions
             switch (data.PaymentType)
             {
                 case PaymentType.Credit:
-                    if (data.EntryMode == Shared.Models.TransactionDataEntryModeDto.EMV)
+                    if (data.EntryMode == Shared.Models.TransactionDataEntryModeDto.ContactIcc)
                     {
                         // An EMV credit transaction whose data is not IEmvTransactionFlowDto gets
                         // no flow assigned and no error.
@@ -48,7 +48,7 @@ namespace TriPos.Pipeline.Processes.Transactions
                             data.CustomFlow = _transactionFlowFactory.GetCreditEmvFlow(data.Lane.Config.Transaction.CurrencyCode, data as IEmvTransactionFlowDto, _host);
                         }
                     }
-                    else if (data.EntryMode == Shared.Models.TransactionDataEntryModeDto.EMVContactless)
+                    else if (data.EntryMode == Shared.Models.TransactionDataEntryModeDto.ContactlessIcc)
                     {
                         data.CustomFlow = _transactionFlowFactory.GetCreditContactlessEmvFlow(data.Lane.Config.Transaction.CurrencyCode, data as IEmvTransactionFlowDto, _host);
                     }
@@ -60,11 +60,11 @@ namespace TriPos.Pipeline.Processes.Transactions
                     break;
 
                 case PaymentType.Debit:
-                    if (data.EntryMode == Shared.Models.TransactionDataEntryModeDto.EMV)
+                    if (data.EntryMode == Shared.Models.TransactionDataEntryModeDto.ContactIcc)
                     {
                         data.CustomFlow = _transactionFlowFactory.GetDebitEmvFlow(data.Lane.Config.Transaction.CurrencyCode, data as IEmvTransactionFlowDto, _host);
                     }
-                    else if (data.EntryMode == Shared.Models.TransactionDataEntryModeDto.EMVContactless)
+                    else if (data.EntryMode == Shared.Models.TransactionDataEntryModeDto.ContactlessIcc)
                     {
                         data.CustomFlow = _transactionFlowFactory.GetDebitEmvContactlessFlow(data.Lane.Config.Transaction.CurrencyCode, data as IEmvTransactionFlowDto, _host);
 
@@ -91,8 +91,8 @@ namespace TriPos.Pipeline.Processes.Transactions
 
                 // An EMV EBT transaction that passes the interface check still gets no flow
                 // assigned here.
-                case PaymentType.EBT:
-                    if (data.EntryMode == Shared.Models.TransactionDataEntryModeDto.EMV)
+                case PaymentType.Ebt:
+                    if (data.EntryMode == Shared.Models.TransactionDataEntryModeDto.ContactIcc)
                     {
                         if (!(data is IEmvTransactionFlowDto))
                             throw new TransactionFlowException(@"The card was inserted but the transaction does not support EMV");

@@ -33,7 +33,7 @@ namespace TriPos.Pipeline.Processes.Transactions
         {
             // The currency is checked before the payment type, so a lane in any other currency
             // fails here even for gift cards.
-            if (data.Lane.Config.Transaction.CurrencyCode != CurrencyCodeDto.CanadianDollar)
+            if (data.Lane.Config.Transaction.CurrencyCode != CurrencyCodeDto.Cad)
             {
                 throw new CustomTransactionFlowException($"processor does not support {data.Lane.Config.Transaction.CurrencyCode} [{(int)data.Lane.Config.Transaction.CurrencyCode}] currency.");
             }
@@ -43,14 +43,14 @@ namespace TriPos.Pipeline.Processes.Transactions
                 case PaymentType.Credit:
                     // If a chip credit dto does not implement IEmvTransactionFlowDto, no branch
                     // runs and CustomFlow keeps whatever value it had.
-                    if (data.EntryMode == TransactionDataEntryModeDto.Emv)
+                    if (data.EntryMode == TransactionDataEntryModeDto.ContactIcc)
                     {
                         if (data is IEmvTransactionFlowDto)
                         {
                             data.CustomFlow = _transactionFlowFactory.GetCreditEmvFlow(data.Lane.Config.Transaction.CurrencyCode, data as IEmvTransactionFlowDto, _host);
                         }
                     }
-                    else if (data.EntryMode == TransactionDataEntryModeDto.EmvContactless)
+                    else if (data.EntryMode == TransactionDataEntryModeDto.ContactlessIcc)
                     {
                         // Tap entry has no type check, so a non-EMV dto reaches the factory as
                         // null.
@@ -62,11 +62,11 @@ namespace TriPos.Pipeline.Processes.Transactions
                     }
                     break;
                 case PaymentType.Debit:
-                    if (data.EntryMode == TransactionDataEntryModeDto.Emv)
+                    if (data.EntryMode == TransactionDataEntryModeDto.ContactIcc)
                     {
                         data.CustomFlow = _transactionFlowFactory.GetDebitEmvFlow(data.Lane.Config.Transaction.CurrencyCode, data as IEmvTransactionFlowDto, _host);
                     }
-                    else if (data.EntryMode == TransactionDataEntryModeDto.EmvContactless)
+                    else if (data.EntryMode == TransactionDataEntryModeDto.ContactlessIcc)
                     {
                         data.CustomFlow = _transactionFlowFactory.GetDebitEmvContactlessFlow(data.Lane.Config.Transaction.CurrencyCode, data as IEmvTransactionFlowDto, _host);
                     }
@@ -75,11 +75,11 @@ namespace TriPos.Pipeline.Processes.Transactions
                         data.CustomFlow = _transactionFlowFactory.GetDebitFlow(data.Lane.Config.Transaction.CurrencyCode, data, _host);
                     }
                     break;
-                case PaymentType.GiftCard:
+                case PaymentType.Gift:
                     data.CustomFlow = _transactionFlowFactory.GetGiftFlow(data.Lane.Config.Transaction.CurrencyCode, data, _host);
                     break;
                 // EBT is turned down by name here. The base flow routes EBT instead.
-                case PaymentType.EBT:
+                case PaymentType.Ebt:
                     throw new TransactionFlowException($"processor does not support payment type {data.PaymentType}");
                 default:
                     throw new TransactionFlowException($"PaymentType: {data.PaymentType} not supported by triPOS.");

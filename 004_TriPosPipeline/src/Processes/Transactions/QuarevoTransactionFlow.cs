@@ -27,12 +27,12 @@ namespace TriPos.Pipeline.Processes.Transactions
             // pad or currency checks run.
             if (data.IsCardDebitOnly && data.EntryMode == Shared.Models.TransactionDataEntryModeDto.Keyed)
             {
-                throw new PinPadException(PinPadErrorCode.CardMustBeSwiped, @"A debit only card was keyed in on the PIN pad. Debit cards must be swiped.");
+                throw new PinPadException(PinPadErrorCode.KeyedDebitCard, @"A debit only card was keyed in on the PIN pad. Debit cards must be swiped.");
             }
 
             // Runs before the currency check, so an SXXA contactless read is refused whatever the
             // currency.
-            if (data.Lane.PinPad.Type == PinPadType.SXXA && data.EntryMode == Shared.Models.TransactionDataEntryModeDto.EMVContactless)
+            if (data.Lane.PinPad.Type == PinPadType.SXXA && data.EntryMode == Shared.Models.TransactionDataEntryModeDto.ContactlessIcc)
             {
                 throw new TransactionFlowException($"{data.Lane.PinPad.Type } Pinpad does not support EMV Contactless for processor {data.Lane.Config.Host.Processor}");
             }
@@ -46,7 +46,7 @@ namespace TriPos.Pipeline.Processes.Transactions
             switch (data.PaymentType)
             {
                 case PaymentType.Credit:
-                    if (data.EntryMode == Shared.Models.TransactionDataEntryModeDto.EMV)
+                    if (data.EntryMode == Shared.Models.TransactionDataEntryModeDto.ContactIcc)
                     {
                         // An EMV credit transaction whose data is not IEmvTransactionFlowDto gets
                         // no flow assigned and no error.
@@ -55,7 +55,7 @@ namespace TriPos.Pipeline.Processes.Transactions
                             data.CustomFlow = _transactionFlowFactory.GetCreditEmvFlow(data.Lane.Config.Transaction.CurrencyCode, data as IEmvTransactionFlowDto, _host);
                         }
                     }
-                    else if (data.EntryMode == Shared.Models.TransactionDataEntryModeDto.EMVContactless)
+                    else if (data.EntryMode == Shared.Models.TransactionDataEntryModeDto.ContactlessIcc)
                     {
                         data.CustomFlow = _transactionFlowFactory.GetCreditContactlessEmvFlow(data.Lane.Config.Transaction.CurrencyCode, data as IEmvTransactionFlowDto, _host);
                     }
@@ -67,11 +67,11 @@ namespace TriPos.Pipeline.Processes.Transactions
                     break;
 
                 case PaymentType.Debit:
-                    if (data.EntryMode == Shared.Models.TransactionDataEntryModeDto.EMV)
+                    if (data.EntryMode == Shared.Models.TransactionDataEntryModeDto.ContactIcc)
                     {
                         data.CustomFlow = _transactionFlowFactory.GetDebitEmvFlow(data.Lane.Config.Transaction.CurrencyCode, data as IEmvTransactionFlowDto, _host);
                     }
-                    else if (data.EntryMode == Shared.Models.TransactionDataEntryModeDto.EMVContactless)
+                    else if (data.EntryMode == Shared.Models.TransactionDataEntryModeDto.ContactlessIcc)
                     {
                         // Unlike the other flows, no AID checks follow, so the contactless card
                         // data is never read here.
@@ -90,8 +90,8 @@ namespace TriPos.Pipeline.Processes.Transactions
 
                 // An EMV EBT transaction that passes the interface check still gets no flow
                 // assigned here.
-                case PaymentType.EBT:
-                    if (data.EntryMode == Shared.Models.TransactionDataEntryModeDto.EMV)
+                case PaymentType.Ebt:
+                    if (data.EntryMode == Shared.Models.TransactionDataEntryModeDto.ContactIcc)
                     {
                         if (!(data is IEmvTransactionFlowDto))
                             throw new TransactionFlowException(@"The card was inserted but the transaction does not support EMV");

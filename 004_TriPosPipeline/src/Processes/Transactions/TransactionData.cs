@@ -494,8 +494,8 @@ namespace TriPos.Pipeline.Processes.Transactions
                 // Contactless chip reads that miss the table never get the gift or EBT flags.
                 // Swiped and keyed reads that miss the table also allow gift and EBT, which gives
                 // a swiped unknown card all four flags.
-                if (EntryMode != TransactionDataEntryModeDto.EmvContact &&
-                    EntryMode != TransactionDataEntryModeDto.EmvContactless)
+                if (EntryMode != TransactionDataEntryModeDto.ContactIcc &&
+                    EntryMode != TransactionDataEntryModeDto.ContactlessIcc)
                 {
                     BinFlags |= BinFlag.GiftCard | BinFlag.Ebt;
                 }
@@ -593,7 +593,7 @@ namespace TriPos.Pipeline.Processes.Transactions
             {
                 Log.Debug("Card data is EncryptedContactlessMagneticStripeCardData", this);
                 this.ParseEncryptedSwipedCardData(encryptedContactlessMagneticStripe);
-                EntryMode = TransactionDataEntryModeDto.ContactlessMagneticStripe;
+                EntryMode = TransactionDataEntryModeDto.ContactlessMsd;
                 return;
             }
 
@@ -619,7 +619,7 @@ namespace TriPos.Pipeline.Processes.Transactions
             {
                 Log.Debug("Card data is ContactlessMagneticStripeCardData", this);
                 this.ParseUnencryptedSwipedCardData(unencryptedContactlessMagStripeCardData);
-                EntryMode = TransactionDataEntryModeDto.ContactlessMagneticStripe;
+                EntryMode = TransactionDataEntryModeDto.ContactlessMsd;
                 return;
             }
 
@@ -645,14 +645,14 @@ namespace TriPos.Pipeline.Processes.Transactions
             {
                 Log.Debug("Card data is ContactIccCardData", this);
                 this.ParseIccCardData(contactIccCardData);
-                EntryMode = TransactionDataEntryModeDto.EmvContact;
+                EntryMode = TransactionDataEntryModeDto.ContactIcc;
             }
 
             if (cardData is EncryptedContactlessIccCardData contactlessIccCardData)
             {
                 Log.Debug("Card data is ContactlessIccCardData", this);
                 this.ParseContactlessIccCardData(contactlessIccCardData);
-                EntryMode = TransactionDataEntryModeDto.EmvContactless;
+                EntryMode = TransactionDataEntryModeDto.ContactlessIcc;
             }
         }
 
@@ -837,9 +837,9 @@ namespace TriPos.Pipeline.Processes.Transactions
             {
                 AccountNumber = track2Data.AccountNumber;
             }
-            else if (cardData.Tags.ContainsKey(EmvTag.Pan))
+            else if (cardData.Tags.ContainsKey(EmvTag.ApplicationPrimaryAccountNumber))
             {
-                AccountNumber = cardData.Tags[EmvTag.Pan].ToHexString();
+                AccountNumber = cardData.Tags[EmvTag.ApplicationPrimaryAccountNumber].ToHexString();
             }
 
             if (track2Data != null)
@@ -914,9 +914,9 @@ namespace TriPos.Pipeline.Processes.Transactions
             {
                 AccountNumber = track2Data.AccountNumber;
             }
-            else if (cardData.Tags.ContainsKey(EmvTag.Pan))
+            else if (cardData.Tags.ContainsKey(EmvTag.ApplicationPrimaryAccountNumber))
             {
-                AccountNumber = cardData.Tags[EmvTag.Pan].ToHexString();
+                AccountNumber = cardData.Tags[EmvTag.ApplicationPrimaryAccountNumber].ToHexString();
             }
 
             if (cardData.Tags.ContainsKey(EmvTag.CardholderName))

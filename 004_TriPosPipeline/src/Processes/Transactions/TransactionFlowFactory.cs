@@ -29,7 +29,7 @@ namespace TriPos.Pipeline.Processes.Transactions
         /// </summary>
         public CustomTransactionFlow GetCreditFlow(CurrencyCodeDto transactionCurrencyCode, ITransactionFlowDto data, IHost host)
         {
-            if (transactionCurrencyCode == CurrencyCodeDto.UnitedStatesDollar)
+            if (transactionCurrencyCode == CurrencyCodeDto.Usd)
             {
                 // The flag is checked on every call, so toggling it changes which flow later
                 // transactions get.
@@ -40,7 +40,7 @@ namespace TriPos.Pipeline.Processes.Transactions
                 return new UsdCreditFlow(data.Lane, host, data, data.CardData);
             }
             // A Canadian credit card uses one flow whether or not the standardized flag is on.
-            if (transactionCurrencyCode == CurrencyCodeDto.CanadianDollar)
+            if (transactionCurrencyCode == CurrencyCodeDto.Cad)
             {
                 return new Transactions.Canada.CustomFlows.CadCreditFlow(data.Lane, host, data, data.CardData);
             }
@@ -54,7 +54,7 @@ namespace TriPos.Pipeline.Processes.Transactions
         /// </summary>
         public CustomTransactionFlow GetEbtFlow(CurrencyCodeDto transactionCurrencyCode, ITransactionFlowDto data, IHost host)
         {
-            if (transactionCurrencyCode == CurrencyCodeDto.UnitedStatesDollar)
+            if (transactionCurrencyCode == CurrencyCodeDto.Usd)
             {
                 if (_standarizedFlowFeatureFlag.Enabled)
                 {
@@ -68,7 +68,7 @@ namespace TriPos.Pipeline.Processes.Transactions
 
         public CustomTransactionFlow GetDebitFlow(CurrencyCodeDto transactionCurrencyCode, ITransactionFlowDto data, IHost host)
         {
-            if (transactionCurrencyCode == CurrencyCodeDto.UnitedStatesDollar)
+            if (transactionCurrencyCode == CurrencyCodeDto.Usd)
             {
                 if (_standarizedFlowFeatureFlag.Enabled)
                 {
@@ -76,7 +76,7 @@ namespace TriPos.Pipeline.Processes.Transactions
                 }
                 return new UsdDebitFlow(data.Lane, host, data, data.CardData);
             }
-            if (transactionCurrencyCode == CurrencyCodeDto.CanadianDollar)
+            if (transactionCurrencyCode == CurrencyCodeDto.Cad)
             {
                 return new Transactions.Canada.CustomFlows.CadDebitFlow(data.Lane, host, data, data.CardData);
             }
@@ -89,11 +89,11 @@ namespace TriPos.Pipeline.Processes.Transactions
         /// </summary>
         public CustomTransactionFlow GetCreditEmvFlow(CurrencyCodeDto transactionCurrencyCode, IEmvTransactionFlowDto data, IHost host)
         {
-            if (transactionCurrencyCode == CurrencyCodeDto.UnitedStatesDollar)
+            if (transactionCurrencyCode == CurrencyCodeDto.Usd)
             {
                 return new UsdCreditEmvFlow(data.Lane, host, data, data.CardData, HostContextResolver.GetMessagePublisher());
             }
-            if (transactionCurrencyCode == CurrencyCodeDto.CanadianDollar)
+            if (transactionCurrencyCode == CurrencyCodeDto.Cad)
             {
                 // In Canadian dollars, chip credit and chip debit both get the same CadEmvFlow
                 // type. GetDebitEmvFlow builds it too.
@@ -108,11 +108,11 @@ namespace TriPos.Pipeline.Processes.Transactions
         /// </summary>
         public CustomTransactionFlow GetCreditContactlessEmvFlow(CurrencyCodeDto transactionCurrencyCode, IEmvTransactionFlowDto data, IHost host)
         {
-            if (transactionCurrencyCode == CurrencyCodeDto.UnitedStatesDollar)
+            if (transactionCurrencyCode == CurrencyCodeDto.Usd)
             {
                 return new UsdCreditContactlessEmvFlow(data.Lane, host, data, data.CardData, HostContextResolver.GetMessagePublisher());
             }
-            if (transactionCurrencyCode == CurrencyCodeDto.CanadianDollar)
+            if (transactionCurrencyCode == CurrencyCodeDto.Cad)
             {
                 return new Transactions.Canada.CustomFlows.CadCreditContactlessEmvFlow(data.Lane, host, data, data.CardData, HostContextResolver.GetMessagePublisher());
             }
@@ -121,11 +121,11 @@ namespace TriPos.Pipeline.Processes.Transactions
 
         public CustomTransactionFlow GetDebitEmvFlow(CurrencyCodeDto transactionCurrencyCode, IEmvTransactionFlowDto data, IHost host)
         {
-            if (transactionCurrencyCode == CurrencyCodeDto.UnitedStatesDollar)
+            if (transactionCurrencyCode == CurrencyCodeDto.Usd)
             {
                 return new UsdDebitEmvFlow(data.Lane, host, data, data.CardData, HostContextResolver.GetMessagePublisher());
             }
-            if (transactionCurrencyCode == CurrencyCodeDto.CanadianDollar)
+            if (transactionCurrencyCode == CurrencyCodeDto.Cad)
             {
                 return new Transactions.Canada.CustomFlows.CadEmvFlow(data.Lane, host, data, data.CardData, HostContextResolver.GetMessagePublisher());
             }
@@ -138,11 +138,11 @@ namespace TriPos.Pipeline.Processes.Transactions
         /// </summary>
         public CustomTransactionFlow GetDebitEmvContactlessFlow(CurrencyCodeDto transactionCurrencyCode, IEmvTransactionFlowDto data, IHost host)
         {
-            if (transactionCurrencyCode == CurrencyCodeDto.UnitedStatesDollar)
+            if (transactionCurrencyCode == CurrencyCodeDto.Usd)
             {
                 return new UsdDebitEmvContactlessFlow(data.Lane, host, data, data.CardData, HostContextResolver.GetMessagePublisher());
             }
-            if (transactionCurrencyCode == CurrencyCodeDto.CanadianDollar)
+            if (transactionCurrencyCode == CurrencyCodeDto.Cad)
             {
                 return new Transactions.Canada.CustomFlows.CadDebitEmvContactlessFlow(data.Lane, host, data, data.CardData, HostContextResolver.GetMessagePublisher());
             }
@@ -154,7 +154,7 @@ namespace TriPos.Pipeline.Processes.Transactions
         /// </summary>
         public CustomTransactionFlow GetEbtEmvFlow(CurrencyCodeDto transactionCurrencyCode, IEmvTransactionFlowDto data, IHost host)
         {
-            if (transactionCurrencyCode == CurrencyCodeDto.UnitedStatesDollar)
+            if (transactionCurrencyCode == CurrencyCodeDto.Usd)
             {
                 return new UsdEbtEmvFlow(data.Lane, host, data, data.CardData, HostContextResolver.GetMessagePublisher());
             }
@@ -163,7 +163,7 @@ namespace TriPos.Pipeline.Processes.Transactions
 
         public CustomTransactionFlow GetEbtContactlessEmvFlow(CurrencyCodeDto transactionCurrencyCode, IEmvTransactionFlowDto data, IHost host)
         {
-            if (transactionCurrencyCode == CurrencyCodeDto.UnitedStatesDollar)
+            if (transactionCurrencyCode == CurrencyCodeDto.Usd)
             {
                 return new UsdEbtEmvContactlessFlow(data.Lane, host, data, data.CardData, HostContextResolver.GetMessagePublisher());
             }
@@ -176,8 +176,8 @@ namespace TriPos.Pipeline.Processes.Transactions
         public CustomTransactionFlow GetGiftFlow(CurrencyCodeDto transactionCurrencyCode, ITransactionFlowDto data,
             IHost host)
         {
-            if (transactionCurrencyCode == CurrencyCodeDto.UnitedStatesDollar
-                || transactionCurrencyCode == CurrencyCodeDto.CanadianDollar)
+            if (transactionCurrencyCode == CurrencyCodeDto.Usd
+                || transactionCurrencyCode == CurrencyCodeDto.Cad)
             {
                 return new GiftCardFlow(data.Lane, host, data, data.CardData);
             }

@@ -106,7 +106,8 @@ namespace TriPos.Shared.LocalStorage.Repositories
 
         public IEnumerable<StoredTransaction> GetTransactionDetailsOfOriginalRequestId(string OriginalRequestId)
         {
-            return Query("WHERE OriginalRequestId = @OriginalRequestId", new Dictionary<string, object> { { "@OriginalRequestId", OriginalRequestId } });
+            // An empty original request id (every stored sale has one) ties the entry to no other.
+            return Query("WHERE OriginalRequestId = @OriginalRequestId AND OriginalRequestId <> ''", new Dictionary<string, object> { { "@OriginalRequestId", OriginalRequestId } });
         }
 
         private List<StoredTransaction> Query(string condition, Dictionary<string, object> values)

@@ -285,7 +285,7 @@ namespace TriPos.PinPads.Ingenico.Configuration
                                     ridTemplate.ResetTemplate();
                                     break;
 
-                                case EmvContactlessKernel.JCB:
+                                case EmvContactlessKernel.Jcb:
                                     // JCB entries are emitted only when rbaType names a
                                     // TetraDevices member. Enum.IsDefined compares
                                     // case-sensitively, and the empty default emits none.
@@ -438,7 +438,7 @@ namespace TriPos.PinPads.Ingenico.Configuration
 
             switch (Kernel)
             {
-                case EmvContactlessKernel.JCB:
+                case EmvContactlessKernel.Jcb:
                     return "00 05";
                 case EmvContactlessKernel.Discover:
                     return "00 06";

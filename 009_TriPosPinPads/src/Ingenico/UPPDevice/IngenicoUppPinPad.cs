@@ -205,10 +205,10 @@ namespace TriPos.PinPads.Ingenico.UPPDevice
         protected override void CheckAllowedMethods(GetCardEntryBeginningEventArgs getCardEntryBeginningEventArgs)
         {
             // Remove manual entry method for UPP because it cannot prompt the cardholder if the card type is credit/debit
-            getCardEntryBeginningEventArgs.AllowedEntryMethods &= ~CardDataEntryMethods.ManuallyEntered;
+            getCardEntryBeginningEventArgs.AllowedEntryMethods &= ~CardDataEntryMethods.Keyed;
             // After manual entry is removed, at least one of swipe, contact, contactless or MSD
             // tap must remain.
-            if ((getCardEntryBeginningEventArgs.AllowedEntryMethods & (CardDataEntryMethods.MagneticSwipe | CardDataEntryMethods.IccContact | CardDataEntryMethods.IccContactless | CardDataEntryMethods.MagneticTapMsd)) == CardDataEntryMethods.None)
+            if ((getCardEntryBeginningEventArgs.AllowedEntryMethods & (CardDataEntryMethods.Swiped | CardDataEntryMethods.ContactIcc | CardDataEntryMethods.ContactlessIcc | CardDataEntryMethods.ContactlessMsd)) == CardDataEntryMethods.None)
             {
                 throw new PinPadException(PinPadErrorCode.Error, "IngenicoRBA or IngenicoUPP does not support " + getCardEntryBeginningEventArgs.AllowedEntryMethods.ToString());
             }
@@ -427,7 +427,7 @@ namespace TriPos.PinPads.Ingenico.UPPDevice
 
         private async Task GetPONumberAsync(InputRequestDto request, FleetDto output)
         {
-            request.PromptType = InputPromptType.PoNumber;
+            request.PromptType = InputPromptType.PONumber;
 
             Log.Debug("PIN pad prompting for P.O. Number", this.RequestGuid);
             output.FleetJobNumber = await GetInputAsync(request).ConfigureAwait(false);
@@ -435,7 +435,7 @@ namespace TriPos.PinPads.Ingenico.UPPDevice
 
         private async Task GetIDNumberAsync(InputRequestDto request, FleetDto output)
         {
-            request.PromptType = InputPromptType.IdNumber;
+            request.PromptType = InputPromptType.IDNumber;
 
             Log.Debug("PIN pad prompting for IDNumber", this.RequestGuid);
             output.FleetDriverNumber = await GetInputAsync(request).ConfigureAwait(false);
@@ -444,7 +444,7 @@ namespace TriPos.PinPads.Ingenico.UPPDevice
         private async Task GetDriverIDAsync(InputRequestDto request, FleetDto output)
         {
             // DriverID is optional if prompted for, DriverID's prompt on pin pads have skip capability for merchant/cardholder
-            request.PromptType = InputPromptType.DriverId;
+            request.PromptType = InputPromptType.DriverID;
 
             Log.Debug("PIN pad prompting for DriverID", this.RequestGuid);
             output.FleetDriverNumber = await GetInputAsync(request).ConfigureAwait(false);
@@ -453,7 +453,7 @@ namespace TriPos.PinPads.Ingenico.UPPDevice
         private async Task GetVehicleIDAsync(InputRequestDto request, FleetDto output)
         {
             // VehicleID is required if prompted for, VehicleID's prompt on pin pads don't have skip capability for merchant/cardholder
-            request.PromptType = InputPromptType.VehicleId;
+            request.PromptType = InputPromptType.VehicleID;
 
             Log.Debug("PIN pad prompting for VehicleID", this.RequestGuid);
             output.FleetVehicleID = await GetInputAsync(request).ConfigureAwait(false);
@@ -638,12 +638,12 @@ namespace TriPos.PinPads.Ingenico.UPPDevice
 
         protected override EncryptedContactlessIccCardData GetEncryptedContactlessIccCardData(TlvCollection tags)
         {
-            if (tags.ContainsKey(EmvTag.TrackTwoEquivalentData) == false)
+            if (tags.ContainsKey(EmvTag.Track2EquivalentData) == false)
             {
                 return null;
             }
 
-            var emvTrack2String = tags[EmvTag.TrackTwoEquivalentData].ToAsciiString();
+            var emvTrack2String = tags[EmvTag.Track2EquivalentData].ToAsciiString();
             // The track 2 tag holds ':'-separated fields. Index 0 is used as the KSN and index 3
             // as the encrypted data, so fewer than four fields is rejected.
             var emvTrack2StringSplit = emvTrack2String.Split(':');
@@ -685,7 +685,7 @@ namespace TriPos.PinPads.Ingenico.UPPDevice
                 // Hence skip this check if Full Refund present on the Issuer/Merchant account type mapping is true
                 if (!getCardEntryBeginningEventArgs.IsCanadaProcessor && getCardEntryBeginningEventArgs.TransactionType == TransactionType.Refund && !getCardEntryBeginningEventArgs.IsFullRefundEnabled)
                 {
-                    emvResponseTags = await this.GetEmvResponseWithTagsAsync(new EmvResponseWithTagsType[] { EmvResponseWithTagsType.Track2EquivalentData, EmvResponseWithTagsType.AuthorizationConfirmation }, initialTimeout: UserInputTimeout, cardDataEntryMethod: CardDataEntryMethods.IccContactless, isCanadaProcessor: getCardEntryBeginningEventArgs.IsCanadaProcessor, transactionType: TransactionType.Refund).ConfigureAwait(false);
+                    emvResponseTags = await this.GetEmvResponseWithTagsAsync(new EmvResponseWithTagsType[] { EmvResponseWithTagsType.Track2EquivalentData, EmvResponseWithTagsType.AuthorizationConfirmation }, initialTimeout: UserInputTimeout, cardDataEntryMethod: CardDataEntryMethods.ContactlessIcc, isCanadaProcessor: getCardEntryBeginningEventArgs.IsCanadaProcessor, transactionType: TransactionType.Refund).ConfigureAwait(false);
                     if (emvResponseTags.Type != EmvResponseWithTagsType.Track2EquivalentData && emvResponseTags.Type != EmvResponseWithTagsType.AuthorizationConfirmation)
                     {
                         throw new PinPadException(PinPadErrorCode.Error, "IngenicoUpp invalid response type returned for GetIccContactlessCardData");
@@ -693,7 +693,7 @@ namespace TriPos.PinPads.Ingenico.UPPDevice
                 }
                 else
                 {
-                    emvResponseTags = await this.GetEmvResponseWithTagsAsync(new EmvResponseWithTagsType[] { EmvResponseWithTagsType.AuthorizationRequest, EmvResponseWithTagsType.AuthorizationConfirmation }, initialTimeout: UserInputTimeout, cardDataEntryMethod: CardDataEntryMethods.IccContactless, isCanadaProcessor: getCardEntryBeginningEventArgs.IsCanadaProcessor, transactionType: TransactionType.Undefined).ConfigureAwait(false);
+                    emvResponseTags = await this.GetEmvResponseWithTagsAsync(new EmvResponseWithTagsType[] { EmvResponseWithTagsType.AuthorizationRequest, EmvResponseWithTagsType.AuthorizationConfirmation }, initialTimeout: UserInputTimeout, cardDataEntryMethod: CardDataEntryMethods.ContactlessIcc, isCanadaProcessor: getCardEntryBeginningEventArgs.IsCanadaProcessor, transactionType: TransactionType.Undefined).ConfigureAwait(false);
                     if (emvResponseTags.Type != EmvResponseWithTagsType.AuthorizationRequest && emvResponseTags.Type != EmvResponseWithTagsType.AuthorizationConfirmation)
                     {
                         throw new PinPadException(PinPadErrorCode.Error, "IngenicoUpp invalid response type returned for GetIccContactlessCardData");
@@ -830,14 +830,14 @@ namespace TriPos.PinPads.Ingenico.UPPDevice
                 }
 
                 // 3. send 33.00.If (or .00.If), wait for 33.02.(Track2) then wait for 33.01.(error) or 33.00.(AID)
-                GetEmvResponseWithTagsResponse emvResponseWithTags = await this.GetEmvResponseWithTagsAsync(new EmvResponseWithTagsType[] { EmvResponseWithTagsType.Track2EquivalentData, EmvResponseWithTagsType.AuthorizationConfirmation }, initialTimeout: UserInputTimeout, cardDataEntryMethod: CardDataEntryMethods.IccContact, isCanadaProcessor: getCardEntryBeginningEventArgs.IsCanadaProcessor, transactionType: TransactionType.Undefined).ConfigureAwait(false);
+                GetEmvResponseWithTagsResponse emvResponseWithTags = await this.GetEmvResponseWithTagsAsync(new EmvResponseWithTagsType[] { EmvResponseWithTagsType.Track2EquivalentData, EmvResponseWithTagsType.AuthorizationConfirmation }, initialTimeout: UserInputTimeout, cardDataEntryMethod: CardDataEntryMethods.ContactIcc, isCanadaProcessor: getCardEntryBeginningEventArgs.IsCanadaProcessor, transactionType: TransactionType.Undefined).ConfigureAwait(false);
 
                 // Fleet terminal capability changes apply only to non-Canada processors on
                 // application major version 7 or later. The AID tag must be present in the card
                 // read, or the indexer throws.
                 if (!getCardEntryBeginningEventArgs.IsCanadaProcessor && getCardEntryBeginningEventArgs.IsFleetEnabled && this.GetApplicationVersion(this.ApplicationVersion).MajorVersion >= 7)
                 {
-                    var cardAID = BitConverter.ToString(emvResponseWithTags.Tags[EmvTag.ApplicationIdentifier]).Replace("-", "");
+                    var cardAID = BitConverter.ToString(emvResponseWithTags.Tags[EmvTag.ApplicationIdentifierCard]).Replace("-", "");
                     await this.ChangeTerminalCapabilityAsync(getCardEntryBeginningEventArgs.TerminalCapability, cardAID).ConfigureAwait(false);
                 }
 
@@ -870,12 +870,12 @@ namespace TriPos.PinPads.Ingenico.UPPDevice
 
         protected override EncryptedContactIccCardData GetEncryptedIccCardData(TlvCollection tags)
         {
-            if (tags.ContainsKey(EmvTag.TrackTwoEquivalentData) == false)
+            if (tags.ContainsKey(EmvTag.Track2EquivalentData) == false)
             {
                 return null;
             }
 
-            var emvTrack2String = tags[EmvTag.TrackTwoEquivalentData].ToAsciiString();
+            var emvTrack2String = tags[EmvTag.Track2EquivalentData].ToAsciiString();
             var emvTrack2StringSplit = emvTrack2String.Split(':');
 
             if (emvTrack2StringSplit.Length < 4)
@@ -1032,7 +1032,7 @@ namespace TriPos.PinPads.Ingenico.UPPDevice
             await this.SendInitiateEmvTransactionAsync();
 
             // On 33.09 for an EMV card, get the appropriate EMV response
-            await this.GetEmvResponseWithTagsAsync(new EmvResponseWithTagsType[] { EmvResponseWithTagsType.AuthorizationConfirmation }, initialTimeout: NonUserInputTimeout, cardDataEntryMethod: CardDataEntryMethods.IccContact, isCanadaProcessor: false, transactionType: TransactionType.Undefined).ConfigureAwait(false);
+            await this.GetEmvResponseWithTagsAsync(new EmvResponseWithTagsType[] { EmvResponseWithTagsType.AuthorizationConfirmation }, initialTimeout: NonUserInputTimeout, cardDataEntryMethod: CardDataEntryMethods.ContactIcc, isCanadaProcessor: false, transactionType: TransactionType.Undefined).ConfigureAwait(false);
         }
 
         protected override async Task CheckContactlessFinalizedTrack(FinalizeTransactionBeginningEventArgs finalizeTransactionEventArgs, GetSignatureEntryBeginningEventArgs getSignatureEntryBeginningEventArgs, FinalizedTransactionData returnValue)

@@ -67,17 +67,17 @@ namespace TriPos.PinPads.PaymentDevices.Verifone
         {
             // Chip needs both the IsEmvEnabled switch and the SmartCard flag. Keyed entry likewise
             // needs IsKeyedEntryEnabled as well as ManualEntry.
-            return IsEmvEnabled && ((allowedEntryMethods & CardDataEntryMethods.SmartCard) == CardDataEntryMethods.SmartCard);
+            return IsEmvEnabled && ((allowedEntryMethods & CardDataEntryMethods.ContactIcc) == CardDataEntryMethods.ContactIcc);
         }
 
         public bool IsSwipedAllowed(CardDataEntryMethods allowedEntryMethods)
         {
-            return ((allowedEntryMethods & CardDataEntryMethods.MagneticStripe) == CardDataEntryMethods.MagneticStripe);
+            return ((allowedEntryMethods & CardDataEntryMethods.Swiped) == CardDataEntryMethods.Swiped);
         }
 
         public bool IsKeyedEntryAllowed(CardDataEntryMethods allowedEntryMethods)
         {
-            return IsKeyedEntryEnabled && ((allowedEntryMethods & CardDataEntryMethods.ManualEntry) == CardDataEntryMethods.ManualEntry);
+            return IsKeyedEntryEnabled && ((allowedEntryMethods & CardDataEntryMethods.Keyed) == CardDataEntryMethods.Keyed);
         }
 
         public XpiCardReader(PaymentDevice paymentDevice, IEncryptedCardDataExtractor iEncryptedCardDataExtractor, IPinPadTransport transport, IPacketValidator packetValidator, Guid requestGuid)

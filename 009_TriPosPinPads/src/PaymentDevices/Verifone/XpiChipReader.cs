@@ -583,13 +583,13 @@ namespace TriPos.PinPads.PaymentDevices.Verifone
             CardData returnValue;
             switch (GetIccCardPointOfServiceEntryModeFromTags(tags))
             {
-                case PointOfServiceEntryMode.DipWithOfflinePinData:
+                case PointOfServiceEntryMode.ChipCard:
                     returnValue = await GetIccCardChipCardDataAsync(tags).ConfigureAwait(continueOnCapturedContext: false);
                     break;
 
                 // A contactless chip read can carry online PIN data in the same reply, so it is
                 // copied onto the card data when present.
-                case PointOfServiceEntryMode.TapWithOfflinePinData:
+                case PointOfServiceEntryMode.ContactlessChipCard:
                     returnValue = await GetIccCardContactlessChipCardDataAsync(tags).ConfigureAwait(continueOnCapturedContext: false);
                     ContinueEmvTransactionData rvLocal = new ContinueEmvTransactionData();
                     GetPinDataFromResponse(tags, rvLocal);
@@ -599,11 +599,11 @@ namespace TriPos.PinPads.PaymentDevices.Verifone
                     }
                     break;
 
-                case PointOfServiceEntryMode.Swipe:
+                case PointOfServiceEntryMode.MagneticStripeIntact:
                     returnValue = await GetIccCardMagneticStripeDataAsync(tags).ConfigureAwait(continueOnCapturedContext: false);
                     break;
 
-                case PointOfServiceEntryMode.TapAsMsd:
+                case PointOfServiceEntryMode.ContactlessMagneticStripe:
                     returnValue = await GetIccCardContactlessMagneticStripeDataAsync(tags).ConfigureAwait(continueOnCapturedContext: false);
                     break;
 
@@ -722,13 +722,13 @@ namespace TriPos.PinPads.PaymentDevices.Verifone
             // Only chip (dip) transactions are finalized on the device with C34. Every other entry
             // method shows the final prompt and resets, except tip entry on a pre-read
             // transaction, which leaves the device untouched.
-            if (finalizeTransactionEventArgs.CardDataEntryMethod == CardDataEntryMethods.DipEnetered)
+            if (finalizeTransactionEventArgs.CardDataEntryMethod == CardDataEntryMethods.ContactIcc)
             {
                 if (finalizeTransactionEventArgs.ResponseTags != null)
                 {
                     // Issuer scripts are sent to the device through C25 and removed from
                     // ResponseTags first, so they are not repeated in the E1 list of C34.
-                    foreach (EmvTag scriptTag in new[] { EmvTag.IssuerScript1, EmvTag.IssuerScript2 })
+                    foreach (EmvTag scriptTag in new[] { EmvTag.IssuerScriptTemplate1, EmvTag.IssuerScriptTemplate2 })
                     {
                         List<byte[]> scripts = new List<byte[]>();
                         
@@ -901,9 +901,9 @@ namespace TriPos.PinPads.PaymentDevices.Verifone
         /// <param name="scripts">The scripts to write</param>
         private async Task WriteScriptsToFileAsync(EmvTag tag, IEnumerable<byte[]> scripts)
         {
-            if (tag != EmvTag.IssuerScript1 && tag != EmvTag.IssuerScript2)
+            if (tag != EmvTag.IssuerScriptTemplate1 && tag != EmvTag.IssuerScriptTemplate2)
             {
-                throw new ArgumentException(string.Format("VeriFoneXPI write scripts to file tag is not {0} ({0:X2}) or {1} ({1:X2}), tag={2:X2}", EmvTag.IssuerScript1, EmvTag.IssuerScript2, (uint)tag));
+                throw new ArgumentException(string.Format("VeriFoneXPI write scripts to file tag is not {0} ({0:X2}) or {1} ({1:X2}), tag={2:X2}", EmvTag.IssuerScriptTemplate1, EmvTag.IssuerScriptTemplate2, (uint)tag));
             }
 
             // The first script of each tag is sent with clear flag "0" and the rest with "1". The

@@ -409,14 +409,14 @@ namespace TriPos.PinPads.PaymentDevices.Verifone
         /// <returns>CountryCode.</returns>
         public async Task<CountryCode> GetXpiCountryMode(Guid requestGuid)
         {
-            CountryCode countryCode = CountryCode.UnitedStatesOfAmerica;
+            CountryCode countryCode = CountryCode.Usa;
 
             try
             {
                 string response = await this.GetConfigurationAsync("COUNTRY", requestGuid).ConfigureAwait(false);
                 if (response.ToUpper() == "CANADA")
                 {
-                    countryCode = CountryCode.Canada;
+                    countryCode = CountryCode.Can;
                 }
 
                 Logging.Log.Info($"VeriFoneXPI country mode set to {countryCode.ToString()}", requestGuid);

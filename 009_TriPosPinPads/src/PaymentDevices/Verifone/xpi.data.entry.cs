@@ -356,7 +356,7 @@ namespace TriPos.PinPads.PaymentDevices.Verifone
         {
             // Every country other than United States is rejected before anything is sent to the
             // pad.
-            if (countryCode != CountryCode.UnitedStates)
+            if (countryCode != CountryCode.Usa)
             {
                 throw new PinPadException(PinPadErrorCode.Error, CanadaDoesNotAllowKeyboardInput);
             }

@@ -41,37 +41,37 @@ namespace TriPos.Hosts.Express.HostUrl
             {
                 HostUrlNamespaces.TransactionNamespace, new Dictionary<TestModeDto, string>
                 {
-                    {TestModeDto.Live, TransactionUrlLive},
-                    {TestModeDto.Cert, TransactionUrlCert},
+                    {TestModeDto.PROD, TransactionUrlLive},
+                    {TestModeDto.CERT, TransactionUrlCert},
                     {TestModeDto.QA, TransactionUrlQA},
-                    {TestModeDto.Dev, TransactionUrlDev},
-                    {TestModeDto.DevEmv, TransactionUrlDevEmv},
-                    {TestModeDto.Local, TransactionUrlLocal},
-                    {TestModeDto.Default, TransactionUrlCert}
+                    {TestModeDto.DEV, TransactionUrlDev},
+                    {TestModeDto.DEVEMV, TransactionUrlDevEmv},
+                    {TestModeDto.LOCAL, TransactionUrlLocal},
+                    {TestModeDto.UKNOWN, TransactionUrlCert}
                 }
             },
             {
                 HostUrlNamespaces.ReportingNamespace, new Dictionary<TestModeDto, string>
                 {
-                    {TestModeDto.Live, ReportingUrlLive},
-                    {TestModeDto.Cert, ReportingUrlCert},
+                    {TestModeDto.PROD, ReportingUrlLive},
+                    {TestModeDto.CERT, ReportingUrlCert},
                     {TestModeDto.QA, ReportingUrlQA},
-                    {TestModeDto.Dev, ReportingUrlDev},
-                    {TestModeDto.DevEmv, ReportingUrlDevEmv},
-                    {TestModeDto.Local, ReportingUrlLocal},
-                    {TestModeDto.Default, ReportingUrlCert}
+                    {TestModeDto.DEV, ReportingUrlDev},
+                    {TestModeDto.DEVEMV, ReportingUrlDevEmv},
+                    {TestModeDto.LOCAL, ReportingUrlLocal},
+                    {TestModeDto.UKNOWN, ReportingUrlCert}
                 }
             },
             {
                 HostUrlNamespaces.ServicesNamespace, new Dictionary<TestModeDto, string>
                 {
-                    {TestModeDto.Live, ServicesUrlLive},
-                    {TestModeDto.Cert, ServicesUrlCert},
+                    {TestModeDto.PROD, ServicesUrlLive},
+                    {TestModeDto.CERT, ServicesUrlCert},
                     {TestModeDto.QA, ServicesUrlQA},
-                    {TestModeDto.Dev, ServicesUrlDev},
-                    {TestModeDto.DevEmv, ServicesUrlDevEmv},
-                    {TestModeDto.Local, ServicesUrlLocal},
-                    {TestModeDto.Default, ServicesUrlCert}
+                    {TestModeDto.DEV, ServicesUrlDev},
+                    {TestModeDto.DEVEMV, ServicesUrlDevEmv},
+                    {TestModeDto.LOCAL, ServicesUrlLocal},
+                    {TestModeDto.UKNOWN, ServicesUrlCert}
                 }
             }
         };
@@ -80,11 +80,11 @@ namespace TriPos.Hosts.Express.HostUrl
         /// Throws KeyNotFoundException for a namespace not in HostUrls, including null, which
         /// throws ArgumentNullException.
         /// </summary>
-        public string GetHostUrl(string nameSpace, TestModeDto testModeDto = TestModeDto.Cert)
+        public string GetHostUrl(string nameSpace, TestModeDto testModeDto = TestModeDto.CERT)
         {
             // LocalConfig is not in HostUrls, so it has to be handled before the lookup; the
             // namespace is ignored and all three namespaces share one configured address.
-            if (testModeDto == TestModeDto.LocalConfig)
+            if (testModeDto == TestModeDto.APPCONFIG)
             {
                 return GetHostUrlFromAppConfig();
             }

@@ -7,6 +7,6 @@ namespace TriPos.Hosts.Express.HostUrl
     /// </summary>
     public interface IHostUrlFactory
     {
-        string GetHostUrl(string nameSpace, TestModeDto testModeDto = TestModeDto.Cert);
+        string GetHostUrl(string nameSpace, TestModeDto testModeDto = TestModeDto.CERT);
     }
 }

@@ -152,18 +152,18 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             // leave the method unset.
             switch (jm.EntryMode)
             {
-                case TransactionDataEntryModeDto.Chip:
-                case TransactionDataEntryModeDto.ManualEntry:
-                    finalizeTransactionEvent.CardDataEntryMethod = CardDataEntryMethods.Manual;
+                case TransactionDataEntryModeDto.ContactIcc:
+                case TransactionDataEntryModeDto.Keyed:
+                    finalizeTransactionEvent.CardDataEntryMethod = CardDataEntryMethods.Keyed;
                     break;
-                case TransactionDataEntryModeDto.Swipe:
+                case TransactionDataEntryModeDto.Swiped:
                     finalizeTransactionEvent.CardDataEntryMethod = CardDataEntryMethods.Swiped;
                     break;
-                case TransactionDataEntryModeDto.ProximityCapableDevice:
-                    finalizeTransactionEvent.CardDataEntryMethod = CardDataEntryMethods.RFDevice;
+                case TransactionDataEntryModeDto.ContactlessIcc:
+                    finalizeTransactionEvent.CardDataEntryMethod = CardDataEntryMethods.ContactlessIcc;
                     break;
                 case TransactionDataEntryModeDto.ContactlessChip:
-                    finalizeTransactionEvent.CardDataEntryMethod = CardDataEntryMethods.Contactless;
+                    finalizeTransactionEvent.CardDataEntryMethod = CardDataEntryMethods.ContactlessIcc;
                     break;
             }
 
@@ -208,7 +208,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 // finalizing. This overwrites whatever status the pad returned.
                 if (jm.SignatureStatusCodeDto.SignatureIsRequired() && !LaneContext.PinPad.CanDoSignatureEntry)
                 {
-                    returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.NotCaptured;
+                    returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError;
                 }
             }
             catch (PinPadException ppex)
@@ -226,7 +226,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 
                 returnValue = new FinalizedTransactionData()
                 {
-                    SignatureStatusCodeDto = SignatureStatusCodeDto.VoidSale
+                    SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureNotRequiredByTransactionType
                 };
 
                 Log.Error(string.Format(ErrorMessages.DeviceConnectionLost, LaneContext.Config.LaneId), ppex, jm);
@@ -265,17 +265,17 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             };
             // Unlike the pre-read path, contactless chip is not mapped and leaves the entry method
             // unset.
-            if (jm.EntryMode == TransactionDataEntryModeDto.Chip || jm.EntryMode == TransactionDataEntryModeDto.ManualEntry)
+            if (jm.EntryMode == TransactionDataEntryModeDto.ContactIcc || jm.EntryMode == TransactionDataEntryModeDto.Keyed)
             {
-                finalizeTransactionEvent.CardDataEntryMethod = CardDataEntryMethods.Manual;
+                finalizeTransactionEvent.CardDataEntryMethod = CardDataEntryMethods.Keyed;
             }
-            else if (jm.EntryMode == TransactionDataEntryModeDto.Swipe)
+            else if (jm.EntryMode == TransactionDataEntryModeDto.Swiped)
             {
                 finalizeTransactionEvent.CardDataEntryMethod = CardDataEntryMethods.Swiped;
             }
-            else if (jm.EntryMode == TransactionDataEntryModeDto.ProximityCapableDevice)
+            else if (jm.EntryMode == TransactionDataEntryModeDto.ContactlessIcc)
             {
-                finalizeTransactionEvent.CardDataEntryMethod = CardDataEntryMethods.RFDevice;
+                finalizeTransactionEvent.CardDataEntryMethod = CardDataEntryMethods.ContactlessIcc;
             }
 
             var localizedMessages = new PinPadPromptMessagesLocalized(LaneContext.PinPad.CultureInfo);
@@ -326,7 +326,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 // value only survives if the call is skipped or throws.
                 if (jm.SignatureStatusCodeDto.SignatureIsRequired() && !LaneContext.PinPad.CanDoSignatureEntry)
                 {
-                    returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.NotCaptured;
+                    returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError;
                 }
 
                 LaneContext.LaneStatus = LaneStatus.PinPad;
@@ -357,7 +357,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                     {
                         if (!LaneContext.PinPad.CanDoSignatureEntry)
                         {
-                            result.SignatureStatusCodeDto = SignatureStatusCodeDto.NotCaptured;
+                            result.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError;
                         }
                         else
                         {
@@ -368,7 +368,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                             // A null signature leaves the status unset on the returned result.
                             if (result.Signature != null)
                             {
-                                result.SignatureStatusCodeDto = SignatureStatusCodeDto.Accept;
+                                result.SignatureStatusCodeDto = SignatureStatusCodeDto.SignaturePresent;
                             }
                         }
                     }
@@ -402,7 +402,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 {
                     returnValue = new FinalizedTransactionData()
                     {
-                        SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureNotRequired
+                        SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureNotRequiredByThresholdAmount
                     };
 
                     Log.Error(string.Format(ErrorMessages.DeviceTimeout, LaneContext.Config.LaneId), ppex, jm);
@@ -412,7 +412,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 
                 returnValue = new FinalizedTransactionData()
                 {
-                    SignatureStatusCodeDto = SignatureStatusCodeDto.VoidSale
+                    SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureNotRequiredByTransactionType
                 };
 
                 Log.Error(string.Format(ErrorMessages.DeviceConnectionLost, LaneContext.Config.LaneId), ppex, jm);
@@ -598,7 +598,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             var returnValue = false;
 
             //Get the existing tags
-            var issuerAppData = Tags[EmvTag.ICC_CardDataTags_ApplicationUsageControl];
+            var issuerAppData = Tags[EmvTag.ApplicationUsageControl];
             // A tag shorter than two bytes has no second byte to test, so the method logs and
             // returns false.
             if (issuerAppData.Length < 2)
@@ -616,7 +616,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 {
                     Log.Info("ICC card data application usage control does not allow cashback", jm);
                 }
-                else if (!Tags.ContainsKey(EmvTag.ICC_CardDataTags_IssuerCountryCode))
+                else if (!Tags.ContainsKey(EmvTag.IssuerCountryCode))
                 {
                     Log.Info("ICC card data tags does not contain issuer country code", jm);
                 }
@@ -624,21 +624,21 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 {
                     // Country codes are BCD-encoded, so each is decoded to an unsigned integer
                     // before the comparison.
-                    var cardCountry = Tags[EmvTag.ICC_CardDataTags_IssuerCountryCode].BcdToUInt16();
+                    var cardCountry = Tags[EmvTag.IssuerCountryCode].BcdToUInt16();
                     var debugMessage =
-                        $"ICC card data issuer country code: {cardCountry} ({Tags[EmvTag.ICC_CardDataTags_IssuerCountryCode].ToHexString()})";
+                        $"ICC card data issuer country code: {cardCountry} ({Tags[EmvTag.IssuerCountryCode].ToHexString()})";
                     Log.Info(debugMessage, jm);
                     Log.Certification(debugMessage);
-                    if (!Tags.ContainsKey(EmvTag.AdditionalTags_TerminalCountryCode))
+                    if (!Tags.ContainsKey(EmvTag.TerminalCountryCode))
                     {
                         Log.Info("ICC card data tags does not contain terminal country code", jm);
                         Log.Certification("ICC card data tags does not contain terminal country code");
                     }
                     else
                     {
-                        var deviceCountry = Tags[EmvTag.AdditionalTags_TerminalCountryCode].BcdToUInt16();
+                        var deviceCountry = Tags[EmvTag.TerminalCountryCode].BcdToUInt16();
                         debugMessage =
-                            $"ICC card data terminal country code: {deviceCountry} ({Tags[EmvTag.AdditionalTags_TerminalCountryCode].ToHexString()})";
+                            $"ICC card data terminal country code: {deviceCountry} ({Tags[EmvTag.TerminalCountryCode].ToHexString()})";
                         Log.Trace(debugMessage, jm);
                         Log.Certification(debugMessage);
                         if (cardCountry == deviceCountry)

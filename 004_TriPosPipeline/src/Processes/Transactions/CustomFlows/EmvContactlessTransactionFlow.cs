@@ -159,7 +159,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 					&& returnValue != OfflineProcessingResult.Approved && hostResponse.StatusCode == TransactionFlowStatus.Declined)
 				{
 					TransactionData.SignatureData = null;
-					TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.NotCaptured;
+					TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError;
 					return returnValue;
 				}
 
@@ -190,7 +190,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 				if ((returnValue == OfflineProcessingResult.Declined || !hostResponse.IsApproved)
 					&& returnValue != OfflineProcessingResult.Approved)
 				{
-					TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.NotCaptured;
+					TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError;
 				}
 			}
 			else if (IsOfflineTransaction && TransactionData.CustomFlow.IsQuickChip)
@@ -224,7 +224,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 					if ((returnValue == OfflineProcessingResult.Declined || !hostResponse.IsApproved)
 						&& returnValue != OfflineProcessingResult.Approved)
 					{
-						TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.NotCaptured;
+						TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError;
 					}
 				}
 				else
@@ -233,7 +233,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 					{
 						if (hostResponse.StatusCode == TransactionFlowStatus.Declined && TransactionData.CustomFlow != null && TransactionData.CustomFlow.IsQuickChip == false)
 						{
-							TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.NotCaptured;
+							TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError;
 						}
 					}
 
@@ -260,7 +260,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 					 && returnValue != OfflineProcessingResult.Approved && hostResponse.StatusCode == TransactionFlowStatus.Declined)
 					{
 						TransactionData.SignatureData = null;
-						TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.NotCaptured;
+						TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError;
 
 						await PinPadHelper.DisplayTimedMessageAsync(hostResponse.IsApproved ? prompts.Approved : prompts.Declined, false, this.LaneContext, 1000).ConfigureAwait(false);
 
@@ -291,7 +291,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 				if (hostResponse.IsApproved && TransactionData.Lane.Config.PinPad.IsUnattended &&
 					CustomTransactionFlow.TransactionTypeThatRequiredSignatureChangeForUnAttendedDevices.Contains(TransactionData.TransactionType))
 				{
-					TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.NotApplicable;
+					TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureNotRequiredByTransactionType;
 				}
 			}
 			#endregion
@@ -369,7 +369,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 			// as PIN, so the debit to credit check below sees it.
 			if (this.TransactionData.CardData.CardPinData != null && this.TransactionData.CardPinData == null)
 			{
-				this.cvmPerformed = CvmPerformed.Pin;
+				this.cvmPerformed = CvmPerformed.OnlinePin;
 				this.TransactionData.CardPinData = this.TransactionData.CardData.CardPinData;
 			}
 
@@ -472,7 +472,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 
 			if (this.TransactionData.CardData.CardPinData != null && this.TransactionData.CardPinData == null)
 			{
-				this.cvmPerformed = CvmPerformed.Pin;
+				this.cvmPerformed = CvmPerformed.OnlinePin;
 				this.TransactionData.CardPinData = this.TransactionData.CardData.CardPinData;
 			}
 
@@ -506,14 +506,14 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 						await PinPadHelper.ShowPinPadMessageAsync(offlineResponse.StatusCode == TransactionFlowStatus.Success ? prompts.Approved : prompts.Declined, this.LaneContext);
 						// Only chip entry modes finalize with the card here, so the card gets the
 						// offline result before the pad is reset.
-						if (this.TransactionData.CardData.EntryMode == TransactionDataEntryModeDto.ContactlessChip || this.TransactionData.CardData.EntryMode == TransactionDataEntryModeDto.Chip)
+						if (this.TransactionData.CardData.EntryMode == TransactionDataEntryModeDto.ContactlessChip || this.TransactionData.CardData.EntryMode == TransactionDataEntryModeDto.ContactIcc)
 						{
 							await this.FinishTransactionAsync(offlineResponse);
 						}
 						await Task.Delay(2000);
 						// After an approved contactless offline sale on a UUPD8 pad, EMV data is
 						// set so the EMV flow can be resumed after the reset.
-						if (this.TransactionData.EntryMode == TransactionDataEntryModeDto.Contactless && this.TransactionData.Lane.PinPad.Type == PinPadType.UUPD8 && offlineResponse.IsApproved)
+						if (this.TransactionData.EntryMode == TransactionDataEntryModeDto.ContactlessIcc && this.TransactionData.Lane.PinPad.Type == PinPadType.UUPD8 && offlineResponse.IsApproved)
 						{
 							await this.TransactionData.Lane.PinPad.SetEmvTDataToResumeEmvAsync().ConfigureAwait(false);
 						}
@@ -594,7 +594,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 			if (hostResponse.IsApproved && TransactionData.Lane.Config.PinPad.IsUnattended &&
 				CustomTransactionFlow.TransactionTypeThatRequiredSignatureChangeForUnAttendedDevices.Contains(TransactionData.TransactionType))
 			{
-				TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.NotApplicable;
+				TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureNotRequiredByTransactionType;
 			}
 			return returnValue;
 		}
@@ -878,7 +878,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 					// Most Pin Pads don't allow this, but just in case
 					if (!this.LaneContext.PinPad.CanDoSignatureEntry)
 					{
-						finalizedTransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.NotCapableOfCapturingSignature;
+						finalizedTransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredNotSupportedByPinPad;
 					}
 				}
 
@@ -892,7 +892,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 														new FinalizeTransactionBeginningEventArgs(
 															BeginningEventAction.CacheKey);
 					var cardDataEntryMethod = finalizeTransactionBeginningEvent.CardDataEntryMethod;
-					if (cardDataEntryMethod == CardDataEntryMethods.Chip || cardDataEntryMethod == CardDataEntryMethods.QuickChip)
+					if (cardDataEntryMethod == CardDataEntryMethods.ContactIcc || cardDataEntryMethod == CardDataEntryMethods.ContactIcc)
 					{
 						var ebtQuickChipFinalizeForce = OfflineProcessingResult.Approved;
 						finalizeTransactionBeginningEvent.IsOfflineTransaction = true;
@@ -902,7 +902,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 						finalizeTransactionBeginningEvent.Approved = ebtQuickChipFinalizeForce == OfflineProcessingResult.Approved
 						   || finalizeTransactionBeginningEvent.IsOfflineTransaction;
 
-						if (finalizeTransactionBeginningEvent.CardDataEntryMethod == CardDataEntryMethods.QuickChip
+						if (finalizeTransactionBeginningEvent.CardDataEntryMethod == CardDataEntryMethods.ContactIcc
 						   && hostResponse.StatusCode != TransactionFlowStatus.Timeout)
 						{
 							var prompts = new PinPadPromptMessagesLocalized(this.LaneContext.PinPad.CultureInfo);
@@ -918,7 +918,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 							if (!this.LaneContext.PinPad.CanDoSignatureEntry)
 							{
 								tempFinalizedTransactionData.SignatureStatusCodeDto =
-									SignatureStatusCodeDto.NotCapableOfCapturingSignature;
+									SignatureStatusCodeDto.SignatureRequiredNotSupportedByPinPad;
 							}
 							else
 							{
@@ -929,7 +929,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 								// instead of Captured.
 								if (tempFinalizedTransactionData.Signature != null)
 								{
-									tempFinalizedTransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.Captured;
+									tempFinalizedTransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignaturePresent;
 								}
 							}
 						}
@@ -956,7 +956,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 			{
 				// A pad error yields NotCapturedDueToError instead of throwing, so callers still
 				// get a result with a signature status.
-				finalizedTransactionData = new FinalizedTransactionData { SignatureStatusCodeDto = SignatureStatusCodeDto.NotCapturedDueToError };
+				finalizedTransactionData = new FinalizedTransactionData { SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError };
 
 				Log.Error(
 					string.Format(ErrorMessages.DeviceConnectionLost, this.LaneContext.Config.LaneId),
@@ -995,15 +995,15 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 
 			switch (this.TransactionData.EntryMode)
 			{
-				case TransactionDataEntryModeDto.Contactless:
+				case TransactionDataEntryModeDto.ContactlessIcc:
 				case TransactionDataEntryModeDto.ContactlessChip:
-					finalizeTransactionBeginningEvent.CardDataEntryMethod = CardDataEntryMethods.ContactlessChip;
+					finalizeTransactionBeginningEvent.CardDataEntryMethod = CardDataEntryMethods.ContactlessIcc;
 					break;
 				case TransactionDataEntryModeDto.Swiped:
 					finalizeTransactionBeginningEvent.CardDataEntryMethod = CardDataEntryMethods.Swiped;
 					break;
-				case TransactionDataEntryModeDto.Chip:
-					finalizeTransactionBeginningEvent.CardDataEntryMethod = CardDataEntryMethods.Chip;
+				case TransactionDataEntryModeDto.ContactIcc:
+					finalizeTransactionBeginningEvent.CardDataEntryMethod = CardDataEntryMethods.ContactIcc;
 					break;
 				case TransactionDataEntryModeDto.Keyed:
 					finalizeTransactionBeginningEvent.CardDataEntryMethod = CardDataEntryMethods.Keyed;
@@ -1048,7 +1048,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 				if (SignatureStatusCodeExtension.SignatureIsRequired(this.TransactionData.SignatureStatusCodeDto)
 					&& !this.LaneContext.PinPad.CanDoSignatureEntry)
 				{
-					finalizedData.SignatureStatusCodeDto  = SignatureStatusCodeDto.NotCapableOfCapturingSignature;
+					finalizedData.SignatureStatusCodeDto  = SignatureStatusCodeDto.SignatureRequiredNotSupportedByPinPad;
 				}
 			}
 			catch (PinPadException exception)
@@ -1063,7 +1063,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 					throw;
 				}
 
-				finalizedData = new FinalizedTransactionData { SignatureStatusCodeDto = SignatureStatusCodeDto.NotCapturedDueToError };
+				finalizedData = new FinalizedTransactionData { SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError };
 				Log.Error(
 					string.Format(ErrorMessages.DeviceConnectionLost, this.LaneContext.Config.LaneId),
 					exception,
@@ -1087,7 +1087,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 						hostResponse.StatusCode != TransactionFlowStatus.NoHostResponse &&
 						!this.IsOfflineTransaction && !this.FailedToGoOnline,
 					ApprovalCode = hostResponse.HostApprovalNumber,
-					CardDataEntryMethod = CardDataEntryMethods.ContactlessChip,
+					CardDataEntryMethod = CardDataEntryMethods.ContactlessIcc,
 					ResponseTags = responseTags,
 					GetSignature =
 						SignatureStatusCodeExtension.SignatureIsRequired(this.TransactionData.SignatureStatusCodeDto),
@@ -1314,7 +1314,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 					this.LaneContext.PinPad.CanDoContactlessMsdCardEntry,
 					this.LaneContext.PinPad.CanDoSwipedCardEntry,
 					this.LaneContext.PinPad.CanDoKeyedCardEntry),
-				TerminalEnvironmentCode = this.LaneContext.Config.PinPad.IsUnattended ? Hosts.Express.TerminalEnvironmentCode.CardholderTerminalUnattended.ToString() : Hosts.Express.TerminalEnvironmentCode.CardholderTerminalAttended.ToString(),
+				TerminalEnvironmentCode = this.LaneContext.Config.PinPad.IsUnattended ? Hosts.Express.TerminalEnvironmentCode.LocalUnattended.ToString() : Hosts.Express.TerminalEnvironmentCode.LocalAttended.ToString(),
 				TerminalType = this.LaneContext.Config.PinPad.TerminalType,
 				EmvEnabled = true,
 				AllowPartialApprovals = this.TransactionData.AllowPartialApprovals,
@@ -1404,18 +1404,18 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 
 			// The serial number is only written when the tag is absent, null or empty, so a value
 			// the card already supplied is kept.
-			if (!contactlessCardData.Tags.ContainsKey(EmvTag.Discover9F1E))
+			if (!contactlessCardData.Tags.ContainsKey(EmvTag.InterfaceDeviceSerialNumber))
 			{
 				// A null serial number reaches Encoding.GetBytes here, which throws
 				// ArgumentNullException.
-				contactlessCardData.Tags.Add(EmvTag.Discover9F1E, Encoding.ASCII.GetBytes(pinPadSerialNumber));
+				contactlessCardData.Tags.Add(EmvTag.InterfaceDeviceSerialNumber, Encoding.ASCII.GetBytes(pinPadSerialNumber));
 			}
 			else
 			{
-				if (contactlessCardData.Tags[EmvTag.Discover9F1E] == null ||
-					contactlessCardData.Tags[EmvTag.Discover9F1E].Length == 0)
+				if (contactlessCardData.Tags[EmvTag.InterfaceDeviceSerialNumber] == null ||
+					contactlessCardData.Tags[EmvTag.InterfaceDeviceSerialNumber].Length == 0)
 				{
-					contactlessCardData.Tags[EmvTag.Discover9F1E] = Encoding.ASCII.GetBytes(pinPadSerialNumber);
+					contactlessCardData.Tags[EmvTag.InterfaceDeviceSerialNumber] = Encoding.ASCII.GetBytes(pinPadSerialNumber);
 				}
 			}
 		}
@@ -1494,7 +1494,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 		{
 			// If no pin and debit should now be credit
 			if (this.TransactionData.PaymentType == PaymentType.Debit &&
-				(cvmPerformed == CvmPerformed.None || ((cvmPerformed == CvmPerformed.Pin) && this.TransactionData.CardPinData == null)))
+				(cvmPerformed == CvmPerformed.None || ((cvmPerformed == CvmPerformed.OnlinePin) && this.TransactionData.CardPinData == null)))
 			{
 				//if transaction type does not support debit to credit, bypass the debit to credit conversion
 				if (this.TransactionData.CustomFlow.TransactionTypeNotConvertible)
@@ -1652,14 +1652,14 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 
 		private bool HasIssuerScriptsResult(TlvCollection tags)
 		{
-			return tags.ContainsKey(EmvTag.IssuerScriptsResults);
+			return tags.ContainsKey(EmvTag.IssuerScriptResults);
 		}
 
 		private void QueueTransactionUpdate(IHostResponse hostResponse, TlvCollection tags)
 		{
 			var issuerScriptResult = new TlvCollection();
 			// The indexer throws if the tag is absent, so callers check for it first.
-			issuerScriptResult.Add(new KeyValuePair<EmvTag, byte[]>(EmvTag.IssuerScriptsResults, tags[EmvTag.IssuerScriptsResults]));
+			issuerScriptResult.Add(new KeyValuePair<EmvTag, byte[]>(EmvTag.IssuerScriptResults, tags[EmvTag.IssuerScriptResults]));
 
 			// Queue an update message.
 			var updateRequest = new TransactionUpdateRequestDto
@@ -1729,13 +1729,13 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 				// Most Pin Pads don't allow this, but just in case
 				if (!this.LaneContext.PinPad.CanDoSignatureEntry)
 				{
-					TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.NotCapableOfCapturingSignature;
+					TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredNotSupportedByPinPad;
 					// A pad without signature entry marks the signature as not applicable on
 					// unattended lanes for the listed types, otherwise as not capable.
 					if (TransactionData.Lane.Config.PinPad.IsUnattended &&
 						CustomTransactionFlow.TransactionTypeThatRequiredSignatureChangeForUnAttendedDevices.Contains(TransactionData.TransactionType))
 					{
-						TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.NotApplicable;
+						TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureNotRequiredByTransactionType;
 					}
 
 					return;
@@ -1748,7 +1748,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 					TransactionData.SignatureData = await this.LaneContext.PinPad.GetSignatureEntryAsync(beginningEvent);
 					if (TransactionData.SignatureData != null)
 					{
-						TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.Captured;
+						TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignaturePresent;
 					}
 				}
 				catch (PinPadException exception)
@@ -1757,7 +1757,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 					// rethrown.
 					if (exception.Status == TransactionFlowStatus.DeviceFileCancel)
 					{
-						TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.CancelledByCardholder;
+						TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredCancelledByCardholder;
 
 						Log.Debug("Cardholder cancelled getting the signature", TransactionData);
 
@@ -1766,7 +1766,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 
 					if (exception.Status == TransactionFlowStatus.DeviceFileTimeout)
 					{
-						TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.Timeout;
+						TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError;
 
 						Log.Debug("PIN pad timed out while getting the signature", TransactionData);
 
@@ -1778,7 +1778,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 				catch (TimeoutException)
 				{
 					// A TimeoutException is recorded the same way as a device timeout.
-					TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.Timeout;
+					TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError;
 
 					Log.Debug("PIN pad timed out while getting the signature", TransactionData);
 				}
@@ -1788,7 +1788,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 		private bool CheckIfPinNeeded(CvmPerformed cvmPerformed)
 		{
 			// PinAndSignature only counts as a PIN CVM once a PIN was actually captured.
-			var pinCvm = cvmPerformed == CvmPerformed.Pin || (cvmPerformed == CvmPerformed.PinAndSignature && this.TransactionData.CardData.CardPinData != null);
+			var pinCvm = cvmPerformed == CvmPerformed.OnlinePin || (cvmPerformed == CvmPerformed.PinAndSignature && this.TransactionData.CardData.CardPinData != null);
 
 			// Cashback always needs a PIN, so any cashback amount without a PIN CVM forces PIN
 			// entry.

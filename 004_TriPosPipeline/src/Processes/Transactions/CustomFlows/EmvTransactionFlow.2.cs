@@ -71,7 +71,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                         if (hostResponse.StatusCode == TransactionFlowStatus.Declined)
                         {
                             TransactionData.SignatureData = null;  // NoSignatureOnFile needs no Signature
-                            TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.NotSigned;
+                            TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredCancelledByCardholder;
                             return returnValue;
                         }
                     }
@@ -114,7 +114,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 {
                     if (returnValue != OfflineProcessingResult.Approved)
                     {
-                        TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.NotSigned;
+                        TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredCancelledByCardholder;
                     }
                 }
             }
@@ -147,7 +147,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 && hostResponse.StatusCode == TransactionFlowStatus.Declined)
             {
                 TransactionData.SignatureData = null;  // NoSignatureOnFile needs no Signature
-                TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.NotSigned;
+                TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredCancelledByCardholder;
                 PinPadPromptMessagesLocalized qcPrompts = new PinPadPromptMessagesLocalized(LaneContext.PinPad.CultureInfo);
                 await PinPadHelper.DisplayTimedMessageAsync(hostResponse.IsApproved ? qcPrompts.Approved : qcPrompts.Declined, false, LaneContext, 1000).ConfigureAwait(false);
                 return returnValue;
@@ -253,7 +253,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                     // going online.
                     if (returnValue != OfflineProcessingResult.Approved)
                     {
-                        TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.NotSigned;
+                        TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredCancelledByCardholder;
                     }
                 }
             }
@@ -382,7 +382,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 {
                     if (returnValue != OfflineProcessingResult.Approved)
                     {
-                        TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.NotSigned;
+                        TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredCancelledByCardholder;
                     }
                 }
             }
@@ -391,7 +391,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 TransactionData.Lane.Config.PinPad.IsUnattended &&
                 TransactionTypeThatRequiredSignatureChangeForUnAttendedDevices.Contains(TransactionData.TransactionType))
             {
-                TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureSecondTap;
+                TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequired;
             }
 
             return returnValue;
@@ -414,7 +414,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             hostResponse.HostResponseMessage = null;
             hostResponse.HostTransactionId = null;
             hostResponse.StatusCode = TransactionFlowStatus.Declined;
-            hostResponse.TriPosHostResponseCode = TriPosHostResponseCode.None;
+            hostResponse.TriPosHostResponseCode = TriPosHostResponseCode.Unknown;
         }
 
         /// <summary>
@@ -432,7 +432,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             hostResponse.HostResponseMessage = null;
             hostResponse.HostTransactionId = null;
             hostResponse.StatusCode = TransactionFlowStatus.Declined;
-            hostResponse.TriPosHostResponseCode = TriPosHostResponseCode.None;
+            hostResponse.TriPosHostResponseCode = TriPosHostResponseCode.Unknown;
         }
 
         /// <summary>

@@ -75,9 +75,9 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 
             // Intentionally not accessing LaneContext.PinPad below because the SmartHub does not create a PIN Pad
             TransactionData.CardPinData = continueEmvTransactionData.PinData;
-            if (continueEmvTransactionData.Tags.ContainsKey(EmvTag.TerminalVerificationResult))
+            if (continueEmvTransactionData.Tags.ContainsKey(EmvTag.TerminalVerificationResults))
             {
-                var terminalVerificationResults = continueEmvTransactionData.Tags[EmvTag.TerminalVerificationResult];
+                var terminalVerificationResults = continueEmvTransactionData.Tags[EmvTag.TerminalVerificationResults];
                 if (PinBypassed(terminalVerificationResults))
                 {
                     TransactionData.PinBypassed = true;
@@ -161,9 +161,9 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 
             // Intentionally not accessing LaneContext.PinPad below because the SmartHub does not create a PIN Pad
             TransactionData.CardPinData = continueEmvTransactionData.PinData;
-            if (continueEmvTransactionData.Tags.ContainsKey(EmvTag.TerminalVerificationResult))
+            if (continueEmvTransactionData.Tags.ContainsKey(EmvTag.TerminalVerificationResults))
             {
-                var terminalVerificationResults = continueEmvTransactionData.Tags[EmvTag.TerminalVerificationResult];
+                var terminalVerificationResults = continueEmvTransactionData.Tags[EmvTag.TerminalVerificationResults];
                 if (PinBypassed(terminalVerificationResults))
                 {
                     TransactionData.PinBypassed = true;

@@ -328,7 +328,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 {
                     // This status is replaced by the FinalizeTransactionAsync result below unless
                     // the PIN pad throws before it returns.
-                    returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureNotCapturedDueToFailure;
+                    returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError;
                 }
 
                 LaneContext.LaneStatus = LaneContext.Config.Application.EnhancedLaneStatus ? LaneStatus.PromptingToRemoveCard : LaneStatus.RemovingCard;
@@ -350,8 +350,8 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                         TransactionData.Lane.Config.PinPad.IsUnattended &&
                         TransactionTypeThatRequiredSignatureChangeForUnAttendedDevices.Contains(TransactionData.TransactionType))
                     {
-                        returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureSecondTap;
-                        TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureSecondTap;
+                        returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequired;
+                        TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequired;
                     }
 
                     throw;
@@ -361,7 +361,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 // the caller does not queue a reversal against a disconnected pad.
                 returnValue = new FinalizedTransactionData
                 {
-                    SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureNotCapturedDueToPinPadError,
+                    SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError,
                 };
 
                 Log.Error(string.Format(ErrorMessages.DeviceConnectionLost, LaneContext.Config?.LaneId), e, TransactionData);
@@ -424,7 +424,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             {
                 if (TransactionData.SignatureStatusCodeDto.SignatureIsRequired() && !LaneContext.PinPad.CanDoSignatureEntry)
                 {
-                    returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureNotCapturedDueToFailure;
+                    returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError;
                 }
 
                 LaneContext.LaneStatus = LaneContext.Config.Application.EnhancedLaneStatus ? LaneStatus.PromptingToRemoveCard : LaneStatus.RemovingCard;
@@ -442,7 +442,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                         // read.
                         finalizeTransactionBeginningEventArgs = new FinalizeTransactionBeginningEventArgs(BeginningEventAction.DefaultEmvResponse);
                     }
-                    if (finalizeTransactionBeginningEventArgs.CardDataEntryMethod == CardDataEntryMethods.Chip)
+                    if (finalizeTransactionBeginningEventArgs.CardDataEntryMethod == CardDataEntryMethods.ContactIcc)
                     {
                         var offlineResult = OfflineProcessingResult.Approved;
 
@@ -462,13 +462,13 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                         {
                             if (!LaneContext.PinPad.CanDoSignatureEntry)
                             {
-                                qcFinalizedTransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureNotCapturedDueToFailure;
+                                qcFinalizedTransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError;
                             }
                             else
                             {
                                 qcFinalizedTransactionData.Signature = await PinPadHelper.GetSignatureDataAsync(LaneContext, getSignatureEntryBeginningEventArgs ).ConfigureAwait(false);
                                 if (qcFinalizedTransactionData.Signature != null)
-                                    qcFinalizedTransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.Signed;
+                                    qcFinalizedTransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignaturePresent;
                             } 
                         }
                     }
@@ -486,8 +486,8 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 if (finalizeTransactionBeginningEventArgs.Approved && TransactionData.Lane.Config.PinPad.IsUnattended && TransactionTypeThatRequiredSignatureChangeForUnAttendedDevices.Contains(TransactionData.TransactionType))
                 {
                     // 204-Signature not captured due to second tap.
-                    returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureSecondTap;
-                    TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureSecondTap;
+                    returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequired;
+                    TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequired;
                 }
             }
             catch (PinPadException e)
@@ -498,8 +498,8 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                         TransactionData.Lane.Config.PinPad.IsUnattended &&
                         TransactionTypeThatRequiredSignatureChangeForUnAttendedDevices.Contains(TransactionData.TransactionType))
                     {
-                        returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureSecondTap;
-                        TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureSecondTap;
+                        returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequired;
+                        TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequired;
                     }
 
                     throw;
@@ -511,21 +511,21 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 {
                     returnValue = new FinalizedTransactionData
                     {
-                        SignatureStatusCodeDto = SignatureStatusCodeDto.Cancelled,
+                        SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredCancelledByCardholder,
                     };
                 }
-                else if (e.Status == TransactionFlowStatus.TimeOut)
+                else if (e.Status == TransactionFlowStatus.Timeout)
                 {
                     returnValue = new FinalizedTransactionData
                     {
-                        SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureTimedOut,
+                        SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError,
                     };
                 }
                 else
                 {
                     returnValue = new FinalizedTransactionData
                     {
-                        SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureNotCapturedDueToPinPadError,
+                        SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError,
                     };
                 }
 
@@ -553,7 +553,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             // unlike the normal finalize event, the offline flag is not checked here.
             eventArgs.ProcessedOnline = hostResponse.StatusCode != TransactionFlowStatus.FailedDeviceToHostConnection && !FailedToGoOnline;
             eventArgs.ApprovalCode = hostResponse.HostApprovalNumber;
-            eventArgs.CardDataEntryMethod = CardDataEntryMethods.Chip;
+            eventArgs.CardDataEntryMethod = CardDataEntryMethods.ContactIcc;
             eventArgs.ResponseTags = responseTags;
             eventArgs.IsOfflineTransaction = IsOfflineTransaction;
             eventArgs.Prompt = "Pre-Read Successful";
@@ -582,7 +582,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             // online attempt failed.
             eventArgs.ProcessedOnline = hostResponse.StatusCode != TransactionFlowStatus.FailedDeviceToHostConnection && !IsOfflineTransaction && !FailedToGoOnline;
             eventArgs.ApprovalCode = hostResponse.HostApprovalNumber;
-            eventArgs.CardDataEntryMethod = CardDataEntryMethods.Chip;
+            eventArgs.CardDataEntryMethod = CardDataEntryMethods.ContactIcc;
             eventArgs.ResponseTags = responseTags;
             eventArgs.IsOfflineTransaction = IsOfflineTransaction;
             eventArgs.TransactionType = TransactionData.TransactionType;
@@ -668,7 +668,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                     // An unattended pad that cannot capture signatures records "second tap" rather
                     // than a capture failure.
                     TransactionData.SignatureStatusCodeDto =
-                        LaneContext.Config.PinPad.IsUnattended ? SignatureStatusCodeDto.SignatureSecondTap : SignatureStatusCodeDto.SignatureNotCapturedDueToFailure;
+                        LaneContext.Config.PinPad.IsUnattended ? SignatureStatusCodeDto.SignatureRequired : SignatureStatusCodeDto.SignatureRequiredPinPadError;
                 }
                 else
                 {
@@ -681,29 +681,29 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                         // "required".
                         if (TransactionData.SignatureData != null)
                         {
-                            TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.Signed;
+                            TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignaturePresent;
                         }
                     }
                     catch (PinPadException e) when (e.Status == TransactionFlowStatus.Cancelled)
                     {
-                        TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.Cancelled;
+                        TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredCancelledByCardholder;
                         Log.Debug("Cardholder cancelled getting the signature", TransactionData);
                     }
-                    catch (PinPadException e) when (e.Status == TransactionFlowStatus.TimeOut)
+                    catch (PinPadException e) when (e.Status == TransactionFlowStatus.Timeout)
                     {
-                        TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureTimedOut;
+                        TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError;
                         Log.Debug("PIN pad timed out getting the signature", TransactionData);
                     }
                     catch (TimeoutException)
                     {
-                        TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureTimedOut;
+                        TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError;
                         Log.Debug("PIN pad timed out while getting the signature", TransactionData);
                     }
                     catch (PinPadException)
                     {
                         // for AnyEDC we want to if the pin pad fails the signature to leave the signature status code as is
                         // it is currently setup to set the signature to sign failed or sign on pin pad
-                        // for AnyEDC we don't want to record SignatureStatusCodeDto.SignatureNotCapturedDueToFailure
+                        // for AnyEDC we don't want to record SignatureStatusCodeDto.SignatureRequiredPinPadError
                         throw;
                     }
                 }
@@ -712,7 +712,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             {
                 // Declined transactions never carry a signature; an approved transaction needing
                 // no signature keeps its status.
-                TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.NotSigned;
+                TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredCancelledByCardholder;
             }
         }
 
@@ -865,8 +865,8 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                     LaneContext.PinPad.CanDoSwipedCardEntry,
                     LaneContext.PinPad.CanDoKeyedCardEntry),
                 TerminalEnvironmentCode = LaneContext.Config.PinPad.IsUnattended
-                    ? TerminalEnvironmentCode.UnattendedOrCustomerPresent.ToString()
-                    : TerminalEnvironmentCode.AttendedOrCashierPresentOnPremise.ToString(),
+                    ? TerminalEnvironmentCode.LocalUnattended.ToString()
+                    : TerminalEnvironmentCode.LocalAttended.ToString(),
                 TerminalType = LaneContext.Config.PinPad.TerminalType,
                 EmvEnabled = true,
                 AllowPartialApprovals = TransactionData.AllowPartialApprovals,
@@ -969,13 +969,13 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 
             // Sets the serial number only when the tag is missing or empty; an existing value is
             // kept.
-            if (!cardData.Tags.ContainsKey(EmvTag.TerminalSerialNumber))
+            if (!cardData.Tags.ContainsKey(EmvTag.InterfaceDeviceSerialNumber))
             {
-                cardData.Tags.Add(EmvTag.TerminalSerialNumber, Encoding.ASCII.GetBytes(serialNumber));
+                cardData.Tags.Add(EmvTag.InterfaceDeviceSerialNumber, Encoding.ASCII.GetBytes(serialNumber));
             }
-            else if (cardData.Tags[EmvTag.TerminalSerialNumber] == null || cardData.Tags[EmvTag.TerminalSerialNumber].Length == 0)
+            else if (cardData.Tags[EmvTag.InterfaceDeviceSerialNumber] == null || cardData.Tags[EmvTag.InterfaceDeviceSerialNumber].Length == 0)
             {
-                cardData.Tags[EmvTag.TerminalSerialNumber] = Encoding.ASCII.GetBytes(serialNumber);
+                cardData.Tags[EmvTag.InterfaceDeviceSerialNumber] = Encoding.ASCII.GetBytes(serialNumber);
             }
         }
 
@@ -986,7 +986,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
         /// <returns>If IssuerScriptResult exists then true; else false;</returns>
         private bool HasIssuerScriptsResult(TlvCollection tags)
         {
-            return tags.ContainsKey(EmvTag.EmvTagIssuerScriptsResult);
+            return tags.ContainsKey(EmvTag.IssuerScriptResults);
         }
 
         /// <summary>
@@ -1000,7 +1000,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             // exists.
             var emvIssuerScriptResults = new TlvCollection
             {
-                new KeyValuePair<EmvTag, byte[]>(EmvTag.EmvTagIssuerScriptsResult, tags[EmvTag.EmvTagIssuerScriptsResult])
+                new KeyValuePair<EmvTag, byte[]>(EmvTag.IssuerScriptResults, tags[EmvTag.IssuerScriptResults])
             };
 
             var update = new TransactionUpdateRequestDto

@@ -415,7 +415,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 {
                     if (returnValue != OfflineProcessingResult.ApprovedUserResponded)
                     {
-                        TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.NoSignatureRequired;
+                        TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureNotRequiredByThresholdAmount;
                     }
                 }
             }
@@ -1051,7 +1051,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             {
                 if (TransactionData.SignatureStatusCodeDto.SignatureIsRequired() && !LaneContext.PinPad.CanDoSignatureEntry)
                 {
-                    returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.NoSignatureDeviceOnline; 
+                    returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureNotRequiredByPaymentType; 
                 }
 
                 LaneContext.LaneStatus = LaneContext.Config.Application.EnhancedLaneStatus ? LaneStatus.PromptingFinishPostProcessing : LaneStatus.Transacting;
@@ -1070,13 +1070,13 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                     // the transaction types in that list.
                     if (hostResponse.IsApproved && TransactionData.Lane.Config.PinPad.IsUnattended && TransactionTypeThatRequiredSignatureChangeForUnAttendedDevices.Contains(this.TransactionData.TransactionType))
                     {
-                        returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.NoSignatureDevice;
-                        TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.NoSignatureDevice;
+                        returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredNotSupportedByPinPad;
+                        TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredNotSupportedByPinPad;
                     }
                     throw;
                 }
 
-                returnValue = new FinalizedTransactionData {SignatureStatusCodeDto = SignatureStatusCodeDto.NoSignatureDeviceError};
+                returnValue = new FinalizedTransactionData {SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError};
                 Log.Error(
                     string.Format(ErrorMessages.DeviceConnectionLost, LaneContext.Config.LaneId),
                     e,
@@ -1132,7 +1132,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             {
                 if (TransactionData.SignatureStatusCodeDto.SignatureIsRequired() && !LaneContext.PinPad.CanDoSignatureEntry)
                 {
-                    returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.NoSignatureDeviceOnline;
+                    returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureNotRequiredByPaymentType;
                 }
 
                 LaneContext.LaneStatus = LaneContext.Config.Application.EnhancedLaneStatus ? LaneStatus.PromptingFinishPostProcessing : LaneStatus.Transacting;
@@ -1141,7 +1141,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 // requirement, whatever the PIN pad returned.
                 if (events.Approved && TransactionData.Lane.Config.PinPad.IsUnattended)
                 {
-                    returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.NoSignatureDevice;
+                    returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredNotSupportedByPinPad;
                 }
             }
             catch (PinPadException e)
@@ -1156,7 +1156,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 // PIN pad errors other than a cancel are swallowed. The result then has a
                 // device-error signature status and no tags are set here, so the caller's tag
                 // check takes the missing-tags path.
-                returnValue = new FinalizedTransactionData { SignatureStatusCodeDto = SignatureStatusCodeDto.NoSignatureDeviceError };
+                returnValue = new FinalizedTransactionData { SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError };
                 Log.Error(
                     string.Format(ErrorMessages.DeviceConnectionLost, LaneContext.Config.LaneId),
                     e,
@@ -1195,7 +1195,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 
             events.ApprovalCode = hostResponse.HostApprovalNumber;
 
-            events.CardDataEntryMethod = CardDataEntryMethods.Chip;
+            events.CardDataEntryMethod = CardDataEntryMethods.ContactIcc;
 
             events.ResponseTags = responseTags;
 
@@ -1241,7 +1241,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 
             events.ApprovalCode = hostResponse.HostApprovalNumber;
 
-            events.CardDataEntryMethod = CardDataEntryMethods.Chip;
+            events.CardDataEntryMethod = CardDataEntryMethods.ContactIcc;
 
             events.ResponseTags = responseTags;
 
@@ -1523,7 +1523,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                                 LaneContext.PinPad.CanDoSwipedCardEntry,
                                 LaneContext.PinPad.CanDoKeyedCardEntry),
 
-                TerminalEnvironmentCode = LaneContext.Config.PinPad.IsUnattended ? TerminalEnvironmentCode.CustomerTerminalAttended.ToString() : TerminalEnvironmentCode.CardholderTerminalAttended.ToString(),
+                TerminalEnvironmentCode = LaneContext.Config.PinPad.IsUnattended ? TerminalEnvironmentCode.LocalUnattended.ToString() : TerminalEnvironmentCode.LocalAttended.ToString(),
                 TerminalType = LaneContext.Config.PinPad.TerminalType,
 
                 EmvEnabled = true,
@@ -1621,14 +1621,14 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             
             // A serial number already on the card data is kept unless it is null or empty, so only
             // a missing value gets the PIN pad's serial number.
-            if (!contactIccData.Tags.ContainsKey(EmvTag.TerminalSerialNumber))
+            if (!contactIccData.Tags.ContainsKey(EmvTag.InterfaceDeviceSerialNumber))
             {
-                contactIccData.Tags.Add(EmvTag.TerminalSerialNumber, Encoding.ASCII.GetBytes(serialNumber));
+                contactIccData.Tags.Add(EmvTag.InterfaceDeviceSerialNumber, Encoding.ASCII.GetBytes(serialNumber));
             }
-            else if ((contactIccData.Tags[EmvTag.TerminalSerialNumber] == null)
-                || (contactIccData.Tags[EmvTag.TerminalSerialNumber].Length == 0))
+            else if ((contactIccData.Tags[EmvTag.InterfaceDeviceSerialNumber] == null)
+                || (contactIccData.Tags[EmvTag.InterfaceDeviceSerialNumber].Length == 0))
             {
-                contactIccData.Tags[EmvTag.TerminalSerialNumber] = Encoding.ASCII.GetBytes(serialNumber);
+                contactIccData.Tags[EmvTag.InterfaceDeviceSerialNumber] = Encoding.ASCII.GetBytes(serialNumber);
             }
         }
 
@@ -1707,7 +1707,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 // Only a debit with offline PIN is considered for this logo. Every other debit
                 // keeps its payment type here, including one where no PIN was entered.
                 if (TransactionData.PaymentType == PaymentType.Debit &&
-                    cvmPerformed == CvmPerformed.Offline)
+                    cvmPerformed == CvmPerformed.OfflinePin)
                 {
                     if (string.IsNullOrEmpty(TransactionData.Lane.Config.Transaction.ProcessMaestroDebitAidWithOffLinePinCvmAsDebit) ||
                         !TransactionData.Lane.Config.Transaction.ProcessMaestroDebitAidWithOffLinePinCvmAsDebit.ToLowerInvariant().Equals("true") ||
@@ -1722,8 +1722,8 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 // Debit becomes credit when no PIN verification was performed at all, or when
                 // online PIN was the method but no PIN block came back from the PIN pad. Offline
                 // PIN alone keeps debit on this path.
-                if (((cvmPerformed & (CvmPerformed.Online | CvmPerformed.Offline)) == CvmPerformed.None)
-                    || (((cvmPerformed & CvmPerformed.Online) != CvmPerformed.None) && (this.TransactionData.CardPinData == null)))
+                if (((cvmPerformed & (CvmPerformed.OnlinePin | CvmPerformed.OfflinePin)) == CvmPerformed.None)
+                    || (((cvmPerformed & CvmPerformed.OnlinePin) != CvmPerformed.None) && (this.TransactionData.CardPinData == null)))
                 {
                     Log.Info("Debit was either identified or selected as the payment type, but is being changed to credit because no PIN was entered.", TransactionData);
                     Log.Certification("Debit was either identified or selected as the payment type, but is being changed to credit because no PIN was entered.");
@@ -1748,7 +1748,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             hostResponse.HostResponseMessage = null;
             hostResponse.HostTransactionId = null;
             hostResponse.StatusCode = TransactionFlowStatus.Declined;
-            hostResponse.TriPosHostResponseCode = TriPosHostResponseCode.Declined;
+            hostResponse.TriPosHostResponseCode = TriPosHostResponseCode.Decline;
         }
 
         void SetPostHostResponseForDeclineAfterOnlineApproval(IHostResponse hostResponse)
@@ -1762,7 +1762,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             hostResponse.HostResponseMessage = null;
             hostResponse.HostTransactionId = null;
             hostResponse.StatusCode = TransactionFlowStatus.Declined;
-            hostResponse.TriPosHostResponseCode = TriPosHostResponseCode.Declined;
+            hostResponse.TriPosHostResponseCode = TriPosHostResponseCode.Decline;
         }
 
         async Task PostHostProcessingFinalizeExceptionAsync(IHostResponse hostResponse, Exception exception)
@@ -1882,14 +1882,14 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 
         private bool HasIssuerScriptsResult(TlvCollection tags)
         {
-            return tags.ContainsKey(EmvTag.IssuerScriptResult);
+            return tags.ContainsKey(EmvTag.IssuerScriptResults);
         }
 
         private void QueueTransactionUpdate(IHostResponse hostResponse, TlvCollection tags)
         {
             var tlvCollection = new TlvCollection();
             // Only the issuer script result tag is forwarded, copied into its own collection.
-            tlvCollection.Add(new KeyValuePair<EmvTag, byte[]>(EmvTag.IssuerScriptResult, tags[EmvTag.IssuerScriptResult]));
+            tlvCollection.Add(new KeyValuePair<EmvTag, byte[]>(EmvTag.IssuerScriptResults, tags[EmvTag.IssuerScriptResults]));
 
             var transactionUpdateRequestDto = new TransactionUpdateRequestDto
             {
@@ -1957,7 +1957,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 {
                     // Without signature hardware, unattended lanes record no-device and attended
                     // lanes record no-device-online.
-                    TransactionData.SignatureStatusCodeDto = TransactionData.Lane.Config.PinPad.IsUnattended ? SignatureStatusCodeDto.NoSignatureDevice : SignatureStatusCodeDto.NoSignatureDeviceOnline;
+                    TransactionData.SignatureStatusCodeDto = TransactionData.Lane.Config.PinPad.IsUnattended ? SignatureStatusCodeDto.SignatureRequiredNotSupportedByPinPad : SignatureStatusCodeDto.SignatureNotRequiredByPaymentType;
                 }
                 else
                 {
@@ -1973,7 +1973,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                         {
                             // The status becomes asked only when the PIN pad returned signature
                             // data. A null result leaves the earlier status in place.
-                            TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredAsked;
+                            TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequired;
                         }
                     }
                     catch (PinPadException e)
@@ -1982,7 +1982,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                         // other PIN pad error is rethrown.
                         if (e.Status == TransactionFlowStatus.CardholderCanceled)
                         {
-                            TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRefused;
+                            TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredCancelledByCardholder;
                             Log.Debug("Cardholder cancelled getting the signature", TransactionData);
                             return;
                         }
@@ -1993,7 +1993,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             }
             else  if (!hostResponse.IsApproved)
             {
-                TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.NoSignatureRequired;
+                TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureNotRequiredByThresholdAmount;
             }
         }
     }

@@ -73,7 +73,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 TransactionData.Lane.Config.PinPad.IsUnattended &&
                 !LaneContext.PinPad.CanDoSignatureEntry)
             {
-                TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.CustomerIndicatedNoSignatureAllowed;
+                TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureNotRequiredByPaymentType;
             }
 
             return OfflineProcessingResult.Completed;

@@ -84,7 +84,7 @@ internal abstract class MsrTransactionFlow : CustomTransactionFlow
 			if (TransactionData.Lane.Config.PinPad.IsUnattended
 				&& TransactionTypeThatRequiredSignatureChangeForUnAttendedDevices.Contains (TransactionData.TransactionType))
 			{
-				TransactionData.SignatureStatusCodeDto = Shared.Common.SignatureStatusCodeDto.UnsupportedLocationOrUnattended;
+				TransactionData.SignatureStatusCodeDto = Shared.Common.SignatureStatusCodeDto.SignatureNotRequiredByUnattendedPinPad;
 			}
 		}
 
@@ -115,7 +115,7 @@ internal abstract class MsrTransactionFlow : CustomTransactionFlow
 			// is set before finishing so the pin pad does not prompt for one.
 			if (hostResponse.StatusCode == Shared.Common.TransactionFlowStatus.Success && TransactionData.CustomFlow is { IsQuickChip: false })
 			{
-				TransactionData.SignatureStatusCodeDto = Shared.Common.SignatureStatusCodeDto.NoSignatureRequired;
+				TransactionData.SignatureStatusCodeDto = Shared.Common.SignatureStatusCodeDto.SignatureNotRequiredByThresholdAmount;
 			}
 		}
 
@@ -191,7 +191,7 @@ internal abstract class MsrTransactionFlow : CustomTransactionFlow
 			if (TransactionData.Lane.Config.PinPad.IsUnattended
 				&& TransactionTypeThatRequiredSignatureChangeForUnAttendedDevices.Contains (TransactionData.TransactionType))
 			{
-				TransactionData.SignatureStatusCodeDto = Shared.Common.SignatureStatusCodeDto.UnsupportedLocationOrUnattended;
+				TransactionData.SignatureStatusCodeDto = Shared.Common.SignatureStatusCodeDto.SignatureNotRequiredByUnattendedPinPad;
 			}
 		}
 
@@ -253,25 +253,25 @@ internal abstract class MsrTransactionFlow : CustomTransactionFlow
 		// Entry modes not listed here leave the card data entry method at its default.
 		switch (TransactionData.EntryMode)
 		{
-			case Shared.Models.TransactionDataEntryModeDto.Manual
-			or Shared.Models.TransactionDataEntryModeDto.Encrypted:
+			case Shared.Models.TransactionDataEntryModeDto.Keyed
+			or Shared.Models.TransactionDataEntryModeDto.FSwipe:
 				{
 					finalizeTransactionBeginningEventArgs.CardDataEntryMethod =
 						Shared.Common.CardDataEntryMethods.SwipeOrManualEntry;
 					break;
 				}
 
-			case Shared.Models.TransactionDataEntryModeDto.Emv:
+			case Shared.Models.TransactionDataEntryModeDto.ContactIcc:
 				{
 					finalizeTransactionBeginningEventArgs.CardDataEntryMethod =
-						Shared.Common.CardDataEntryMethods.Chip;
+						Shared.Common.CardDataEntryMethods.ContactIcc;
 					break;
 				}
 
-			case Shared.Models.TransactionDataEntryModeDto.Contactless:
+			case Shared.Models.TransactionDataEntryModeDto.ContactlessIcc:
 				{
 					finalizeTransactionBeginningEventArgs.CardDataEntryMethod =
-						Shared.Common.CardDataEntryMethods.Contactless;
+						Shared.Common.CardDataEntryMethods.ContactlessIcc;
 					break;
 				}
 		}
@@ -292,7 +292,7 @@ internal abstract class MsrTransactionFlow : CustomTransactionFlow
 			if (Shared.Common.SignatureStatusCodeExtension.SignatureIsRequired (TransactionData.SignatureStatusCodeDto) == true
 				&& LaneContext.PinPad.CanDoSignatureEntry == false)
 			{
-				finalizedData.SignatureStatusCodeDto = Shared.Common.SignatureStatusCodeDto.HardwareFailure;
+				finalizedData.SignatureStatusCodeDto = Shared.Common.SignatureStatusCodeDto.SignatureRequiredPinPadError;
 			}
 
 			// The lane status changes before the pin pad call, so it is already set if that call
@@ -318,7 +318,7 @@ internal abstract class MsrTransactionFlow : CustomTransactionFlow
 
 			finalizedData = new Shared.Common.FinalizedTransactionData
 			{
-				SignatureStatusCodeDto = Shared.Common.SignatureStatusCodeDto.DeviceCommunicationError
+				SignatureStatusCodeDto = Shared.Common.SignatureStatusCodeDto.SignatureRequiredPinPadError
 			};
 
 			Shared.Logging.Log.Error

@@ -116,7 +116,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
         /// </summary>
         private async Task PromptForBillingZipCodeEntry()
         {
-            var isKeyed = this.jm.EntryMode == TransactionDataEntryModeDto.Manual;
+            var isKeyed = this.jm.EntryMode == TransactionDataEntryModeDto.Keyed;
             // Benefit cards and QuickChip-enabled lanes never get the postal code prompt, and the
             // PIN pad must support postal code entry.
             if (!this.IsQuickChipEnabled() &&

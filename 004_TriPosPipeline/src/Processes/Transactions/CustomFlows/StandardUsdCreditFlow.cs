@@ -63,7 +63,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             // get the card security code from the PIN pad. There are situations where
             // this won't be possible, which assumes the card security code would have already been
             // entered using the payment application.
-            var isKeyed = this.jm.EntryMode == TransactionDataEntryModeDto.Manual;
+            var isKeyed = this.jm.EntryMode == TransactionDataEntryModeDto.Keyed;
             // True here means the PIN pad prompt is not needed, because the code was already
             // handled elsewhere or cannot be asked for; only false leads to the prompt below.
             var canRequestSecurityCode = false;
@@ -76,7 +76,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             {
                 // Encrypted keyed data skips the prompt unless the application reports that it
                 // received the code; only ApplicationReceived leaves the flag false.
-                if (((EncryptedKeyedCardData)this.CardData).SecurityCodeNotPresentReason != SecurityCodeNotPresentReason.ApplicationReceived)
+                if (((EncryptedKeyedCardData)this.CardData).SecurityCodeNotPresentReason != SecurityCodeNotPresentReason.Provided)
                 {
                     canRequestSecurityCode = true;
                 }
@@ -88,7 +88,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 // reason leaves the flag false and leads to the prompt.
                 if (string.IsNullOrWhiteSpace(keyedCardData.SecurityCode))
                 {
-                    if (keyedCardData.SecurityCodeNotPresentReason == SecurityCodeNotPresentReason.Cid)
+                    if (keyedCardData.SecurityCodeNotPresentReason == SecurityCodeNotPresentReason.Provided)
                     {
                         canRequestSecurityCode = true;
                     }
@@ -177,7 +177,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             // get the card security code from the PIN pad. There are situations where
             // this won't be possible, which assumes the card security code would have already been
             // entered using the payment application.
-            var isKeyed = this.jm.EntryMode == TransactionDataEntryModeDto.Manual;
+            var isKeyed = this.jm.EntryMode == TransactionDataEntryModeDto.Keyed;
             var canRequestSecurityCode = false;
             if (!isKeyed || !this.LaneContext.PinPad.CanDoSecurityCodeEntry)
             {
@@ -185,7 +185,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             }
             else if (this.CardData is EncryptedKeyedCardData)
             {
-                if (((EncryptedKeyedCardData)this.CardData).SecurityCodeNotPresentReason != SecurityCodeNotPresentReason.ApplicationReceived)
+                if (((EncryptedKeyedCardData)this.CardData).SecurityCodeNotPresentReason != SecurityCodeNotPresentReason.Provided)
                 {
                     canRequestSecurityCode = true;
                 }
@@ -195,7 +195,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 var keyedCardData = (KeyedCardData)this.CardData;
                 if (string.IsNullOrWhiteSpace(keyedCardData.SecurityCode))
                 {
-                    if (keyedCardData.SecurityCodeNotPresentReason == SecurityCodeNotPresentReason.Cid)
+                    if (keyedCardData.SecurityCodeNotPresentReason == SecurityCodeNotPresentReason.Provided)
                     {
                         canRequestSecurityCode = true;
                     }

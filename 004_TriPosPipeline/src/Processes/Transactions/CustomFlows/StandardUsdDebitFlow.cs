@@ -38,7 +38,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 
             // Keyed debit is refused before anything else, so card data is not examined for manual
             // entry.
-            if (this.jm.EntryMode == TransactionDataEntryModeDto.Manual)
+            if (this.jm.EntryMode == TransactionDataEntryModeDto.Keyed)
             {
                 throw new PinPadException(TransactionFlowStatus.Failed, ErrorMessages.DebitNotAllowed);
             }
@@ -67,7 +67,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
         {
             Log.Debug("Initiating user interaction for USD Debit", this.jm);
 
-            if (this.jm.EntryMode == TransactionDataEntryModeDto.Manual)
+            if (this.jm.EntryMode == TransactionDataEntryModeDto.Keyed)
             {
                 throw new PinPadException(TransactionFlowStatus.Failed, ErrorMessages.DebitNotAllowed);
             }

@@ -67,7 +67,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             {
                 var encryptedKeyedCardData = (EncryptedKeyedCardData)CardData;
 
-                if (encryptedKeyedCardData.SecurityCodeNotPresentReason != SecurityCodeNotPresentReason.ManuallyEntered)
+                if (encryptedKeyedCardData.SecurityCodeNotPresentReason != SecurityCodeNotPresentReason.Provided)
                 {
                     cscIsNotNeeded = true;
                 }
@@ -157,7 +157,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             {
                 var encryptedKeyedCardData = (EncryptedKeyedCardData)CardData;
 
-                if (encryptedKeyedCardData.SecurityCodeNotPresentReason != SecurityCodeNotPresentReason.ManuallyEntered)
+                if (encryptedKeyedCardData.SecurityCodeNotPresentReason != SecurityCodeNotPresentReason.Provided)
                 {
                     cscIsNotNeeded = true;
                 }

@@ -36,7 +36,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Fleet
                 { 2, SupportedFleetPrompts.VehicleNumber },
                 { 3, SupportedFleetPrompts.DriverIdNumber },
                 { 4, SupportedFleetPrompts.DriverLicense },
-                { 5, SupportedFleetPrompts.UserId },
+                { 5, SupportedFleetPrompts.UserID },
                 { 6, SupportedFleetPrompts.FleetData },
                 { 7, SupportedFleetPrompts.PromptForDepartmentNumber },
                 { 8, SupportedFleetPrompts.PromptForServiceType },
@@ -191,7 +191,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Fleet
             
             // The tag bytes become an uppercase hex string with no separators, so every later
             // offset counts hex characters, two per byte.
-            var tag9f6e = ParseTag9F6E(BitConverter.ToString(tags[EmvTag.TransactionDiscretionaryData]).Replace("-", ""));
+            var tag9f6e = ParseTag9F6E(BitConverter.ToString(tags[EmvTag.FormFactorIndicator]).Replace("-", ""));
             if (!string.IsNullOrEmpty(tag9f6e.ProductTypeCode))
             {
                 // Padding to 4 bits per hex digit keeps the leading zeros, so that index 0 is
@@ -203,7 +203,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Fleet
                 if (productTypeCode[0] == 0)
                 {
                     if (productTypeCode[7] == 1)
-                        PromptFlags.Add(SupportedFleetPrompts.VehicleId);
+                        PromptFlags.Add(SupportedFleetPrompts.VehicleID);
 
                     if (productTypeCode[6] == 1)
                         PromptFlags.Add(SupportedFleetPrompts.VehicleNumber);

@@ -11,7 +11,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Fleet
     {
         public override void FindRequiredFleetPromptsFromTags(TlvCollection tags)
         {
-            if (tags != null && tags.ContainsKey(EmvTag.TransactionDiscretionaryData))
+            if (tags != null && tags.ContainsKey(EmvTag.FormFactorIndicator))
             {
                 RequiredFleetPromptsList = GetPromptsFromTag9F6E(tags);
             }
@@ -27,13 +27,13 @@ namespace TriPos.Pipeline.Processes.Transactions.Fleet
             RequiredFleetPromptsList = new System.Collections.Generic.List<SupportedFleetPrompts>();
             await CheckIfFuelOnlyCardAsync(transactionData).ConfigureAwait(false);
             TlvCollection tags = null;
-            if (transactionData.CardData.EntryMode == TransactionDataEntryModeDto.ChipContact)
+            if (transactionData.CardData.EntryMode == TransactionDataEntryModeDto.ContactIcc)
             {
                 // The cast follows the entry mode. If the card data is not of the expected type,
                 // the cast gives null and reading .Tags throws.
                 tags = (transactionData.CardData as ContactIccCardData).Tags;
             }
-            else if (transactionData.CardData.EntryMode == TransactionDataEntryModeDto.ChipContactless)
+            else if (transactionData.CardData.EntryMode == TransactionDataEntryModeDto.ContactlessIcc)
             {
                 tags = (transactionData.CardData as ContactlessIccCardData).Tags;
             }
@@ -42,15 +42,15 @@ namespace TriPos.Pipeline.Processes.Transactions.Fleet
             // card data's entry mode. Tags are null unless the card data entry mode is chip.
             switch (transactionData.EntryMode)
             {
-                case TransactionDataEntryModeDto.Manual:
+                case TransactionDataEntryModeDto.Keyed:
                     FindRequiredFleetPromptsForManualEntry();
                     break;
                 case TransactionDataEntryModeDto.Swiped:
                     // get prompts from Variable 430 service indicator
                     FindRequiredFleetPromptsFromVariable430(transactionData.CardData.FleetServiceIndicator);
                     break;
-                case TransactionDataEntryModeDto.ChipContact:
-                case TransactionDataEntryModeDto.ChipContactless:
+                case TransactionDataEntryModeDto.ContactIcc:
+                case TransactionDataEntryModeDto.ContactlessIcc:
                     // Here check 9F6E which is Fleet Card Product Definition Data.
                     FindRequiredFleetPromptsFromTags(tags);
                     // If the chip gives no prompts, fall back to the swipe-style service

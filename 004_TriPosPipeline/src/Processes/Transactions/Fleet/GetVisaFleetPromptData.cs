@@ -187,11 +187,11 @@ namespace TriPos.Pipeline.Processes.Transactions.Fleet
 
             // The casts depend on CardData.EntryMode; a card object of another type with this mode
             // throws InvalidCastException.
-            if (transactionData.CardData.EntryMode == TransactionDataEntryModeDto.Chip)
+            if (transactionData.CardData.EntryMode == TransactionDataEntryModeDto.ContactIcc)
             {
                 iccTags = ((ContactIccCardData) transactionData.CardData).Tags;
             }
-            else if (transactionData.CardData.EntryMode == TransactionDataEntryModeDto.Contactless)
+            else if (transactionData.CardData.EntryMode == TransactionDataEntryModeDto.ContactlessIcc)
             {
                 iccTags = ((ContactlessIccCardData) transactionData.CardData).Tags;
             }
@@ -200,14 +200,14 @@ namespace TriPos.Pipeline.Processes.Transactions.Fleet
             // CardData.EntryMode. When the two differ, iccTags can be null in the chip branch.
             switch (transactionData.EntryMode)
             {
-                case TransactionDataEntryModeDto.Manual:
+                case TransactionDataEntryModeDto.Keyed:
                     FindRequiredFleetPromptsForManualEntry();
                     break;
                 case TransactionDataEntryModeDto.Swiped:
                     FindRequiredFleetPromptsFromVariable430(transactionData.CardData.FleetServiceIndicator);
                     break;
-                case TransactionDataEntryModeDto.Chip:
-                case TransactionDataEntryModeDto.Contactless:
+                case TransactionDataEntryModeDto.ContactIcc:
+                case TransactionDataEntryModeDto.ContactlessIcc:
                     // DF32 purchase restrictions are parsed only when present; otherwise the
                     // restrictions stay as an empty default object.
                     if (iccTags != null && iccTags.ContainsKey(EmvTag.FleetPolicyDirectorySelector))
@@ -278,7 +278,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Fleet
 
             if (!string.IsNullOrEmpty(transactionData.Fleet.FleetUserID))
             {
-                RequiredFleetPromptsList.RemoveAll(s => s == SupportedFleetPrompts.IdNumber);
+                RequiredFleetPromptsList.RemoveAll(s => s == SupportedFleetPrompts.IDNumber);
             }
 
             if (!string.IsNullOrEmpty(transactionData.Fleet.FleetJobNumber))

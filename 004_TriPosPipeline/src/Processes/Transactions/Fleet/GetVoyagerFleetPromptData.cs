@@ -35,25 +35,25 @@ namespace TriPos.Pipeline.Processes.Transactions.Fleet
 
             TlvCollection iccTags = null;
 
-            if (transactionData.CardData.EntryMode == TransactionDataEntryModeDto.Chip)
+            if (transactionData.CardData.EntryMode == TransactionDataEntryModeDto.ContactIcc)
             {
                 iccTags = ((ContactIccCardData) transactionData.CardData).Tags;
             }
-            else if (transactionData.CardData.EntryMode == TransactionDataEntryModeDto.Contactless)
+            else if (transactionData.CardData.EntryMode == TransactionDataEntryModeDto.ContactlessIcc)
             {
                 iccTags = ((ContactlessIccCardData) transactionData.CardData).Tags;
             }
 
             switch (transactionData.EntryMode)
             {
-                case TransactionDataEntryModeDto.Manual:
+                case TransactionDataEntryModeDto.Keyed:
                     FindRequiredFleetPromptsForManualEntry();
                     break;
                 case TransactionDataEntryModeDto.Swiped:
                     FindRequiredFleetPromptsFromVariable430(transactionData.CardData.FleetServiceIndicator);
                     break;
-                case TransactionDataEntryModeDto.Chip:
-                case TransactionDataEntryModeDto.Contactless:
+                case TransactionDataEntryModeDto.ContactIcc:
+                case TransactionDataEntryModeDto.ContactlessIcc:
                     FindRequiredFleetPromptsFromTags(iccTags);
 
                     if (RequiredFleetPromptsList.Count < 1)

@@ -93,12 +93,12 @@ namespace TriPos.Pipeline.Processes.Transactions.Fleet
             TlvCollection tags = null;
 
             // The casts depend on CardData.EntryMode matching the runtime card type.
-            if (transactionData.CardData.EntryMode == TransactionDataEntryModeDto.Chip)
+            if (transactionData.CardData.EntryMode == TransactionDataEntryModeDto.ContactIcc)
             {
                 var chipCard = (ContactIccCardData) transactionData.CardData;
                 tags = chipCard.Tags;
             }
-            else if (transactionData.CardData.EntryMode == TransactionDataEntryModeDto.Contactless)
+            else if (transactionData.CardData.EntryMode == TransactionDataEntryModeDto.ContactlessIcc)
             {
                 var chipCard = (ContactlessIccCardData) transactionData.CardData;
                 tags = chipCard.Tags;
@@ -106,14 +106,14 @@ namespace TriPos.Pipeline.Processes.Transactions.Fleet
 
             switch (transactionData.EntryMode)
             {
-                case TransactionDataEntryModeDto.Manual:
+                case TransactionDataEntryModeDto.Keyed:
                     FindRequiredFleetPromptsForManualEntry();
                     break;
                 case TransactionDataEntryModeDto.Swiped:
                     FindRequiredFleetPromptsFromVariable430(transactionData.CardData.FleetServiceIndicator);
                     break;
-                case TransactionDataEntryModeDto.Chip:
-                case TransactionDataEntryModeDto.Contactless:
+                case TransactionDataEntryModeDto.ContactIcc:
+                case TransactionDataEntryModeDto.ContactlessIcc:
                     FindRequiredFleetPromptsFromTags(tags);
 
                     if (RequiredFleetPromptsList.Count < 1)

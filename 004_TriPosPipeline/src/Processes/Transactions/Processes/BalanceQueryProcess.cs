@@ -354,7 +354,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
                                 // where fallback did not apply.
                                 if (CardData == null)
                                 {
-                                    throw new PinPadException(PinPadErrorCode.RetryExceeded, "Unable to obtain card data");
+                                    throw new PinPadException(PinPadErrorCode.Error, "Unable to obtain card data");
                                 }
                             }
                         }
@@ -371,7 +371,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
                 TransactionData.CardData = CardData;
                 TransactionData.Lane = LaneContext;
                 // A balance query never captures a signature.
-                TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.NoSignatureRequired;
+                TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureNotRequiredByThresholdAmount;
                 
                 // The payment type has to be set before GetCustomFlow, because the flow is chosen
                 // by PaymentType and, for EBT, by entry mode.
@@ -653,7 +653,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
             // A keyed debit-only card is rejected before any flow is created.
             if (TransactionData.IsCardDebitOnly && TransactionData.EntryMode == TransactionDataEntryModeDto.Keyed)
             {
-                throw new TriPos.PinPads.Exceptions.PinPadException(TriPos.PinPads.Exceptions.PinPadErrorCode.UserEntryError, "A debit only card was keyed in on the PIN pad. Debit cards must be swiped.");
+                throw new TriPos.PinPads.Exceptions.PinPadException(TriPos.PinPads.Exceptions.PinPadErrorCode.KeyedDebitCard, "A debit only card was keyed in on the PIN pad. Debit cards must be swiped.");
             }
 
             // If PaymentType is neither Gift nor EBT, this method returns null.
@@ -667,11 +667,11 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
             {
                 // The EBT flow is picked by entry mode: contact chip, contactless chip, or any
                 // other entry method.
-                if (TransactionData.EntryMode == TransactionDataEntryModeDto.ContactEmv)
+                if (TransactionData.EntryMode == TransactionDataEntryModeDto.ContactIcc)
                 {
                     customFlow = new UsdEbtEmvFlow(LaneContext, Host, TransactionData, CardData, TransactionType.BalanceQuery);
                 }
-                else if (TransactionData.EntryMode == TransactionDataEntryModeDto.ContactlessEmv)
+                else if (TransactionData.EntryMode == TransactionDataEntryModeDto.ContactlessIcc)
                 {
                     customFlow = new UsdEbtEmvContactlessFlow(LaneContext, Host, TransactionData, CardData, TransactionType.BalanceQuery);
                 }
@@ -704,7 +704,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
 
             if (LaneContext.Config.Transaction.IsEmvSupported)
             {
-                allowedEntryMethods |= CardDataEntryMethods.Contact;
+                allowedEntryMethods |= CardDataEntryMethods.ContactIcc;
             }
 
             // The store setting wins when it is present. Otherwise the PIN pad's capability is
@@ -742,7 +742,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
             // handle it like any other read failure.
             if (CardData == null)
             {
-                throw new PinPadException(PinPadErrorCode.RetryExceeded, "Unable to obtain card data");
+                throw new PinPadException(PinPadErrorCode.Error, "Unable to obtain card data");
             }
         }
 
@@ -804,8 +804,8 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
                 DuplicateCheckDisable = !TransactionData.CheckForDuplicateTransactions,
                 EmvEnabled = LaneContext.Config.Transaction.IsEmvSupported,
                 TerminalEnvironmentCode = LaneContext.Config.PinPad.IsUnattended
-                    ? TerminalEnvironmentCode.LocalAttendedUnmonitoredAutomatedTerminal
-                    : TerminalEnvironmentCode.LocalAttendedMonitoredAutomatedTerminal,
+                    ? TerminalEnvironmentCode.LocalUnattended
+                    : TerminalEnvironmentCode.LocalAttended,
                 RequestId = LaneContext.RequestId,
                 StoreCard = TransactionData.StoreCard,
                 GiftCardProgram = GiftCardProgram,
@@ -866,7 +866,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
                 hostResponse.BalanceAmount = hostResult.HostBalanceAmount;
                 hostResponse.BalanceCurrencyCode = hostResult.HostBalanceCurrencyCode;
                 // A partial approval counts as approved.
-                hostResponse.HostRequestWasApproved = (hostResult.TriPosHostResponseCode == TriPosHostResponseCode.Approval) || (hostResult.TriPosHostResponseCode == TriPosHostResponseCode.PartialApproval);
+                hostResponse.HostRequestWasApproved = (hostResult.TriPosHostResponseCode == TriPosHostResponseCode.Approved) || (hostResult.TriPosHostResponseCode == TriPosHostResponseCode.PartialApproval);
                 hostResponse.IsApproved = hostResponse.HostRequestWasApproved;
 
                 hostResponse.StatusCode = hostResponse.IsApproved
@@ -936,8 +936,8 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
         private CustomTransactionFlow GetLocalBalanceQueryFlow(CurrencyCodeDto transactionCurrencyCode)
         {
             // The local balance flow supports only USD and CAD. Any other currency throws.
-            if (transactionCurrencyCode == CurrencyCodeDto.USD ||
-            transactionCurrencyCode == CurrencyCodeDto.CAD)
+            if (transactionCurrencyCode == CurrencyCodeDto.Usd ||
+            transactionCurrencyCode == CurrencyCodeDto.Cad)
             {
                 return new BalanceQueryFlow(LaneContext, Host, TransactionData, CardData);
             }

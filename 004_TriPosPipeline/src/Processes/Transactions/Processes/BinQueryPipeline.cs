@@ -18,7 +18,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
         /// offered.
         /// </summary>
         private const CardDataEntryMethods AllowedEntryMethods = CardDataEntryMethods.Swiped
-                                                                  | CardDataEntryMethods.Manual;
+                                                                  | CardDataEntryMethods.Keyed;
 
         private readonly IHost host;
         private readonly ICardDataProvider cardDataProvider;
@@ -54,7 +54,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
             // alone.
             if (request.InvokeManualEntry)
             {
-                defaultAllowedEntryMethods = CardDataEntryMethods.Manual;
+                defaultAllowedEntryMethods = CardDataEntryMethods.Keyed;
             }
 
             // Reads card data at the PIN pad first, then reuses the card-data-supplied overload so

@@ -17,7 +17,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
 {
     public class CreateTokenPipeline : IProcessRequest<CreateTokenRequestDto, CreateTokenResponseDto>
     {
-        private const CardDataEntryMethods EntryMethods = CardDataEntryMethods.Swipe | CardDataEntryMethods.Keyed | CardDataEntryMethods.Tap;
+        private const CardDataEntryMethods EntryMethods = CardDataEntryMethods.Swiped | CardDataEntryMethods.Keyed | CardDataEntryMethods.Tap;
         private readonly IHost host;
         private readonly ICardDataProvider cardDataProvider;
         private readonly ICardInfoProvider cardInfoProvider;
@@ -81,7 +81,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
 
         private bool IsInsertAllowed(CardDataEntryMethods allowedEntryMethods)
         {
-            return allowedEntryMethods.HasFlag(CardDataEntryMethods.Insert);
+            return allowedEntryMethods.HasFlag(CardDataEntryMethods.ContactIcc);
         }
         private bool IsFallbackError(TransactionFlowStatus status)
         {
@@ -196,9 +196,9 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
             };
             // Swipe and keyed reads clean up the EMV flow themselves; any other entry mode goes
             // through the pad's finalize, which takes the signature settings.
-            if (response.EntryMode == TransactionDataEntryModeDto.Swipe)
+            if (response.EntryMode == TransactionDataEntryModeDto.Swiped)
             {
-                await laneContext.PinPad.RestoreAndClearStateEmvFlow(response.IsApproved,TransactionType.CreateToken, TransactionDataEntryModeDto.Swipe).ConfigureAwait(false);
+                await laneContext.PinPad.RestoreAndClearStateEmvFlow(response.IsApproved,TransactionType.CreateToken, TransactionDataEntryModeDto.Swiped).ConfigureAwait(false);
                 await finalizeTransactionEvent.Prompt.DisplayTimedMessageAsync(false, laneContext,  3000).ConfigureAwait(false);
                 // Card removal and reset are only done when the pad is configured to wait for
                 // removal.
@@ -254,7 +254,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
 
                     await laneContext.PinPad.ResetAsync().ConfigureAwait(false);
 
-                    throw new PinPadException(PinPadErrorCode.FunctionNotSupported, manualEntryNotSupported);
+                    throw new PinPadException(PinPadErrorCode.Error, manualEntryNotSupported);
                 }
 
                 entryMethods = CardDataEntryMethods.Keyed;
@@ -263,7 +263,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
             {
                 // Chip methods are only offered for card entry, so the fallback logic in the loop
                 // never applies to manual entry.
-                entryMethods |= CardDataEntryMethods.Insert | CardDataEntryMethods.ContactlessIcc;
+                entryMethods |= CardDataEntryMethods.ContactIcc | CardDataEntryMethods.ContactlessIcc;
             }
 
             CardData cardData = null;
@@ -304,7 +304,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
                         // next attempt can only use swipe, keyed or tap. Once removed,
                         // IsInsertAllowed fails, so a second chip fallback cannot occur in the
                         // same request.
-                        entryMethods &= ~CardDataEntryMethods.Insert;
+                        entryMethods &= ~CardDataEntryMethods.ContactIcc;
                         entryMethods &= ~CardDataEntryMethods.ContactlessIcc;
                         // On the last attempt the card is not prompted out and emvFallback is not
                         // recorded; the loop then ends with cardData still null.
@@ -362,8 +362,8 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
                 response.BinValue = cardInfo.BinValue;
                 // Only a chip read that followed a technical fallback is reported as
                 // SwipeFallback; a non-technical fallback keeps the card's own entry mode.
-                response.EntryMode = cardData.EntryMode == TransactionDataEntryModeDto.Icc && !string.IsNullOrEmpty(emvFallback) && emvFallback.ToLower() == EmvFallbackType.Technical.ToString().ToLower() ?
-                    TransactionDataEntryModeDto.SwipeFallback
+                response.EntryMode = cardData.EntryMode == TransactionDataEntryModeDto.ContactIcc && !string.IsNullOrEmpty(emvFallback) && emvFallback.ToLower() == EmvFallbackType.Technical.ToString().ToLower() ?
+                    TransactionDataEntryModeDto.MagStripeFallback
                     : cardData.EntryMode;
                 response.Language = cardData.Language;
                 response.BinAttributes = binAttributes;
@@ -380,9 +380,9 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
                 // Cleanup follows the same entry-mode split as FinishTransactionAsync so the pad
                 // ends in the same state as on success. cardData may be null here, which takes the
                 // last branch.
-                if (cardData?.EntryMode == TransactionDataEntryModeDto.Swipe)
+                if (cardData?.EntryMode == TransactionDataEntryModeDto.Swiped)
                 {
-                    await laneContext.PinPad.RestoreAndClearStateEmvFlow(false, TransactionType.CreateToken, TransactionDataEntryModeDto.Swipe).ConfigureAwait(false);
+                    await laneContext.PinPad.RestoreAndClearStateEmvFlow(false, TransactionType.CreateToken, TransactionDataEntryModeDto.Swiped).ConfigureAwait(false);
                     await localizedMessages.TokenCreationFailed.DisplayTimedMessageAsync(false, laneContext, 3000).ConfigureAwait(false);
                     await laneContext.PinPad.RemoveCardAsync().ConfigureAwait(false);
                     await laneContext.PinPad.ResetAsync().ConfigureAwait(false);

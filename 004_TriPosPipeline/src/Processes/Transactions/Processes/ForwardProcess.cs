@@ -54,7 +54,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
             // bypassed.
             if(request.IsUnattended && responseDto.IsApproved)
             {
-                responseDto.SignatureStatusCodeDto = SignatureStatusCodeDto.EmvSignatureBypassed;
+                responseDto.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureNotRequiredByPaymentType;
             }
             return responseDto;
         }
@@ -106,13 +106,13 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
         }
 
         /// <summary>
-        /// Moves a Pending record to Processing. A missing record also fails the first check, since
-        /// null never equals "Pending".
+        /// Moves a Stored record to Processing. A missing record also fails the first check, since
+        /// null never equals "Stored".
         /// </summary>
         public void MarkStoredMessageProcessing(Guid storedRequestId)
         {
             var storedMessage = StoredMessageRepository.Read(storedRequestId);
-            if (storedMessage?.State != StoredTransactionState.Pending.ToString())
+            if (storedMessage?.State != StoredTransactionState.Stored.ToString())
             {
                 Log.Warn($"The stored message for the requestId {storedRequestId} has been already marked as processed.", storedRequestId);
                 throw new StoredMessageNotFoundException($"Unable to find the stored message with the requestId {storedRequestId}");

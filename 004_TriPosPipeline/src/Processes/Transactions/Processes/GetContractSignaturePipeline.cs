@@ -54,7 +54,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
                 if (!laneContext.PinPad.CanDoSignatureEntry)
                 {
                     response.CardHolderPinpadAction = CardHolderPinpadAction.Cancel;
-                    response.Signature.SignatureStatusCode = SignatureStatusCodeDto.StatusDeviceNotSupportContracts;
+                    response.Signature.SignatureStatusCode = SignatureStatusCodeDto.SignatureRequiredNotSupportedByPinPad;
                     return response;
                 }
 
@@ -68,7 +68,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
                 signature = await laneContext.PinPad.GetContractSignatureAsync(request, beginningEvent).ConfigureAwait(false);
                 // The status is set to OK before the null check; a null signature throws an
                 // exception that no catch here handles, so the caller never receives this OK.
-                response.Signature.SignatureStatusCode = SignatureStatusCodeDto.StatusOk;
+                response.Signature.SignatureStatusCode = SignatureStatusCodeDto.SignaturePresent;
 
                 if (signature == null)
                 {
@@ -78,13 +78,13 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
             catch (PinPadException pinpadEx) when (pinpadEx.Status == TransactionFlowStatus.CustomerCanceled)
             {
                 response.CardHolderPinpadAction = CardHolderPinpadAction.Cancel;
-                response.Signature.SignatureStatusCode = SignatureStatusCodeDto.StatusAbortedByMerchant;
+                response.Signature.SignatureStatusCode = SignatureStatusCodeDto.SignatureRequiredButPromptSuppressedByMerchant;
                 signatureCaptureFailure = true;
             }
             catch (PinPadException pinpadEx) when (pinpadEx.Status == TransactionFlowStatus.Timeout)
             {
                 response.CardHolderPinpadAction = CardHolderPinpadAction.Retry;
-                response.Signature.SignatureStatusCode = SignatureStatusCodeDto.StatusAbortedByCustomer;
+                response.Signature.SignatureStatusCode = SignatureStatusCodeDto.SignatureRequiredCancelledByCardholder;
                 signatureCaptureFailure = true;
                 Log.Error(pinpadEx.Message, pinpadEx, request);
 
@@ -92,7 +92,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
             catch (PinPadException pinpadEx) when (pinpadEx.Status == TransactionFlowStatus.ExceptionOccurred)
             {
                 response.CardHolderPinpadAction = CardHolderPinpadAction.TimeoutExceptionOccurred;
-                response.Signature.SignatureStatusCode = SignatureStatusCodeDto.StatusFailedRetryWithHopper;
+                response.Signature.SignatureStatusCode = SignatureStatusCodeDto.SignatureRequiredPinPadError;
                 signatureCaptureFailure = true;
                 Log.Error(pinpadEx.Message, pinpadEx, request);
             }
@@ -107,7 +107,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
                 }
             }
             // Add signature data and send response back 
-            if (response.Signature.SignatureStatusCode == SignatureStatusCodeDto.StatusOk)
+            if (response.Signature.SignatureStatusCode == SignatureStatusCodeDto.SignaturePresent)
             {
                 response.Signature.SignatureData = signature?.Data;
                 response.Signature.SignatureFormat = signature?.Format.ToString();

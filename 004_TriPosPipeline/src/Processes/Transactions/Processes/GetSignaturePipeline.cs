@@ -42,7 +42,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
             // finally block does not run on this path.
             if (!laneContext.PinPad.CanDoSignatureEntry)
             {
-                return new SignatureResponseDto(null, null, SignatureStatusCodeDto.SignatureEntryNotSupported, requestDto.LaneId);
+                return new SignatureResponseDto(null, null, SignatureStatusCodeDto.SignatureRequiredNotSupportedByPinPad, requestDto.LaneId);
             }
             try
             {
@@ -62,25 +62,25 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
                 {
                     throw new TriPosException("an unexpected null value was returned from the pinpad .");
                 }
-                return new SignatureResponseDto(signatureData.Data, signatureData.Format, SignatureStatusCodeDto.SignatureCollected, requestDto.LaneId);
+                return new SignatureResponseDto(signatureData.Data, signatureData.Format, SignatureStatusCodeDto.SignaturePresent, requestDto.LaneId);
             }
             catch (PinPadException ex) when (ex.Status == TransactionFlowStatus.GetSignatureCancelled)
             {
                 // Set before returning so that finally verifies the PIN pad connection.
                 exceptionOccured = true;
-                return new SignatureResponseDto(null, null, SignatureStatusCodeDto.UserCancelled, requestDto.LaneId);
+                return new SignatureResponseDto(null, null, SignatureStatusCodeDto.SignatureRequiredCancelledByCardholder, requestDto.LaneId);
             }
             catch (PinPadException ex) when (ex.Status == TransactionFlowStatus.GetSignatureAllowDeclineNotSupported)
             {
                 exceptionOccured = true;
                 Log.Error(ex.Message, ex, requestDto);
-                return new SignatureResponseDto(null, null, SignatureStatusCodeDto.PinPadCommunicationError, requestDto.LaneId);
+                return new SignatureResponseDto(null, null, SignatureStatusCodeDto.SignatureRequiredPinPadError, requestDto.LaneId);
             }
             catch (PinPadException ex) when (ex.Status == TransactionFlowStatus.GetSignatureInProgress)
             {
                 exceptionOccured = true;
                 Log.Error(ex.Message, ex, requestDto);
-                return new SignatureResponseDto(null, null, SignatureStatusCodeDto.SignatureEntryInProgress, requestDto.LaneId);
+                return new SignatureResponseDto(null, null, SignatureStatusCodeDto.SignatureRequiredPinPadError, requestDto.LaneId);
             }
             finally
             {

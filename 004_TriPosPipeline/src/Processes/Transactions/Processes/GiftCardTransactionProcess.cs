@@ -443,7 +443,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
             // Manual entry accepts only gift-capable cards and rejects debit-only cards. Swiped,
             // chip and contactless entries skip the debit-only check and need only gift
             // capability.
-            if (this.TransactionData.EntryMode == TransactionDataEntryModeDto.Manual)
+            if (this.TransactionData.EntryMode == TransactionDataEntryModeDto.Keyed)
             {
                 if (this.TransactionData.IsCardDebitOnly)
                 {
@@ -455,7 +455,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
 
                     if (this.TransactionData.IsCardGiftCapable)
                     {
-                        this.TransactionData.PaymentType = PaymentType.GIFT;
+                        this.TransactionData.PaymentType = PaymentType.Gift;
                     }
                     else
                     {
@@ -468,7 +468,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
             {
                 if (this.TransactionData.IsCardGiftCapable)
                 {
-                    this.TransactionData.PaymentType = PaymentType.GIFT;
+                    this.TransactionData.PaymentType = PaymentType.Gift;
                 }
                 else
                 {
@@ -534,12 +534,12 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
             // for that case with a different status. Here it raises a PinPadException with an
             // InvalidDataEntry error code.
             if (this.TransactionData.IsCardDebitOnly &&
-                this.TransactionData.EntryMode == TransactionDataEntryModeDto.Manual)
+                this.TransactionData.EntryMode == TransactionDataEntryModeDto.Keyed)
             {
-                throw new PinPadException(PinPadErrorCode.InvalidDataEntry,
+                throw new PinPadException(PinPadErrorCode.KeyedDebitCard,
                     "A debit only card was keyed in on the PIN pad. Debit cards must be swiped.");
             }
-            else if (this.TransactionData.PaymentType == PaymentType.GIFT)
+            else if (this.TransactionData.PaymentType == PaymentType.Gift)
             {
                 return this.GetLocalGiftFlow(this.LaneContext.Config.Transaction.CurrencyCode);
             }
@@ -557,16 +557,16 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
         {
             // Magnetic stripe entry is always allowed. Every other entry method is added according
             // to config or PIN pad capability.
-            var allowedEntryMethods = CardDataEntryMethods.ToSearchForMsrEntry;
+            var allowedEntryMethods = CardDataEntryMethods.Swiped;
 
             if (this.LaneContext.Config.PinPad.IsManualEntryAllowed && this.LaneContext.PinPad.CanDoKeyedCardEntry)
             {
-                allowedEntryMethods |= CardDataEntryMethods.ToSearchForManualEntry;
+                allowedEntryMethods |= CardDataEntryMethods.Keyed;
             }
 
             if (this.LaneContext.Config.Transaction.IsEmvSupported)
             {
-                allowedEntryMethods |= CardDataEntryMethods.ToSearchForContactChipEntry;
+                allowedEntryMethods |= CardDataEntryMethods.ContactIcc;
             }
 
             // A store-level setting, when present, overrides what the PIN pad can do. When it is
@@ -574,20 +574,20 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
             if (this.LaneContext.Config.StoreConfiguration.ContactlessEmvEnabled ??
                 this.LaneContext.PinPad.CanDoContactIccCardEntry)
             {
-                allowedEntryMethods |= CardDataEntryMethods.ToSearchForContactlessChipEntry;
+                allowedEntryMethods |= CardDataEntryMethods.ContactlessIcc;
             }
 
             if (this.LaneContext.Config.StoreConfiguration.ContactlessMsdEnabled ??
                 this.LaneContext.PinPad.CanDoContactlessMsdCardEntry)
             {
-                allowedEntryMethods |= CardDataEntryMethods.ToSearchForContactlessMsdEntry;
+                allowedEntryMethods |= CardDataEntryMethods.ContactlessMsd;
             }
 
             // InvokeManualEntry replaces all the flags set above, leaving manual entry as the only
             // method, even if config disallows manual entry.
             if (this.InvokeManualEntry)
             {
-                allowedEntryMethods = CardDataEntryMethods.ToSearchForManualEntry;
+                allowedEntryMethods = CardDataEntryMethods.Keyed;
             }
 
             this.LaneContext.LaneStatus = LaneStatus.PinPad;
@@ -679,7 +679,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
                 DuplicateCheckDisable = !this.TransactionData.CheckForDuplicateTransactions,
                 TerminalEMVKernelVersion = this.LaneContext.PinPad.EmvKernelVersion,
                 TerminalModel = this.LaneContext.PinPad.Model,
-                TerminalEnvironmentCode = this.LaneContext.Config.PinPad.IsUnattended ? TerminalEnvironmentCode.Unattended : TerminalEnvironmentCode.Attended,
+                TerminalEnvironmentCode = this.LaneContext.Config.PinPad.IsUnattended ? TerminalEnvironmentCode.LocalUnattended : TerminalEnvironmentCode.LocalAttended,
                 RequestId = this.LaneContext.RequestId,
                 StoreCard = this.TransactionData.StoreCard,
                 GiftCard = this.TransactionData.GiftCard,
@@ -741,7 +741,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
                 result.BalanceCurrencyCode = e.HostBalanceCurrencyCode;
                 // TRANS_OK_WITH_ERROR still counts as an approval. Any other processor code means
                 // not approved, and the status becomes PinPadError.
-                result.HostRequestWasApproved = e.TriPosHostResponseCode == TriPosHostResponseCode.TRANS_OK ||
+                result.HostRequestWasApproved = e.TriPosHostResponseCode == TriPosHostResponseCode.Approved ||
                                           e.TriPosHostResponseCode == TriPosHostResponseCode.TRANS_OK_WITH_ERROR;
                 result.IsApproved = result.HostRequestWasApproved;
                 result.StatusCode = result.IsApproved
@@ -918,7 +918,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
         {
             // Only USD and CAD get the gift flow. Any other currency throws, and the message
             // includes the enum name and its numeric value.
-            if ((int)transactionCurrencyCode == (int)CurrencyCodeDto.USD || transactionCurrencyCode == CurrencyCodeDto.CAD)
+            if ((int)transactionCurrencyCode == (int)CurrencyCodeDto.Usd || transactionCurrencyCode == CurrencyCodeDto.Cad)
             {
                 return new GiftCardFlow(this.LaneContext, this.Host, this.TransactionData, this.CardData);
             }

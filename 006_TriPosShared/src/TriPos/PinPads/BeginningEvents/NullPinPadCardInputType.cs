@@ -50,7 +50,7 @@ namespace TriPos.PinPads.BeginningEvents
         EncryptedContactIccCardData,
 
         /// <summary>
-        /// The card was read (swiped) in the clear.
+        /// The card was read (swiped) through a VAS, as for a financial card read.
         /// </summary>
         Read,
 

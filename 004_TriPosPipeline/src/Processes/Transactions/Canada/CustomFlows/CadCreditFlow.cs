@@ -65,7 +65,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Canada.CustomFlows
             {
                 // Any stated reason, not only one given by the cardholder, means the code is
                 // already accounted for and the pad will not ask again.
-                if (encryptedKeyedCardData.SecurityCodeNotPresentReason != SecurityCodeNotPresentReason.NotIndicated)
+                if (encryptedKeyedCardData.SecurityCodeNotPresentReason != SecurityCodeNotPresentReason.Default)
                 {
                     shouldSecurityCodePomptBeSkipped = true;
                 }
@@ -76,7 +76,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Canada.CustomFlows
                 // already present never does.
                 if (string.IsNullOrWhiteSpace(internalKeyedCardData.SecurityCode))
                 {
-                    if (internalKeyedCardData.SecurityCodeNotPresentReason == SecurityCodeNotPresentReason.ByCardholder)
+                    if (internalKeyedCardData.SecurityCodeNotPresentReason == SecurityCodeNotPresentReason.NotOnCard)
                     {
                         shouldSecurityCodePomptBeSkipped = true;
                     }
@@ -174,7 +174,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Canada.CustomFlows
             }
             else if (CardData is EncryptedKeyedCardData encryptedKeyedCardData)
             {
-                if (encryptedKeyedCardData.SecurityCodeNotPresentReason != SecurityCodeNotPresentReason.NotIndicated)
+                if (encryptedKeyedCardData.SecurityCodeNotPresentReason != SecurityCodeNotPresentReason.Default)
                 {
                     shouldSecurityCodePomptBeSkipped = true;
                 }
@@ -183,7 +183,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Canada.CustomFlows
             {
                 if (string.IsNullOrWhiteSpace(internalKeyedCardData.SecurityCode))
                 {
-                    if (internalKeyedCardData.SecurityCodeNotPresentReason == SecurityCodeNotPresentReason.ByCardholder)
+                    if (internalKeyedCardData.SecurityCodeNotPresentReason == SecurityCodeNotPresentReason.NotOnCard)
                     {
                         shouldSecurityCodePomptBeSkipped = true;
                     }

@@ -57,8 +57,8 @@ namespace TriPos.Pipeline.Processes.Transactions.Canada.CustomFlows
             {
                 // Switches to credit when no PIN CVM was done, when offline PIN was done but no
                 // PIN data is held, or when the AID is on the no-PIN list.
-                if ((cvmPerformed & (CvmPerformed.Online | CvmPerformed.Offline)) == 0 ||
-                    ((cvmPerformed & CvmPerformed.Offline) != 0 && TransactionData.CardPinData == null) ||
+                if ((cvmPerformed & (CvmPerformed.OnlinePin | CvmPerformed.OfflinePin)) == 0 ||
+                    ((cvmPerformed & CvmPerformed.OfflinePin) != 0 && TransactionData.CardPinData == null) ||
                     debitAidsThatCantTakePins.Any(contactLessCardData.ApplicationIdentifier.StartsWith))
                 {
                     Log.Info("Debit was either identified or selected as the payment type, but is being changed to credit because no PIN was entered.", TransactionData);

@@ -34,7 +34,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Canada.CustomFlows
             Log.Debug("Initiating user interaction for CAD Debit", _transactionData);
             // Prompt for pinpad, do cashback, ask for pin
 
-            if (_transactionData.EntryMode == TransactionDataEntryModeDto.Chip || CardData == null || !CardData.HasNonEmvTrack2Data())
+            if (_transactionData.EntryMode == TransactionDataEntryModeDto.ContactIcc || CardData == null || !CardData.HasNonEmvTrack2Data())
             {
                 throw new PinPadException(TransactionFlowStatus.FlowVectorError, ErrorMessages.DebitNotAllowed);
             }
@@ -50,7 +50,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Canada.CustomFlows
         public override async Task StandardUserInteractAsync()
         {
             Log.Debug("Initiating Standard user interaction for CAD Debit", _transactionData);
-            if (_transactionData.EntryMode == TransactionDataEntryModeDto.Chip || CardData == null || !CardData.HasNonEmvTrack2Data())
+            if (_transactionData.EntryMode == TransactionDataEntryModeDto.ContactIcc || CardData == null || !CardData.HasNonEmvTrack2Data())
             {
                 throw new PinPadException(TransactionFlowStatus.FlowVectorError, ErrorMessages.DebitNotAllowed);
             }

@@ -45,8 +45,8 @@ namespace TriPos.Pipeline.Processes.Transactions.Canada.CustomFlows
 
             if (TransactionData.PaymentType == PaymentType.Debit)
             {
-                if ((cvmPerformed & (CvmPerformed.Online | CvmPerformed.Offline)) == 0 ||
-                    ((cvmPerformed & CvmPerformed.Offline) != 0 && TransactionData.CardPinData == null))
+                if ((cvmPerformed & (CvmPerformed.OnlinePin | CvmPerformed.OfflinePin)) == 0 ||
+                    ((cvmPerformed & CvmPerformed.OfflinePin) != 0 && TransactionData.CardPinData == null))
                 {
                     Log.Info("Debit was either identified or selected as the payment type, but is being changed to credit because no PIN was entered.", TransactionData);
                     Log.Certification("Debit was either identified or selected as the payment type, but is being changed to credit because no PIN was entered.");
@@ -108,7 +108,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Canada.CustomFlows
                     if (hostResponse.StatusCode == TransactionFlowStatus.Success)
                     {
                         TransactionData.SignatureData = null;
-                        TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.NA;
+                        TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureNotRequiredByTransactionType;
 
                         var messages = new PinPadPromptMessagesLocalized(LaneContext.PinPad.CultureInfo);
                         await PinPadHelper.DisplayTimedMessageAsync(hostResponse.IsApproved ? messages.Approved : messages.Declined, false, LaneContext, 1000).ConfigureAwait(false);
@@ -192,7 +192,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Canada.CustomFlows
                 // the card approved offline.
                 if ((returnValue == OfflineProcessingResult.DeclinedOffline || !hostResponse.IsApproved) && returnValue != OfflineProcessingResult.ApprovedOffline)
                 {
-                    TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.NA;
+                    TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureNotRequiredByTransactionType;
                 }
             }
 

@@ -21,12 +21,12 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows.EmvSpecificLogic
         private static bool Tag8AIsApprovedExceptCashback(TlvCollection postHostProcessingTags)
         {
             if (postHostProcessingTags == null ||
-                !postHostProcessingTags.ContainsKey(EmvTag.AuthorizationResponseCode))
+                !postHostProcessingTags.ContainsKey(EmvTag.AuthorisationResponseCode))
             {
                 return false;
             }
 
-            return postHostProcessingTags[EmvTag.AuthorizationResponseCode].ToAsciiString()
+            return postHostProcessingTags[EmvTag.AuthorisationResponseCode].ToAsciiString()
                 .Equals(ApprovedExceptCashback);
         }
 

@@ -18,8 +18,8 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows.EmvSpecificLogic
         /// </summary>
         public static readonly EmvTag[] TagsToLogForCertification = new[]
         {
-            EmvTag.Cdol1, EmvTag.Cdol2, EmvTag.CvmList,
-            EmvTag.CaPublicKeyIndex, EmvTag.IssuerApplicationData, EmvTag.TerminalVerificationResults,
+            EmvTag.CardRiskManagementDataObjectList1, EmvTag.CardRiskManagementDataObjectList2, EmvTag.CardholderVerificationMethodList,
+            EmvTag.CertificationAuthorityPublicKeyIndexCard, EmvTag.IssuerApplicationData, EmvTag.TerminalVerificationResults,
             EmvTag.TransactionStatusInformation
         };
 

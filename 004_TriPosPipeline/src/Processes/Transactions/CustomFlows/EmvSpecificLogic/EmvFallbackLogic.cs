@@ -31,7 +31,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows.EmvSpecificLogic
         /// </summary>
         public EmvFallbackType SetEMVFallbackTypeBasedOnProcessorAndCardType(ProcessorName processor, string cardLogo, EmvFallbackType emvFallback)
         {
-            if (processor == ProcessorName.Tsys || processor == ProcessorName.RBS)
+            if (processor == ProcessorName.TSYS || processor == ProcessorName.RBS)
             {
                 // Enum.TryParse is case-sensitive here, so the logo must match the CardBrandDto
                 // member name exactly.

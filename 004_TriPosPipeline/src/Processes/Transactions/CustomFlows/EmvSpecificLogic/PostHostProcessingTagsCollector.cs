@@ -18,11 +18,11 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows.EmvSpecificLogic
         /// </summary>
         private static readonly EmvTag[] TagsThatShouldBeSentToThePinPadForPostHostProcessing = new[]
         {
-            EmvTag.AuthorizationCode,
+            EmvTag.AuthorisationCode,
             EmvTag.AuthorisationResponseCode,
-            EmvTag.IssuerAuthenticationDataTag,
-            EmvTag.Unknown71EmvTag,
-            EmvTag.Unknown72EmvTag
+            EmvTag.IssuerAuthenticationData,
+            EmvTag.IssuerScriptTemplate1,
+            EmvTag.IssuerScriptTemplate2
         };
 
         private readonly ITransactionFlowDto transactionData;

@@ -1,0 +1,157 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using System.Threading;
+using TriPos.Tests.Pipeline;
+using Xunit;
+
+namespace TriPos.Tests.TokenGift
+{
+    /// <summary>
+    /// Jobs 5 (token and payment-account transactions), 6 (gift, balance, EBT voucher) and 7 (BIN and transaction query)
+    /// from the started program on lane 1 (Null PIN pad) to the gateway stand-in.
+    /// </summary>
+    [Collection(StartedProgram.Name)]
+    public class TokenGiftTests
+    {
+        private const string Account = "F2932E21-507D-49AB-8E88-CB663E5BFCE2";
+        private const string Token = "\"tokenId\":\"ABC123\",\"tokenProvider\":\"OmniToken\",\"vaultId\":\"1\",\"cardLogo\":\"Visa\"";
+        private static readonly string ConfigPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "triPOS.config");
+
+        private readonly StartedProgram program;
+
+        public TokenGiftTests(StartedProgram program)
+        {
+            this.program = program;
+        }
+
+        [Theory]
+        [InlineData("POST", "api/v1/sale/token", "{\"laneId\":1,\"transactionAmount\":\"1.00\"," + Token + "}", "<CreditCardSale ", "\"isApproved\":true")]
+        [InlineData("POST", "api/v1/authorization/token", "{\"laneId\":1,\"transactionAmount\":\"1.00\"," + Token + "}", "<CreditCardAuthorization ", "\"isApproved\":true")]
+        [InlineData("POST", "api/v1/refund/token", "{\"laneId\":1,\"transactionAmount\":\"1.00\"," + Token + "}", "<CreditCardCredit ", "\"isApproved\":true")]
+        [InlineData("POST", "api/v1/paymentAccount", "{\"laneId\":1,\"paymentAccountReferenceNumber\":\"R1\"}", "<PaymentAccountCreate ", "\"paymentAccountId\":\"")]
+        [InlineData("PUT", "api/v1/paymentAccount/" + Account, "{\"laneId\":1,\"paymentAccountReferenceNumber\":\"R1\",\"updateCardData\":false}", "<PaymentAccountUpdate ", "\"paymentAccountId\":\"" + Account)]
+        [InlineData("DELETE", "api/v1/paymentAccount/" + Account, null, "<PaymentAccountDelete ", "\"paymentAccountId\":\"" + Account)]
+        [InlineData("POST", "api/v1/sale/" + Account, "{\"laneId\":1,\"transactionAmount\":\"3.00\"}", "<CreditCardSale ", "\"totalAmount\":3.00")]
+        [InlineData("POST", "api/v1/authorization/" + Account, "{\"laneId\":1,\"transactionAmount\":\"3.00\"}", "<CreditCardAuthorization ", "\"totalAmount\":3.00")]
+        [InlineData("POST", "api/v1/refund/" + Account, "{\"laneId\":1,\"transactionAmount\":\"3.00\"}", "<CreditCardCredit ", "\"isApproved\":true")]
+        [InlineData("POST", "api/v1/token/paymetric", "{\"laneId\":1,\"vaultId\":\"V1\"}", "<TokenCreate ", "\"tokenProvider\":\"Paymetric\"")]
+        [InlineData("POST", "api/v1/token/paymetric/1234", "{\"laneId\":1,\"vaultId\":\"V1\"}", "<TokenCreateWithTransID ", "\"tokenProvider\":\"Paymetric\"")]
+        [InlineData("POST", "api/v1/token/omni", "{\"laneId\":1}", "<TokenCreate ", "\"tokenProvider\":\"OmniToken\"")]
+        [InlineData("POST", "api/v1/token/omni/1234", "{\"laneId\":1}", "<TokenCreateWithTransID ", "\"tokenProvider\":\"OmniToken\"")]
+        public void TokenAndPaymentAccountRoutesReachTheGateway(string verb, string path, string json, string sent, string expected)
+        {
+            AssertReachesGateway(new HttpMethod(verb), path, json, sent, expected);
+        }
+
+        [Theory]
+        [InlineData("activate", "<GiftCardActivate ", "\"balanceAmount\":5.00")]
+        [InlineData("reload", "<GiftCardReload ", "\"balanceAmount\":5.00")]
+        [InlineData("unload", "<GiftCardUnload ", "\"balanceAmount\":5.00")]
+        [InlineData("close", "<GiftCardClose ", "\"balanceAmount\":0.00")]
+        [InlineData("balanceTransfer", "<GiftCardBalanceTransfer ", "\"balanceAmount\":5.00")]
+        public void GiftRoutesReachTheGateway(string route, string sent, string expected)
+        {
+            AssertReachesGateway(HttpMethod.Post, "api/v1/gift/" + route, "{\"laneId\":1,\"transactionAmount\":\"5.00\",\"alternateCardNumber1\":\"6035710000000001\"}", sent, expected);
+        }
+
+        [Theory]
+        [InlineData("GET", "api/v1/binQuery/1", null, "<EnhancedBINQuery ", "\"credit\":true")]
+        [InlineData("POST", "api/v1/transactionQuery", "{\"transactionId\":\"4321\"}", "<TransactionQuery ", "\"transactionId\":\"4321\",\"transactionStatus\":\"Approved\",\"transactionStatusCode\":\"Approved\"")]
+        public void BinAndTransactionQueriesReachTheGateway(string verb, string path, string json, string sent, string expected)
+        {
+            AssertReachesGateway(new HttpMethod(verb), path, json, sent, expected);
+        }
+
+        /// <summary>
+        /// A balance query takes a gift card: lane 8 on the GiftNull pad is added for it, then the config is put back.
+        /// </summary>
+        [Fact]
+        public void BalanceQueryOnAGiftLaneReachesTheGateway()
+        {
+            var original = File.ReadAllText(ConfigPath);
+            try
+            {
+                var lane = "{\"laneId\":8,\"description\":\"Lane 8\",\"driver\":\"GiftNull\",\"isContactlessMsdEntryAllowed\":false,\"isContactlessEmvEntryAllowed\":false," +
+                    "\"isManualEntryAllowed\":true,\"terminalId\":\"0008\",\"terminalType\":\"PointOfSale\",\"serial\":{\"comPort\":\"COM8\",\"dataBits\":\"8\"," +
+                    "\"parity\":\"None\",\"stopBits\":\"One\",\"handshake\":\"None\",\"baudRate\":\"19200\"}}";
+                Assert.Contains("\"laneCreated\":true", program.Send(HttpMethod.Post, "api/v1/configuration/lanes/serial", lane).Item2);
+
+                AssertReachesGateway(HttpMethod.Post, "api/v1/balance", "{\"laneId\":8}", "<GiftCardBalanceInquiry ", "\"balanceAmount\":0.00");
+            }
+            finally
+            {
+                program.Send(HttpMethod.Delete, "api/v1/configuration/lanes/serial/8");
+                File.WriteAllText(ConfigPath, original);
+                var port = Regex.Match(original, "<listeningPort>(\\d+)</listeningPort>").Groups[1].Value;
+                program.Send(HttpMethod.Put, "api/v1/configuration/server", "{\"listeningPort\":\"" + port + "\"}");
+                File.WriteAllText(ConfigPath, original);
+            }
+        }
+
+        /// <summary>The Express host has no EBT messages: the voucher stops in the pipeline with the code's own answer.</summary>
+        [Fact]
+        public void EbtVoucherIsRefusedWithoutFoodStampSupport()
+        {
+            var sent = program.Gateway.Requests.Count;
+
+            var answer = program.Post("api/v1/ebtVoucher", "{\"laneId\":1,\"transactionAmount\":\"4.00\",\"voucherNumber\":\"123456789012345\",\"approvalNumber\":\"123456\"}");
+
+            Assert.Contains("isEbtFoodStampSupported flag is not enabled", answer.Item2);
+            Assert.Contains("\"isApproved\":false", answer.Item2);
+            Assert.DoesNotContain(program.Gateway.Requests.Skip(sent), r => r.Contains("Ebt"));
+        }
+
+        [Theory]
+        [InlineData("POST", "api/v1/sale/token", "{\"laneId\":1,\"transactionAmount\":\"1.00\",\"tokenProvider\":\"OmniToken\",\"vaultId\":\"1\",\"cardLogo\":\"Visa\"}", "Missing tokenId.")]
+        [InlineData("POST", "api/v1/sale/abc", "{\"laneId\":1,\"transactionAmount\":\"3.00\"}", "Invalid/missing paymentAccountId.")]
+        [InlineData("DELETE", "api/v1/paymentAccount/abc", null, "Invalid/missing paymentAccountId.")]
+        [InlineData("POST", "api/v1/token/omni", "{\"laneId\":0}", "A valid laneId was not specified")]
+        [InlineData("POST", "api/v1/token/paymetric", "{\"laneId\":1}", "A vaultId was not specified")]
+        public void InvalidRequestsAreRefusedBeforeTheGateway(string verb, string path, string json, string message)
+        {
+            var answer = program.Send(new HttpMethod(verb), path, json);
+
+            Assert.Equal(HttpStatusCode.BadRequest, answer.Item1);
+            Assert.Contains(message, answer.Item2);
+        }
+
+        /// <summary>A declined payment-account sale reports no total; an approved one the amount (the other case above).</summary>
+        [Fact]
+        public void DeclinedPaymentAccountSaleHasNoTotal()
+        {
+            var answer = Send(HttpMethod.Post, "api/v1/sale/" + Account, "{\"laneId\":1,\"transactionAmount\":\"9020.00\"}");
+
+            Assert.Contains("\"isApproved\":false", answer.Item2);
+            Assert.Contains("\"totalAmount\":0.00", answer.Item2);
+        }
+
+        private void AssertReachesGateway(HttpMethod verb, string path, string json, string sent, string expected)
+        {
+            var before = program.Gateway.Requests.Count;
+
+            var answer = Send(verb, path, json);
+
+            Assert.True(answer.Item1 == HttpStatusCode.OK, answer.Item2);
+            Assert.Contains("\"_hasErrors\":false", answer.Item2);
+            Assert.Contains(expected, answer.Item2);
+            Assert.Contains(program.Gateway.Requests.Skip(before), r => r.StartsWith(sent));
+        }
+
+        /// <summary>Sends the request; while the connection monitor has not yet joined the lane's PIN pad, sends it again.</summary>
+        private Tuple<HttpStatusCode, string> Send(HttpMethod verb, string path, string json)
+        {
+            var answer = program.Send(verb, path, json);
+            for (var i = 0; i < 20 && answer.Item2.Contains("Could not find a"); i++)
+            {
+                Thread.Sleep(500);
+                answer = program.Send(verb, path, json);
+            }
+
+            return answer;
+        }
+    }
+}

@@ -1,0 +1,155 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using System.Threading;
+using TriPos.Tests.Pipeline;
+using Xunit;
+
+namespace TriPos.Tests.Transactions
+{
+    /// <summary>
+    /// Jobs 2–4 from the started program to the gateway stand-in (which declines 9000 + n with code n): the sale on other
+    /// Null pads, authorization with its completion and incremental, and refund, credit, return, reversal, void, force.
+    /// </summary>
+    [Collection(StartedProgram.Name)]
+    public class TransactionTests
+    {
+        private static readonly string ConfigPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "triPOS.config");
+        private readonly StartedProgram program;
+
+        public TransactionTests(StartedProgram program)
+        {
+            this.program = program;
+        }
+
+        /// <summary>Sends the request (retrying while the lane's pad is not connected yet); returns the answer and the gateway requests it made.</summary>
+        private Tuple<string, string[]> Run(string path, string json)
+        {
+            var sent = program.Gateway.Requests.Count;
+            var answer = program.Post(path, json);
+            for (var i = 0; i < 20 && answer.Item2.Contains("Could not find a PIN pad"); i++)
+            {
+                Thread.Sleep(500);
+                answer = program.Post(path, json);
+            }
+
+            Assert.True(answer.Item1 == HttpStatusCode.OK, answer.Item2);
+            return Tuple.Create(answer.Item2, program.Gateway.Requests.Skip(sent).ToArray());
+        }
+
+        private string SaleTransactionId()
+        {
+            var sale = Run("api/v1/sale", "{\"laneId\":1,\"transactionAmount\":\"3.00\"}").Item1;
+            return Regex.Match(sale, "\"transactionId\":\"(\\d+)\"").Groups[1].Value;
+        }
+
+        /// <summary>Job 2 on lane 9, added for the case on the given Null pad; the config is put back after.</summary>
+        [Theory]
+        [InlineData("DebitNull", "\"allowDebit\":true", "<DebitCardSale ", "\"paymentType\":\"Debit\"", "\"pinVerified\":true")]
+        [InlineData("NullReturnsContactlessMsd", "\"allowDebit\":false", "<CreditCardSale ", "\"paymentType\":\"Credit\"", "\"entryMode\":\"ContactlessMsd\"")]
+        public void SaleOnAnotherNullPadReachesTheGateway(string driver, string configuration, string message, string paymentType, string entry)
+        {
+            var original = File.ReadAllText(ConfigPath);
+            var reload = "{\"listeningPort\":\"" + Regex.Match(original, "<listeningPort>(\\d+)</listeningPort>").Groups[1].Value + "\"}";
+            try
+            {
+                var lane = "{\"laneId\":9,\"description\":\"Lane 9\",\"driver\":\"" + driver + "\",\"isContactlessMsdEntryAllowed\":true,\"isContactlessEmvEntryAllowed\":false," +
+                    "\"isManualEntryAllowed\":false,\"terminalId\":\"0009\",\"terminalType\":\"PointOfSale\",\"serial\":{\"comPort\":\"COM9\",\"dataBits\":\"8\"," +
+                    "\"parity\":\"None\",\"stopBits\":\"One\",\"handshake\":\"None\",\"baudRate\":\"19200\"}}";
+                Assert.Contains("\"laneCreated\":true", program.Send(HttpMethod.Post, "api/v1/configuration/lanes/serial", lane).Item2);
+                program.Send(HttpMethod.Put, "api/v1/configuration/server", reload);
+
+                var answer = Run("api/v1/sale", "{\"laneId\":9,\"transactionAmount\":\"5.00\",\"configuration\":{" + configuration + "}}");
+
+                Assert.Contains("\"isApproved\":true", answer.Item1);
+                Assert.Contains(paymentType, answer.Item1);
+                Assert.Contains(entry, answer.Item1);
+                Assert.Contains(answer.Item2, r => r.Contains(message) && r.Contains("5.00"));
+            }
+            finally
+            {
+                program.Send(HttpMethod.Delete, "api/v1/configuration/lanes/serial/9");
+                File.WriteAllText(ConfigPath, original);
+                program.Send(HttpMethod.Put, "api/v1/configuration/server", reload);
+                File.WriteAllText(ConfigPath, original);
+            }
+        }
+
+        /// <summary>Job 3: an authorization, then its incremental and its completion by the transaction id it got.</summary>
+        [Fact]
+        public void AuthorizationIsIncreasedAndCompletedByItsTransactionId()
+        {
+            var authorization = Run("api/v1/authorization", "{\"laneId\":1,\"transactionAmount\":\"2.00\"}");
+            Assert.Contains("\"isApproved\":true", authorization.Item1);
+            Assert.Contains(authorization.Item2, r => r.Contains("<CreditCardAuthorization "));
+            var transactionId = Regex.Match(authorization.Item1, "\"transactionId\":\"(\\d+)\"").Groups[1].Value;
+
+            var incremental = Run("api/v1/authorization/" + transactionId + "/incremental", "{\"laneId\":1,\"transactionAmount\":\"1.00\"}");
+            var completion = Run("api/v1/authorization/" + transactionId + "/completion", "{\"laneId\":1,\"transactionAmount\":\"3.00\"}");
+
+            Assert.Contains("\"isApproved\":true", incremental.Item1);
+            Assert.Contains(incremental.Item2, r => r.Contains("<CreditCardIncrementalAuthorization ") && r.Contains(transactionId));
+            Assert.Contains("\"isApproved\":true", completion.Item1);
+            Assert.Contains(completion.Item2, r => r.Contains("<CreditCardAuthorizationCompletion ") && r.Contains(transactionId));
+        }
+
+        /// <summary>Job 4 without an earlier transaction: refund (and its /credit alias) read the card, force credit takes an approval number.</summary>
+        [Theory]
+        [InlineData("api/v1/refund", "{\"laneId\":1,\"transactionAmount\":\"1.00\"}", "<CreditCardReturn ")]
+        [InlineData("api/v1/credit", "{\"laneId\":1,\"transactionAmount\":\"1.00\"}", "<CreditCardReturn ")]
+        [InlineData("api/v1/force/credit", "{\"laneId\":1,\"transactionAmount\":\"1.00\",\"approvalNumber\":\"123456\"}", "<CreditCardForce ")]
+        public void RefundAndForceReachTheGateway(string path, string json, string message)
+        {
+            var answer = Run(path, json);
+
+            Assert.Contains("\"isApproved\":true", answer.Item1);
+            Assert.Contains(answer.Item2, r => r.Contains(message));
+        }
+
+        /// <summary>Job 4 on an earlier sale: return (both routes), reversal and void name its transaction id.</summary>
+        [Theory]
+        [InlineData("api/v1/return/{0}/credit", "{\"laneId\":1,\"transactionAmount\":\"1.00\"}", "<CreditCardReturn ")]
+        [InlineData("api/v1/sale/{0}/return/credit", "{\"laneId\":1,\"transactionAmount\":\"1.00\"}", "<CreditCardReturn ")]
+        [InlineData("api/v1/reversal/{0}/credit", "{\"laneId\":1,\"transactionAmount\":\"3.00\"}", "<CreditCardReversal ")]
+        [InlineData("api/v1/void/{0}", "{\"laneId\":1}", "<CreditCardVoid ")]
+        public void ReturnReversalAndVoidNameTheSale(string path, string json, string message)
+        {
+            var transactionId = SaleTransactionId();
+
+            var answer = Run(string.Format(path, transactionId), json);
+
+            Assert.Contains("\"isApproved\":true", answer.Item1);
+            Assert.Contains(answer.Item2, r => r.Contains(message) && r.Contains(transactionId));
+        }
+
+        /// <summary>The gateway's decline comes back as a declined answer on each kind of card transaction.</summary>
+        [Theory]
+        [InlineData("api/v1/authorization")]
+        [InlineData("api/v1/refund")]
+        [InlineData("api/v1/force/credit")]
+        public void GatewayDeclineIsNotApproved(string path)
+        {
+            var answer = Run(path, "{\"laneId\":1,\"transactionAmount\":\"9020.00\",\"approvalNumber\":\"123456\"}");
+
+            Assert.Contains("\"isApproved\":false", answer.Item1);
+            Assert.Contains("\"statusCode\":\"Declined\"", answer.Item1);
+        }
+
+        /// <summary>Request rules the jobs rest on come back as the code's errors, before any gateway request.</summary>
+        [Theory]
+        [InlineData("api/v1/reversal/1/ebt", "{\"laneId\":1,\"transactionAmount\":\"1.00\"}", "EBT")]
+        [InlineData("api/v1/sale", "{\"laneId\":1,\"transactionAmount\":\"1.00\",\"requestedCashbackAmount\":\"2.00\"}", "cannot do cashback")]
+        public void RequestRulesStopBeforeTheGateway(string path, string json, string expected)
+        {
+            var sent = program.Gateway.Requests.Count;
+
+            var answer = program.Post(path, json);
+
+            Assert.Contains(expected, answer.Item2);
+            Assert.Equal(sent, program.Gateway.Requests.Count);
+        }
+    }
+}
