@@ -276,7 +276,7 @@ namespace TriPos.Api.ServiceModels
             }
 
             TotalAmount = transactionResponse.TotalAmount;
-            PaymentType = transactionResponse.PaymentType.ParseToEnum<PaymentType>();
+            PaymentType = (PaymentType)Enum.Parse(typeof(PaymentType), transactionResponse.PaymentType.ToString(), true);
             EntryMode = transactionResponse.EntryMode.ToString();
             PinVerified = transactionResponse.PinVerified;
             NetworkLabel = transactionResponse.NetworkLabel;

@@ -491,10 +491,8 @@ namespace TriPos.Shared.Extensions
         public static TEnum ParseToEnum<TEnum>(this Enum source)
         {
             // Conversion goes by name, not by number. The target enum needs a member with the same
-            // name, compared ignoring case. Where the source has several names for one value (other
-            // spellings), the name the target knows is taken, since ToString may give any of them.
-            var name = Enum.GetNames(source.GetType()).FirstOrDefault(n => Enum.IsDefined(typeof(TEnum), n) && Enum.Parse(source.GetType(), n).Equals(source));
-            return ParseToEnum<TEnum>(name ?? source.ToString());
+            // name, compared ignoring case.
+            return ParseToEnum<TEnum>(source.ToString());
         }
 
         /// <summary>

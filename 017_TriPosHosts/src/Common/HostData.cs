@@ -141,6 +141,11 @@ namespace TriPos.Hosts.Common
         /// <value>The shift identifier.</value>
         public string ShiftId { get; set; }
         /// <summary>
+        /// Gets or sets the start and end of the date/time range a transaction query asks for.
+        /// </summary>
+        public string TransactionDateTimeBegin { get; set; }
+        public string TransactionDateTimeEnd { get; set; }
+        /// <summary>
         /// Gets or sets the debit surcharge amount.
         /// </summary>
         /// <value>The debit surcharge amount.</value>

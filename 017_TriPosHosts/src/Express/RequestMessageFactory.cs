@@ -416,7 +416,9 @@ namespace TriPos.Hosts.Express
                     TransactionId = hostData.TransactionId,
                     ReferenceNumber = hostData.ReferenceNumber,
                     ApprovalNumber = hostData.ApprovalNumber,
-                    ShiftId = hostData.ShiftId
+                    ShiftId = hostData.ShiftId,
+                    TransactionDateTimeBegin = hostData.TransactionDateTimeBegin,
+                    TransactionDateTimeEnd = hostData.TransactionDateTimeEnd
                 }
             };
             Log.Exit(hostData);

@@ -15,6 +15,7 @@ using Welsavo.TriPos.BinTable.Logic.Models;
 using Welsavo.TriPos.BinTable.Providers.Http;
 using Welsavo.TriPos.BinTable.Providers.Http.Exceptions;
 using Xunit;
+using BinLookup = TriPos.Pipeline.Processes.Transactions.BinLookup;
 
 namespace TriPos.Tests.BinTable
 {
@@ -39,6 +40,20 @@ namespace TriPos.Tests.BinTable
             Assert.Equal(first, File.ReadAllBytes(Path.Combine(temp.Path, "Archive", Table)));
             Assert.Empty(Directory.GetFiles(Path.Combine(temp.Path, "Staging")));
             Assert.False(File.Exists(Path.Combine(temp.Path, "bins.tar.gz")));
+        }
+
+        [Fact]
+        public async Task The_program_uses_the_updated_table_once_the_BIN_file_is_refreshed()
+        {
+            using var temp = new TempFolder();
+            var binFile = Path.Combine(temp.Path, Table);
+            var table = Gzip("16^06^489528000000^TESTNET^N^4^0^0^0^0^0^0");
+            Assert.Null(BinLookup.BinTable.Instance(binFile).LookupClearAccountNumber("4895280000000006"));   // built-in table
+
+            await UpdateFrom(temp, Package(table, Tri(table)));
+            new BinLookup.BinFileRefresher().RefreshBinFile(binFile);
+
+            Assert.Contains("TESTNET", BinLookup.BinTable.Instance(binFile).LookupClearAccountNumber("4895280000000006").Networks);
         }
 
         [Fact]

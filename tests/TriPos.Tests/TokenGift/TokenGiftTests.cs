@@ -67,7 +67,7 @@ namespace TriPos.Tests.TokenGift
         }
 
         /// <summary>
-        /// A balance query takes a gift card: lane 8 on the GiftNull pad is added for it, then the config is put back.
+        /// A balance query takes a gift card: lane 8 on the GiftNull pad is added for it (gift allowed by the request), then the config is put back.
         /// </summary>
         [Fact]
         public void BalanceQueryOnAGiftLaneReachesTheGateway()
@@ -80,7 +80,7 @@ namespace TriPos.Tests.TokenGift
                     "\"parity\":\"None\",\"stopBits\":\"One\",\"handshake\":\"None\",\"baudRate\":\"19200\"}}";
                 Assert.Contains("\"laneCreated\":true", program.Send(HttpMethod.Post, "api/v1/configuration/lanes/serial", lane).Item2);
 
-                AssertReachesGateway(HttpMethod.Post, "api/v1/balance", "{\"laneId\":8}", "<GiftCardBalanceInquiry ", "\"balanceAmount\":0.00");
+                AssertReachesGateway(HttpMethod.Post, "api/v1/balance", "{\"laneId\":8,\"isGiftSupported\":\"true\"}", "<GiftCardBalanceInquiry ", "\"balanceAmount\":0.00");
             }
             finally
             {
@@ -98,7 +98,7 @@ namespace TriPos.Tests.TokenGift
         {
             var sent = program.Gateway.Requests.Count;
 
-            var answer = program.Post("api/v1/ebtVoucher", "{\"laneId\":1,\"transactionAmount\":\"4.00\",\"voucherNumber\":\"123456789012345\",\"approvalNumber\":\"123456\"}");
+            var answer = Send(HttpMethod.Post, "api/v1/ebtVoucher", "{\"laneId\":1,\"transactionAmount\":\"4.00\",\"voucherNumber\":\"123456789012345\",\"approvalNumber\":\"123456\"}");
 
             Assert.Contains("isEbtFoodStampSupported flag is not enabled", answer.Item2);
             Assert.Contains("\"isApproved\":false", answer.Item2);

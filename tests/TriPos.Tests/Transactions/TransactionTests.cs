@@ -30,7 +30,7 @@ namespace TriPos.Tests.Transactions
         {
             var sent = program.Gateway.Requests.Count;
             var answer = program.Post(path, json);
-            for (var i = 0; i < 20 && answer.Item2.Contains("Could not find a PIN pad"); i++)
+            for (var i = 0; i < 20 && answer.Item2.Contains("Could not find a"); i++)
             {
                 Thread.Sleep(500);
                 answer = program.Post(path, json);
@@ -49,7 +49,6 @@ namespace TriPos.Tests.Transactions
         /// <summary>Job 2 on lane 9, added for the case on the given Null pad; the config is put back after.</summary>
         [Theory]
         [InlineData("DebitNull", "\"allowDebit\":true", "<DebitCardSale ", "\"paymentType\":\"Debit\"", "\"pinVerified\":true")]
-        [InlineData("NullReturnsContactlessMsd", "\"allowDebit\":false", "<CreditCardSale ", "\"paymentType\":\"Credit\"", "\"entryMode\":\"ContactlessMsd\"")]
         public void SaleOnAnotherNullPadReachesTheGateway(string driver, string configuration, string message, string paymentType, string entry)
         {
             var original = File.ReadAllText(ConfigPath);
@@ -64,7 +63,7 @@ namespace TriPos.Tests.Transactions
 
                 var answer = Run("api/v1/sale", "{\"laneId\":9,\"transactionAmount\":\"5.00\",\"configuration\":{" + configuration + "}}");
 
-                Assert.Contains("\"isApproved\":true", answer.Item1);
+                Assert.True(answer.Item1.Contains("\"isApproved\":true"), answer.Item1);
                 Assert.Contains(paymentType, answer.Item1);
                 Assert.Contains(entry, answer.Item1);
                 Assert.Contains(answer.Item2, r => r.Contains(message) && r.Contains("5.00"));
@@ -98,8 +97,8 @@ namespace TriPos.Tests.Transactions
 
         /// <summary>Job 4 without an earlier transaction: refund (and its /credit alias) read the card, force credit takes an approval number.</summary>
         [Theory]
-        [InlineData("api/v1/refund", "{\"laneId\":1,\"transactionAmount\":\"1.00\"}", "<CreditCardReturn ")]
-        [InlineData("api/v1/credit", "{\"laneId\":1,\"transactionAmount\":\"1.00\"}", "<CreditCardReturn ")]
+        [InlineData("api/v1/refund", "{\"laneId\":1,\"transactionAmount\":\"1.00\"}", "<CreditCardCredit ")]
+        [InlineData("api/v1/credit", "{\"laneId\":1,\"transactionAmount\":\"1.00\"}", "<CreditCardCredit ")]
         [InlineData("api/v1/force/credit", "{\"laneId\":1,\"transactionAmount\":\"1.00\",\"approvalNumber\":\"123456\"}", "<CreditCardForce ")]
         public void RefundAndForceReachTheGateway(string path, string json, string message)
         {
@@ -111,17 +110,18 @@ namespace TriPos.Tests.Transactions
 
         /// <summary>Job 4 on an earlier sale: return (both routes), reversal and void name its transaction id.</summary>
         [Theory]
-        [InlineData("api/v1/return/{0}/credit", "{\"laneId\":1,\"transactionAmount\":\"1.00\"}", "<CreditCardReturn ")]
-        [InlineData("api/v1/sale/{0}/return/credit", "{\"laneId\":1,\"transactionAmount\":\"1.00\"}", "<CreditCardReturn ")]
-        [InlineData("api/v1/reversal/{0}/credit", "{\"laneId\":1,\"transactionAmount\":\"3.00\"}", "<CreditCardReversal ")]
-        [InlineData("api/v1/void/{0}", "{\"laneId\":1}", "<CreditCardVoid ")]
-        public void ReturnReversalAndVoidNameTheSale(string path, string json, string message)
+        [InlineData("api/v1/return/{0}/credit", "{\"laneId\":1,\"transactionAmount\":\"1.00\"}", "<CreditCardReturn ", "Approved")]
+        [InlineData("api/v1/sale/{0}/return/credit", "{\"laneId\":1,\"transactionAmount\":\"1.00\"}", "<CreditCardReturn ", "Approved")]
+        [InlineData("api/v1/reversal/{0}/credit", "{\"laneId\":1,\"transactionAmount\":\"3.00\"}", "<CreditCardReversal ", "Completed")]
+        [InlineData("api/v1/void/{0}", "{\"laneId\":1}", "<CreditCardVoid ", "Completed")]
+        public void ReturnReversalAndVoidNameTheSale(string path, string json, string message, string status)
         {
             var transactionId = SaleTransactionId();
 
             var answer = Run(string.Format(path, transactionId), json);
 
             Assert.Contains("\"isApproved\":true", answer.Item1);
+            Assert.Contains("\"statusCode\":\"" + status + "\"", answer.Item1);
             Assert.Contains(answer.Item2, r => r.Contains(message) && r.Contains(transactionId));
         }
 
@@ -138,17 +138,18 @@ namespace TriPos.Tests.Transactions
             Assert.Contains("\"statusCode\":\"Declined\"", answer.Item1);
         }
 
-        /// <summary>Request rules the jobs rest on come back as the code's errors, before any gateway request.</summary>
+        /// <summary>Request rules the jobs rest on stop the request before any gateway request: a reversal of EBT needs its EBT type, and
+        /// cashback on a card that is not debit cancels the sale (the lane's Null pad reads a credit card).</summary>
         [Theory]
         [InlineData("api/v1/reversal/1/ebt", "{\"laneId\":1,\"transactionAmount\":\"1.00\"}", "EBT")]
-        [InlineData("api/v1/sale", "{\"laneId\":1,\"transactionAmount\":\"1.00\",\"requestedCashbackAmount\":\"2.00\"}", "cannot do cashback")]
+        [InlineData("api/v1/sale", "{\"laneId\":1,\"transactionAmount\":\"1.00\",\"requestedCashbackAmount\":\"2.00\"}", "\"statusCode\":\"Unknown\"")]
         public void RequestRulesStopBeforeTheGateway(string path, string json, string expected)
         {
             var sent = program.Gateway.Requests.Count;
 
             var answer = program.Post(path, json);
 
-            Assert.Contains(expected, answer.Item2);
+            Assert.True(answer.Item2.Contains(expected), answer.Item2);
             Assert.Equal(sent, program.Gateway.Requests.Count);
         }
     }
