@@ -61,6 +61,8 @@ namespace TriPos.Tests.TokenGift
         [Theory]
         [InlineData("GET", "api/v1/binQuery/1", null, "<EnhancedBINQuery ", "\"credit\":true")]
         [InlineData("POST", "api/v1/transactionQuery", "{\"transactionId\":\"4321\"}", "<TransactionQuery ", "\"transactionId\":\"4321\",\"transactionStatus\":\"Approved\",\"transactionStatusCode\":\"Approved\"")]
+        [InlineData("POST", "api/v1/transactionQuery", "{\"transactionDateTimeBegin\":\"2020-01-01 00:00:00.000\",\"transactionDateTimeEnd\":\"2020-01-03 00:00:00.000\"}",
+            "<TransactionDateTimeBegin>2020-01-01 00:00:00.000</TransactionDateTimeBegin><TransactionDateTimeEnd>2020-01-03 00:00:00.000</TransactionDateTimeEnd>", "\"reportingData\":[{")]
         public void BinAndTransactionQueriesReachTheGateway(string verb, string path, string json, string sent, string expected)
         {
             AssertReachesGateway(new HttpMethod(verb), path, json, sent, expected);
@@ -138,7 +140,7 @@ namespace TriPos.Tests.TokenGift
             Assert.True(answer.Item1 == HttpStatusCode.OK, answer.Item2);
             Assert.Contains("\"_hasErrors\":false", answer.Item2);
             Assert.Contains(expected, answer.Item2);
-            Assert.Contains(program.Gateway.Requests.Skip(before), r => r.StartsWith(sent));
+            Assert.Contains(program.Gateway.Requests.Skip(before), r => r.Contains(sent));
         }
 
         /// <summary>Sends the request; while the connection monitor has not yet joined the lane's PIN pad, sends it again.</summary>
