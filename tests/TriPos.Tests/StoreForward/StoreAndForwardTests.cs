@@ -21,13 +21,18 @@ namespace TriPos.Tests.StoreForward
 {
     /// <summary>
     /// Job: store and forward on lane 1 of the started program (its triPOS.config: store mode Automatic, forward mode
-    /// Automatic, lane limit 100.00). With the gateway stand-in stopped the host goes offline, a credit sale is approved
-    /// offline and stored; GET lists it, DELETE marks it deleted, and once the stand-in is back a stored sale is sent by itself.
+    /// Automatic, lane limit 100.00). With the gateway stand-in stopped the host goes offline at the next connectivity check
+    /// (HostConnectivityInterval, 15 s by default), a credit sale is approved offline and stored; GET lists it, DELETE marks
+    /// it deleted, and once the stand-in is back a stored sale is sent by itself.
     /// </summary>
     [Collection(StartedProgram.Name)]
     public class StoreAndForwardTests
     {
         private readonly StartedProgram program;
+        // Read from the file: after some lane device tests the process's ConfigurationManager.AppSettings comes back empty.
+        private readonly string gatewayUrl = ConfigurationManager.OpenMappedExeConfiguration(
+            new ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile },
+            ConfigurationUserLevel.None).AppSettings.Settings["HostUrl"].Value;
 
         public StoreAndForwardTests(StartedProgram program)
         {
@@ -57,7 +62,7 @@ namespace TriPos.Tests.StoreForward
                 Assert.Equal(before, Stored().Count());
 
                 var forwarded = StoreSale("3.02");
-                program.Gateway.Start(ConfigurationManager.AppSettings["HostUrl"]);
+                program.Gateway.Start(gatewayUrl);
                 gatewayStopped = false;
                 Until(() => State(forwarded) != "Stored" && State(forwarded) != "Processing");
                 Assert.Equal("Processed", State(forwarded));
@@ -67,7 +72,7 @@ namespace TriPos.Tests.StoreForward
             {
                 if (gatewayStopped)
                 {
-                    program.Gateway.Start(ConfigurationManager.AppSettings["HostUrl"]);
+                    program.Gateway.Start(gatewayUrl);
                 }
 
                 Until(() => status.IsOnline);
@@ -110,7 +115,7 @@ namespace TriPos.Tests.StoreForward
 
         private static void Until(Func<bool> condition)
         {
-            for (var i = 0; i < 120 && !condition(); i++)
+            for (var i = 0; i < 160 && !condition(); i++)
             {
                 Thread.Sleep(250);
             }
