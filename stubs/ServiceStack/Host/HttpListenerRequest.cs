@@ -6,7 +6,6 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Net;
 using System.Text;
-using System.Web;
 using ServiceStack.Web;
 
 namespace ServiceStack.Host
@@ -22,7 +21,7 @@ namespace ServiceStack.Host
             Response = response;
             Headers = new NameValueCollection(StringComparer.OrdinalIgnoreCase);
             foreach (string key in request.Headers.AllKeys) Headers.Add(key, request.Headers.Get(key));
-            QueryString = HttpUtility.ParseQueryString(request.Url.Query);
+            QueryString = RequestBinder.ParseQueryString(request.Url.Query);
             PathInfo = request.Url.AbsolutePath;
         }
 

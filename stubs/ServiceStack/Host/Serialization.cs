@@ -70,7 +70,7 @@ namespace ServiceStack.Host
             if (!string.IsNullOrWhiteSpace(body))
             {
                 var trimmed = body.TrimStart();
-                if (ContentTypes.IsForm(contentType) && !trimmed.StartsWith("{")) dto = PopulateFromStrings(NewInstance(dtoType), HttpUtility.ParseQueryString(body).ToPairs(), errors);
+                if (ContentTypes.IsForm(contentType) && !trimmed.StartsWith("{")) dto = PopulateFromStrings(NewInstance(dtoType), ParseQueryString(body).ToPairs(), errors);
                 else if (ContentTypes.IsXml(contentType) || (!ContentTypes.IsJson(contentType) && trimmed.StartsWith("<")))
                 {
                     try { dto = ContentTypes.FromXml(body, dtoType); }
@@ -96,6 +96,22 @@ namespace ServiceStack.Host
         }
 
         private static object NewInstance(Type type) => Activator.CreateInstance(type, nonPublic: true);
+
+        /// <summary>
+        /// A query string (or form body) as name/value pairs. Not System.Web's HttpUtility.ParseQueryString: under Mono that
+        /// swaps the process's configuration system for the web one, and ConfigurationManager.AppSettings loses its keys.
+        /// </summary>
+        public static NameValueCollection ParseQueryString(string query)
+        {
+            var values = new NameValueCollection(StringComparer.OrdinalIgnoreCase);
+            foreach (var pair in query.TrimStart('?').Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                var equals = pair.IndexOf('=');
+                values.Add(equals < 0 ? null : HttpUtility.UrlDecode(pair.Substring(0, equals)), HttpUtility.UrlDecode(equals < 0 ? pair : pair.Substring(equals + 1)));
+            }
+
+            return values;
+        }
 
         private static IEnumerable<KeyValuePair<string, string>> ToPairs(this NameValueCollection values)
         {

@@ -106,14 +106,16 @@ namespace TriPos.Tests.Config
         }
 
         /// <summary>
-        /// Puts the file's text back; a PUT of the server settings as they are makes the program read the file again,
-        /// then the text is put back once more (the PUT writes the server section in its own form).
+        /// Puts the file's text back; a PUT of the server settings as they are makes the program read the file again
+        /// (with useHttps: the settings manager writes no server section without it), then the text is put back once more (the PUT
+        /// writes the server section in its own form).
         /// </summary>
         private void Restore(string original)
         {
             File.WriteAllText(ConfigPath, original);
             var port = Regex.Match(original, "<listeningPort>(\\d+)</listeningPort>").Groups[1].Value;
-            program.Send(HttpMethod.Put, "api/v1/configuration/server", "{\"listeningPort\":\"" + port + "\"}");
+            var reload = program.Send(HttpMethod.Put, "api/v1/configuration/server", "{\"listeningPort\":\"" + port + "\",\"useHttps\":\"false\"}");
+            Assert.True(reload.Item2.Contains("\"serverSettingsUpdated\":true"), reload.Item2);
             File.WriteAllText(ConfigPath, original);
         }
     }

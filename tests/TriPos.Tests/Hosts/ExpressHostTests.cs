@@ -17,7 +17,11 @@ using Xunit;
 
 namespace TriPos.Tests.Hosts
 {
-    /// <summary>The payment gateway stand-in, listening on the app setting HostUrl for the tests of this class.</summary>
+    /// <summary>
+    /// The payment gateway stand-in, listening on the app setting HostUrl for the tests of this class. Its class runs with
+    /// the parallel collections, which xunit finishes before it starts the StartedProgram collection (DisableParallelization)
+    /// whose stand-in takes the same address; so the two never listen at once.
+    /// </summary>
     public sealed class GatewayFixture : IDisposable
     {
         public string Prefix { get; } = ConfigurationManager.AppSettings["HostUrl"];

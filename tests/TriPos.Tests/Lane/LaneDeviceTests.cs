@@ -57,7 +57,7 @@ namespace TriPos.Tests.Lane
         {
             var configPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "triPOS.config");
             var original = File.ReadAllText(configPath);
-            var reload = "{\"listeningPort\":\"" + System.Text.RegularExpressions.Regex.Match(original, "<listeningPort>(\\d+)</listeningPort>").Groups[1].Value + "\"}";
+            var reload = "{\"listeningPort\":\"" + System.Text.RegularExpressions.Regex.Match(original, "<listeningPort>(\\d+)</listeningPort>").Groups[1].Value + "\",\"useHttps\":\"false\"}";
             try
             {
                 program.Send(HttpMethod.Post, "api/v1/configuration/lanes/serial", "{\"laneId\":7,\"description\":\"Lane 7\",\"driver\":\"FinancialCardReadNull\",\"isContactlessMsdEntryAllowed\":false," +

@@ -96,6 +96,7 @@ namespace TriPos.Tests.Pipeline
         [InlineData("9020.00", false, "\"statusCode\":\"Declined\"")]
         public void SaleOnTheNullLaneReachesTheGatewayStandIn(string amount, bool approved, string expectedStatus)
         {
+            Transactions.TransactionTests.WaitForHostOnline();
             var sent = program.Gateway.Requests.Count;
             var body = "{\"laneId\":1,\"transactionAmount\":\"" + amount + "\"}";
 
@@ -108,8 +109,8 @@ namespace TriPos.Tests.Pipeline
             }
 
             Assert.True(answer.Item1 == HttpStatusCode.OK, answer.Item2);
-            Assert.Contains("\"isApproved\":" + (approved ? "true" : "false"), answer.Item2);
-            Assert.Contains(expectedStatus, answer.Item2);
+            Assert.True(answer.Item2.Contains("\"isApproved\":" + (approved ? "true" : "false")), answer.Item2);
+            Assert.True(answer.Item2.Contains(expectedStatus), answer.Item2);
             Assert.Contains(program.Gateway.Requests.Skip(sent), r => r.Contains("<CreditCardSale") && r.Contains(amount));
         }
     }

@@ -29,10 +29,7 @@ namespace TriPos.Tests.StoreForward
     public class StoreAndForwardTests
     {
         private readonly StartedProgram program;
-        // Read from the file: after some lane device tests the process's ConfigurationManager.AppSettings comes back empty.
-        private readonly string gatewayUrl = ConfigurationManager.OpenMappedExeConfiguration(
-            new ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile },
-            ConfigurationUserLevel.None).AppSettings.Settings["HostUrl"].Value;
+        private readonly string gatewayUrl = ConfigurationManager.AppSettings["HostUrl"];
 
         public StoreAndForwardTests(StartedProgram program)
         {

@@ -89,7 +89,7 @@ namespace TriPos.Tests.TokenGift
                 program.Send(HttpMethod.Delete, "api/v1/configuration/lanes/serial/8");
                 File.WriteAllText(ConfigPath, original);
                 var port = Regex.Match(original, "<listeningPort>(\\d+)</listeningPort>").Groups[1].Value;
-                program.Send(HttpMethod.Put, "api/v1/configuration/server", "{\"listeningPort\":\"" + port + "\"}");
+                program.Send(HttpMethod.Put, "api/v1/configuration/server", "{\"listeningPort\":\"" + port + "\",\"useHttps\":\"false\"}");
                 File.WriteAllText(ConfigPath, original);
             }
         }

@@ -5,6 +5,8 @@ using System.Net;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Threading;
+using ServiceStack;
+using TriPos.Shared.Messaging;
 using TriPos.Tests.Pipeline;
 using Xunit;
 
@@ -25,9 +27,13 @@ namespace TriPos.Tests.Transactions
             this.program = program;
         }
 
-        /// <summary>Sends the request (retrying while the lane's pad is not connected yet); returns the answer and the gateway requests it made.</summary>
+        /// <summary>
+        /// Sends the request (retrying while the lane's pad is not connected yet); returns the answer and the gateway requests it made.
+        /// Waits first for the host to be online again when an earlier test stopped the gateway (else the request is stored offline).
+        /// </summary>
         private Tuple<string, string[]> Run(string path, string json)
         {
+            WaitForHostOnline();
             var sent = program.Gateway.Requests.Count;
             var answer = program.Post(path, json);
             for (var i = 0; i < 20 && answer.Item2.Contains("Could not find a"); i++)
@@ -38,6 +44,16 @@ namespace TriPos.Tests.Transactions
 
             Assert.True(answer.Item1 == HttpStatusCode.OK, answer.Item2);
             return Tuple.Create(answer.Item2, program.Gateway.Requests.Skip(sent).ToArray());
+        }
+
+        /// <summary>Waits (up to 20 s) until the program's host connectivity watcher sees the gateway again.</summary>
+        internal static void WaitForHostOnline()
+        {
+            var status = HostContext.Resolve<HostConnectionStatus>();
+            for (var i = 0; i < 40 && !status.IsOnline; i++)
+            {
+                Thread.Sleep(500);
+            }
         }
 
         private string SaleTransactionId()
@@ -52,7 +68,7 @@ namespace TriPos.Tests.Transactions
         public void SaleOnAnotherNullPadReachesTheGateway(string driver, string configuration, string message, string paymentType, string entry)
         {
             var original = File.ReadAllText(ConfigPath);
-            var reload = "{\"listeningPort\":\"" + Regex.Match(original, "<listeningPort>(\\d+)</listeningPort>").Groups[1].Value + "\"}";
+            var reload = "{\"listeningPort\":\"" + Regex.Match(original, "<listeningPort>(\\d+)</listeningPort>").Groups[1].Value + "\",\"useHttps\":\"false\"}";
             try
             {
                 var lane = "{\"laneId\":9,\"description\":\"Lane 9\",\"driver\":\"" + driver + "\",\"isContactlessMsdEntryAllowed\":true,\"isContactlessEmvEntryAllowed\":false," +
