@@ -160,12 +160,15 @@ namespace TriPos.PinPads
                 case PinPadType.FinancialCardReadNull:
                     pinPad = new FinancialCardReadNullPinPad(transport);
                     break;
+                case PinPadType.NullPinPadDoesNotSupportSignature:
                 case PinPadType.NullDoesNotSupportSignature:
                     pinPad = new NullPinPadDoesNotSupportSignature(transport);
                     break;
+                case PinPadType.NullPinPadReturnsContactlessMsd:
                 case PinPadType.NullReturnsContactlessMsd:
                     pinPad = new NullPinPadReturnsContactlessMsd(transport);
                     break;
+                case PinPadType.NullPinPadReturnsEncryptedContactlessMsd:
                 case PinPadType.NullReturnsEncryptedContactlessMsd:
                     pinPad = new NullPinPadReturnsEncryptedContactlessMsd(transport);
                     break;
