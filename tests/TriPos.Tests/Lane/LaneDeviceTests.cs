@@ -51,7 +51,10 @@ namespace TriPos.Tests.Lane
             Assert.Contains(expected, answer.Item2);
         }
 
-        /// <summary>A lane added on the FinancialCardReadNull pad (the config is read again, then put back) reads its encrypted swipe as a financial card.</summary>
+        /// <summary>
+        /// A lane added on the FinancialCardReadNull pad (the config is read again, then put back) reads its encrypted swipe as a
+        /// financial card. Lane 6: no other test adds it, so the connection pool holds no pad of another driver for it.
+        /// </summary>
         [Fact]
         public void Financial_card_read_on_the_FinancialCardReadNull_lane_gives_the_masked_account()
         {
@@ -60,11 +63,11 @@ namespace TriPos.Tests.Lane
             var reload = "{\"listeningPort\":\"" + System.Text.RegularExpressions.Regex.Match(original, "<listeningPort>(\\d+)</listeningPort>").Groups[1].Value + "\",\"useHttps\":\"false\"}";
             try
             {
-                program.Send(HttpMethod.Post, "api/v1/configuration/lanes/serial", "{\"laneId\":7,\"description\":\"Lane 7\",\"driver\":\"FinancialCardReadNull\",\"isContactlessMsdEntryAllowed\":false," +
-                    "\"isContactlessEmvEntryAllowed\":false,\"isManualEntryAllowed\":true,\"terminalId\":\"0007\",\"terminalType\":\"PointOfSale\",\"serial\":{\"comPort\":\"COM7\",\"dataBits\":\"8\",\"parity\":\"None\",\"stopBits\":\"One\",\"handshake\":\"None\",\"baudRate\":\"19200\"}}");
+                program.Send(HttpMethod.Post, "api/v1/configuration/lanes/serial", "{\"laneId\":6,\"description\":\"Lane 6\",\"driver\":\"FinancialCardReadNull\",\"isContactlessMsdEntryAllowed\":false," +
+                    "\"isContactlessEmvEntryAllowed\":false,\"isManualEntryAllowed\":true,\"terminalId\":\"0006\",\"terminalType\":\"PointOfSale\",\"serial\":{\"comPort\":\"COM6\",\"dataBits\":\"8\",\"parity\":\"None\",\"stopBits\":\"One\",\"handshake\":\"None\",\"baudRate\":\"19200\"}}");
                 program.Send(HttpMethod.Put, "api/v1/configuration/server", reload);
 
-                var answer = Send("GET", "api/v1/card/financial/7", null);
+                var answer = Send("GET", "api/v1/card/financial/6", null);
 
                 Assert.True(answer.Item1 == HttpStatusCode.OK, answer.Item2);
                 Assert.Contains("\"accountNumber\":\"************0006\"", answer.Item2);

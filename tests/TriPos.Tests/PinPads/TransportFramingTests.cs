@@ -71,7 +71,15 @@ namespace TriPos.Tests.PinPads
                     stream.Write(corrupt, 0, corrupt.Length);
                     await Assert.ThrowsAsync<ArgumentException>(() => transport.ReadPacketAsync(5000, true));
                 }
-                transport.StopConnection();
+
+                // The device closing the connection stops the transport through its own reader (a zero-byte read); a stop
+                // from here as well would race that one.
+                for (var i = 0; i < 40 && transport.IsConnected; i++)
+                {
+                    await Task.Delay(250);
+                }
+
+                Assert.False(transport.IsConnected);
             }
             finally
             {
