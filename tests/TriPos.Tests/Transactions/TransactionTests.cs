@@ -93,6 +93,48 @@ namespace TriPos.Tests.Transactions
             }
         }
 
+        /// <summary>A chip sale on lane 5, added on the ConfigurableNull pad switched over its port 7000 to an encrypted contact chip entry:
+        /// the EMV steps send the card's EMV data and the answer carries the EMV fields; the config is put back after.</summary>
+        [Fact]
+        public void ChipSaleRunsTheEmvStepsToTheGateway()
+        {
+            var original = File.ReadAllText(ConfigPath);
+            var reload = "{\"listeningPort\":\"" + Regex.Match(original, "<listeningPort>(\\d+)</listeningPort>").Groups[1].Value + "\",\"useHttps\":\"false\"}";
+            try
+            {
+                var lane = "{\"laneId\":5,\"description\":\"Lane 5\",\"driver\":\"ConfigurableNull\",\"isContactlessMsdEntryAllowed\":false,\"isContactlessEmvEntryAllowed\":false," +
+                    "\"isManualEntryAllowed\":false,\"terminalId\":\"0005\",\"terminalType\":\"PointOfSale\",\"serial\":{\"comPort\":\"COM5\",\"dataBits\":\"8\"," +
+                    "\"parity\":\"None\",\"stopBits\":\"One\",\"handshake\":\"None\",\"baudRate\":\"19200\"}}";
+                Assert.Contains("\"laneCreated\":true", program.Send(HttpMethod.Post, "api/v1/configuration/lanes/serial", lane).Item2);
+                program.Send(HttpMethod.Put, "api/v1/configuration/server", reload);
+                using (var pad = new HttpClient())
+                {
+                    // The pad opens its port when the lane's pad is connected and configured, about a second after the reload.
+                    var chip = "{\"pinPadCardInputType\":\"EncryptedContactIccCardEntry\"}";
+                    for (var i = 0; i < 40 && !pad.PutAsync("http://127.0.0.1:7000/carddata", new StringContent(chip)).ContinueWith(t => !t.IsFaulted && t.Result.IsSuccessStatusCode).Result; i++)
+                    {
+                        Thread.Sleep(500);
+                    }
+
+                    var emv = "{\"Track2EquivalentData\":\"R2FzkAEBARnSISIBF1iSiIk=\",\"EncryptedData\":\"6851E9E227F9F79A48A17D95357C6419\",\"EncryptedDataKsn\":\"629949010000668013F9\",\"Encryption\":\"TdesPkcs7\"}";
+                    Assert.True(pad.PutAsync("http://127.0.0.1:7000/emv", new StringContent(emv)).Result.IsSuccessStatusCode);
+                }
+
+                var answer = Run("api/v1/sale", "{\"laneId\":5,\"transactionAmount\":\"6.00\"}");
+
+                Assert.True(answer.Item1.Contains("\"isApproved\":true"), answer.Item1);
+                Assert.Contains("\"applicationIdentifier\":\"A0000000031010\"", answer.Item1);
+                Assert.Contains(answer.Item2, r => r.Contains("<CreditCardSale ") && r.Contains("<EMVData>") && r.Contains("6.00"));
+            }
+            finally
+            {
+                program.Send(HttpMethod.Delete, "api/v1/configuration/lanes/serial/5");
+                File.WriteAllText(ConfigPath, original);
+                program.Send(HttpMethod.Put, "api/v1/configuration/server", reload);
+                File.WriteAllText(ConfigPath, original);
+            }
+        }
+
         /// <summary>Job 3: an authorization, then its incremental and its completion by the transaction id it got.</summary>
         [Fact]
         public void AuthorizationIsIncreasedAndCompletedByItsTransactionId()

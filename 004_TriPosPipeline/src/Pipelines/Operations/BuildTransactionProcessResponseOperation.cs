@@ -401,7 +401,8 @@ namespace TriPos.Pipeline.Pipelines.Operations
         {
             return data.TransactionType == TransactionType.PreAuthorization
                 || data.TransactionType == TransactionType.Credit
-                || data.TransactionType == TransactionType.Sale;
+                || data.TransactionType == TransactionType.Sale
+                || data.TransactionType == TransactionType.CardSale;
         }
     }
 }

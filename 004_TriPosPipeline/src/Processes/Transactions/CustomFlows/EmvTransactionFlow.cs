@@ -50,14 +50,14 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
         private const decimal HostApprovedAmount = 0.00M;
 
         /// <summary>
-        /// These type sets are static readonly and never assigned in this code; each phase checks
-        /// membership before doing EMV work, so a type missing from a set skips that phase.
+        /// Each phase checks membership before doing EMV work, so a type missing from a set skips
+        /// that phase.
         /// </summary>
-        private static readonly TransactionType[] TransactionTypesThatRequirePostHostProcessing;
-        protected static readonly TransactionType[] TransactionTypesThatRequireProcessingThroughDevice;
-        private static readonly TransactionType[] TransactionTypesThatRequirePreHostProcessing;
-        private static readonly TransactionType[] TransactionTypesThatRequireOnlineProcessing;
-        private static readonly TransactionType[] TransactionTypesThatRequireForceOnlineProcessing;
+        private static readonly TransactionType[] TransactionTypesThatRequirePostHostProcessing = { TransactionType.Sale, TransactionType.CardSale, TransactionType.Authorization };
+        protected static readonly TransactionType[] TransactionTypesThatRequireProcessingThroughDevice = { TransactionType.Sale, TransactionType.CardSale, TransactionType.Authorization, TransactionType.Refund };
+        private static readonly TransactionType[] TransactionTypesThatRequirePreHostProcessing = { TransactionType.Sale, TransactionType.CardSale, TransactionType.Authorization, TransactionType.Refund, TransactionType.PaymentAccountCreate, TransactionType.PaymentAccountUpdate };
+        private static readonly TransactionType[] TransactionTypesThatRequireOnlineProcessing = { TransactionType.Sale, TransactionType.CardSale, TransactionType.Authorization, TransactionType.Refund };
+        private static readonly TransactionType[] TransactionTypesThatRequireForceOnlineProcessing = { TransactionType.Refund };
 
         /// <summary>
         /// Initializes a new instance of the <see cref="EmvTransactionFlow" /> class.
