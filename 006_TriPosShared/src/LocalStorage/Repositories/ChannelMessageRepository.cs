@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SQLite;
 using System.Linq;
 using TriPos.Shared.LocalStorage.Models;
 
@@ -9,12 +10,10 @@ namespace TriPos.Shared.LocalStorage.Repositories
     /// Keeps the channel messages waiting to be published again (reversals, forces, transaction
     /// updates to retry) in a SQLite file; the table is created when absent.
     /// </summary>
-    public class ChannelMessageRepository : SQLiteRepositoryBase, IChannelMessageRepository
+    public class ChannelMessageRepository : SQLiteRepositoryBase<ChannelMessage>, IChannelMessageRepository
     {
-        private const string Select = "SELECT Id, RequestId, LastTouchedOnUtc, TriPosType, InstanceAsJson, RetryAttempts, SentToChannel, AutoPublishToChannel, AutoPublishToChannelAfter, TransactionId FROM ChannelMessage ";
-
         public ChannelMessageRepository(string databaseFileName)
-            : base(databaseFileName,
+            : base(databaseFileName, "ChannelMessage",
                    "CREATE TABLE IF NOT EXISTS ChannelMessage (" +
                    "Id INTEGER PRIMARY KEY AUTOINCREMENT, RequestId TEXT NOT NULL, LastTouchedOnUtc TEXT, TriPosType TEXT, InstanceAsJson TEXT, " +
                    "RetryAttempts INTEGER, SentToChannel TEXT, AutoPublishToChannel TEXT, AutoPublishToChannelAfter TEXT, TransactionId TEXT)")
@@ -56,26 +55,6 @@ namespace TriPos.Shared.LocalStorage.Repositories
             return true;
         }
 
-        public int Delete(int id)
-        {
-            return Execute("DELETE FROM ChannelMessage WHERE Id = @Id", new Dictionary<string, object> { { "@Id", id } });
-        }
-
-        public int Delete(Guid requestId)
-        {
-            return Execute("DELETE FROM ChannelMessage WHERE RequestId = @RequestId", new Dictionary<string, object> { { "@RequestId", requestId.ToString() } });
-        }
-
-        public ChannelMessage Read(int id)
-        {
-            return Query("WHERE Id = @Id", new Dictionary<string, object> { { "@Id", id } }).FirstOrDefault();
-        }
-
-        public ChannelMessage Read(Guid requestId)
-        {
-            return Query("WHERE RequestId = @RequestId", new Dictionary<string, object> { { "@RequestId", requestId.ToString() } }).FirstOrDefault();
-        }
-
         public IEnumerable<ChannelMessage> GetChannelMessagesWithAutoChannel()
         {
             // A message waits for its auto-publish time; the round-trip text of UTC times sorts
@@ -84,9 +63,9 @@ namespace TriPos.Shared.LocalStorage.Repositories
                 new Dictionary<string, object> { { "@Now", ToText(DateTime.UtcNow) } });
         }
 
-        private List<ChannelMessage> Query(string condition, Dictionary<string, object> values)
+        protected override ChannelMessage Map(SQLiteDataReader reader)
         {
-            return Query(Select + condition, values, reader => new ChannelMessage
+            return new ChannelMessage
             {
                 Id = Convert.ToInt32(reader["Id"]),
                 RequestId = Guid.Parse((string)reader["RequestId"]),
@@ -98,7 +77,7 @@ namespace TriPos.Shared.LocalStorage.Repositories
                 AutoPublishToChannel = reader["AutoPublishToChannel"] as string,
                 AutoPublishToChannelAfter = FromText(reader["AutoPublishToChannelAfter"]),
                 TransactionId = reader["TransactionId"] as string
-            });
+            };
         }
     }
 }

@@ -2,21 +2,46 @@ using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using System.Globalization;
+using System.Linq;
 
 namespace TriPos.Shared.LocalStorage.Repositories
 {
     /// <summary>
-    /// Commands of the local SQLite store: one connection per command, every value passed as a
-    /// parameter.
+    /// Commands of the local SQLite store on one table: one connection per command, every value
+    /// passed as a parameter; rows are read back through Map.
     /// </summary>
-    public abstract class SQLiteRepositoryBase
+    public abstract class SQLiteRepositoryBase<TEntity>
     {
         private readonly string connectionString;
+        private readonly string table;
 
-        protected SQLiteRepositoryBase(string databaseFileName, string createTableSql)
+        protected SQLiteRepositoryBase(string databaseFileName, string table, string createTableSql)
         {
             connectionString = new SQLiteConnectionStringBuilder { DataSource = databaseFileName }.ConnectionString;
+            this.table = table;
             Execute(createTableSql);
+        }
+
+        protected abstract TEntity Map(SQLiteDataReader reader);
+
+        public int Delete(int id)
+        {
+            return Execute("DELETE FROM " + table + " WHERE Id = @Id", new Dictionary<string, object> { { "@Id", id } });
+        }
+
+        public int Delete(Guid requestId)
+        {
+            return Execute("DELETE FROM " + table + " WHERE RequestId = @RequestId", new Dictionary<string, object> { { "@RequestId", requestId.ToString() } });
+        }
+
+        public TEntity Read(int id)
+        {
+            return Query("WHERE Id = @Id", new Dictionary<string, object> { { "@Id", id } }).FirstOrDefault();
+        }
+
+        public TEntity Read(Guid requestId)
+        {
+            return Query("WHERE RequestId = @RequestId", new Dictionary<string, object> { { "@RequestId", requestId.ToString() } }).FirstOrDefault();
         }
 
         protected int Execute(string sql, Dictionary<string, object> values = null)
@@ -41,16 +66,19 @@ namespace TriPos.Shared.LocalStorage.Repositories
             }
         }
 
-        protected List<T> Query<T>(string sql, Dictionary<string, object> values, Func<SQLiteDataReader, T> map)
+        /// <summary>
+        /// The rows of the table that the condition (a WHERE / ORDER BY clause) selects.
+        /// </summary>
+        protected List<TEntity> Query(string condition, Dictionary<string, object> values)
         {
-            var result = new List<T>();
+            var result = new List<TEntity>();
             using (var connection = Open())
-            using (var command = CreateCommand(connection, sql, values))
+            using (var command = CreateCommand(connection, "SELECT * FROM " + table + " " + condition, values))
             using (var reader = command.ExecuteReader())
             {
                 while (reader.Read())
                 {
-                    result.Add(map(reader));
+                    result.Add(Map(reader));
                 }
             }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SQLite;
 using System.Globalization;
 using System.Linq;
 using TriPos.Shared.Common;
@@ -12,12 +13,10 @@ namespace TriPos.Shared.LocalStorage.Repositories
     /// when absent; the request id is unique, so a second save of one request id fails with a
     /// constraint error.
     /// </summary>
-    public class StoredMessageRepository : SQLiteRepositoryBase, IStoredMessageRepository
+    public class StoredMessageRepository : SQLiteRepositoryBase<StoredTransaction>, IStoredMessageRepository
     {
-        private const string Select = "SELECT Id, RequestId, LastTouchedOnUtc, TriPosType, InstanceAsJson, TransactionType, TransactionId, CreatedDate, TotalAmount, State, OriginalRequestId, Response FROM StoredTransaction ";
-
         public StoredMessageRepository(string databaseFileName)
-            : base(databaseFileName,
+            : base(databaseFileName, "StoredTransaction",
                    "CREATE TABLE IF NOT EXISTS StoredTransaction (" +
                    "Id INTEGER PRIMARY KEY AUTOINCREMENT, RequestId TEXT NOT NULL UNIQUE, LastTouchedOnUtc TEXT, TriPosType TEXT, " +
                    "InstanceAsJson TEXT, TransactionType TEXT, TransactionId TEXT, CreatedDate TEXT, TotalAmount TEXT, State TEXT, " +
@@ -62,26 +61,6 @@ namespace TriPos.Shared.LocalStorage.Repositories
             return true;
         }
 
-        public int Delete(int id)
-        {
-            return Execute("DELETE FROM StoredTransaction WHERE Id = @Id", new Dictionary<string, object> { { "@Id", id } });
-        }
-
-        public int Delete(Guid requestId)
-        {
-            return Execute("DELETE FROM StoredTransaction WHERE RequestId = @RequestId", new Dictionary<string, object> { { "@RequestId", requestId.ToString() } });
-        }
-
-        public StoredTransaction Read(int id)
-        {
-            return Query("WHERE Id = @Id", new Dictionary<string, object> { { "@Id", id } }).FirstOrDefault();
-        }
-
-        public StoredTransaction Read(Guid requestId)
-        {
-            return Query("WHERE RequestId = @RequestId", new Dictionary<string, object> { { "@RequestId", requestId.ToString() } }).FirstOrDefault();
-        }
-
         public IEnumerable<StoredTransaction> GetStoredMessages()
         {
             return Query("ORDER BY Id", new Dictionary<string, object>());
@@ -110,9 +89,9 @@ namespace TriPos.Shared.LocalStorage.Repositories
             return Query("WHERE OriginalRequestId = @OriginalRequestId AND OriginalRequestId <> ''", new Dictionary<string, object> { { "@OriginalRequestId", OriginalRequestId } });
         }
 
-        private List<StoredTransaction> Query(string condition, Dictionary<string, object> values)
+        protected override StoredTransaction Map(SQLiteDataReader reader)
         {
-            return Query(Select + condition, values, reader => new StoredTransaction
+            return new StoredTransaction
             {
                 Id = Convert.ToInt32(reader["Id"]),
                 RequestId = Guid.Parse((string)reader["RequestId"]),
@@ -126,7 +105,7 @@ namespace TriPos.Shared.LocalStorage.Repositories
                 State = reader["State"] as string,
                 OriginalRequestId = reader["OriginalRequestId"] as string,
                 Response = reader["Response"] as string
-            });
+            };
         }
     }
 }
