@@ -203,9 +203,10 @@ namespace TriPos.Pipeline.Pipelines.Operations {
         }
 
         private bool CommunicationError(IDelayedHostProcessingDto data) {
-            //if we have connectivity still (host processing resulted in Failed or timeout) and we are offline
+            //if we have connectivity still (host processing resulted in Failed, a failed request or timeout) and we are offline
             return data.HostResponse != null &&
-                   (data.HostResponse.StatusCode == TransactionFlowStatus.Failed || data.HostResponse.StatusCode == TransactionFlowStatus.ResponseTimeout) &&
+                   (data.HostResponse.StatusCode == TransactionFlowStatus.Failed || data.HostResponse.StatusCode == TransactionFlowStatus.HostRequestFailed ||
+                    data.HostResponse.StatusCode == TransactionFlowStatus.ResponseTimeout) &&
                    !_hostConnectionStatus.IsOnline;
         }
 
