@@ -94,7 +94,7 @@ namespace TriPos.Api.ServiceModels
         public decimal CreditSurchargeAmount { get; set; }
 
         [DataMember(Name = "transactionStored")]
-        [Description("Indicates the transaction was not able to be processed online and was stored instead. This is currently only applicable for Mobile device.")]
+        [Description("Indicates the transaction was not able to be processed online and was stored instead.")]
         [Parameters(Max = "5")]
         public bool TransactionStored { get; set; }
 

@@ -258,6 +258,7 @@ namespace TriPos.Api.Services
             {
                 response.MarketCode = pipelineResponse.MarketCode.ParseToEnum<MarketCode>();
                 response.MerchantId = pipelineResponse.Credentials.AcceptorId;
+                response.TransactionStored = pipelineResponse.TransactionStored;
                 response.IsCardInserted = await laneContext.PinPad.IsCardInsertedAsync().ConfigureAwait(false);
             }
 

@@ -356,6 +356,7 @@ namespace TriPos.Api.Services
 
             pipelineProcessResponse.Lane.Config.ThrowIfArgIsNull("laneConfiguration");
             this.BuildApiResponseFromPipelineResponse(response, pipelineProcessResponse.Response, pipelineProcessResponse.Lane.Config);
+            response.TransactionStored = pipelineProcessResponse.TransactionStored;
 
             response.MarketCode = pipelineProcessResponse.MarketCode.ParseToEnum<MarketCode>();
             response.MerchantId = pipelineProcessResponse.Credentials.AcceptorId;

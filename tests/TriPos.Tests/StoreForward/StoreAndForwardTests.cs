@@ -21,9 +21,10 @@ namespace TriPos.Tests.StoreForward
 {
     /// <summary>
     /// Job: store and forward on lane 1 of the started program (its triPOS.config: store mode Automatic, forward mode
-    /// Automatic, lane limit 100.00). With the gateway stand-in stopped the host goes offline at the next connectivity check
-    /// (HostConnectivityInterval, 15 s by default), a credit sale is approved offline and stored; GET lists it, DELETE marks
-    /// it deleted, and once the stand-in is back a stored sale is sent by itself.
+    /// Automatic, lane limit 100.00). With the gateway stand-in stopped the host goes offline at the first failed request or
+    /// the next connectivity check (HostConnectivityInterval, 15 s by default); credit sales, that first one too, are
+    /// approved offline and stored; GET lists them, DELETE marks one deleted, and once the stand-in is back a stored sale
+    /// is sent by itself.
     /// </summary>
     [Collection(StartedProgram.Name)]
     public class StoreAndForwardTests
@@ -45,6 +46,9 @@ namespace TriPos.Tests.StoreForward
             {
                 program.Gateway.Stop();
                 gatewayStopped = true;
+                // The first sale finds the host still marked online: its failed request turns into a stored offline sale.
+                var first = JObject.Parse(Sale("3.00"));
+                Assert.True((bool)first["isApproved"] && (bool)first["transactionStored"], first.ToString());
                 Until(() => !status.IsOnline);
 
                 var deleted = StoreSale("3.01");

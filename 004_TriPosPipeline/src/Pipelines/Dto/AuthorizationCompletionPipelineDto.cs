@@ -373,6 +373,7 @@ namespace TriPos.Pipeline.Pipelines.Dto
     /// Host availability, set during processing.
     /// </summary>
     public bool IsHostOnline { get; set; }
+    public bool TransactionStored { get; set; }
 
     /// <summary>
     /// Always false here, matching IsCreditOnlyEndPoint being always true: completions are handled

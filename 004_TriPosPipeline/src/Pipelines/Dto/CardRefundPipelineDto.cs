@@ -223,6 +223,7 @@ namespace TriPos.Pipeline.Pipelines.Dto
         public bool IsPreRead { get; set; }
         public bool IsQuickChip { get; set; }
         public bool IsHostOnline { get; set; }
+        public bool TransactionStored { get; set; }
 
         /// <summary>
         /// The endpoint is treated as credit only when the action is exactly "store"

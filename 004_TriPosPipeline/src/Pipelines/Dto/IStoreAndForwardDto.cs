@@ -37,5 +37,9 @@ namespace TriPos.Pipeline.Pipelines.Dto
         /// Settable, so the pipeline can record the host state that applies to this transaction.
         /// </summary>
         bool IsHostOnline { get; set; }
+        /// <summary>
+        /// Set once the transaction is stored for later forwarding.
+        /// </summary>
+        bool TransactionStored { get; set; }
     }
 }

@@ -39,6 +39,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
 
             string hostDataMessageAsJson = HostDataMessageAsJson(data);
             this.storeAndForwardService.StoreTransactionToDatabase(hostDataMessageAsJson, data);
+            data.TransactionStored = true;
 
             return Task.FromResult(0);
         }

@@ -157,6 +157,7 @@ namespace TriPos.Pipeline.Processes.Transactions
         /// True indicates that the host is online and transactions will be sent in real time, and false indicates that the host is offline and transactions will be accepted as offline and then sent at a later time.
         /// </summary>
         public bool IsHostOnline { get; set; }
+        public bool TransactionStored { get; set; }
 
         /// <summary>
         /// Object containing properties that lane and device data are submitted with a tokenize or vault transaction in regards to NSR check and SHA256 checks that were performed by the lane.
