@@ -210,5 +210,15 @@ namespace TriPos.Tests.Transactions
             Assert.True(answer.Item2.Contains(expected), answer.Item2);
             Assert.Equal(sent, program.Gateway.Requests.Count);
         }
+
+        /// <summary>A balance query needs gift or EBT: the credit chosen on lane 1's Null pad is refused as not supported.</summary>
+        [Fact]
+        public void BalanceQueryOnACreditCardIsRefusedAsNotSupported()
+        {
+            var answer = Run("api/v1/balance", "{\"laneId\":1}");
+
+            Assert.True(answer.Item1.Contains("\"statusCode\":\"CardNotSupported\""), answer.Item1);
+            Assert.Empty(answer.Item2);
+        }
     }
 }

@@ -597,6 +597,13 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
             {
                 await PerformEbtTransactionFlow().ConfigureAwait(false);
             }
+            else if (!TransactionData.PaymentType.Equals(PaymentType.Gift))
+            {
+                // Any other choice on the pad (Credit, Debit) has no balance query flow.
+                const string message = "The payment type chosen is neither gift nor EBT";
+                Log.Warn(message);
+                throw new PinPadException(TransactionFlowStatus.CardNotSupported, message);
+            }
         }
 
         private async Task PerformEbtTransactionFlow()
@@ -656,7 +663,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
                 throw new TriPos.PinPads.Exceptions.PinPadException(TriPos.PinPads.Exceptions.PinPadErrorCode.KeyedDebitCard, "A debit only card was keyed in on the PIN pad. Debit cards must be swiped.");
             }
 
-            // If PaymentType is neither Gift nor EBT, this method returns null.
+            // GetPaymentTypeAync has already refused a PaymentType that is neither Gift nor EBT.
             CustomTransactionFlow customFlow = null;
 
             if (TransactionData.PaymentType == PaymentType.Gift)
