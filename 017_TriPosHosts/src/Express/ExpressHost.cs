@@ -1298,8 +1298,7 @@ namespace TriPos.Hosts.Express
         }
 
         /// <summary>
-        /// Puts only the encrypted card data into a new Card. Clear card data is left out because
-        /// the debit payment type is not passed.
+        /// Puts the card data, encrypted or clear, into a new Card.
         /// </summary>
         public override EncryptedCardDataDto TransformCardData(CardData inputCardData)
         {
@@ -1337,9 +1336,7 @@ namespace TriPos.Hosts.Express
 
             ValidateCardData(message, hostData?.CardData);
 
-            var paymentType = hostData?.PaymentType ?? PaymentType.Credit;
-
-            SetCardData(message.Card, hostData?.CardData, paymentType);
+            SetCardData(message.Card, hostData?.CardData);
         }
 
         /// <summary>
@@ -1411,11 +1408,11 @@ namespace TriPos.Hosts.Express
         }
 
         /// <summary>
-        /// Encrypted card data is always set. Clear card data is set only for the Debit payment
-        /// type; otherwise nothing is written and the method returns false. For debit, the keyed
-        /// step is the fallback and it returns true even when the data is not keyed.
+        /// Encrypted card data is tried first, then clear chip, swiped and keyed data, for every
+        /// payment type. The keyed step is the fallback and it returns true even when the data is
+        /// not keyed.
         /// </summary>
-        public bool SetCardData(Card card, CardData cardData, PaymentType paymentType = PaymentType.Credit)
+        public bool SetCardData(Card card, CardData cardData)
         {
             if (SetEncryptedContactIccCardData(card, cardData)
                 || SetEncryptedSwipedCardData(card, cardData)
@@ -1423,9 +1420,6 @@ namespace TriPos.Hosts.Express
             {
                 return true;
             }
-
-            if (paymentType != PaymentType.Debit)
-                return false;
 
             if (SetContactIccCardData(card, cardData)
                 || SetSwipedCardData(card, cardData))

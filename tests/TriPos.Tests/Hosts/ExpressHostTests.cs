@@ -92,6 +92,17 @@ namespace TriPos.Tests.Hosts
             Assert.Equal(DateTime.Now.Date, result.HostTransactionDateTime.Date);
         }
 
+        [Fact]
+        public async Task CreditSale_SendsTheClearSwipedCard()
+        {
+            var sale = Sale(1.00m, PaymentType.Credit);
+            sale.ReferenceNumber = "CLEAR1";
+
+            Assert.IsType<HostCompletedEventArgs>(await SendAsync(NewHost(), sale));
+
+            Assert.Contains(fixture.Gateway.Requests, r => r.StartsWith("<CreditCardSale") && r.Contains("CLEAR1") && r.Contains("<Track2Data>;4111111111111111=25121010000000000000?</Track2Data>"));
+        }
+
         [Theory]
         [InlineData(9020, TriPosHostResponseCode.Decline)]
         [InlineData(9023, TriPosHostResponseCode.Duplicate)]
