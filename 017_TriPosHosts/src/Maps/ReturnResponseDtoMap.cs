@@ -23,6 +23,7 @@ namespace TriPos.Hosts.Maps
                 .ForMember(dest => dest.TransactionDateTime, opt => opt.MapFrom(src => src.HostTransactionDateTime.ToString("O")))
                 .ForMember(dest => dest.IsApproved, opt => opt.MapFrom(src => src.TriPosHostResponseCode == TriPosHostResponseCode.Approved))
                 .ForMember(dest => dest.AccountNumber, opt => opt.MapFrom(src => FormatAccountNumber(src.HostCardNumberMasked)))
+                .AfterMap((src, dest) => dest.TotalAmount = dest.IsApproved ? src.HostApprovedAmount : 0.00m)
                 .AfterMap((src, dest) => dest.StatusCode = dest.IsApproved ? TransactionFlowStatus.Approved : TransactionFlowStatus.Declined)
                 .ForAllOtherMembers(opt => opt.UseDestinationValue());
 

@@ -103,6 +103,17 @@ namespace TriPos.Tests.Hosts
             Assert.Contains(fixture.Gateway.Requests, r => r.StartsWith("<CreditCardSale") && r.Contains("CLEAR1") && r.Contains("<Track2Data>;4111111111111111=25121010000000000000?</Track2Data>"));
         }
 
+        [Fact]
+        public async Task Return_AnswersTheApprovedAmountAsTotal()
+        {
+            var request = new ReturnRequestDto { AcceptorId = "1", AccountId = "2", AccountToken = "3", TransactionId = "42", TransactionAmount = 7.00m, PaymentType = PaymentType.Credit };
+
+            var response = await NewHost().ProcessReturnAsync(request);
+
+            Assert.True(response.IsApproved);
+            Assert.Equal(7.00m, response.TotalAmount);
+        }
+
         [Theory]
         [InlineData(9020, TriPosHostResponseCode.Decline)]
         [InlineData(9023, TriPosHostResponseCode.Duplicate)]
