@@ -49,8 +49,8 @@ namespace TriPos.Pipeline.Pipelines
             data.ApprovalNumber = InitializationData.Transaction.ApprovalNumber;
             data.EbtVoucherNumber = InitializationData.VoucherNumber;
 
-            // Starts as Undefined so that EbtTypeOperation, which runs later, makes the selection.
-            data.EbtType = EbtTypeSelection.Undefined;
+            // Starts unset so that EbtTypeOperation, which runs later, makes the selection.
+            data.EbtType = null;
 
             data.CardHolderPresentCode = InitializationData.Transaction.CardHolderPresentCode;
             data.ReferenceNumber = InitializationData.Transaction.ReferenceNumber;

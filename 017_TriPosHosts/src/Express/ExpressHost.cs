@@ -401,6 +401,13 @@ namespace TriPos.Hosts.Express
                 }
             }
 
+            // An EBT voucher also carries its EBT type and voucher number.
+            if (express.RequestMessage is EbtVoucherMessage)
+            {
+                express.RequestMessage.Transaction.EbtType = hostData.EbtTypeIndex;
+                express.RequestMessage.Transaction.VoucherNumber = hostData.EbtVoucherNumber;
+            }
+
             // The AVS fields are sent only for authorization, sale and AVS-only messages. They are
             // copied even when SetAddress has already set them.
             if (express.RequestMessage is CreditCardAuthorizationMessage

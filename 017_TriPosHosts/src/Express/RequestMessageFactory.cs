@@ -53,6 +53,7 @@ namespace TriPos.Hosts.Express
                     {TransactionType.TransactionUpdate, SetTransactionUpdateMessage},
                     {TransactionType.CardRead,CardReadRequestMessage },
                     {TransactionType.TransactionQuery, SetTransactionQueryMessage},
+                    {TransactionType.EbtVoucher, SetEbtVoucherRequestMessage},
                     // The names the pipelines send for the same messages.
                     {TransactionType.CreditSale, SetSaleRequestMessage},
                     {TransactionType.CardSale, SetSaleRequestMessage},
@@ -196,6 +197,19 @@ namespace TriPos.Hosts.Express
                 throw new InvalidDataException(String.Format("{0} is not supported for {1}", hostData.TransactionType, hostData.PaymentType));
             }
             express.RequestMessage = new CreditCardForceMessage(credentials, application);
+            Log.Exit(hostData);
+        }
+        public void SetEbtVoucherRequestMessage(Express express, HostData hostData, Credentials credentials, Application application)
+        {
+            express.ThrowIfArgIsNull();
+            hostData.ThrowIfArgIsNull();
+
+            Log.Enter(hostData);
+            if (hostData.PaymentType != PaymentType.Ebt)
+            {
+                throw new InvalidDataException(String.Format("{0} is not supported for {1}", hostData.TransactionType, hostData.PaymentType));
+            }
+            express.RequestMessage = new EbtVoucherMessage(credentials, application);
             Log.Exit(hostData);
         }
         public void SetAuthorizationCompletionRequestMessage(Express express, HostData hostData, Credentials credentials, Application application)

@@ -92,6 +92,14 @@ namespace TriPos.Hosts.Express
         public BooleanType? DuplicateOverrideFlag { get; set; }
 
         /// <summary>
+        /// EBT type of an EBT voucher, the EbtTypeForExpress value as a number; 0 (not specified)
+        /// is not sent.
+        /// </summary>
+        [XmlElement(ElementName = "EBTType")]
+        [DefaultValue(0)]
+        public int EbtType { get; set; }
+
+        /// <summary>
         /// Host provides a transaction identifier for transactions that are not declined, so that the host can associate subsequent transactions with the original one.
         /// </summary>
         [XmlElement(ElementName = "HostTransactionID")]
@@ -205,6 +213,11 @@ namespace TriPos.Hosts.Express
         /// </summary>
         [XmlIgnore]
         public TransactionStatusCode? TransactionStatusCode { get; set; }
+
+        /// <summary>
+        /// Number of the paper EBT voucher.
+        /// </summary>
+        public string VoucherNumber { get; set; }
 
         /// <summary>
         /// Indicates bill payment transaction.

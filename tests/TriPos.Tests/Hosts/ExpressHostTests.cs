@@ -1,6 +1,9 @@
 using System;
 using System.Configuration;
+using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using PaymentGatewayStub;
@@ -13,6 +16,7 @@ using TriPos.Shared.Mapper;
 using TriPos.Shared.Messaging;
 using TriPos.Shared.Models;
 using TriPos.Shared.Requests;
+using TriPos.Tests.Pipeline;
 using Xunit;
 
 namespace TriPos.Tests.Hosts
@@ -207,6 +211,47 @@ namespace TriPos.Tests.Hosts
             finally
             {
                 fixture.Gateway.Start(fixture.Prefix);
+            }
+        }
+    }
+
+    /// <summary>The EBT voucher in the started program.</summary>
+    [Collection(StartedProgram.Name)]
+    public class ExpressHostProgramTests
+    {
+        private static readonly string ConfigPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "triPOS.config");
+        private readonly StartedProgram program;
+
+        public ExpressHostProgramTests(StartedProgram program)
+        {
+            this.program = program;
+        }
+
+        /// <summary>With EBT food stamp allowed (the config is put back after), the voucher on lane 1 reaches the gateway with
+        /// the card, the EBT type (food stamp, chosen on the Null pad) and the voucher number, and is approved for its amount.</summary>
+        [Fact]
+        public void EbtVoucher_ReachesTheGatewayAndIsApproved()
+        {
+            var original = File.ReadAllText(ConfigPath);
+            var reload = "{\"listeningPort\":\"" + Regex.Match(original, "<listeningPort>(\\d+)</listeningPort>").Groups[1].Value + "\",\"useHttps\":\"false\"}";
+            try
+            {
+                File.WriteAllText(ConfigPath, original.Replace("<isTipAllowed>false</isTipAllowed>", "<isTipAllowed>false</isTipAllowed><isEbtFoodStampSupported>true</isEbtFoodStampSupported>"));
+                program.Send(HttpMethod.Put, "api/v1/configuration/server", reload);
+                Transactions.TransactionTests.WaitForHostOnline();
+                var sent = program.Gateway.Requests.Count;
+
+                var answer = program.Post("api/v1/ebtVoucher", "{\"laneId\":1,\"transactionAmount\":\"6.50\",\"voucherNumber\":\"V123\",\"approvalNumber\":\"A1\"}").Item2;
+
+                Assert.True(answer.Contains("\"isApproved\":true") && answer.Contains("\"totalAmount\":6.5"), answer);
+                Assert.Contains(program.Gateway.Requests.Skip(sent), r => r.StartsWith("<EBTVoucher ") && r.Contains("<Track2Data>")
+                    && r.Contains("<EBTType>1</EBTType>") && r.Contains("<VoucherNumber>V123</VoucherNumber>"));
+            }
+            finally
+            {
+                File.WriteAllText(ConfigPath, original);
+                program.Send(HttpMethod.Put, "api/v1/configuration/server", reload);
+                File.WriteAllText(ConfigPath, original);
             }
         }
     }
