@@ -133,7 +133,7 @@ namespace TriPos.Hosts.Test
 
         public override EncryptedCardDataDto TransformCardData(CardData inputCardData)
         {
-            return new EncryptedCardDataDto().PopulateUsing(new Card());
+            return new ExpressHost(masterConfig, hostConnectionStatus).TransformCardData(inputCardData);
         }
 
         private static async Task<TResponse> Run<TRequest, TResponse>(HostTransactionProcessorBase<TRequest, TResponse> processor)

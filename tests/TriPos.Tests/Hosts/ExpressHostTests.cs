@@ -10,6 +10,7 @@ using PaymentGatewayStub;
 using TriPos.Hosts.Common;
 using TriPos.Hosts.Events;
 using TriPos.Hosts.Express;
+using TriPos.Hosts.Test;
 using TriPos.Shared.Common;
 using TriPos.Shared.Configuration;
 using TriPos.Shared.Mapper;
@@ -215,7 +216,7 @@ namespace TriPos.Tests.Hosts
         }
     }
 
-    /// <summary>The EBT voucher in the started program.</summary>
+    /// <summary>The EBT voucher and the Null host's card transform in the started program (its maps registered).</summary>
     [Collection(StartedProgram.Name)]
     public class ExpressHostProgramTests
     {
@@ -253,6 +254,16 @@ namespace TriPos.Tests.Hosts
                 program.Send(HttpMethod.Put, "api/v1/configuration/server", reload);
                 File.WriteAllText(ConfigPath, original);
             }
+        }
+
+        [Fact]
+        public void NullHost_TransformsTheCardDataAsExpressDoes()
+        {
+            var card = new EncryptedSwipedCardData { EncryptedTrack2 = "E2", EncryptedTrack2Ksn = "K2", Encryption = CardDataEncryption.TdesDukpt };
+
+            var result = new NullHost(new MasterConfig(), new HostConnectionStatus()).TransformCardData(card);
+
+            Assert.Equal("E2", result.EncryptedTrack2Data);
         }
     }
 }
