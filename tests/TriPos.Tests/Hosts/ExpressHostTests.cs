@@ -1,18 +1,23 @@
 using System;
 using System.Configuration;
+using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using PaymentGatewayStub;
 using TriPos.Hosts.Common;
 using TriPos.Hosts.Events;
 using TriPos.Hosts.Express;
+using TriPos.Hosts.Test;
 using TriPos.Shared.Common;
 using TriPos.Shared.Configuration;
 using TriPos.Shared.Mapper;
 using TriPos.Shared.Messaging;
 using TriPos.Shared.Models;
 using TriPos.Shared.Requests;
+using TriPos.Tests.Pipeline;
 using Xunit;
 
 namespace TriPos.Tests.Hosts
@@ -90,6 +95,28 @@ namespace TriPos.Tests.Hosts
             Assert.Equal("R1", result.ReferenceNumber);
             Assert.Equal("************1111", result.HostCardNumberMasked);
             Assert.Equal(DateTime.Now.Date, result.HostTransactionDateTime.Date);
+        }
+
+        [Fact]
+        public async Task CreditSale_SendsTheClearSwipedCard()
+        {
+            var sale = Sale(1.00m, PaymentType.Credit);
+            sale.ReferenceNumber = "CLEAR1";
+
+            Assert.IsType<HostCompletedEventArgs>(await SendAsync(NewHost(), sale));
+
+            Assert.Contains(fixture.Gateway.Requests, r => r.StartsWith("<CreditCardSale") && r.Contains("CLEAR1") && r.Contains("<Track2Data>;4111111111111111=25121010000000000000?</Track2Data>"));
+        }
+
+        [Fact]
+        public async Task Return_AnswersTheApprovedAmountAsTotal()
+        {
+            var request = new ReturnRequestDto { AcceptorId = "1", AccountId = "2", AccountToken = "3", TransactionId = "42", TransactionAmount = 7.00m, PaymentType = PaymentType.Credit };
+
+            var response = await NewHost().ProcessReturnAsync(request);
+
+            Assert.True(response.IsApproved);
+            Assert.Equal(7.00m, response.TotalAmount);
         }
 
         [Theory]
@@ -186,6 +213,57 @@ namespace TriPos.Tests.Hosts
             {
                 fixture.Gateway.Start(fixture.Prefix);
             }
+        }
+    }
+
+    /// <summary>The EBT voucher and the Null host's card transform in the started program (its maps registered).</summary>
+    [Collection(StartedProgram.Name)]
+    public class ExpressHostProgramTests
+    {
+        private static readonly string ConfigPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "triPOS.config");
+        private readonly StartedProgram program;
+
+        public ExpressHostProgramTests(StartedProgram program)
+        {
+            this.program = program;
+        }
+
+        /// <summary>With EBT food stamp allowed (the config is put back after), the voucher on lane 1 reaches the gateway with
+        /// the card, the EBT type (food stamp, chosen on the Null pad) and the voucher number, and is approved for its amount.</summary>
+        [Fact]
+        public void EbtVoucher_ReachesTheGatewayAndIsApproved()
+        {
+            var original = File.ReadAllText(ConfigPath);
+            var reload = "{\"listeningPort\":\"" + Regex.Match(original, "<listeningPort>(\\d+)</listeningPort>").Groups[1].Value + "\",\"useHttps\":\"false\"}";
+            try
+            {
+                File.WriteAllText(ConfigPath, original.Replace("<isTipAllowed>false</isTipAllowed>", "<isTipAllowed>false</isTipAllowed><isEbtFoodStampSupported>true</isEbtFoodStampSupported>"));
+                program.Send(HttpMethod.Put, "api/v1/configuration/server", reload);
+                Transactions.TransactionTests.WaitForHostOnline();
+                var sent = program.Gateway.Requests.Count;
+
+                var answer = program.Post("api/v1/ebtVoucher", "{\"laneId\":1,\"transactionAmount\":\"6.50\",\"voucherNumber\":\"V123\",\"approvalNumber\":\"A1\"}").Item2;
+
+                Assert.True(answer.Contains("\"isApproved\":true") && answer.Contains("\"totalAmount\":6.5"), answer);
+                Assert.Contains(program.Gateway.Requests.Skip(sent), r => r.StartsWith("<EBTVoucher ") && r.Contains("<Track2Data>")
+                    && r.Contains("<EBTType>1</EBTType>") && r.Contains("<VoucherNumber>V123</VoucherNumber>"));
+            }
+            finally
+            {
+                File.WriteAllText(ConfigPath, original);
+                program.Send(HttpMethod.Put, "api/v1/configuration/server", reload);
+                File.WriteAllText(ConfigPath, original);
+            }
+        }
+
+        [Fact]
+        public void NullHost_TransformsTheCardDataAsExpressDoes()
+        {
+            var card = new EncryptedSwipedCardData { EncryptedTrack2 = "E2", EncryptedTrack2Ksn = "K2", Encryption = CardDataEncryption.TdesDukpt };
+
+            var result = new NullHost(new MasterConfig(), new HostConnectionStatus()).TransformCardData(card);
+
+            Assert.Equal("E2", result.EncryptedTrack2Data);
         }
     }
 }
