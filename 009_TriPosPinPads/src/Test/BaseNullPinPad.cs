@@ -15,7 +15,8 @@ namespace TriPos.PinPads.Test
 {
     /// <summary>
     /// Base of the program's own test pads. No device is behind it: card entry, PIN, signature,
-    /// prompts and EMV steps are answered from the values below, which the subclasses preset.
+    /// prompts, input, selection, barcode and EMV steps are answered from the values below, which
+    /// the subclasses preset.
     /// The card values are public fields because ConfigurableNullPinPad copies request data onto
     /// them by field name.
     /// </summary>
@@ -52,6 +53,9 @@ namespace TriPos.PinPads.Test
         public string EncryptedData;
         public string EncryptedDataKsn;
         public EmvDataEncryption Encryption;
+        public string InputText;
+        public int SelectionIndex;
+        public string Barcode;
 
         protected BaseNullPinPad(IPinPadTransport transport)
             : base(transport)
@@ -59,6 +63,8 @@ namespace TriPos.PinPads.Test
             Model = "NULL";
             PaymentType = PaymentType.Credit;
             PinPadCardInputType = NullPinPadCardInputType.Swiped;
+            InputText = "1234";
+            Barcode = "012345678905";
 
             CanDoCashbackEntry = true;
             CanDoCashbackSelection = true;
@@ -76,6 +82,7 @@ namespace TriPos.PinPads.Test
             CanDoWantCashback = true;
             CanDoYesNo = true;
             CanDoDisplayText = true;
+            CanDoPrint = true;
 
             // The transport tells the pad it is connected; the identity it reports is the pad's own.
             transport.PinPadConnected += (sender, args) => OnPinPadConnected(
@@ -83,6 +90,8 @@ namespace TriPos.PinPads.Test
         }
 
         public override PinPadIdleScreenConfig IdleScreen { get; set; }
+
+        public override PrintFormat PrintFormat => PrintFormat.Text;
 
         public override void BeginTransaction()
         {
@@ -289,12 +298,12 @@ namespace TriPos.PinPads.Test
 
         public override Task<int> GetSelectionAsync(GetSelectionBeginningEventArgs getSelectionBeginningEventArgs)
         {
-            return Task.FromResult(0);
+            return Task.FromResult(SelectionIndex);
         }
 
         public override Task<int> GetSelectionTextAsync(GetSelectionTextRequestDto request)
         {
-            return Task.FromResult(0);
+            return Task.FromResult(SelectionIndex);
         }
 
         /// <summary>
@@ -370,19 +379,32 @@ namespace TriPos.PinPads.Test
             return Task.FromResult(0);
         }
 
+        public override Task DisplayAsync(ScrollingDisplayData scrollingData)
+        {
+            return Task.FromResult(0);
+        }
+
         protected override Task<bool> CheckConnectionAsync()
         {
             return Task.FromResult(Transport != null && Transport.IsConnected);
         }
 
+        /// <summary>
+        /// Every prompt type can be asked; the answer is the preset input text.
+        /// </summary>
         protected override void LoadInputPrompts(bool isCanada = false)
         {
-            InputPrompts = new Dictionary<InputPromptType, Prompt>();
+            InputPrompts = Enum.GetValues(typeof(InputPromptType)).Cast<InputPromptType>()
+                .ToDictionary(promptType => promptType, promptType => (Prompt)new NullInputPrompt { PromptType = promptType });
         }
 
         protected override Task<string> GetInputAsync(Prompt prompt, InputFormatType? formatType)
         {
-            return Task.FromResult(string.Empty);
+            return Task.FromResult(InputText);
+        }
+
+        private class NullInputPrompt : Prompt
+        {
         }
 
         public override Task SetRebootTimeAsync(TimeSpan rebootTime, bool waitForReboot = true)
@@ -467,12 +489,12 @@ namespace TriPos.PinPads.Test
 
         public override Task<BarcodeRead> ScanBarcodeAsync(BarcodeScanOptions options = null)
         {
-            return Task.FromResult(new BarcodeRead { Result = BarcodeReadResult.Success, Data = string.Empty });
+            return Task.FromResult(new BarcodeRead { Result = BarcodeReadResult.Success, Data = Barcode });
         }
 
         public override Task<PrintResult> Print(string printData)
         {
-            return Task.FromResult(PrintResult.NoPrinter);
+            return Task.FromResult(PrintResult.Success);
         }
 
         public override Task WaitAsync(WaitBeginningEventArgs waitBeginningEventArgs)

@@ -199,6 +199,9 @@ namespace TriPos.PinPads.Test
             Track2 = "4895280000000006=2512101";
             Track3 = string.Empty;
             NotPresentReason = SecurityCodeNotPresentReason.Illegible;
+            InputText = "1234";
+            SelectionIndex = 0;
+            Barcode = "012345678905";
             genAc1Result = GenAcResult.GoOnline;
             genAc2Result = GenAcResult.Approved;
             cardHolderVerificationMethod = CardHolderVerificationMethod.OfflinePin;
@@ -1178,6 +1181,12 @@ namespace TriPos.PinPads.Test
             public string Track2Masked { get; set; }
             [DataMember(Name = "pinPadCardInputType")]
             public NullPinPadCardInputType? PinPadCardInputType { get; set; }
+            [DataMember(Name = "inputText")]
+            public string InputText { get; set; }
+            [DataMember(Name = "selectionIndex")]
+            public int? SelectionIndex { get; set; }
+            [DataMember(Name = "barcode")]
+            public string Barcode { get; set; }
         }
 
         [DataContract(Name = "pinData")]

@@ -37,12 +37,14 @@ namespace TriPos.Tests.Lane
         [Theory]
         [InlineData("GET", "api/v1/card/1", null, "\"cardType\":\"NonFinancial\"")]
         [InlineData("GET", "api/v1/card/nonfinancial/1", null, "\"track2\":\"4895280000000006=2512101\"")]
-        [InlineData("GET", "api/v1/barcode/1", null, "\"result\":\"Success\"")]
+        [InlineData("GET", "api/v1/barcode/1", null, "\"readData\":\"012345678905\"")]
         [InlineData("GET", "api/v1/signature/1?form=simple", null, "\"statusCode\":\"SignaturePresent\"")]
         [InlineData("GET", "api/v1/signature", null, "/api/v1/signature/1\"")]
         [InlineData("POST", "api/v1/display", "{\"laneId\":1,\"text\":\"Hello\"}", "\"_type\":\"displayResponse\"")]
         [InlineData("POST", "api/v1/idle", "{\"laneId\":1}", "\"_type\":\"idleResponse\"")]
         [InlineData("POST", "api/v1/reboot", "{\"laneId\":1}", "\"_type\":\"rebootLaneResponse\"")]
+        [InlineData("POST", "api/v1/scrollingDisplay", "{\"laneId\":1,\"lineItem\":\"Cookies 3.99\",\"subtotal\":\"3.99\",\"tax\":\"0.30\",\"total\":\"4.29\"}", "\"_type\":\"scrollingDisplayResponse\"")]
+        [InlineData("POST", "api/v1/receipt", "{\"laneId\":1,\"accountNumber\":\"************0006\",\"cardLogo\":\"Visa\",\"entryMode\":\"Swiped\",\"isApproved\":true,\"referenceNumber\":\"1\",\"subTotalAmount\":1.00,\"terminalId\":\"0001\",\"transactionDateTime\":\"2024-01-01 12:00:00\"}", "\"printResult\":\"Success\"")]
         public void Lane_device_route_answers_from_the_null_pad(string verb, string path, string json, string expected)
         {
             var answer = Send(verb, path, json);
@@ -86,8 +88,6 @@ namespace TriPos.Tests.Lane
         [InlineData("GET", "api/v1/input/1?promptType=Zip", null, HttpStatusCode.BadRequest, "Input feature is not supported")]
         [InlineData("GET", "api/v1/selection/1?form=YesNoTextArea&text=ok", null, HttpStatusCode.BadRequest, "Selection feature is not supported")]
         [InlineData("GET", "api/v1/pinPadSelectionPrompt?laneId=1&promptText=Pick&options=a|b", null, HttpStatusCode.BadRequest, "Selection feature is not supported")]
-        [InlineData("POST", "api/v1/scrollingDisplay", "{\"laneId\":1,\"lineItem\":\"Cookies 3.99\",\"subtotal\":\"3.99\",\"tax\":\"0.30\",\"total\":\"4.29\"}", HttpStatusCode.BadRequest, "Scrolling display is not supported for the NULL.")]
-        [InlineData("POST", "api/v1/receipt", "{\"laneId\":1,\"accountNumber\":\"************0006\",\"cardLogo\":\"Visa\",\"entryMode\":\"Swiped\",\"isApproved\":true,\"referenceNumber\":\"1\",\"subTotalAmount\":1.00,\"terminalId\":\"0001\",\"transactionDateTime\":\"2024-01-01 12:00:00\"}", HttpStatusCode.BadRequest, "Printing is not supported on the NULL.")]
         [InlineData("POST", "api/v1/cancel", "{\"laneId\":1}", HttpStatusCode.InternalServerError, "Transaction cancellation cannot be requested at this stage.")]
         public void Null_pad_limits_come_back_as_the_codes_errors(string verb, string path, string json, HttpStatusCode status, string expected)
         {
