@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -442,17 +443,16 @@ namespace TriPos.Pipeline.Settings
 
             XmlNode storeNode = laneNode.SelectSingleNode(StoreXmlPath);
 
-            // The store limit is read only when the element exists; a non-numeric value parses to
-            // 0, and decimals in the text are not accepted by int.TryParse, e.g. "25.50" becomes
-            // 0.
+            // The store limit is read only when the element exists; it is a decimal in invariant
+            // culture, e.g. "25.50", and a non-numeric value parses to 0.
             if (storeNode?.SelectSingleNode(TransactionAmountLimitXmlPath) != null)
             {
-                int transactionAmountLimit = 0;
-                int.TryParse(storeNode.SelectSingleNode(TransactionAmountLimitXmlPath)?.InnerText, out transactionAmountLimit);
+                decimal transactionAmountLimit = 0;
+                decimal.TryParse(storeNode.SelectSingleNode(TransactionAmountLimitXmlPath)?.InnerText, NumberStyles.Number, CultureInfo.InvariantCulture, out transactionAmountLimit);
 
                 laneSetting.Store = new LaneStoreConfig
                 {
-                    TransactionAmountLimit = (decimal)transactionAmountLimit
+                    TransactionAmountLimit = transactionAmountLimit
                 };
             }
 

@@ -46,6 +46,7 @@ namespace TriPos.Tests.Config
         [InlineData("api/v1/configuration/lanes/ip", "\"ipLanes\":[]")]
         [InlineData("api/v1/configuration/lanes/serial", "\"laneId\":1,")]
         [InlineData("api/v1/configuration/lanes/serial/1", "\"driver\":\"Null\"")]
+        [InlineData("api/v1/configuration/lanes/serial/1", "\"transactionAmountLimit\":100")]
         public void ConfigurationRoutesReadTheShippedConfig(string path, string expected)
         {
             var answer = program.Send(HttpMethod.Get, path);
