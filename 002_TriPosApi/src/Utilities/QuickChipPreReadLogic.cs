@@ -587,7 +587,7 @@ namespace TriPos.Api.Utilities
                 DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture);
             // Card data is stored, and the clear timer started, only for a successful read; the
             // status then tells the caller that quick chip data is available.
-            if (pipelineResponse.Response.StatusCode == TransactionFlowStatus.ApprovedByConfig ||
+            if (pipelineResponse.Response.StatusCode == TransactionFlowStatus.Processed ||
                 pipelineResponse.Response.StatusCode == TransactionFlowStatus.Success)
             {
                 pipelineResponse.Response.StatusCode = TransactionFlowStatus.QuickChipDataAvailable;

@@ -144,10 +144,10 @@ namespace TriPos.Pipeline.Pipelines
             // completion, unchanged.
             switch (data.Lane.QuickChipData.QuickChipStep)
             {
-                case QuickChipStep.Initialize:
+                case QuickChipStep.PreRead:
 
-                    // The initialize step only pre-reads the card, so every amount confirmation
-                    // and the host steps are deferred.
+                    // The pre-read step only reads the card, so every amount confirmation and the
+                    // host steps are deferred.
                     RemoveOperation(typeof(ConfirmOriginalAmountOperation));
                     RemoveOperation(typeof(ConfirmTipAmountOperation));
                     RemoveOperation(typeof(ConfirmConvenienceFeeAmountOperation));

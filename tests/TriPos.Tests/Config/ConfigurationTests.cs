@@ -106,6 +106,26 @@ namespace TriPos.Tests.Config
             }
         }
 
+        [Fact]
+        public void PreReadSaleWaitingForTheAmountIsCancelled()
+        {
+            var original = File.ReadAllText(ConfigPath);
+            try
+            {
+                program.Send(HttpMethod.Put, "api/v1/configuration/application", "{\"testMode\":\"APPCONFIG\",\"expressRequestTimeOut\":\"45\",\"quickChip\":\"true\",\"quickChipDataLifetime\":\"60\"}");
+                Assert.Contains("\"preReadId\"", program.Post("api/v1/sale", "{\"laneId\":1,\"transactionAmount\":\"0.00\",\"preRead\":true}").Item2);
+
+                var cancel = program.Post("api/v1/cancel", "{\"laneId\":1}");
+
+                Assert.True(cancel.Item1 == HttpStatusCode.OK, cancel.Item2);
+                Assert.Contains("\"_type\":\"cancelTransactionResponse\"", cancel.Item2);
+            }
+            finally
+            {
+                Restore(original);
+            }
+        }
+
         /// <summary>
         /// Puts the file's text back; a PUT of the server settings as they are makes the program read the file again
         /// (with useHttps: the settings manager writes no server section without it), then the text is put back once more (the PUT

@@ -13,8 +13,8 @@ using TriPos.Shared.Common;
 namespace TriPos.Pipeline.Processes.Transactions.Processes
 {
     /// <summary>
-    /// Cancels a quick chip transaction only while no chip data has arrived; any other state raises
-    /// QuickChipCancelled.
+    /// Cancels a quick chip transaction only during a pre-read (the card is being read or the lane waits
+    /// for the amount); any other state raises QuickChipCancelled.
     /// </summary>
     public class CancelTransactionPipeline : IProcessRequest<CancelTransactionRequestDto, CancelTransactionResponseDto>
     {
@@ -46,7 +46,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
             {
                 lane.LaneStatus = LaneStatus.PinPad;
 
-                if (lane.QuickChipData != null && lane.QuickChipData.QuickChipStep == QuickChipStep.NoChipDataArrived)
+                if (lane.QuickChipData != null && lane.QuickChipData.QuickChipStep == QuickChipStep.PreRead)
                 {
                     // While the device is still waiting for an amount, the pending data is cleared
                     // locally and "Cancelled" is shown for 1000 ms, which resets the device.
