@@ -25,7 +25,7 @@ namespace TriPos.PinPads
         /// <summary>
         /// Lanes are not stored on disk in the cloud: every lane gets the PIN pad of the cloud template lane
         /// (LaneHolder.GetLane), reached over TCP/IP at its address and port. An Ingenico RBA pad takes its device type
-        /// from the template's model; the other drivers are built as on premises.
+        /// and its Model from the template's model; the other drivers are built as on premises.
         /// </summary>
         public IPinPad Create(ILaneIdentifier laneIdentifier) 
         {
@@ -38,6 +38,7 @@ namespace TriPos.PinPads
             {
                 var ingenicoRbaPinPad = new IngenicoRbaPinPad(transport);
                 ingenicoRbaPinPad.SetCloudDefaultValues(pinPadConfig.Model);
+                ingenicoRbaPinPad.Model = pinPadConfig.Model;
                 pinPad = ingenicoRbaPinPad;
             }
             else

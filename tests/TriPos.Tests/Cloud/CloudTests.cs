@@ -11,7 +11,9 @@ using TriPos.Api.ServiceModels;
 using TriPos.PinPads;
 using TriPos.PinPads.Test;
 using TriPos.Pipeline.Common;
+using TriPos.Pipeline.Processes.Transactions.Processes;
 using TriPos.Shared.Configuration;
+using TriPos.Shared.Models;
 using TriPos.Tests.Api;
 using TriPos.Tests.Pipeline;
 using Welsavo.TriPos.LaneConfiguration.Contracts.Extensions;
@@ -180,6 +182,27 @@ namespace TriPos.Tests.Cloud
 
             public void Dispose()
             {
+            }
+        }
+
+        [Fact]
+        public async Task Cloud_display_on_the_template_ingenico_pad_ends_without_a_NullReferenceException()
+        {
+            var masterConfig = new MasterConfig();
+            masterConfig.Lanes.IpLanes.Add(new LaneConfig
+            {
+                LaneId = -1,
+                PinPad = new PinPadConfig { Driver = "IngenicoRba", Model = "iSC250", IpAddress = "127.0.0.1", IpPortBacking = "9" }
+            });
+            var config = new ConfigFactory(masterConfig);
+            var pads = new CloudPinPadProvider(new CloudPinPadFactory(config));
+            var lanes = new LaneProvider(config, pads, laneConfigurationSettingsRetriever: new LaneConfigurationSettingsRetriever(new InMemoryLaneConfigurationClient()));
+
+            using (new CloudMode())
+            {
+                var error = await Record.ExceptionAsync(() => new DisplayPipeline(new LaneContextProvider(config, pads, lanes)).ProcessRequestAsync(new DisplayRequestDto { LaneId = 5, Text = "cloud" }));
+
+                Assert.IsNotType<NullReferenceException>(error);
             }
         }
     }
