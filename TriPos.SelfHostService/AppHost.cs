@@ -146,6 +146,8 @@ namespace TriPos.SelfHostService
             var channelMessageService = ConfigureMessaging(container);
 
             container.TryResolve<ITriPosSetup>()?.InitializeTriPos(cancellation.Token);
+            // The clock's first pass runs now, so the lanes' PIN pads exist and the host's state is known before the program listens.
+            PublishTimedChannels(channelMessageService);
 
             timedChannelsTimer = new Timer(_ => PublishTimedChannels(channelMessageService), null, TimedChannelsInterval, Timeout.InfiniteTimeSpan);
         }

@@ -47,6 +47,14 @@ namespace TriPos.Tests.Start
             Assert.Contains("Invalid developer account", body);
         }
 
+        [Fact]
+        public void LaneAnswersAsSoonAsTheProgramListens()
+        {
+            var response = host.Get("api/v1/card/1", "application/json", "Version=1.0, Credential=" + DeveloperKey);
+
+            Assert.True(response.StatusCode == HttpStatusCode.OK, response.Content.ReadAsStringAsync().Result);
+        }
+
         public sealed class RunningAppHost : IDisposable
         {
             private readonly AppHost appHost = new AppHost();
