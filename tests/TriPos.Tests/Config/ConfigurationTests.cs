@@ -46,6 +46,7 @@ namespace TriPos.Tests.Config
         [InlineData("api/v1/configuration/lanes/ip", "\"ipLanes\":[]")]
         [InlineData("api/v1/configuration/lanes/serial", "\"laneId\":1,")]
         [InlineData("api/v1/configuration/lanes/serial/1", "\"driver\":\"Null\"")]
+        [InlineData("api/v1/configuration/lanes/serial/1", "\"transactionAmountLimit\":100")]
         public void ConfigurationRoutesReadTheShippedConfig(string path, string expected)
         {
             var answer = program.Send(HttpMethod.Get, path);
@@ -98,6 +99,26 @@ namespace TriPos.Tests.Config
                 Assert.Contains("\"laneDeleted\":true", deleted.Item2);
                 Assert.DoesNotContain(savedElement, File.ReadAllText(ConfigPath));
                 Assert.Contains("doesn't exist", program.Send(HttpMethod.Get, "api/v1/configuration/lanes/" + kind + "/7").Item2);
+            }
+            finally
+            {
+                Restore(original);
+            }
+        }
+
+        [Fact]
+        public void PreReadSaleWaitingForTheAmountIsCancelled()
+        {
+            var original = File.ReadAllText(ConfigPath);
+            try
+            {
+                program.Send(HttpMethod.Put, "api/v1/configuration/application", "{\"testMode\":\"APPCONFIG\",\"expressRequestTimeOut\":\"45\",\"quickChip\":\"true\",\"quickChipDataLifetime\":\"60\"}");
+                Assert.Contains("\"preReadId\"", program.Post("api/v1/sale", "{\"laneId\":1,\"transactionAmount\":\"0.00\",\"preRead\":true}").Item2);
+
+                var cancel = program.Post("api/v1/cancel", "{\"laneId\":1}");
+
+                Assert.True(cancel.Item1 == HttpStatusCode.OK, cancel.Item2);
+                Assert.Contains("\"_type\":\"cancelTransactionResponse\"", cancel.Item2);
             }
             finally
             {
