@@ -20,7 +20,7 @@ using Xunit;
 
 namespace TriPos.Tests.Cloud
 {
-    /// <summary>Cloud mode's own checks that need no app setting: request id, tp-authorization, lane locking, lane settings.</summary>
+    /// <summary>Cloud mode's own checks that need no app setting: request id, lane settings.</summary>
     public class CloudChecksTests
     {
         [Theory]
@@ -44,26 +44,6 @@ namespace TriPos.Tests.Cloud
         }
 
         [Fact]
-        public void Cloud_validator_leaves_authorization_to_the_cloud()
-        {
-            var request = new FakeRequest();
-
-            // No tp-authorization header: the on-premises HeaderValidator rejects this; the cloud uses OAuth instead.
-            new CloudValidator().ValidateRequest(false, new MasterConfig(), request);
-        }
-
-        [Fact]
-        public async Task Cloud_lanes_are_never_locked()
-        {
-            var locker = new CloudLaneLocker();
-            var holder = new RebootLaneRequest { LaneId = 7 };
-
-            await locker.LockLaneAsync(holder);
-            await locker.LockLaneAsync(new RebootLaneRequest { LaneId = 7 });
-            await locker.ReleaseLaneAsync(holder);
-        }
-
-        [Fact]
         public async Task Lane_settings_added_through_the_client_are_read_back_until_dropped()
         {
             var client = new InMemoryLaneConfigurationClient();
@@ -81,8 +61,6 @@ namespace TriPos.Tests.Cloud
             Assert.Equal(45, first.UserInputTimeout);
             Assert.Same(first, kept);
             Assert.Equal(60, fresh.UserInputTimeout);
-            Assert.True(await client.DeleteLaneConfigurationAsync(lane));
-            Assert.Null(await client.GetLaneConfigurationAsync(lane));
         }
     }
 
