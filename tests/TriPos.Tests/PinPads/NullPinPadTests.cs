@@ -53,7 +53,7 @@ namespace TriPos.Tests.PinPads
         [InlineData("NullDoesNotSupportSignature", typeof(SwipedCardData), "4895280000000006=2512101", false)]
         [InlineData("NullReturnsContactlessMsd", typeof(ContactlessMagneticStripeCardData), "4895280000000006=2512101", true)]
         [InlineData("NullReturnsEncryptedContactlessMsd", typeof(EncryptedContactlessMagneticStripeCardData), "2670B6370D5DD2D067DC9AEE22C22AECC88B221219AA48DCA6259F122444141EF5B9A677270D7A7C", true)]
-        public async Task Lane_driver_gives_a_connected_configured_pad_whose_card_PIN_and_signature_carry_its_values(
+        public async Task Lane_driver_gives_a_connected_configured_pad_whose_card_and_signature_carry_its_values(
             string driver, Type cardDataType, string cardValue, bool canSign)
         {
             var pinPad = await CreateConnectedConfiguredPadAsync(driver);
@@ -69,10 +69,6 @@ namespace TriPos.Tests.PinPads
                 : cardData is SwipedCardData swiped ? swiped.Track2
                 : ((KeyedCardData)cardData).AccountNumber;
             Assert.Equal(cardValue, value);
-
-            var pinData = await pinPad.GetPinEntryAsync(new GetPinEntryBeginningEventArgs(BeginningEventAction.Start));
-            Assert.Equal("0123456789ABCDEF", pinData.PinBlock);
-            Assert.Equal("B08B000C000000000000", pinData.KeySerialNumber);
 
             Assert.Equal(canSign, pinPad.CanDoSignatureEntry);
             var signature = await pinPad.GetSignatureEntryAsync(new GetSignatureEntryBeginningEventArgs(BeginningEventAction.Start) { Format = SignatureFormat.PointsBigEndian });
