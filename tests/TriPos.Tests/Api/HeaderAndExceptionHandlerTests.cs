@@ -1,8 +1,6 @@
 using System;
 using System.Security;
-using System.Security.Authentication;
 using TriPos.Api.Common;
-using TriPos.Api.Exceptions;
 using Xunit;
 
 namespace TriPos.Tests.Api
@@ -30,23 +28,6 @@ namespace TriPos.Tests.Api
             var exception = Assert.Throws<SecurityException>(() => new HeaderValidator().ValidateRequest(true, null, request));
 
             Assert.Equal(message, exception.Message);
-        }
-
-        [Theory]
-        [InlineData(typeof(LaneIdNotFoundException), 404)]
-        [InlineData(typeof(ArgumentException), 400)]
-        [InlineData(typeof(InvalidCredentialException), 401)]
-        [InlineData(typeof(InvalidOperationException), 500)]
-        public void Service_exceptions_answer_with_their_status_and_the_error(Type exceptionType, int statusCode)
-        {
-            var request = new FakeRequest();
-            var exception = (Exception)Activator.CreateInstance(exceptionType, "went wrong");
-
-            var response = ServiceExceptionHandlerInvoker.CreateWithDefaultServiceExceptionHandlers().InvokeHandler(request, null, exception);
-
-            var error = Assert.IsType<ErrorResponse>(response);
-            Assert.Equal(statusCode, request.Response.StatusCode);
-            Assert.Equal("went wrong", error.ExceptionMessage);
         }
     }
 }

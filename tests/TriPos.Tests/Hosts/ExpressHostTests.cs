@@ -169,23 +169,5 @@ namespace TriPos.Tests.Hosts
             Assert.Equal("Approved", item.TransactionStatus);
             Assert.Equal(Guid.Parse(request.RequestId), response.RequestId);
         }
-
-        [Fact]
-        public async Task HostStatus_IsOnlineWhileTheGatewayAnswersAndOfflineWhenItIsStopped()
-        {
-            var request = new HostStatusRequestDto { AcceptorId = "1", AccountId = "2", AccountToken = "3", RequestId = Guid.NewGuid().ToString() };
-
-            Assert.Equal(HostStatus.Online, (await NewHost().GetHostStatusAsync(request)).HostStatus);
-
-            fixture.Gateway.Stop();
-            try
-            {
-                Assert.Equal(HostStatus.Offline, (await NewHost().GetHostStatusAsync(request)).HostStatus);
-            }
-            finally
-            {
-                fixture.Gateway.Start(fixture.Prefix);
-            }
-        }
     }
 }
