@@ -23,13 +23,13 @@ namespace TriPos.Tests.BinTable
     public class BinTableUpdateTests
     {
         private const string Table = "UsBinFile.gz";
-        private const string GoodLine = "400000000^400099999^VISA^CREDIT^840^0000000000000000";
+        private const string GoodLine = "16^06^489528000000^TESTNET^N^4^0^0^0^0^0^0";
 
         [Fact]
         public async Task Update_downloads_unpacks_validates_and_moves_the_table_in_archiving_the_old_one()
         {
             using var temp = new TempFolder();
-            var first = Gzip(GoodLine + "\n" + GoodLine.Replace("VISA", "MC"));
+            var first = Gzip(GoodLine + "\n" + GoodLine.Replace("489528", "400555"));
             var second = Gzip(GoodLine);
 
             await UpdateFrom(temp, Package(first, Tri(first)));
@@ -47,7 +47,7 @@ namespace TriPos.Tests.BinTable
         {
             using var temp = new TempFolder();
             var binFile = Path.Combine(temp.Path, Table);
-            var table = Gzip("16^06^489528000000^TESTNET^N^4^0^0^0^0^0^0");
+            var table = Gzip(GoodLine);
             Assert.Null(BinLookup.BinTable.Instance(binFile).LookupClearAccountNumber("4895280000000006"));   // built-in table
 
             await UpdateFrom(temp, Package(table, Tri(table)));
@@ -79,8 +79,8 @@ namespace TriPos.Tests.BinTable
         [InlineData(GoodLine, null, true)]
         [InlineData("HEADER^" + GoodLine, null, false)]
         [InlineData(GoodLine + "\nTRAILR^" + GoodLine, null, false)]
-        [InlineData("400000^400099^VISA^CREDIT^840^00000000", null, false)]
-        [InlineData("400000000 400099999 VISA CREDIT 840 0000000000000000", null, false)]
+        [InlineData("16^06^489528000000^TESTNET^N^4^0^0^0^0", null, false)]
+        [InlineData("16 06 489528000000 TESTNET N 4 0 0 0 0 0 0", null, false)]
         [InlineData(GoodLine, "other table", false)]
         public async Task Validator_applies_the_line_and_signature_rules(string content, string signedContent, bool valid)
         {
