@@ -41,12 +41,6 @@ namespace ServiceStack
         List<IPlugin> Plugins { get; }
         /// <summary>Run for every request before routing (the CORS feature answers OPTIONS here).</summary>
         List<Action<IRequest, IResponse>> PreRequestFilters { get; }
-        List<Action<IRequest, IResponse, object>> GlobalRequestFilters { get; }
-        List<Action<IRequest, IResponse, object>> GlobalResponseFilters { get; }
-        List<HandleServiceExceptionDelegate> ServiceExceptionHandlers { get; }
-        List<HandleUncaughtExceptionDelegate> UncaughtExceptionHandlers { get; }
-        void RegisterTypedRequestFilter<T>(Action<IRequest, IResponse, T> filterFn);
-        T TryResolve<T>();
     }
 
     /// <summary>Access to the running app host and its container from code that has no reference to it.</summary>
@@ -54,18 +48,12 @@ namespace ServiceStack
     {
         public static IAppHost AppHost { get; internal set; }
 
-        public static Container Container => AppHost?.Container;
-
-        public static AppHostConfig Config => AppHost?.Config;
-
         /// <summary>Resolves T from the app host's container; throws if the host is not initialised or T is not registered.</summary>
         public static T Resolve<T>()
         {
             if (AppHost == null) throw new InvalidOperationException("The app host has not been initialised (call Init()).");
             return AppHost.Container.Resolve<T>();
         }
-
-        public static T TryResolve<T>() => AppHost == null ? default(T) : AppHost.Container.TryResolve<T>();
     }
 
     /// <summary>Cross-origin resource sharing. allowedOriginWhiteList "*" (or empty) allows any origin; otherwise a comma or
@@ -91,9 +79,6 @@ namespace ServiceStack
                 AllowedOrigins.Split(new[] { ',', ';', ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(o => o.Trim().TrimEnd('/')),
                 StringComparer.OrdinalIgnoreCase);
         }
-
-        public CorsFeature(ICollection<string> allowOriginWhitelist, string allowedMethods = DefaultMethods, string allowedHeaders = DefaultHeaders,
-            bool allowCredentials = false) : this(string.Join(",", allowOriginWhitelist ?? new string[0]), allowedMethods, allowedHeaders, allowCredentials) { }
 
         public string AllowedOrigins { get; }
         public string AllowedMethods { get; }

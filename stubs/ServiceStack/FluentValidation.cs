@@ -16,18 +16,13 @@ namespace ServiceStack.FluentValidation
         StopOnFirstFailure = 1,
     }
 
-    public interface IValidator
-    {
-        Results.ValidationResult Validate(object instance);
-    }
-
     /// <summary>A validator for T; also a FluentValidation 9 validator, so SetValidator accepts it.</summary>
     public interface IValidator<in T> : FV.IValidator<T>
     {
         new Results.ValidationResult Validate(T instance);
     }
 
-    public abstract class AbstractValidator<T> : FV.AbstractValidator<T>, IValidator<T>, IValidator
+    public abstract class AbstractValidator<T> : FV.AbstractValidator<T>, IValidator<T>
     {
         /// <summary>Default cascade mode of the rules of this validator.</summary>
         public new CascadeMode CascadeMode
@@ -39,8 +34,6 @@ namespace ServiceStack.FluentValidation
         }
 
         public new Results.ValidationResult Validate(T instance) => new Results.ValidationResult(base.Validate(instance).Errors);
-
-        Results.ValidationResult IValidator.Validate(object instance) => Validate((T)instance);
     }
 
     /// <summary>The rule-builder methods the callers chain, forwarded to FluentValidation 9.</summary>
@@ -53,9 +46,6 @@ namespace ServiceStack.FluentValidation
             => FV.DefaultValidatorExtensions.NotEmpty(rule);
 
         public static FV.IRuleBuilderOptions<T, TProperty> Must<T, TProperty>(this FV.IRuleBuilder<T, TProperty> rule, Func<TProperty, bool> predicate)
-            => FV.DefaultValidatorExtensions.Must(rule, predicate);
-
-        public static FV.IRuleBuilderOptions<T, TProperty> Must<T, TProperty>(this FV.IRuleBuilder<T, TProperty> rule, Func<T, TProperty, bool> predicate)
             => FV.DefaultValidatorExtensions.Must(rule, predicate);
 
         public static FV.IRuleBuilderOptions<T, string> Matches<T>(this FV.IRuleBuilder<T, string> rule, string expression)
@@ -71,15 +61,9 @@ namespace ServiceStack.FluentValidation
         public static FV.IRuleBuilderInitial<T, TProperty> WithName<T, TProperty>(this FV.IRuleBuilderInitial<T, TProperty> rule, string overridePropertyName)
             => rule.Configure(r => r.SetDisplayName(overridePropertyName));
 
-        public static FV.IRuleBuilderOptions<T, TProperty> WithErrorCode<T, TProperty>(this FV.IRuleBuilderOptions<T, TProperty> rule, string errorCode)
-            => FV.DefaultValidatorOptions.WithErrorCode(rule, errorCode);
-
         /// <summary>Applies the condition to every check declared before it in the chain.</summary>
         public static FV.IRuleBuilderOptions<T, TProperty> When<T, TProperty>(this FV.IRuleBuilderOptions<T, TProperty> rule, Func<T, bool> predicate)
             => FV.DefaultValidatorOptions.When(rule, predicate);
-
-        public static FV.IRuleBuilderOptions<T, TProperty> Unless<T, TProperty>(this FV.IRuleBuilderOptions<T, TProperty> rule, Func<T, bool> predicate)
-            => FV.DefaultValidatorOptions.Unless(rule, predicate);
     }
 }
 
@@ -88,8 +72,6 @@ namespace ServiceStack.FluentValidation.Results
     /// <summary>Outcome of a validation: IsValid and Errors[i].ErrorMessage / PropertyName / ErrorCode.</summary>
     public class ValidationResult : FV.Results.ValidationResult
     {
-        public ValidationResult() { }
-
         public ValidationResult(IEnumerable<FV.Results.ValidationFailure> failures) : base(failures) { }
     }
 }

@@ -6,8 +6,8 @@ using System.Reflection;
 
 namespace Funq
 {
-    /// <summary>How long a registered instance lives: None = a new one per resolve, Container/Hierarchy = one per container.</summary>
-    public enum ReuseScope { Hierarchy, Container, None, Default = Container }
+    /// <summary>How long a registered instance lives: None = a new one per resolve, Container = one per container.</summary>
+    public enum ReuseScope { Container, None }
 
     public interface IRegistration
     {
@@ -22,7 +22,7 @@ namespace Funq
 
     /// <summary>A small dependency container: factories or instances by service type, singletons by default,
     /// constructor injection (longest resolvable public constructor) and property injection.</summary>
-    public class Container : IDisposable
+    public class Container
     {
         private sealed class Entry : IRegistration
         {
@@ -68,9 +68,6 @@ namespace Funq
         public IRegistration RegisterAutoWiredAs<TImpl, TService>() where TImpl : TService
             => RegisterAutoWiredAs(typeof(TImpl), typeof(TService));
 
-        public IRegistration RegisterAs<TImpl, TService>() where TImpl : TService
-            => RegisterAutoWiredAs(typeof(TImpl), typeof(TService));
-
         /// <summary>Non-generic form, handy for registering types found by reflection (e.g. validators).</summary>
         public IRegistration RegisterAutoWiredAs(Type implType, Type serviceType)
         {
@@ -78,10 +75,6 @@ namespace Funq
                 throw new ArgumentException(implType + " does not implement " + serviceType);
             return Register(serviceType, c => c.CreateInstance(implType));
         }
-
-        public bool IsRegistered(Type type) => entries.ContainsKey(type);
-
-        public bool IsRegistered<T>() => IsRegistered(typeof(T));
 
         // ---- resolution ----
 
@@ -97,13 +90,6 @@ namespace Funq
         {
             var value = TryResolve(typeof(T));
             return value == null ? default(T) : (T)value;
-        }
-
-        public object Resolve(Type type)
-        {
-            var value = TryResolve(type);
-            if (value == null) throw new ResolutionException(type);
-            return value;
         }
 
         public object TryResolve(Type type)
@@ -153,8 +139,6 @@ namespace Funq
             throw new ResolutionException("No public constructor of " + type.FullName + " has only resolvable parameters.");
         }
 
-        public T CreateInstance<T>() => (T)CreateInstance(typeof(T));
-
         /// <summary>Sets public settable properties that are still null and whose type is registered.</summary>
         public void AutoWire(object instance)
         {
@@ -167,17 +151,6 @@ namespace Funq
                 if (p.CanRead && p.GetGetMethod() != null && p.GetValue(instance) != null) continue;
                 var value = TryResolve(p.PropertyType);
                 if (value != null) p.SetValue(instance, value);
-            }
-        }
-
-        public void Dispose()
-        {
-            foreach (var e in entries.Values)
-            {
-                if (e.Factory != null && e.HasInstance && e.Instance is IDisposable d && !ReferenceEquals(d, this))
-                {
-                    try { d.Dispose(); } catch { /* best effort */ }
-                }
             }
         }
     }

@@ -2,8 +2,6 @@
 // not the real library. Members the served ServiceStack.Text package already has are not repeated here.
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.Net;
 using System.Runtime.Serialization;
 using ServiceStack.Web;
 
@@ -14,13 +12,9 @@ namespace ServiceStack
 
     public interface IReturn<T> : IReturn { }
 
-    public interface IReturnVoid : IReturn { }
-
-    public interface IService { }
-
     /// <summary>Base class of services. The host creates one per request through the container and sets
     /// Request/Response before calling Get/Post/Put/Delete/Patch/Any(TRequestDto).</summary>
-    public abstract class Service : IService, IRequiresRequest, IDisposable
+    public abstract class Service : IRequiresRequest, IDisposable
     {
         public IRequest Request { get; set; }
 
@@ -90,63 +84,8 @@ namespace ServiceStack
         [DataMember(Order = 1)] public ResponseStatus ResponseStatus { get; set; }
     }
 
-    public class WebServiceException : Exception, IHasStatusCode, IHasStatusDescription
-    {
-        public WebServiceException() { }
-        public WebServiceException(string message) : base(message) { }
-        public WebServiceException(string message, Exception innerException) : base(message, innerException) { }
-
-        public int StatusCode { get; set; }
-        public string StatusDescription { get; set; }
-        public object ResponseDto { get; set; }
-        public string ResponseBody { get; set; }
-        public ResponseStatus ResponseStatus { get; set; }
-        public string ErrorCode => ResponseStatus?.ErrorCode;
-        public string ErrorMessage => ResponseStatus?.Message;
-    }
-
-    /// <summary>An exception that carries the HTTP status to answer with.</summary>
-    public class HttpError : Exception, IHasStatusCode, IHasStatusDescription
-    {
-        public HttpError(HttpStatusCode statusCode, string message = null) : this((int)statusCode, statusCode.ToString(), message) { }
-
-        public HttpError(int statusCode, string errorCode, string message = null) : base(message ?? errorCode)
-        {
-            StatusCode = statusCode;
-            ErrorCode = errorCode;
-            StatusDescription = errorCode;
-        }
-
-        public int StatusCode { get; set; }
-        public string StatusDescription { get; set; }
-        public string ErrorCode { get; set; }
-        public object Response { get; set; }
-
-        public static HttpError NotFound(string message) => new HttpError(HttpStatusCode.NotFound, message);
-        public static HttpError MethodNotAllowed(string message) => new HttpError(HttpStatusCode.MethodNotAllowed, message);
-    }
-
-    /// <summary>A service result with its own status, content type and headers.</summary>
-    public class HttpResult : IHttpResult
-    {
-        public HttpResult() : this(null) { }
-
-        public HttpResult(object response, HttpStatusCode statusCode = HttpStatusCode.OK) : this(response, null, statusCode) { }
-
-        public HttpResult(object response, string contentType, HttpStatusCode statusCode = HttpStatusCode.OK)
-        {
-            Response = response;
-            ContentType = contentType;
-            Status = (int)statusCode;
-        }
-
-        public int Status { get; set; }
-        public HttpStatusCode StatusCode { get => (HttpStatusCode)Status; set => Status = (int)value; }
-        public string StatusDescription { get; set; }
-        public string ContentType { get; set; }
-        public Dictionary<string, string> Headers { get; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-        public object Response { get; set; }
-    }
+    /// <summary>The type the code's uncaught exception handlers register a handler for; nothing here throws it.</summary>
+    public class WebServiceException : Exception { }
 
     // ---- extension helpers the callers use and ServiceStack.Text does not provide ----
 
@@ -158,8 +97,6 @@ namespace ServiceStack
             if (obj == null) throw new ArgumentNullException(varName ?? "object");
             return obj;
         }
-
-        public static void ThrowIfNull(this object obj) => ThrowIfNull(obj, null);
     }
 
     public static class EnumerableStandInExtensions
@@ -168,13 +105,6 @@ namespace ServiceStack
         {
             if (values == null) return;
             foreach (var value in values) action(value);
-        }
-
-        public static void Each<T>(this IEnumerable<T> values, Action<int, T> action)
-        {
-            if (values == null) return;
-            var i = 0;
-            foreach (var value in values) action(i++, value);
         }
 
         /// <summary>First element that is not default(T), or default(T).</summary>
@@ -202,13 +132,8 @@ namespace ServiceStack
             response.Write(Host.ContentTypes.Serialize(dto, contentType ?? response.ContentType));
         }
 
-        public static void WriteToResponse(this IRequest request, object dto, string contentType)
-            => request?.Response.WriteToResponse(dto, contentType);
-
         /// <summary>Sends the response and stops further processing of the request.</summary>
         public static void EndRequest(this IResponse response, bool skipHeaders = false) => response?.Close();
-
-        public static void EndRequest(this IRequest request) => request?.Response?.Close();
     }
 }
 

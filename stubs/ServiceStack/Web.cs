@@ -1,8 +1,5 @@
 // Stand-in for ServiceStack (request/response abstractions), written from this project's callers; not the real library.
-using System;
-using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.IO;
 
 namespace ServiceStack.Web
 {
@@ -15,11 +12,9 @@ namespace ServiceStack.Web
         IResponse Response { get; }
         /// <summary>The bound request DTO (null until binding has run).</summary>
         object Dto { get; set; }
-        string OperationName { get; }
         /// <summary>Path and query as received, e.g. "/api/v1/sale?x=1".</summary>
         string RawUrl { get; }
         string AbsoluteUri { get; }
-        string PathInfo { get; }
         string Verb { get; }
         string ContentType { get; }
         /// <summary>The content type the response will be serialized as (settable by filters).</summary>
@@ -28,7 +23,6 @@ namespace ServiceStack.Web
         string UserHostAddress { get; }
         bool IsLocal { get; }
         bool IsSecureConnection { get; }
-        Dictionary<string, object> Items { get; }
         /// <summary>The request body as text (read once and cached, so it can be read again).</summary>
         string GetRawBody();
     }
@@ -41,32 +35,19 @@ namespace ServiceStack.Web
         string ContentType { get; set; }
         /// <summary>The response DTO, once known.</summary>
         object Dto { get; set; }
-        Stream OutputStream { get; }
         bool IsClosed { get; }
         void AddHeader(string name, string value);
         string GetHeader(string name);
         void Write(string text);
         /// <summary>Sends what has been written and ends the request: no later stage of the pipeline runs.</summary>
         void Close();
-        void End();
     }
 
     /// <summary>Name/value collection abstraction (kept for callers that extend it).</summary>
     public interface INameValueCollection
     {
-        string this[string name] { get; }
         string[] AllKeys { get; }
-        string Get(string name);
         string[] GetValues(string name);
-        int Count { get; }
-    }
-
-    public interface IHttpResult
-    {
-        int Status { get; set; }
-        string ContentType { get; set; }
-        Dictionary<string, string> Headers { get; }
-        object Response { get; set; }
     }
 
     public interface IHasRequestFilter

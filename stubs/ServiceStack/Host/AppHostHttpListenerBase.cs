@@ -26,7 +26,6 @@ namespace ServiceStack
         private static readonly string[] ActionNames = { "GET", "POST", "PUT", "DELETE", "PATCH", "OPTIONS", "HEAD", "ANY" };
 
         private readonly Assembly[] serviceAssemblies;
-        private readonly List<Type> extraServices = new List<Type>();
         private readonly Dictionary<Type, Dictionary<string, ServiceAction>> actionsByDto = new Dictionary<Type, Dictionary<string, ServiceAction>>();
         private readonly List<RestRoute> routes = new List<RestRoute>();
         private readonly List<KeyValuePair<Type, Action<IRequest, IResponse, object>>> typedRequestFilters = new List<KeyValuePair<Type, Action<IRequest, IResponse, object>>>();
@@ -49,32 +48,17 @@ namespace ServiceStack
         public List<HandleServiceExceptionDelegate> ServiceExceptionHandlers { get; } = new List<HandleServiceExceptionDelegate>();
         public List<HandleUncaughtExceptionDelegate> UncaughtExceptionHandlers { get; } = new List<HandleUncaughtExceptionDelegate>();
 
-        /// <summary>The routes in use after Init(): (verbs, path under the prefix, request DTO type).</summary>
-        public IEnumerable<Tuple<string, string, Type>> Routes => routes.Select(r => Tuple.Create(r.Verbs ?? "ANY", r.Path, r.RequestType));
-
-        public bool IsListening => listener?.IsListening == true;
-
         public abstract void Configure(Container container);
-
-        public T TryResolve<T>() => Container.TryResolve<T>();
-
-        public T Resolve<T>() => Container.Resolve<T>();
 
         public void RegisterTypedRequestFilter<T>(Action<IRequest, IResponse, T> filterFn)
             => typedRequestFilters.Add(new KeyValuePair<Type, Action<IRequest, IResponse, object>>(typeof(T), (q, s, dto) => filterFn(q, s, (T)dto)));
-
-        /// <summary>Adds a service class that is not in the assemblies given to the constructor (call before Init()).</summary>
-        public void RegisterService(Type serviceType) => extraServices.Add(serviceType);
-
-        /// <summary>Adds a route for a request DTO in code, like a [Route] attribute (call before or after Init()).</summary>
-        public void AddRoute(Type requestType, string path, string verbs = null) => routes.Add(new RestRoute(requestType, path, verbs));
 
         /// <summary>Discovers services and routes, runs Configure, then registers the plug-ins.</summary>
         public virtual AppHostHttpListenerBase Init()
         {
             HostContext.AppHost = this;
             Container.Register<IAppHost>(this);
-            foreach (var type in serviceAssemblies.SelectMany(LoadableTypes).Concat(extraServices).Distinct())
+            foreach (var type in serviceAssemblies.SelectMany(LoadableTypes).Distinct())
             {
                 if (!typeof(Service).IsAssignableFrom(type) || type.IsAbstract || type.IsGenericTypeDefinition) continue;
                 foreach (var method in type.GetMethods(BindingFlags.Public | BindingFlags.Instance))
@@ -181,13 +165,6 @@ namespace ServiceStack
                 var response = await ExecuteServiceAsync(action, req, res, requestDto).ConfigureAwait(false);
                 if (res.IsClosed) return;
 
-                if (response is IHttpResult httpResult)
-                {
-                    res.StatusCode = httpResult.Status;
-                    if (httpResult.ContentType != null) res.ContentType = httpResult.ContentType;
-                    foreach (var h in httpResult.Headers) res.AddHeader(h.Key, h.Value);
-                    response = httpResult.Response;
-                }
                 res.Dto = response;
 
                 var responseFilters = FilterAttributes<IHasResponseFilter>(action, match.Route.RequestType, f => f.Priority);
@@ -416,7 +393,6 @@ namespace ServiceStack
             public RestRoute(Type requestType, string path, string verbs)
             {
                 RequestType = requestType;
-                Path = path;
                 Verbs = string.IsNullOrWhiteSpace(verbs) ? null : verbs;
                 segments = SplitPath(path);
                 LiteralCount = segments.Count(s => !IsVariable(s));
@@ -425,7 +401,6 @@ namespace ServiceStack
             }
 
             public Type RequestType { get; }
-            public string Path { get; }
             public string Verbs { get; }
             public int LiteralCount { get; }
 

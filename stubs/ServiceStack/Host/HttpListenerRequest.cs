@@ -40,7 +40,6 @@ namespace ServiceStack.Host
         public string UserHostAddress => request.RemoteEndPoint?.Address.ToString();
         public bool IsLocal => request.IsLocal;
         public bool IsSecureConnection => request.IsSecureConnection;
-        public Dictionary<string, object> Items { get; } = new Dictionary<string, object>();
 
         public string GetRawBody()
         {
@@ -79,7 +78,6 @@ namespace ServiceStack.Host
         public string StatusDescription { get; set; }
         public string ContentType { get; set; }
         public object Dto { get; set; }
-        public Stream OutputStream => body;
         public bool IsClosed { get; private set; }
         public bool HasBody => body.Length > 0;
 
@@ -90,8 +88,6 @@ namespace ServiceStack.Host
             else headers[name] = value;
         }
 
-        public void RemoveHeader(string name) => headers.Remove(name);
-
         public string GetHeader(string name) => name != null && headers.TryGetValue(name, out var v) ? v : null;
 
         public void Write(string text)
@@ -100,8 +96,6 @@ namespace ServiceStack.Host
             var bytes = Encoding.UTF8.GetBytes(text);
             body.Write(bytes, 0, bytes.Length);
         }
-
-        public void End() => Close();
 
         public void Close()
         {
