@@ -11,7 +11,7 @@ namespace TriPos.SelfHostService
 {
     /// <summary>
     /// Classes of TriPos.Pipeline the services take: the lanes, their PIN pad connections and contexts, lane settings (in the cloud
-    /// from the lane configuration service), and the triPOS set-up run at start (the rest is in AppHost.Pipeline.2.cs).
+    /// from the lane configuration service), and the triPOS set-up run at start (the rest is in AppHost.PipelineFactories.cs).
     /// </summary>
     public partial class AppHost
     {

@@ -36,7 +36,7 @@ namespace TriPos.SelfHostService
     /// The triPOS web service host. Configure loads triPOS.config, sets up logging, the mappings and the container,
     /// subscribes the channel handlers and runs the triPOS set-up; the services of TriPos.Api then answer under /api.
     /// Registrations of classes that belong to one part are in the partial files AppHost.Cors.cs, AppHost.Exceptions.cs,
-    /// AppHost.Filters.cs, AppHost.Api.cs (TriPos.Api), AppHost.Pipeline.cs and AppHost.Pipeline.2.cs (TriPos.Pipeline) and AppHost.PinPads.cs (TriPos.PinPads).
+    /// AppHost.Filters.cs, AppHost.Api.cs (TriPos.Api), AppHost.Pipeline.cs and AppHost.PipelineFactories.cs (TriPos.Pipeline) and AppHost.PinPads.cs (TriPos.PinPads).
     /// </summary>
     public partial class AppHost : AppHostHttpListenerBase
     {
