@@ -105,7 +105,7 @@ namespace TriPos.Api.Services
                         {
                             // When an exception occurs during quick chip transaction, clear persisted data from both pre-read and regular quick chip transactions
                             // since we're now in authorization (transitioning from pre-read to regular quick chip)
-                            // Treat this as SDK endpoint failure (okToReset: true) - if exception is thrown before mFD is called, EEnd not sent, so consider SDK endpoint failed
+                            // The PIN pad is reset (fromPreReadTimeout) only when the lane held quick chip data; okToReset: true
                             await QuickChipPreReadLogic.ClearPersistedQuickChipDataAsync(this.DataService, laneContext, request, quickChipDataNotEmpty, okToReset: true)
                                 .ConfigureAwait(false);
                         }
@@ -155,7 +155,7 @@ namespace TriPos.Api.Services
 
                 // At this point the pipeline hasn't been executed so we shouldn't be dealing with
                 // an error that would come from persisted QuickChip data info.
-                // we still clear if present but don't fail so that on next request we start anew.
+                // we still clear if present, without a PIN pad reset, so that on next request we start anew.
                 await QuickChipPreReadLogic.ClearPersistedQuickChipDataAsync(this.DataService, laneContext, request, fromPreReadTimeout: false, okToReset: false)
                             .ConfigureAwait(false);
                 return response;
@@ -262,10 +262,10 @@ namespace TriPos.Api.Services
             }
 
             // Only a quick chip authorization that has left pre-read clears persisted data here,
-            // marking the SDK endpoint data failed at the end of the flow.
+            // at the end of the flow.
             if (quickChipEnabled && laneContext.QuickChipData.QuickChip && !laneContext.QuickChipData.PreRead)
             {
-                // In authorization, set fromPreReadTimeout to false, because no failed responses would be returned from mFD.
+                // In authorization no pre-read has timed out, so fromPreReadTimeout is false and the PIN pad is not reset;
                 // okToReset=true at the end of the flow.
                 await QuickChipPreReadLogic.ClearPersistedQuickChipDataAsync(this.DataService, laneContext, request, fromPreReadTimeout: false, okToReset: true)
                         .ConfigureAwait(true);
