@@ -258,12 +258,12 @@ namespace DisplaySignature
             if (signaturePoints != null)
             {
                 // The smaller of the width and height ratios wins, so the whole signature fits
-                // while keeping its aspect. With the 405x187 panel and a 300x100 span, the ratios
-                // are 1.35 and 1.87, so 1.35 is used.
-                double scale = panel1.Width / (double)(maximumSignaturePoint.X - minimumSignaturePoint.X);
-                if (scale > (panel1.Height / (double)(maximumSignaturePoint.Y - minimumSignaturePoint.Y)))
+                // while keeping its aspect. The span is scaled to the panel's last pixel: with the
+                // 405x187 panel and a 300x100 span, the ratios are 404/300 and 186/100, so 1.35 is used.
+                double scale = (panel1.Width - 1) / (double)(maximumSignaturePoint.X - minimumSignaturePoint.X);
+                if (scale > ((panel1.Height - 1) / (double)(maximumSignaturePoint.Y - minimumSignaturePoint.Y)))
                 {
-                    scale = panel1.Height / (double)(maximumSignaturePoint.Y - minimumSignaturePoint.Y);
+                    scale = (panel1.Height - 1) / (double)(maximumSignaturePoint.Y - minimumSignaturePoint.Y);
                 }
 
                 foreach (var signaturePoint in signaturePoints)

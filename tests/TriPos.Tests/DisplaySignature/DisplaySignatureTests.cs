@@ -54,7 +54,20 @@ namespace TriPos.Tests.DisplaySignature
             var panel = window.Controls.Find("panel1", true)[0];
             var scaled = Points(window, "scaledSignaturePoints").Where(p => p.X != -1).ToArray();
             Assert.Equal(drawn.Length, scaled.Length);
-            Assert.All(scaled, p => Assert.True(p.X >= 0 && p.X <= panel.Width && p.Y >= 0 && p.Y <= panel.Height));
+            Assert.All(scaled, p => Assert.True(p.X >= 0 && p.X < panel.Width && p.Y >= 0 && p.Y < panel.Height));
+        }
+
+        [Fact]
+        public void Preview_draws_the_stroke_on_the_signatures_maximum_Y_on_the_panels_last_row()
+        {
+            using var window = new Window();
+            ((ComboBox)window.Controls.Find("comboBoxFormat", true)[0]).SelectedItem = "Ascii3Byte";
+
+            // Two strokes in a 100x50 span; the first lies on the span's maximum Y once the decoder flips Y.
+            window.ConvertData(Convert.FromBase64String("YCEhMiwgQCAmInBgISc0Jlw3"));
+
+            var panel = window.Controls.Find("panel1", true)[0];
+            Assert.Equal(panel.Height - 1, Points(window, "scaledSignaturePoints").Max(p => p.Y));
         }
 
         [Fact]
