@@ -159,13 +159,14 @@ namespace TriPos.Tests.Hosts
         [Fact]
         public async Task TransactionQuery_SendsTheFiltersAndReturnsTheItems()
         {
-            var request = new TransactionQueryRequestDto { AcceptorId = "1", AccountId = "2", AccountToken = "3", TransactionId = "4242", RequestId = Guid.NewGuid().ToString() };
+            var sale = Assert.IsType<HostCompletedEventArgs>(await SendAsync(NewHost(), Sale(4.56m, PaymentType.Debit)));
+            var request = new TransactionQueryRequestDto { AcceptorId = "1", AccountId = "2", AccountToken = "3", TransactionId = sale.TransactionId, RequestId = Guid.NewGuid().ToString() };
 
             var response = await NewHost().ProcessTransactionQueryAsync(request);
 
-            Assert.Contains(fixture.Gateway.Requests, r => r.StartsWith("<TransactionQuery") && r.Contains("<TransactionID>4242</TransactionID>"));
+            Assert.Contains(fixture.Gateway.Requests, r => r.StartsWith("<TransactionQuery") && r.Contains("<TransactionID>" + sale.TransactionId + "</TransactionID>"));
             var item = Assert.Single(response.ReportingDataItems);
-            Assert.Equal("4242", item.TransactionId);
+            Assert.Equal(sale.TransactionId, item.TransactionId);
             Assert.Equal("Approved", item.TransactionStatus);
             Assert.Equal(Guid.Parse(request.RequestId), response.RequestId);
         }

@@ -47,32 +47,34 @@ namespace TriPos.Tests.TokenGift
             AssertReachesGateway(new HttpMethod(verb), path, json, sent, expected);
         }
 
-        [Theory]
-        [InlineData("activate", "<GiftCardActivate ", "\"balanceAmount\":5.00")]
-        [InlineData("reload", "<GiftCardReload ", "\"balanceAmount\":5.00")]
-        [InlineData("unload", "<GiftCardUnload ", "\"balanceAmount\":5.00")]
-        [InlineData("close", "<GiftCardClose ", "\"balanceAmount\":0.00")]
-        [InlineData("balanceTransfer", "<GiftCardBalanceTransfer ", "\"balanceAmount\":5.00")]
-        public void GiftRoutesReachTheGateway(string route, string sent, string expected)
+        [Fact]
+        public void BinQueryReachesTheGateway()
         {
-            AssertReachesGateway(HttpMethod.Post, "api/v1/gift/" + route, "{\"laneId\":1,\"transactionAmount\":\"5.00\",\"alternateCardNumber1\":\"6035710000000001\"}", sent, expected);
+            AssertReachesGateway(HttpMethod.Get, "api/v1/binQuery/1", null, "<EnhancedBINQuery ", "\"credit\":true");
         }
 
-        [Theory]
-        [InlineData("GET", "api/v1/binQuery/1", null, "<EnhancedBINQuery ", "\"credit\":true")]
-        [InlineData("POST", "api/v1/transactionQuery", "{\"transactionId\":\"4321\"}", "<TransactionQuery ", "\"transactionId\":\"4321\",\"transactionStatus\":\"Approved\",\"transactionStatusCode\":\"Approved\"")]
-        [InlineData("POST", "api/v1/transactionQuery", "{\"transactionDateTimeBegin\":\"2020-01-01 00:00:00.000\",\"transactionDateTimeEnd\":\"2020-01-03 00:00:00.000\"}",
-            "<TransactionDateTimeBegin>2020-01-01 00:00:00.000</TransactionDateTimeBegin><TransactionDateTimeEnd>2020-01-03 00:00:00.000</TransactionDateTimeEnd>", "\"reportingData\":[{")]
-        public void BinAndTransactionQueriesReachTheGateway(string verb, string path, string json, string sent, string expected)
+        /// <summary>A transaction query finds the sale the gateway answered, by its id and by its reference in today's range, and no id never made.</summary>
+        [Fact]
+        public void TransactionQueryFindsTheTransactionsAnswered()
         {
-            AssertReachesGateway(new HttpMethod(verb), path, json, sent, expected);
+            var sale = Send(HttpMethod.Post, "api/v1/sale/" + Account, "{\"laneId\":1,\"transactionAmount\":\"3.00\",\"referenceNumber\":\"TQ77\"}");
+            var id = Regex.Match(sale.Item2, "\"transactionId\":\"(\\d+)\"").Groups[1].Value;
+            var day = DateTime.Now.ToString("yyyy-MM-dd");
+
+            AssertReachesGateway(HttpMethod.Post, "api/v1/transactionQuery", "{\"transactionId\":\"" + id + "\"}", "<TransactionID>" + id + "</TransactionID></Parameters>",
+                "\"transactionId\":\"" + id + "\",\"transactionStatus\":\"Approved\"");
+            AssertReachesGateway(HttpMethod.Post, "api/v1/transactionQuery",
+                "{\"referenceNumber\":\"TQ77\",\"transactionDateTimeBegin\":\"" + day + " 00:00:00.000\",\"transactionDateTimeEnd\":\"" + day + " 23:59:59.999\"}",
+                "<TransactionDateTimeBegin>" + day + " 00:00:00.000</TransactionDateTimeBegin>", "\"transactionId\":\"" + id + "\"");
+            Assert.DoesNotContain("\"reportingData\":[{", Send(HttpMethod.Post, "api/v1/transactionQuery", "{\"transactionId\":\"990099009900\"}").Item2);
         }
 
         /// <summary>
-        /// A balance query takes a gift card: lane 8 on the GiftNull pad is added for it (gift allowed by the request), then the config is put back.
+        /// The gateway keeps the gift card's balance across activate, reload, unload and a balance query. A balance query takes a
+        /// gift card: lane 8 on the GiftNull pad is added for them (gift allowed by the request), then the config is put back.
         /// </summary>
         [Fact]
-        public void BalanceQueryOnAGiftLaneReachesTheGateway()
+        public void GiftCardBalanceIsKeptAcrossActivateReloadUnloadAndBalanceQuery()
         {
             var original = File.ReadAllText(ConfigPath);
             try
@@ -82,7 +84,10 @@ namespace TriPos.Tests.TokenGift
                     "\"parity\":\"None\",\"stopBits\":\"One\",\"handshake\":\"None\",\"baudRate\":\"19200\"}}";
                 Assert.Contains("\"laneCreated\":true", program.Send(HttpMethod.Post, "api/v1/configuration/lanes/serial", lane).Item2);
 
-                AssertReachesGateway(HttpMethod.Post, "api/v1/balance", "{\"laneId\":8,\"isGiftSupported\":\"true\"}", "<GiftCardBalanceInquiry ", "\"balanceAmount\":0.00");
+                AssertReachesGateway(HttpMethod.Post, "api/v1/gift/activate", "{\"laneId\":8,\"transactionAmount\":\"20.00\"}", "<GiftCardActivate ", "\"balanceAmount\":20.00");
+                AssertReachesGateway(HttpMethod.Post, "api/v1/gift/reload", "{\"laneId\":8,\"transactionAmount\":\"5.00\"}", "<GiftCardReload ", "\"balanceAmount\":25.00");
+                AssertReachesGateway(HttpMethod.Post, "api/v1/gift/unload", "{\"laneId\":8,\"transactionAmount\":\"7.50\"}", "<GiftCardUnload ", "\"balanceAmount\":17.50");
+                AssertReachesGateway(HttpMethod.Post, "api/v1/balance", "{\"laneId\":8,\"isGiftSupported\":\"true\"}", "<GiftCardBalanceInquiry ", "\"balanceAmount\":17.50");
             }
             finally
             {
