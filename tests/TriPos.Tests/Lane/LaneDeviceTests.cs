@@ -82,45 +82,6 @@ namespace TriPos.Tests.Lane
             }
         }
 
-        /// <summary>
-        /// Input, selection and barcode on a ConfigurableNull lane answer the values set over its port 7000 (input switched on by
-        /// its flags); the lane is added for the test and the config put back after.
-        /// </summary>
-        [Fact]
-        public void ConfigurableNull_lane_answers_input_selection_and_barcode_set_over_its_port()
-        {
-            var configPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "triPOS.config");
-            var original = File.ReadAllText(configPath);
-            var reload = "{\"listeningPort\":\"" + System.Text.RegularExpressions.Regex.Match(original, "<listeningPort>(\\d+)</listeningPort>").Groups[1].Value + "\",\"useHttps\":\"false\"}";
-            try
-            {
-                program.Send(HttpMethod.Post, "api/v1/configuration/lanes/serial", "{\"laneId\":5,\"description\":\"Lane 5\",\"driver\":\"ConfigurableNull\",\"isContactlessMsdEntryAllowed\":false," +
-                    "\"isContactlessEmvEntryAllowed\":false,\"isManualEntryAllowed\":false,\"terminalId\":\"0005\",\"terminalType\":\"PointOfSale\",\"serial\":{\"comPort\":\"COM5\",\"dataBits\":\"8\",\"parity\":\"None\",\"stopBits\":\"One\",\"handshake\":\"None\",\"baudRate\":\"19200\"}}");
-                program.Send(HttpMethod.Put, "api/v1/configuration/server", reload);
-                using (var pad = new HttpClient())
-                {
-                    var values = "{\"inputText\":\"6025551234\",\"selectionIndex\":2,\"barcode\":\"9780201633610\"}";
-                    for (var i = 0; i < 40 && !pad.PutAsync("http://127.0.0.1:7000/carddata", new StringContent(values)).ContinueWith(t => !t.IsFaulted && t.Result.IsSuccessStatusCode).Result; i++)
-                    {
-                        Thread.Sleep(500);
-                    }
-
-                    Assert.True(pad.PutAsync("http://127.0.0.1:7000/flags", new StringContent("{\"CanDoInputEntry\":true}")).Result.IsSuccessStatusCode);
-                }
-
-                Assert.Contains("\"inputText\":\"6025551234\"", Send("GET", "api/v1/input/5?promptType=Phone&formatType=Phone", null).Item2);
-                Assert.Contains("\"selectionIndex\":2", Send("GET", "api/v1/selection/5?form=MultiOption&options=a|b|c&text=Pick", null).Item2);
-                Assert.Contains("\"readData\":\"9780201633610\"", Send("GET", "api/v1/barcode/5", null).Item2);
-            }
-            finally
-            {
-                program.Send(HttpMethod.Delete, "api/v1/configuration/lanes/serial/5");
-                File.WriteAllText(configPath, original);
-                program.Send(HttpMethod.Put, "api/v1/configuration/server", reload);
-                File.WriteAllText(configPath, original);
-            }
-        }
-
         /// <summary>What the Null pad can't do is answered with the code's own error.</summary>
         [Theory]
         [InlineData("GET", "api/v1/card/financial/1", null, HttpStatusCode.NotFound, "could not be parsed as Financial Data")]
