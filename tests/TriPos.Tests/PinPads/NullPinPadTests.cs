@@ -94,20 +94,24 @@ namespace TriPos.Tests.PinPads
         }
 
         [Fact]
-        public async Task ConfigurableNull_takes_card_data_over_its_http_port()
+        public async Task ConfigurableNull_takes_card_data_input_selection_and_barcode_over_its_http_port()
         {
             var pinPad = (ConfigurableNullPinPad)await CreateConnectedConfiguredPadAsync("ConfigurableNull");
             try
             {
                 using (var client = new HttpClient())
                 {
-                    var body = new StringContent("{\"pinPadCardInputType\":\"Swiped\",\"track2\":\"5413330089010608=2512101\"}", Encoding.UTF8, "application/json");
+                    var body = new StringContent("{\"pinPadCardInputType\":\"Swiped\",\"track2\":\"5413330089010608=2512101\",\"inputText\":\"6025551234\",\"selectionIndex\":2,\"barcode\":\"9780201633610\"}", Encoding.UTF8, "application/json");
                     var response = await client.PutAsync("http://127.0.0.1:7000/carddata", body);
                     Assert.Equal(System.Net.HttpStatusCode.OK, response.StatusCode);
+                    Assert.True((await client.PutAsync("http://127.0.0.1:7000/flags", new StringContent("{\"CanDoInputEntry\":true}"))).IsSuccessStatusCode);
                 }
 
                 var cardData = await pinPad.GetCardEntryAsync(new GetCardEntryBeginningEventArgs(BeginningEventAction.Start));
                 Assert.Equal("5413330089010608=2512101", Assert.IsType<SwipedCardData>(cardData).Track2);
+                Assert.Equal("6025551234", await pinPad.GetInputAsync(new InputRequestDto { PromptType = InputPromptType.Phone }));
+                Assert.Equal(2, await pinPad.GetSelectionAsync(new GetSelectionBeginningEventArgs(BeginningEventAction.Start)));
+                Assert.Equal("9780201633610", (await pinPad.ScanBarcodeAsync()).Data);
             }
             finally
             {
