@@ -101,6 +101,9 @@ namespace TriPos.Api.ServiceModels
         RequestError,
         SourceSystemError,
         UnableToGoOnline,
-        Unknown
+        Unknown,
+        TransactionCompleted,
+        TransactionAborted,
+        TransactionFailed
     }
 }

@@ -210,5 +210,14 @@ namespace TriPos.Tests.Transactions
             Assert.True(answer.Item2.Contains(expected), answer.Item2);
             Assert.Equal(sent, program.Gateway.Requests.Count);
         }
+
+        /// <summary>The host's status on an incremental answer comes back by its name, not as a bare number.</summary>
+        [Fact]
+        public void IncrementalAnswerNamesItsStatus()
+        {
+            var answer = Run("api/v1/authorization/1234/incremental", "{\"laneId\":1,\"transactionAmount\":\"1.00\"}");
+
+            Assert.Contains("\"statusCode\":\"TransactionCompleted\"", answer.Item1);
+        }
     }
 }
