@@ -49,7 +49,7 @@ namespace TriPos.SelfHostService
             Channel.HeartBeat,
             Channel.NewPinPadConnectionManager,
             Channel.Sleep,
-            Channel.POST_AUTOMATIC_FORWARD_CHANNEL
+            Channel.AutomaticForwardEvent
         };
 
         private static readonly TimeSpan TimedChannelsInterval = TimeSpan.FromSeconds(1);

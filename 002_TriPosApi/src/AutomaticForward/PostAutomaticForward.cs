@@ -24,7 +24,7 @@ namespace TriPos.Api.AutomaticForward
     /// Runs once per message on the automatic forward channel, and forwards at most one stored
     /// payment per message.
     /// </summary>
-    [SubscribeHandlerToChannels(Channel.POST_AUTOMATIC_FORWARD_CHANNEL)]
+    [SubscribeHandlerToChannels(Channel.AutomaticForwardEvent)]
     public class PostAutomaticForward : ChannelSubscriber
     {
         private const string UnableToParseTransactionTypeExceptionMessage = "Unable to parse transactionType from stored transaction tp-request - id: ";

@@ -19,7 +19,7 @@ namespace TriPos.Pipeline.Messaging
     /// Channel: CardForceOfflineRequestChannel. Once the message is bubbled to this class, this class will
     /// try to force this transaction to the host.
     /// </summary>
-    [SubscribeHandlerToChannels(Channel.CardForceOfflineRequestChannel)]
+    [SubscribeHandlerToChannels(Channel.PostForceToHost)]
     public class PostForceToHost : ChannelSubscriber
     {
         
@@ -137,7 +137,7 @@ namespace TriPos.Pipeline.Messaging
             message.AutoPublishToChannelAfter = CalculateNextAttemptDate(message.LastTouchedOnUtc);
 
             //Force this request through another cycle
-            ChannelMessagePublisher.CreateAndSaveAutoPublishingMessage(message, Channel.CardForceOfflineRequestChannel);
+            ChannelMessagePublisher.CreateAndSaveAutoPublishingMessage(message, Channel.PostForceToHost);
         }
         
         private DateTime CalculateNextAttemptDate(DateTime lastTouchedOnUtc)

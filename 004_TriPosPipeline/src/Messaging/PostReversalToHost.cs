@@ -16,7 +16,7 @@ namespace TriPos.Pipeline.Messaging
     /// Handles queued reversals with the same retry, requeue and give-up rules as the transaction
     /// update handler, but blocks on the async call.
     /// </summary>
-    [SubscribeHandlerToChannels(Channel.PostReversal)]
+    [SubscribeHandlerToChannels(Channel.PostReversalToHost)]
     public class PostReversalToHost : ChannelSubscriber
     {
         /// <summary>
@@ -97,7 +97,7 @@ namespace TriPos.Pipeline.Messaging
             // with the new count.
             message.IncrementRetryAndTouch();
             message.AutoPublishToChannelAfter = CalculateNextAttemptDate(message.RetryAttempts, message.LastTouchedOnUtc);
-            message.AutoPublishToChannel = Channel.PostReversal.ToString();
+            message.AutoPublishToChannel = Channel.PostReversalToHost.ToString();
             Log.Info($"{nameof(PostReversalToHost)}: Queue this message up to try again. Message:"
                      + $"{message.ToJsonString()}");
             channelMessageRepository.Save(message);

@@ -15,7 +15,7 @@ namespace TriPos.Pipeline.Messaging
     /// Handles queued transaction updates: posts each to the host, requeues on failure with a cubic
     /// delay, and deletes the message on success or once retries run out.
     /// </summary>
-    [SubscribeHandlerToChannels(Channel.PostTransactionUpdate)]
+    [SubscribeHandlerToChannels(Channel.PostTransactionUpdateToHost)]
     public class PostTransactionUpdateToHost : ChannelSubscriber
     {
         /// <summary>
@@ -103,7 +103,7 @@ namespace TriPos.Pipeline.Messaging
             // count; for the first retry that is 1 cubed, one minute.
             message.IncrementRetryAndTouch();
             message.AutoPublishToChannelAfter = CalculateNextAttemptDate(message.RetryAttempts, message.LastTouchedOnUtc);
-            message.AutoPublishToChannel = Channel.PostTransactionUpdate.ToString();
+            message.AutoPublishToChannel = Channel.PostTransactionUpdateToHost.ToString();
             Log.Info($"{nameof(PostTransactionUpdateToHost)}: Queue this message up to try again. Message:"
                      + $"{message.ToJsonString()}");
             _channelMessageRepository.Save(message);

@@ -15,21 +15,9 @@ namespace TriPos.Shared.Messaging
         TimedSystemEvent,
         AutomaticForwardEvent,
 
-        // Further names the callers use.
-        CardForceOffline,
-        CardForceOfflineRequestChannel,
         CriticalPathChannel,
-        EmvReversal,
-        ForcesChannel,
         HeartBeat,
         NewPinPadConnectionManager,
-        POST_AUTOMATIC_FORWARD_CHANNEL,
-        PostReversal,
-        PostTransactionUpdate,
-        Reversal,
-        ReversalsChannel,
         Sleep,
-        TransactionUpdate,
-        TransactionUpdateChannel,
     }
 }

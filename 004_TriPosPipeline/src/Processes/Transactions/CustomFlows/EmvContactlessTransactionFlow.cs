@@ -1326,7 +1326,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 			this._channelMessagePublisher.CreateAndSaveAutoPublishingMessage(
 				reversalRequest,
 				new Guid(this.TransactionData.RequestId),
-				Channel.Reversal);
+				Channel.PostReversalToHost);
 
 			var messageText = string.Format("Queued Reversal. Amount:[{0}] RequestId:[{1}]", this.TransactionData.TotalAmount, this.TransactionData.RequestId);
 			Log.Info(messageText, this.TransactionData);
@@ -1360,7 +1360,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 			this._channelMessagePublisher.CreateAndSaveAutoPublishingMessage(
 				requestDto,
 				new Guid(this.TransactionData.RequestId),
-				Channel.CardForceOffline);
+				Channel.PostForceToHost);
 
 			string message = string.Format("Queued transaction as Force. Amount:[{0}] RequestId:[{1}]", requestDto.TotalAmount, requestDto.RequestId);
 			Log.Info(message, this.TransactionData);
@@ -1679,7 +1679,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 			this._channelMessagePublisher.CreateAndSaveAutoPublishingMessage(
 				updateRequest,
 				new Guid(this.TransactionData.RequestId),
-				Channel.TransactionUpdate);
+				Channel.PostTransactionUpdateToHost);
 
 			var messageText = "Queued TransactionUpdate. TransactionId:[" + updateRequest.TransactionId + "] RequestId:[" + this.TransactionData.RequestId + "]";
 			Log.Info(messageText, this.TransactionData);

@@ -875,7 +875,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 
             // RequestId must parse as a Guid; a malformed value throws here, before anything is
             // logged.
-            _channelMessagePublisher.CreateAndSaveAutoPublishingMessage(reversal, new Guid(TransactionData.RequestId), Channel.EmvReversal);
+            _channelMessagePublisher.CreateAndSaveAutoPublishingMessage(reversal, new Guid(TransactionData.RequestId), Channel.PostReversalToHost);
 
             var message = $"Queued Reversal. Amount:[{reversal.TransactionAmount}] RequestId:[{reversal.RequestId}]";
             Log.Info(message, TransactionData);
@@ -911,7 +911,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 LaneId = LaneContext.Config.LaneId
             };
 
-            _channelMessagePublisher.CreateAndSaveAutoPublishingMessage(force, new Guid(TransactionData.RequestId), Channel.CardForceOffline);
+            _channelMessagePublisher.CreateAndSaveAutoPublishingMessage(force, new Guid(TransactionData.RequestId), Channel.PostForceToHost);
 
             var message = $"Queued transaction as Force. Amount:[{force.TotalAmount}] RequestId:[{force.RequestId}]";
             Log.Info(message, TransactionData);
@@ -1017,7 +1017,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 IssuerScriptResults = emvIssuerScriptResults
             };
 
-            _channelMessagePublisher.CreateAndSaveAutoPublishingMessage(update, new Guid(TransactionData.RequestId), Channel.TransactionUpdate);
+            _channelMessagePublisher.CreateAndSaveAutoPublishingMessage(update, new Guid(TransactionData.RequestId), Channel.PostTransactionUpdateToHost);
             string strMessage = "Queued TransactionUpdate. TransactionId:[" + update.TransactionId + "] RequestId:[" + TransactionData.RequestId + "]";
             Log.Info(strMessage, TransactionData);
             Log.Certification(strMessage); // add to cert log

@@ -1533,7 +1533,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 
             // The queued message is keyed by the request id, which must parse as a Guid or the
             // Guid constructor throws a FormatException before anything is saved.
-            this._channelMessagePublisher.CreateAndSaveAutoPublishingMessage(reversalRequestDto, new Guid(TransactionData.RequestId), Channel.ReversalsChannel);
+            this._channelMessagePublisher.CreateAndSaveAutoPublishingMessage(reversalRequestDto, new Guid(TransactionData.RequestId), Channel.PostReversalToHost);
 
             string message = $"Queued Reversal. Amount:[{reversalRequestDto.TransactionAmount}] RequestId:[{reversalRequestDto.RequestId}]";
             Log.Info(message, TransactionData);
@@ -1567,7 +1567,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                                  };
 
             // Forces use the same request id key as reversals, but a different channel.
-            this._channelMessagePublisher.CreateAndSaveAutoPublishingMessage(requestDto, new Guid(TransactionData.RequestId), Channel.ForcesChannel);
+            this._channelMessagePublisher.CreateAndSaveAutoPublishingMessage(requestDto, new Guid(TransactionData.RequestId), Channel.PostForceToHost);
 
             string message = $"Queued transaction as Force. Amount:[{requestDto.TotalAmount}] RequestId:[{requestDto.RequestId}]";
             Log.Info(message, TransactionData);
@@ -1905,7 +1905,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 IssuerScriptResults = tlvCollection
             };
 
-            this._channelMessagePublisher.CreateAndSaveAutoPublishingMessage(transactionUpdateRequestDto, new Guid(TransactionData.RequestId), Channel.TransactionUpdateChannel);
+            this._channelMessagePublisher.CreateAndSaveAutoPublishingMessage(transactionUpdateRequestDto, new Guid(TransactionData.RequestId), Channel.PostTransactionUpdateToHost);
 
             string message;
             message = "Queued TransactionUpdate. TransactionId:[" + transactionUpdateRequestDto.TransactionId + "] RequestId:[" + TransactionData.RequestId + "]";
