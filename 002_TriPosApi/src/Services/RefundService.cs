@@ -415,7 +415,7 @@ namespace TriPos.Api.Services
                 this.BuildApiResponseFromPipelineResponse(response, transactionResponse, laneConfig);
                 response.MerchantId = pipelineRequest.AcceptorId;
 
-                if (transactionResponse.StatusCode == TransactionFlowStatus.Errored)
+                if (transactionResponse.StatusCode == TransactionFlowStatus.Error)
                 {
                     // Only an error reported while both the host and the processor are online is
                     // final, so the stored refund is marked failed. If either side was offline it

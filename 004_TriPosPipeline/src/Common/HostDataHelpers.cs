@@ -341,7 +341,7 @@ namespace TriPos.Pipeline.Common
             {
                 // Compares enum names case-insensitively with the request string, e.g.
                 // "dccapproved" matches DccApproved.
-                if (data.DCCRequested.ToLower() != DCCRequestStatus.DccApproved.ToString().ToLower() && data.DCCRequested.ToLower() != DCCRequestStatus.DccDisabled.ToString().ToLower())
+                if (data.DCCRequested.ToLower() != DCCRequestStatus.DccApproved.ToString().ToLower() && data.DCCRequested.ToLower() != DCCRequestStatus.Disabled.ToString().ToLower())
                 {
 
                     return true;

@@ -28,7 +28,6 @@ namespace TriPos.Shared.Common
         [EnumMember(Value = "Always")]
         Always = 2,
 
-        // Further names the callers use.
         AlwaysKeyed,
         IfKeyedEntry,
         Manual,

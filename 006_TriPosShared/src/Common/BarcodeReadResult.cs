@@ -23,10 +23,7 @@ namespace TriPos.Shared.Common
         /// </summary>
         BarcodeDataReadError = 2,
 
-        // Further names the callers use.
         Error,
-        Failed,
-        Successful,
         Unknown,
     }
 }

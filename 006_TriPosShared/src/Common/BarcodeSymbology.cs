@@ -188,7 +188,6 @@ namespace TriPos.Shared.Common
             Multicode = 76,
             IncompleteMulticode = 77,
 
-            // Further names the callers use.
             None,
         }
     }

@@ -17,7 +17,6 @@ namespace TriPos.Shared.Common
         DataVariantOnGuardFormat = 6,
         DataVariantUppGeneric3DesDukptFormat = 7,
 
-        // Further names the callers use.
         CLSpanFormat,
         Clear,
         Dukpt,
@@ -33,7 +32,6 @@ namespace TriPos.Shared.Common
         TdesDukpt,
         TdesDukptKeyed,
         TdesDukptMagnePrint,
-        TripleDesDukpt,
         Vsd,
     }
 }

@@ -38,7 +38,6 @@ namespace TriPos.Shared.Common
         /// </summary>
         ContactlessMsd = 0x010,
 
-        // Further names the callers use.
         TipEntry = 0x020,
         SwipeOrManualEntry = Swiped | Keyed,
         Tap = ContactlessIcc | ContactlessMsd,

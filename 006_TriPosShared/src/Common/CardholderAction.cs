@@ -22,7 +22,6 @@ namespace TriPos.Shared.Common
         /// </summary>
         Timeout,
 
-        // Further names the callers use.
         CancelTransaction,
     }
 }

@@ -28,7 +28,6 @@ namespace TriPos.Shared.Common
         /// </summary>
         Signature = 4,
 
-        // Further names the callers use.
         NoCvmRequired = 8,
         PinAndSignature = OnlinePin | Signature,
         PinVerified = OfflinePin | OnlinePin,

@@ -24,11 +24,9 @@ namespace TriPos.Shared.Common
         /// </summary>
         Suspended,
 
-        // Further names the callers use.
         AutoDetect,
         Cancelled,
         DccApproved,
-        DccDisabled,
         Disabled,
         DoNotRequestDCC,
         Host,

@@ -14,7 +14,6 @@ namespace TriPos.Shared.Common
         Checking,
         Savings,
 
-        // Further names the callers use.
         NotSelected,
     }
 }

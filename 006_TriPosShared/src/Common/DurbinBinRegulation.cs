@@ -43,12 +43,10 @@ namespace TriPos.Shared.Common
         /// </summary>
         RegulatedWithFraudAdjPreferred = 6,
 
-        // Further names the callers use.
         Exempt,
         Indeterminate,
         Named,
         None,
         Prepaid,
-        Unregulated,
     }
 }

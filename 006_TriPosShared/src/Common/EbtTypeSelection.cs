@@ -15,7 +15,6 @@ namespace TriPos.Shared.Common
         FoodStamp,
         CashBenefit,
 
-        // Further names the callers use.
         Benefit,
         Cash,
         Cashback,

@@ -81,7 +81,6 @@ namespace TriPos.Shared.Common
         /// </summary>
         Maestro = 11,
 
-        // Further names the callers use.
         DiscoverWithDPas,
         MExpress,
         MasterCardWithMC,

@@ -20,10 +20,8 @@ namespace TriPos.Shared.Common
         DataVariantUppFormat, //Data Variant -->UPP format
         DataVariantUppGeneric3DesDukptFormat, //Data Variant -->UPP Generic 3DES Dukpt format
 
-        // Further names the callers use.
         Aes128,
         Dukpt,
-        EMV,
         Emv,
         EmvTdes,
         PinPadDukptTdes,

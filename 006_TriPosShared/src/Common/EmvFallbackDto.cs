@@ -16,11 +16,6 @@ namespace TriPos.Shared.Common
         /// <summary>
         /// Allow EMV fallback after chip transaction failed with a chip error.
         /// </summary>
-        AllowAfterChipError,
-
-        // Further names the callers use.
-        Never,
-        None,
-        never,
+        AllowAfterChipError
     }
 }

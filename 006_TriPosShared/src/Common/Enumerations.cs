@@ -37,7 +37,6 @@ namespace TriPos.Shared.Common
         AdditionalPromptedData1,
         AdditionalPromptedData2,
 
-        // Further names the callers use.
         Auth,
         CashbackAmount,
         CashierNumber,
@@ -93,9 +92,7 @@ namespace TriPos.Shared.Common
         AllowLeadingZero                = 5,
         NumericOnly                     = 6,
 
-        // Further names the callers use.
         AlphaNumeric,
-        Alphanumeric,
         Amount,
         CommaPeriod,
         Date,
@@ -124,7 +121,6 @@ namespace TriPos.Shared.Common
         IngenicoRba,
         Default,
 
-        // Further names the callers use.
         Line,
         Text,
         Unlimited,
@@ -158,12 +154,10 @@ namespace TriPos.Shared.Common
         Paymetric       = 11,
         GallariaCanada    = 12,
 
-        // Further names the callers use.
         Chase,
         Chase_Canada,
         Creditcall,
         Default,
-        Direct,
         Elavon,
         Express,
         Fdms,
@@ -233,11 +227,8 @@ namespace TriPos.Shared.Common
         Error = 3,
         Deleted = 4,
 
-        // Further names the callers use.
         Active,
-        Pending,
         SentToAcquirer,
-        WaitingForCommand,
     }
 
     public enum ScrollingDirection
@@ -254,7 +245,6 @@ namespace TriPos.Shared.Common
         /// </summary>
         Insert,
 
-        // Further names the callers use.
         NotApplicable,
     }
 
@@ -401,14 +391,12 @@ namespace TriPos.Shared.Common
         Return,
         TransactionQuery,
 
-        // Further names the callers use.
         AVSOnly,
         AccountRefund,
         AddCard,
         AddToken,
         AddValue,
         AtomicPreAuth,
-        Authcomp,
         AuthorizationHold,
         Balance,
         BalanceCredit,
@@ -425,8 +413,6 @@ namespace TriPos.Shared.Common
         CreatePaymentAccount,
         Credit,
         CreditAuthorization,
-        CreditPayment,
-        CreditPreAuthCapture,
         CreditReturn,
         CreditSale,
         CscValidation,
@@ -443,8 +429,6 @@ namespace TriPos.Shared.Common
         EmvReturnRefund,
         Force,
         ForceCardCertificateRefreshNoPayment,
-        Forward,
-        FreestandingRefund,
         FullCashBenefits,
         FullService,
         GiftActivate,
@@ -473,7 +457,6 @@ namespace TriPos.Shared.Common
         PreAuthCapture,
         PreAuthorization,
         PreAuthorize,
-        Preauth,
         PriorAuthSale,
         PriorSaleRefund,
         QuickChip,
@@ -504,7 +487,6 @@ namespace TriPos.Shared.Common
         Gift,
         Ebt,
 
-        // Further names the callers use.
         CaptureVariations,
         Cash,
         DebitOrCredit,
@@ -530,15 +512,12 @@ namespace TriPos.Shared.Common
         OutOfPaper,
         PrintProblem,
 
-        // Further names the callers use.
         Default,
         Done,
         InvalidData,
         NoInformation,
-        NoPrinterAvailable,
         NotOK,
         OK,
-        PrinterProblem,
         Success,
     }
 
@@ -558,11 +537,9 @@ namespace TriPos.Shared.Common
         /// </summary>
         Automatic = 1,
 
-        // Further names the callers use.
         CreditOnly,
         DebitToCredit,
         EnableStoreAndForward,
-        Fallback,
     }
 
     public enum UpdateType
@@ -572,7 +549,6 @@ namespace TriPos.Shared.Common
         /// </summary>
         EmvTags = 1,
 
-        // Further names the callers use.
         Update,
     }
 
@@ -589,11 +565,8 @@ namespace TriPos.Shared.Common
         [Description("es")]
         Spanish,
 
-        // Further names the callers use.
         EnglishUs,
-        FrenchCa,
         FrenchCanadian,
-        Unknown,
     }
 
     public enum TransactionFlowStatus
@@ -647,27 +620,22 @@ namespace TriPos.Shared.Common
         ProgrammaticallyCancelled = 0x24,
         DCCRequested = 0x25,
 
-        // Further names the callers use.
         Aborted,
         AskUserToTapSwipeOrInsertCard,
         BadRequest,
         CancelRequested,
-        Canceled,
         CancelledByCardholder,
         CancelledByUser,
         CardInsertedRemoved,
         CardReadError,
         CardSwipeAgain,
-        CardholderCanceled,
         CommError,
-        CommunicationError,
         Completed,
         CompletedWithError,
         ConnectionError,
         ContactChipAgain,
         ContactlessEmvNotSupported,
         ContactlessMagStripeNotSupported,
-        CustomerCanceled,
         DeclineAddTerminal,
         DeclinePostOffline,
         DeclinedEMV,
@@ -688,9 +656,7 @@ namespace TriPos.Shared.Common
         EmvNoApplicationMatched,
         Error,
         ErrorSent,
-        Errored,
         ExceptionEncountered,
-        ExceptionOccurred,
         ExcessiveInteracComm,
         FailedDeviceConnection,
         FailedDeviceToHostConnection,
@@ -753,16 +719,12 @@ namespace TriPos.Shared.Common
         RequestTimeout,
         ResponseTimeout,
         SignatureCancelled,
-        SignatureEntryCanceled,
         SignatureEntryCancelled,
         SourceSystemError,
         Successful,
-        SwipedCardIsNowChipCapable,
         SwipedCardNotSupported,
         SystemFailure,
-        TimedOut,
         TransactionAborted,
-        TransactionApprovedMessageUpdated,
         TransactionCancelled,
         TransactionCompleted,
         TransactionFailed,
@@ -771,7 +733,6 @@ namespace TriPos.Shared.Common
         UnableToGoOnline,
         UnattendedDeviceDoesNotAllowFallback,
         Unexpected,
-        UnexpectedError,
         Unknown,
         UnsupportedPaymentType,
         WaitingForCurrencySelection,
@@ -791,7 +752,6 @@ namespace TriPos.Shared.Common
         DeclinedOffline,
         Error,
 
-        // Further names the callers use.
         Approval,
         ApproveLocally,
         ApproveNoSignature,
@@ -803,7 +763,6 @@ namespace TriPos.Shared.Common
         Completed,
         Decline,
         DeclineLocally,
-        DeclineOffline,
         Declined,
         DeclinedOnline,
         Failed,
@@ -811,7 +770,6 @@ namespace TriPos.Shared.Common
         NotCompleted,
         NotRequired,
         NotUsed,
-        OfflineApproved,
         Ok,
         OnlineRequested,
         PerformingOnlineProcessing,
@@ -840,7 +798,6 @@ namespace TriPos.Shared.Common
         Never,
         UseThreshold,
 
-        // Further names the callers use.
         Auto,
         Prompt,
         UseMarketCodeDescription,
@@ -861,7 +818,6 @@ namespace TriPos.Shared.Common
         /// </summary>
         Ascii3Byte = 2,
 
-        // Further names the callers use.
         Ascii,
         BinaryVectorData,
         Bitmap8BitGreyscale,
@@ -916,7 +872,6 @@ namespace TriPos.Shared.Common
         AdditionalPromptedData1,
         AdditionalPromptedData2,
 
-        // Further names the callers use.
         Department,
         DriverIdNumber,
         DriverLicense,
@@ -981,7 +936,6 @@ namespace TriPos.Shared.Common
         VerixV,
         Demo,
 
-        // Further names the callers use.
         IngenicoMoby5500UserProgrammed,
         IngenicoUppApplicationProgrammed,
         Lane6000,
@@ -1008,7 +962,6 @@ namespace TriPos.Shared.Common
         IsQuickChipEnabledInConfig = 2,
         Error = 3,
 
-        // Further names the callers use.
         Final,
         ForceOnline,
         Initialize,
@@ -1025,7 +978,6 @@ namespace TriPos.Shared.Common
         Capture,
         Refund,
 
-        // Further names the callers use.
         VoiceAuth,
     }
 }

@@ -51,7 +51,6 @@ namespace TriPos.Shared.Common
         gift,         // Gift Card - = Stored Value Card --->Keyed entered, Swipe. await balance result, return balance result.. Redeemed
         loyalty,      // LPR Card - = Pull IN Host, save it in LiteDB -->Swipe. return balance result with "Earned". Not Redeem able.
 
-        // Further names the callers use.
         SVDirect,
     }
 }

@@ -23,7 +23,6 @@ namespace TriPos.Shared.Common
         /// </summary>
         Offline,
 
-        // Further names the callers use.
         Unknown,
     }
 }

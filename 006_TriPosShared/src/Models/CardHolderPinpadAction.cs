@@ -31,7 +31,6 @@ namespace TriPos.Shared.Models
         [TriPosValue("7", Description = "Time out")]
         Timeout,
 
-        // Further names the callers use.
         Continue,
         Retry,
         TimeoutExceptionOccurred,

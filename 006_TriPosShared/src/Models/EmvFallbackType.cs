@@ -9,15 +9,12 @@ namespace TriPos.Shared.Models
         TechnicalFallback,
         NonTechnicalFallback,
 
-        // Further names the callers use.
         Attended,
         Business,
         Disabled,
         Empty,
         EmvFallbackSwiped,
         Failure,
-        NonTechnical,
-        Technical,
         Unattended,
     }
 }

@@ -20,7 +20,6 @@ namespace TriPos.Shared.Models
         [TriPosValue("2", Description = "Maybe")]
         Maybe,
 
-        // Further names the callers use.
         FsaCardNoBinEntry,
         FsaHealthcareCard,
         IndeterminateFsaCard,

@@ -18,11 +18,6 @@ namespace TriPos.Shared.Models
         OneThousandDollarLimit,
 
         [TriPosValue("211", Description = "1500 dollars limit")]
-        OneThousandFiveHundredDollarLimit,
-
-        // Further names the callers use.
-        DollarLimit1000,
-        DollarLimit1500,
-        DollarLimit500,
+        OneThousandFiveHundredDollarLimit
     }
 }

@@ -33,12 +33,10 @@ namespace TriPos.Shared.Models
         [TriPosValue("F", Description = "Entry Mode = F Secure Swiped")]
         FSwipe = 6,
 
-        // Further names the callers use.
         Ble = 8,
         ExternalDevice = 9,
         MagStripeFallback = 7,
         SAF = 10,
-        SALE = 11,
         ContactlessChip = 14,
         InsertedContactless = 13,
         KeyedFallbackSwipe = 12,

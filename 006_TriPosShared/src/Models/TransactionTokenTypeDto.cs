@@ -10,7 +10,6 @@ namespace TriPos.Shared.Models
     {
         OmniToken = 2,
 
-        // Further names the callers use.
         None = 0,
     }
 }

@@ -61,9 +61,6 @@ namespace TriPos.Shared.Utilities
             Discover,
             Interac,
             WEX,
-
-            // Further names the callers use.
-            Amex,
         }
 
         /// <summary>

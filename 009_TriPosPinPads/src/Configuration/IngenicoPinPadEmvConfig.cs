@@ -888,7 +888,7 @@ namespace TriPos.PinPads.Configuration
             // English and French.
             var numberOfSupportedLanguages = configurationBeginningEventArgs.LanguageCode == LanguageCode.EnglishUs ? NumberOfSupportedLanguagesEnglishOnly : NumberOfSupportedLanguagesEnglishAndFrench;
             // French is the default only for FrenchCa. Every other code defaults to English.
-            var defaultLanguage = configurationBeginningEventArgs.LanguageCode == LanguageCode.FrenchCa ? DefaultLanguageFrench : DefaultLanguageEnglish;
+            var defaultLanguage = configurationBeginningEventArgs.LanguageCode == LanguageCode.FrenchCanadian ? DefaultLanguageFrench : DefaultLanguageEnglish;
             var variables = new OrderedDictionary
                             {
                                 // Configure the language settings
@@ -1229,7 +1229,7 @@ namespace TriPos.PinPads.Configuration
 
                                 brandFlag = "01"; // 4.5.3 - MAESTRO/MCARD
                                 break;
-                            case TriPos.Shared.Utilities.EmvUtility.EmvBrand.Amex:
+                            case TriPos.Shared.Utilities.EmvUtility.EmvBrand.AmericanExpress:
 
                                 brandFlag = "02"; // 4.5.3 - AMEX CPAY
                                 break;

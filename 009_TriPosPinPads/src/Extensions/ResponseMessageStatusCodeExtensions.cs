@@ -20,7 +20,7 @@ namespace TriPos.PinPads.Extensions
                     result = BarcodeReadResult.Success;
                     break;
                 case BarcodeResponseMessageStatusCode.StatusCode.BarcodeDataReadError:
-                    result = BarcodeReadResult.Failed;
+                    result = BarcodeReadResult.Failure;
                     break;
                 default:
                     result = BarcodeReadResult.Unknown;

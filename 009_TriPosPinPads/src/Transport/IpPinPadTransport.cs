@@ -206,7 +206,7 @@ namespace TriPos.PinPads.Transport
                             {
                                 if (packetDefinition == null)
                                 {
-                                    throw new PinPadException(TriPos.Shared.Common.TransactionFlowStatus.UnexpectedError,
+                                    throw new PinPadException(TriPos.Shared.Common.TransactionFlowStatus.Unexpected,
                                         IpPinPadTransport.PacketDefinitionNotInitialized);
                                 }
                             }

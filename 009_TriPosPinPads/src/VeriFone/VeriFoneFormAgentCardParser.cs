@@ -131,7 +131,7 @@ namespace TriPos.PinPads.VeriFone
                 encryptedSwipedCardData.EncryptedTrack2Ksn = encryptedBlobKsn;
             }
 
-            encryptedSwipedCardData.Encryption = CardDataEncryption.TripleDesDukpt;
+            encryptedSwipedCardData.Encryption = CardDataEncryption.TdesDukpt;
 
             return encryptedSwipedCardData;
         }
@@ -270,7 +270,7 @@ namespace TriPos.PinPads.VeriFone
                 SecurityCodeNotPresentReason = keyedCardData.SecurityCodeNotPresentReason,
                 EncryptedData = encryptedBlob,
                 EncryptedDataKsn = encryptedBlobKsn,
-                Encryption = CardDataEncryption.TripleDesDukpt
+                Encryption = CardDataEncryption.TdesDukpt
             };
             return encryptedKeyedCardData;
         }

@@ -465,7 +465,7 @@ namespace TriPos.PinPads.VeriFone
                 returnValue = await base.ContinueEmvTransactionAsync(continueEmvTransactionBeginningEventArgs, getSignatureEntryBeginningEventArgs);
                 // Signature is requested here only for offline approvals. Other outcomes get their
                 // signature during FinalizeTransactionAsync.
-                if (EmvUtility.CheckOfflineResult(returnValue.Tags) == OfflineProcessingResult.OfflineApproved)
+                if (EmvUtility.CheckOfflineResult(returnValue.Tags) == OfflineProcessingResult.ApprovedOffline)
                 {
                     await this.ContinueEmvTransactionSignatureEntry(returnValue, getSignatureEntryBeginningEventArgs);
                 }
@@ -569,7 +569,7 @@ namespace TriPos.PinPads.VeriFone
                     // OfflineApproved) or IsOfflineTransaction, so an offline transaction always
                     // counts as approved.
                     finalizeTransactionEventArgs.Approved = (finalizeTransactionEventArgs.Approved || finalizeTransactionEventArgs.TransactionType == TransactionType.ChipRefund) &&
-                                                            offlineProcessingResult == OfflineProcessingResult.OfflineApproved || finalizeTransactionEventArgs.IsOfflineTransaction;
+                                                            offlineProcessingResult == OfflineProcessingResult.ApprovedOffline || finalizeTransactionEventArgs.IsOfflineTransaction;
                 }
                 catch (Exception ex)
                 {

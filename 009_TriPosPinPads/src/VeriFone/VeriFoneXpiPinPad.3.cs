@@ -502,7 +502,7 @@ namespace TriPos.PinPads.VeriFone
                             IsAlphaNumeric = true,
                             MinEntries = 5,
                             MaxEntries = 10,
-                            DefaultFormatType = InputFormatType.Alphanumeric,
+                            DefaultFormatType = InputFormatType.AlphaNumeric,
                             Text = XpiPostalCodePrompt,
                             EchoInput = true,
                             Timeout = 60000,

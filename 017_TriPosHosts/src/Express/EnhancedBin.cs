@@ -84,7 +84,7 @@ namespace TriPos.Hosts.Express
                         d = DurbinBinRegulation.Regulated;
                         break;
                     case "4":
-                        d = DurbinBinRegulation.Unregulated;
+                        d = DurbinBinRegulation.NotRegulated;
                         break;
                     case "5":
                         d = DurbinBinRegulation.Indeterminate;

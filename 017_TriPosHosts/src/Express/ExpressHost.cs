@@ -615,11 +615,11 @@ namespace TriPos.Hosts.Express
             {
                 case LodgingPrestigiousPropertyCodeDto.NonParticipant:
                     return LodgingPrestigiousPropertyCode.NonParticipant;
-                case LodgingPrestigiousPropertyCodeDto.DollarLimit500:
+                case LodgingPrestigiousPropertyCodeDto.FiveHundredDollarLimit:
                     return LodgingPrestigiousPropertyCode.DollarLimit500;
-                case LodgingPrestigiousPropertyCodeDto.DollarLimit1000:
+                case LodgingPrestigiousPropertyCodeDto.OneThousandDollarLimit:
                     return LodgingPrestigiousPropertyCode.DollarLimit1000;
-                case LodgingPrestigiousPropertyCodeDto.DollarLimit1500:
+                case LodgingPrestigiousPropertyCodeDto.OneThousandFiveHundredDollarLimit:
                     return LodgingPrestigiousPropertyCode.DollarLimit1500;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(dto), dto, null);

@@ -34,7 +34,7 @@ namespace TriPos.Hosts.Maps
                 .ForMember(dest => dest.IsApproved, opt => opt.MapFrom(src => GetTransactionResponseCode(src.TriPosHostResponseCode)))
                 .ForMember(dest => dest.ApprovedAmount, opt => opt.MapFrom(src => src.HostApprovedAmount))
                 .ForMember(dest => dest.AccountNumber, opt => opt.MapFrom(src => src.HostCardNumberMasked))
-                .AfterMap((src, dest) => dest.StatusCode = dest.IsApproved ? TransactionFlowStatus.Completed : TransactionFlowStatus.Errored)
+                .AfterMap((src, dest) => dest.StatusCode = dest.IsApproved ? TransactionFlowStatus.Completed : TransactionFlowStatus.Error)
                 .AfterMap((src, dest) => dest.TotalAmount = GetApprovedAmount(dest.IsApproved, src.HostApprovedAmount))
                 .ForAllMembers(opt => opt.Condition((src, dest, srcMember) => srcMember != null));
 

@@ -183,7 +183,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
             catch (Exception ex)
             {
                 Log.Error("Pre-Read PostHostProcessing failed", ex, data);
-                await PinPadHelper.CancelTransactionAsync(data.Lane, TransactionFlowStatus.CommunicationError);
+                await PinPadHelper.CancelTransactionAsync(data.Lane, TransactionFlowStatus.CommError);
                 // A pending signature requirement is switched to an input error so the response
                 // does not ask for a signature that cannot be taken.
                 if (data.SignatureStatusCodeDto.SignatureIsRequired())
@@ -269,7 +269,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
                 // A no-response or communication-error status counts only while the connection
                 // status is offline.
                 if ((data.HostResponse.StatusCode == TransactionFlowStatus.NoResponseFromHostControl ||
-                     data.HostResponse.StatusCode == TransactionFlowStatus.CommunicationError) &&
+                     data.HostResponse.StatusCode == TransactionFlowStatus.CommError) &&
                     !this.hostConnectionStatus.IsOnline)
                 {
                     return true;

@@ -167,7 +167,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
                         }
                         else
                         {
-                            var status = TransactionFlowStatus.SwipedCardIsNowChipCapable;
+                            var status = TransactionFlowStatus.SwipedCardIsChipCapable;
                             Log.Warn(status.ToString(), data);
                             throw new TransactionFlowException(SwipedCardIsChipCapable, status);
                         }
@@ -363,7 +363,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
             // technical fallback, not rejected.
             if (data.Lane.PinPad.Model == "S4000" && isChipCapableSwipedCard && data.CardData is EncryptedSwipedCardData)
             {
-                data.EmvFallback = EmvFallbackType.Technical;
+                data.EmvFallback = EmvFallbackType.TechnicalFallback;
                 return true;
             }
 
@@ -389,7 +389,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
                 ThrowIfFallbackNotEnabled(pinPadException, data);
                 Log.Info($"Enabling fallback mode. {(string.IsNullOrWhiteSpace(pinPadException.Message) ? pinPadException.Status.ToString() : pinPadException.Message)}, maps to {pinPadException.Status}", data);
 
-                data.EmvFallback = IsTechnicalFallback(pinPadException.Status) ? EmvFallbackType.Technical : EmvFallbackType.NonTechnical;
+                data.EmvFallback = IsTechnicalFallback(pinPadException.Status) ? EmvFallbackType.TechnicalFallback : EmvFallbackType.NonTechnicalFallback;
                 return true;
             }
 
@@ -412,7 +412,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
 
                 // EmvContactlessNotSupported is not one of the technical statuses, so this path
                 // always records NonTechnical.
-                data.EmvFallback = IsTechnicalFallback(pinPadException.Status) ? EmvFallbackType.Technical : EmvFallbackType.NonTechnical;
+                data.EmvFallback = IsTechnicalFallback(pinPadException.Status) ? EmvFallbackType.TechnicalFallback : EmvFallbackType.NonTechnicalFallback;
                 return true;
             }
 
@@ -475,7 +475,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
 
         internal void ThrowIfFallbackNotEnabled(PinPadException pinPadException, IObtainCardDataDto data)
         {
-            // The setting is compared by its enum name against EmvFallbackDto.Never, so both enums
+            // The setting is compared by its enum name against EmvFallbackDto.NeverAllow, so both enums
             // must keep the same member name.
             var str = data.Lane.Config.Transaction.EmvFallback.ToString();
             if (ConfigEmvFallbackValueIsNeverAllow(str))
@@ -555,7 +555,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
         /// <returns>true if emv fall back value is NEVER else return false</returns>
         internal bool ConfigEmvFallbackValueIsNeverAllow(string emvFallbackConfigValue)
         {
-            return emvFallbackConfigValue.Equals(EmvFallbackDto.Never.ToString());
+            return emvFallbackConfigValue.Equals(EmvFallbackDto.NeverAllow.ToString());
         }
 
         /// <summary>

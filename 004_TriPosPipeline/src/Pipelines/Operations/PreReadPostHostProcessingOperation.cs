@@ -190,12 +190,12 @@ namespace TriPos.Pipeline.Pipelines.Operations
                         TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignaturePresent;
                     }
                 }
-                catch (PinPadException ex) when (ex.Status == TransactionFlowStatus.SignatureEntryCanceled)
+                catch (PinPadException ex) when (ex.Status == TransactionFlowStatus.SignatureEntryCancelled)
                 {
                     TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredCancelledByCardholder;
                     Log.Debug("Cardholder cancelled getting the signature", TransactionData);
                 }
-                catch (PinPadException ex) when (ex.Status == TransactionFlowStatus.TimedOut)
+                catch (PinPadException ex) when (ex.Status == TransactionFlowStatus.Timeout)
                 {
                     // A timeout keeps the signature marked required rather than cancelled, so it
                     // can be requested again.

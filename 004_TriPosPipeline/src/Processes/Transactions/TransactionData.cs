@@ -603,7 +603,7 @@ namespace TriPos.Pipeline.Processes.Transactions
                 this.ParseEncryptedSwipedCardData(encryptedSwipedCardData);
                 // A swipe made after a technical chip failure is recorded as magstripe fallback
                 // and not as a plain swipe; the same rule applies to unencrypted swipes below.
-                EntryMode = EmvFallback == EmvFallbackType.Technical ? TransactionDataEntryModeDto.MagStripeFallback : TransactionDataEntryModeDto.Swiped;
+                EntryMode = EmvFallback == EmvFallbackType.TechnicalFallback ? TransactionDataEntryModeDto.MagStripeFallback : TransactionDataEntryModeDto.Swiped;
                 return;
             }
 
@@ -627,7 +627,7 @@ namespace TriPos.Pipeline.Processes.Transactions
             {
                 Log.Debug("Card data is SwipedCardData", this);
                 this.ParseUnencryptedSwipedCardData(unencryptedSwipedCardData);
-                EntryMode = EmvFallback == EmvFallbackType.Technical ? TransactionDataEntryModeDto.MagStripeFallback : TransactionDataEntryModeDto.Swiped;
+                EntryMode = EmvFallback == EmvFallbackType.TechnicalFallback ? TransactionDataEntryModeDto.MagStripeFallback : TransactionDataEntryModeDto.Swiped;
                 return;
             }
 

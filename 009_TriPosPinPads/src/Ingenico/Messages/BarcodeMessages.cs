@@ -124,7 +124,7 @@ namespace TriPos.PinPads.Ingenico.Messages
             }
             const int symbologyCodeLength = 2;
             result.Result = barcodeResponseMessage.Result.ToBarcodeReadResult();
-            if (result.Result == BarcodeReadResult.Successful)
+            if (result.Result == BarcodeReadResult.Success)
             {
                 // The first two payload characters are the symbology code and the rest is the
                 // scanned data. A shorter payload leaves the code as None and Data unset.

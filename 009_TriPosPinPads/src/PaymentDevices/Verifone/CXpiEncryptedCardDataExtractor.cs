@@ -121,7 +121,7 @@ namespace TriPos.PinPads.PaymentDevices.Verifone
             // come from the reply.
             var encryptedContactIccCardData = new EncryptedContactIccCardData
             {
-                Encryption = EmvDataEncryption.EMV,
+                Encryption = EmvDataEncryption.Emv,
                 EncryptedData = tags[CXPITags.EncryptedCardData].ToHexString(),
                 EncryptedDataKsn = tags[CXPITags.EncryptedCardDataKsn].ToHexString(),
                 Tags = contactIccCardData.Tags
@@ -133,7 +133,7 @@ namespace TriPos.PinPads.PaymentDevices.Verifone
         {
             var encryptedContactlessIccCardData = new EncryptedContactlessIccCardData
             {
-                Encryption = EmvDataEncryption.EMV,
+                Encryption = EmvDataEncryption.Emv,
                 EncryptedData = tags[CXPITags.EncryptedCardData].ToHexString(),
                 EncryptedDataKsn = tags[CXPITags.EncryptedCardDataKsn].ToHexString(),
                 Tags = contactlessIccCardData.Tags

@@ -1063,7 +1063,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             }
             catch (PinPadException e)
             {
-                if (e.Status == TransactionFlowStatus.Canceled)
+                if (e.Status == TransactionFlowStatus.Cancelled)
                 {
                     // On a cancel after an approval on an unattended device, the signature status
                     // is set to no-device before the exception is rethrown. This applies only to
@@ -1148,7 +1148,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             {
                 // A cancel is rethrown so that the caller stops the flow in place of finishing it
                 // with an error result.
-                if (e.Status == TransactionFlowStatus.Canceled)
+                if (e.Status == TransactionFlowStatus.Cancelled)
                 {
                     throw;
                 }
@@ -1980,7 +1980,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                     {
                         // A cardholder cancel is recorded as a refused signature, while every
                         // other PIN pad error is rethrown.
-                        if (e.Status == TransactionFlowStatus.CardholderCanceled)
+                        if (e.Status == TransactionFlowStatus.CancelledByCardholder)
                         {
                             TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredCancelledByCardholder;
                             Log.Debug("Cardholder cancelled getting the signature", TransactionData);

@@ -320,7 +320,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
                                     var fallbackSetting = LaneContext.Config.Transaction.EmvFallback.ToString();
                                     // The setting is compared by name. A fallback setting of None
                                     // refuses to drop back from chip to swipe or keyed entry.
-                                    if (fallbackSetting.Equals(EmvFallbackDto.None.ToString()))
+                                    if (fallbackSetting.Equals(EmvFallbackDto.NeverAllow.ToString()))
                                     {
                                         throw new EmvFallbackException($"{ex.Status} error occurred, EmvFallback is set to {fallbackSetting} in triPOS.config", ex.Status);
                                     }
@@ -337,7 +337,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
                                     // The fallback type is recorded on TransactionData so that
                                     // DoHostProcessingAsync sends it to the host as EmvFallback.
                                     TransactionData.EmvFallback = operation.IsTechnicalFallback(ex.Status)
-                                                                      ? EmvFallbackType.Technical
+                                                                      ? EmvFallbackType.TechnicalFallback
                                                                       : EmvFallbackType.Business;
                                     CardData = await PinPadHelper.GetCardDataAsync(cardDataEntryMethod, TransactionType,
                                                      LaneContext.Config.Transaction.IsCscSupported,
@@ -452,7 +452,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
                 // response with that status instead of a thrown exception.
                 var tfEx = new TransactionFlowException(
                     ErrorMessages.TransactionTimeout,
-                    TransactionFlowStatus.TimedOut);
+                    TransactionFlowStatus.Timeout);
                 result = BuildErrorResponse(tfEx, hostResponse);
             }
             catch (Exception ex)

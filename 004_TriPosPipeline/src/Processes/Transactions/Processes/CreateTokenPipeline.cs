@@ -72,7 +72,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
 
                 this.ThrowIfFallbackNotEnabled(pinPadException, laneContext);
 
-                EmvFallbackType fallbackType = this.IsTechnicalFallback(pinPadException.Status) ? EmvFallbackType.Technical : EmvFallbackType.NonTechnical;
+                EmvFallbackType fallbackType = this.IsTechnicalFallback(pinPadException.Status) ? EmvFallbackType.TechnicalFallback : EmvFallbackType.NonTechnicalFallback;
 
                 return new Tuple<bool, string>(true, fallbackType.ToString());
             }
@@ -120,7 +120,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
 
                 // FallbackContactlessChipError is not one of the technical statuses, so this
                 // always yields NonTechnical.
-                EmvFallbackType fallbackType = this.IsTechnicalFallback(pinPadException.Status) ? EmvFallbackType.Technical : EmvFallbackType.NonTechnical;
+                EmvFallbackType fallbackType = this.IsTechnicalFallback(pinPadException.Status) ? EmvFallbackType.TechnicalFallback : EmvFallbackType.NonTechnicalFallback;
 
                 return new Tuple<bool, string>(true, fallbackType.ToString());
             }
@@ -152,7 +152,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
 
         private bool ConfigEmvFallbackValueIsNeverAllow(string emvFallbackConfigValue)
         {
-            return emvFallbackConfigValue.Equals(EmvFallbackDto.never.ToString());
+            return emvFallbackConfigValue.Equals(EmvFallbackDto.NeverAllow.ToString());
         }
 
         private void ThrowEmvFallbackException(PinPadException pinPadException, string configFallbackValue)
@@ -362,7 +362,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
                 response.BinValue = cardInfo.BinValue;
                 // Only a chip read that followed a technical fallback is reported as
                 // SwipeFallback; a non-technical fallback keeps the card's own entry mode.
-                response.EntryMode = cardData.EntryMode == TransactionDataEntryModeDto.ContactIcc && !string.IsNullOrEmpty(emvFallback) && emvFallback.ToLower() == EmvFallbackType.Technical.ToString().ToLower() ?
+                response.EntryMode = cardData.EntryMode == TransactionDataEntryModeDto.ContactIcc && !string.IsNullOrEmpty(emvFallback) && emvFallback.ToLower() == EmvFallbackType.TechnicalFallback.ToString().ToLower() ?
                     TransactionDataEntryModeDto.MagStripeFallback
                     : cardData.EntryMode;
                 response.Language = cardData.Language;

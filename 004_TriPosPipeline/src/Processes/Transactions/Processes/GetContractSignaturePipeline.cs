@@ -75,7 +75,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
                     throw new UnableToObtainSignatureException("The PIN pad did not return any signature data.");
                 }
             }
-            catch (PinPadException pinpadEx) when (pinpadEx.Status == TransactionFlowStatus.CustomerCanceled)
+            catch (PinPadException pinpadEx) when (pinpadEx.Status == TransactionFlowStatus.CancelledByCardholder)
             {
                 response.CardHolderPinpadAction = CardHolderPinpadAction.Cancel;
                 response.Signature.SignatureStatusCode = SignatureStatusCodeDto.SignatureRequiredButPromptSuppressedByMerchant;
@@ -89,7 +89,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
                 Log.Error(pinpadEx.Message, pinpadEx, request);
 
             }
-            catch (PinPadException pinpadEx) when (pinpadEx.Status == TransactionFlowStatus.ExceptionOccurred)
+            catch (PinPadException pinpadEx) when (pinpadEx.Status == TransactionFlowStatus.ExceptionEncountered)
             {
                 response.CardHolderPinpadAction = CardHolderPinpadAction.TimeoutExceptionOccurred;
                 response.Signature.SignatureStatusCode = SignatureStatusCodeDto.SignatureRequiredPinPadError;

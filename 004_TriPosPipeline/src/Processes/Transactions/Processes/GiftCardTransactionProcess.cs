@@ -807,7 +807,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
                 case OfflineProcessingResult.RelaxApprovalOffline:
                     processResponse.StatusCode = TransactionFlowStatus.Completed;
                     break;
-                case OfflineProcessingResult.DeclineOffline:
+                case OfflineProcessingResult.DeclinedOffline:
                     processResponse.StatusCode = TransactionFlowStatus.RequestError;
                     break;
                 default:

@@ -59,7 +59,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
             catch (PinPadException pinpadEx)
             {
                 exceptionOccured = true;
-                if (pinpadEx.Status != TransactionFlowStatus.CustomerCanceled)
+                if (pinpadEx.Status != TransactionFlowStatus.CancelledByCardholder)
                 {
                     throw;
                 }

@@ -30,9 +30,9 @@ namespace TriPos.PinPads.VeriFone.Responses.CXPI
             { Success, PrintResult.OK },
             { Unsuccessful, PrintResult.NotOK },
             { InvalidPrintDataFormat, PrintResult.InvalidData },
-            { NoPrinter, PrintResult.NoPrinterAvailable },
+            { NoPrinter, PrintResult.NoPrinter },
             { OutOfPaper, PrintResult.OutOfPaper },
-            { PrinterProblem, PrintResult.PrinterProblem },
+            { PrinterProblem, PrintResult.PrintProblem },
         };
 
         /// <summary>

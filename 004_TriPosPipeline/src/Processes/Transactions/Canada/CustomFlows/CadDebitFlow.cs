@@ -71,7 +71,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Canada.CustomFlows
                 return;
             }
 
-            if (!_transactionData.IsCashbackAllowed || _transactionData.TransactionType == TransactionType.Preauth)
+            if (!_transactionData.IsCashbackAllowed || _transactionData.TransactionType == TransactionType.PreAuth)
             {
                 // Zeroing here means any cashback amount already set on the request is discarded
                 // instead of being sent to the host.
