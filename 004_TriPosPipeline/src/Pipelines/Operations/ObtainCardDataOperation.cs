@@ -347,7 +347,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
                 {
                     if (data.CardData is EncryptedContactlessMagneticStripeCardData && !data.Lane.Config.PinPad.IsContactlessMsdEntryAllowed)
                     {
-                        throw new TransactionFlowException(ErrorMessages.MsdContactlessNotAllowed, TransactionFlowStatus.ContactlessMagStripeNotSupported);
+                        throw new TransactionFlowException(ErrorMessages.MsdContactlessNotAllowed, TransactionFlowStatus.ContactlessMsdNotSupported);
                     }
 
                     if (data.CardData is EncryptedContactlessIccCardData && !data.Lane.Config.PinPad.IsContactlessEmvEntryAllowed)
@@ -405,7 +405,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
         /// <returns>True if we should continue, otherwise false.</returns>
         protected internal virtual bool ContinueIfContactlessException(CardDataEntryMethods allowedEntryMethods, PinPadException pinPadException, IObtainCardDataDto data)
         {
-            if (IsContactlessIccAllowed(allowedEntryMethods) && pinPadException.Status == TransactionFlowStatus.EmvContactlessNotSupported)
+            if (IsContactlessIccAllowed(allowedEntryMethods) && pinPadException.Status == TransactionFlowStatus.ContactlessEmvNotSupported)
             {
                 ThrowIfUnattendedPinPad(pinPadException, data.Lane.PinPad.Model);
                 Log.Info($"Enabling fallback mode. {(string.IsNullOrWhiteSpace(pinPadException.Message) ? pinPadException.Status.ToString() : pinPadException.Message)}, maps to {pinPadException.Status}", data);

@@ -69,7 +69,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Canada.CustomFlows
                 throw new TransactionFlowException("EMV post host processing, host response is null", TransactionFlowStatus.FlowError);
             }
 
-            var returnValue = OfflineProcessingResult.Success;
+            var returnValue = OfflineProcessingResult.Successful;
 
             // Created here so the log message added further down cannot hit a null list.
             if (hostResponse.LogMessages == null)
@@ -179,7 +179,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Canada.CustomFlows
                     else
                     {
                         // Offline transactions report Success whatever the card decided.
-                        returnValue = OfflineProcessingResult.Success;
+                        returnValue = OfflineProcessingResult.Successful;
                     }
                 }
                 else
