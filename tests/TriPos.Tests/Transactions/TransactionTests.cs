@@ -220,5 +220,14 @@ namespace TriPos.Tests.Transactions
             Assert.True(answer.Item1.Contains("\"statusCode\":\"CardNotSupported\""), answer.Item1);
             Assert.Empty(answer.Item2);
         }
+
+        /// <summary>The host's status on an incremental answer comes back by its name, not as a bare number.</summary>
+        [Fact]
+        public void IncrementalAnswerNamesItsStatus()
+        {
+            var answer = Run("api/v1/authorization/1234/incremental", "{\"laneId\":1,\"transactionAmount\":\"1.00\"}");
+
+            Assert.Contains("\"statusCode\":\"TransactionCompleted\"", answer.Item1);
+        }
     }
 }

@@ -1063,7 +1063,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             }
             catch (PinPadException e)
             {
-                if (e.Status == TransactionFlowStatus.Canceled)
+                if (e.Status == TransactionFlowStatus.Cancelled)
                 {
                     // On a cancel after an approval on an unattended device, the signature status
                     // is set to no-device before the exception is rethrown. This applies only to
@@ -1148,7 +1148,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             {
                 // A cancel is rethrown so that the caller stops the flow in place of finishing it
                 // with an error result.
-                if (e.Status == TransactionFlowStatus.Canceled)
+                if (e.Status == TransactionFlowStatus.Cancelled)
                 {
                     throw;
                 }
@@ -1533,7 +1533,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 
             // The queued message is keyed by the request id, which must parse as a Guid or the
             // Guid constructor throws a FormatException before anything is saved.
-            this._channelMessagePublisher.CreateAndSaveAutoPublishingMessage(reversalRequestDto, new Guid(TransactionData.RequestId), Channel.ReversalsChannel);
+            this._channelMessagePublisher.CreateAndSaveAutoPublishingMessage(reversalRequestDto, new Guid(TransactionData.RequestId), Channel.PostReversalToHost);
 
             string message = $"Queued Reversal. Amount:[{reversalRequestDto.TransactionAmount}] RequestId:[{reversalRequestDto.RequestId}]";
             Log.Info(message, TransactionData);
@@ -1567,7 +1567,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                                  };
 
             // Forces use the same request id key as reversals, but a different channel.
-            this._channelMessagePublisher.CreateAndSaveAutoPublishingMessage(requestDto, new Guid(TransactionData.RequestId), Channel.ForcesChannel);
+            this._channelMessagePublisher.CreateAndSaveAutoPublishingMessage(requestDto, new Guid(TransactionData.RequestId), Channel.PostForceToHost);
 
             string message = $"Queued transaction as Force. Amount:[{requestDto.TotalAmount}] RequestId:[{requestDto.RequestId}]";
             Log.Info(message, TransactionData);
@@ -1905,7 +1905,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 IssuerScriptResults = tlvCollection
             };
 
-            this._channelMessagePublisher.CreateAndSaveAutoPublishingMessage(transactionUpdateRequestDto, new Guid(TransactionData.RequestId), Channel.TransactionUpdateChannel);
+            this._channelMessagePublisher.CreateAndSaveAutoPublishingMessage(transactionUpdateRequestDto, new Guid(TransactionData.RequestId), Channel.PostTransactionUpdateToHost);
 
             string message;
             message = "Queued TransactionUpdate. TransactionId:[" + transactionUpdateRequestDto.TransactionId + "] RequestId:[" + TransactionData.RequestId + "]";
@@ -1980,7 +1980,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                     {
                         // A cardholder cancel is recorded as a refused signature, while every
                         // other PIN pad error is rethrown.
-                        if (e.Status == TransactionFlowStatus.CardholderCanceled)
+                        if (e.Status == TransactionFlowStatus.CancelledByCardholder)
                         {
                             TransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredCancelledByCardholder;
                             Log.Debug("Cardholder cancelled getting the signature", TransactionData);
