@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.IO;
 using ServiceStack.Web;
 
 namespace TriPos.Tests.Api
@@ -19,10 +18,8 @@ namespace TriPos.Tests.Api
         public NameValueCollection QueryString { get; } = new NameValueCollection();
         public IResponse Response { get; }
         public object Dto { get; set; }
-        public string OperationName { get; set; }
         public string RawUrl { get; set; } = "/api/v1/sale";
         public string AbsoluteUri { get; set; } = "http://127.0.0.1:8080/api/v1/sale";
-        public string PathInfo { get; set; } = "/api/v1/sale";
         public string Verb { get; set; } = "POST";
         public string ContentType { get; set; } = "application/json";
         public string ResponseContentType { get; set; }
@@ -30,7 +27,6 @@ namespace TriPos.Tests.Api
         public string UserHostAddress { get; set; } = "127.0.0.1";
         public bool IsLocal { get; set; }
         public bool IsSecureConnection { get; set; }
-        public Dictionary<string, object> Items { get; } = new Dictionary<string, object>();
         public string Body { get; set; } = string.Empty;
         public string GetRawBody() => Body;
     }
@@ -41,13 +37,11 @@ namespace TriPos.Tests.Api
         public string StatusDescription { get; set; }
         public string ContentType { get; set; }
         public object Dto { get; set; }
-        public Stream OutputStream { get; } = new MemoryStream();
         public bool IsClosed { get; private set; }
         public Dictionary<string, string> AddedHeaders { get; } = new Dictionary<string, string>();
         public void AddHeader(string name, string value) => AddedHeaders[name] = value;
         public string GetHeader(string name) => AddedHeaders.TryGetValue(name, out var value) ? value : null;
         public void Write(string text) { }
         public void Close() => IsClosed = true;
-        public void End() => IsClosed = true;
     }
 }
