@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Text.RegularExpressions;
+using System.Threading;
 using TriPos.Tests.Pipeline;
 using Xunit;
 
@@ -113,7 +114,15 @@ namespace TriPos.Tests.Config
             try
             {
                 program.Send(HttpMethod.Put, "api/v1/configuration/application", "{\"testMode\":\"APPCONFIG\",\"expressRequestTimeOut\":\"45\",\"quickChip\":\"true\",\"quickChipDataLifetime\":\"60\"}");
-                Assert.Contains("\"preReadId\"", program.Post("api/v1/sale", "{\"laneId\":1,\"transactionAmount\":\"0.00\",\"preRead\":true}").Item2);
+                // The settings just saved are read again by the lane's pad sweep: the pre-read is asked until the lane takes it.
+                var preRead = program.Post("api/v1/sale", "{\"laneId\":1,\"transactionAmount\":\"0.00\",\"preRead\":true}");
+                for (var i = 0; i < 20 && !preRead.Item2.Contains("\"preReadId\""); i++)
+                {
+                    Thread.Sleep(250);
+                    preRead = program.Post("api/v1/sale", "{\"laneId\":1,\"transactionAmount\":\"0.00\",\"preRead\":true}");
+                }
+
+                Assert.Contains("\"preReadId\"", preRead.Item2);
 
                 var cancel = program.Post("api/v1/cancel", "{\"laneId\":1}");
 
