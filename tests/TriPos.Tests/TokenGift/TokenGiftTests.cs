@@ -99,7 +99,7 @@ namespace TriPos.Tests.TokenGift
             }
         }
 
-        /// <summary>The Express host has no EBT messages: the voucher stops in the pipeline with the code's own answer.</summary>
+        /// <summary>Without food stamp support in the transaction settings the voucher stops in the pipeline with the code's own answer.</summary>
         [Fact]
         public void EbtVoucherIsRefusedWithoutFoodStampSupport()
         {
@@ -109,7 +109,7 @@ namespace TriPos.Tests.TokenGift
 
             Assert.Contains("isEbtFoodStampSupported flag is not enabled", answer.Item2);
             Assert.Contains("\"isApproved\":false", answer.Item2);
-            Assert.DoesNotContain(program.Gateway.Requests.Skip(sent), r => r.Contains("Ebt"));
+            Assert.DoesNotContain(program.Gateway.Requests.Skip(sent), r => r.Contains("<EBTVoucher "));
         }
 
         [Theory]
