@@ -104,6 +104,8 @@ namespace TriPos.Api.ServiceModels
         Unknown,
         TransactionCompleted,
         TransactionAborted,
-        TransactionFailed
+        TransactionFailed,
+        Error,
+        CompletedWithError
     }
 }

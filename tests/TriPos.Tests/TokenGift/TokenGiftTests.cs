@@ -126,7 +126,7 @@ namespace TriPos.Tests.TokenGift
             Assert.Contains(message, answer.Item2);
         }
 
-        /// <summary>A declined payment-account sale reports no total; an approved one the amount (the other case above).</summary>
+        /// <summary>A declined payment-account sale reports no total and its status by name; an approved one the amount (the other case above).</summary>
         [Fact]
         public void DeclinedPaymentAccountSaleHasNoTotal()
         {
@@ -134,6 +134,7 @@ namespace TriPos.Tests.TokenGift
 
             Assert.Contains("\"isApproved\":false", answer.Item2);
             Assert.Contains("\"totalAmount\":0.00", answer.Item2);
+            Assert.Contains("\"statusCode\":\"CompletedWithError\"", answer.Item2);
         }
 
         private void AssertReachesGateway(HttpMethod verb, string path, string json, string sent, string expected)
