@@ -106,6 +106,7 @@ namespace TriPos.Api.ServiceModels
         TransactionAborted,
         TransactionFailed,
         Error,
-        CompletedWithError
+        CompletedWithError,
+        QuickChipDataAvailable
     }
 }

@@ -123,6 +123,7 @@ namespace TriPos.Tests.Config
                 }
 
                 Assert.Contains("\"preReadId\"", preRead.Item2);
+                Assert.Contains("\"statusCode\":\"QuickChipDataAvailable\"", preRead.Item2);
 
                 var cancel = program.Post("api/v1/cancel", "{\"laneId\":1}");
 
