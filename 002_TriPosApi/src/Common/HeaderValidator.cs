@@ -92,8 +92,8 @@ namespace TriPos.Api.Common
                     throw new SecurityException("Invalid credentials.");
                 }
 
-                // Nonces are remembered for 5 minutes, matching the freshness window, so a replay
-                // inside the window is rejected. The cache is per process.
+                // Nonces are remembered for twice the freshness window, covering dates up to 5 minutes
+                // in the future, so a replay inside the window is rejected. The cache is per process.
                 var cache = MemoryCache.Default;
                 // The prefix keeps nonce keys separate from other MemoryCache.Default entries.
                 var key = "tpn_" + authParts.Nonce;
@@ -147,7 +147,15 @@ namespace TriPos.Api.Common
 
                 // The nonce is stored only after the signature matches, so failed attempts do not
                 // use it up.
-                cache.Add(key, DateTime.UtcNow, DateTimeOffset.Now.AddMinutes(maxRequestAgeInMinutes));
+                if (!cache.Add(key, DateTime.UtcNow, DateTimeOffset.Now.AddMinutes(2 * maxRequestAgeInMinutes)))
+                {
+                    if (isTestMode)
+                    {
+                        throw new SecurityException("Nonce has already been used. Requests cannot be replayed. Please generate a new nonce and signature.");
+                    }
+
+                    throw new SecurityException("Invalid credentials.");
+                }
             }
         }
 
