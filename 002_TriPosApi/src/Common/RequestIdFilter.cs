@@ -22,13 +22,13 @@ namespace TriPos.Api.Common
         private static readonly ConcurrentDictionary<int, LinkedList<Guid>> recentRequestIdsByLane =
             new ConcurrentDictionary<int, LinkedList<Guid>>();
 
+        private static readonly object laneListsLock = new object();
+
         private readonly IHeaderRequestId headerRequestId;
-        private readonly object listLock;
 
         public RequestIdFilter(IHeaderRequestId headerRequestId)
         {
             this.headerRequestId = headerRequestId;
-            listLock = new object();
         }
 
         public void PopulateRequestId(IRequest webRequest, IResponse response, IRequestId dto)
@@ -86,8 +86,11 @@ namespace TriPos.Api.Common
 
         private void ValidateRequestId(string requestId, int? laneId)
         {
-            CheckIfRequestIdIsUnique(requestId);
-            StackRequestId(requestId, laneId);
+            lock (laneListsLock)
+            {
+                CheckIfRequestIdIsUnique(requestId);
+                StackRequestId(requestId, laneId);
+            }
         }
 
         private void CheckIfRequestIdIsUnique(string incomingRequestId)
@@ -109,7 +112,7 @@ namespace TriPos.Api.Common
                 new LinkedList<Guid>();
 
             // Adding and trimming together keep each list at 100 entries at most.
-            lock (listLock)
+            lock (laneListsLock)
             {
                 requestIdListInLane.AddFirst(Guid.Parse(incomingRequestId));
                 if (requestIdListInLane.Count > numberToMemoryForDuplication)
