@@ -71,7 +71,7 @@ namespace TriPos.Api.Exceptions
         /// <summary>
         /// Initializes a new instance of the service exception handler invoker.
         /// </summary>
-        public ServiceExceptionHandlerInvoker() : this(new Dictionary<Type, Func<IRequest, Exception, ErrorResponse>>())
+        public ServiceExceptionHandlerInvoker() : this(new Dictionary<Type, Func<IRequest, Exception, ErrorResponse>> { { typeof(Exception), new DefaultServiceExceptionHandler().HandleException } })
         {
         }
 
@@ -81,8 +81,7 @@ namespace TriPos.Api.Exceptions
         /// <param name="serviceExceptionHandlers">The registry of service exception handlers.</param>
         public ServiceExceptionHandlerInvoker(IDictionary<Type, Func<IRequest, Exception, ErrorResponse>> serviceExceptionHandlers)
         {
-            // The parameterless constructor passes an empty registry, so any invocation then fails
-            // because no fallback is present.
+            // The parameterless constructor passes a registry with only the Exception fallback.
             this.serviceExceptionHandlers = serviceExceptionHandlers;
         }
 

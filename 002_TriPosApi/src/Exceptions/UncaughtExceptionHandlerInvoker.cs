@@ -39,7 +39,7 @@ namespace TriPos.Api.Exceptions
         /// <summary>
         /// Initializes a new instance of the uncaught exception handler invoker.
         /// </summary>
-        public UncaughtExceptionHandlerInvoker() : this(new Dictionary<Type, Action<IRequest, IResponse, Exception>>())
+        public UncaughtExceptionHandlerInvoker() : this(new Dictionary<Type, Action<IRequest, IResponse, Exception>> { { typeof(Exception), new DefaultUncaughtExceptionHandler().HandleException } })
         {
         }
 
