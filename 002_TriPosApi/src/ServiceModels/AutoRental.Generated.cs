@@ -97,11 +97,11 @@ namespace TriPos.Api.ServiceModels
             autoRentalDto.WeeklyRentalRate = this.WeeklyRentalRate;
             autoRentalDto.InsuranceCharges = this.InsuranceCharges;
             // The extra charges array is converted with Array.ConvertAll, which throws on a null
-            // array, so it must be set whenever adjustment data is present.
+            // array, so a null array is passed on as null instead.
             autoRentalDto.AdjustmentData = this.AdjustmentData == null ? null : new Shared.Models.AutoRentalAdjustmentDataDto() {
                 AuditAdjustmentAmount = this.AdjustmentData.Amount,
                 AuditAdjustmentCode = this.AdjustmentData.Code == null ? null : (Shared.Models.AutoRentalAuditAdjustmentCodeDto?)this.AdjustmentData.Code,
-                ExtraChargesDetail = Array.ConvertAll(this.AdjustmentData.ExtraChargesDetail, value => (Shared.Models.AutoRentalExtraChargesDetailDto)value),
+                ExtraChargesDetail = this.AdjustmentData.ExtraChargesDetail == null ? null : Array.ConvertAll(this.AdjustmentData.ExtraChargesDetail, value => (Shared.Models.AutoRentalExtraChargesDetailDto)value),
             };
             // Dates must match "yyyy-MM-ddTHH:mm:ss" exactly, e.g. "2020-01-31T14:05:00"; a zone
             // suffix or fractional seconds gives a null date instead of an error.
