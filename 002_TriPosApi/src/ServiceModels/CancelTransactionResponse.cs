@@ -26,6 +26,7 @@ namespace TriPos.Api.ServiceModels
         /// <summary>
         /// Gets or sets a value of the response to the cancel request.
         /// </summary>
+        [DataMember(Name = "resetRequestedOnDevice")]
         public bool ResetRequestedOnDevice { get; set; }
     }
 }
