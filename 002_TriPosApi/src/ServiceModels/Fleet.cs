@@ -75,7 +75,7 @@ namespace TriPos.Api.ServiceModels
                 FleetEnhancedData = new Shared.Models.EnhancedDataDto()
                 {
                     SummaryCommodityCode = SummaryCommodityCode,
-                    DiscountAmount = decimal.Parse(DiscountAmount),
+                    DiscountAmount = decimal.Parse(DiscountAmount, System.Globalization.CultureInfo.InvariantCulture),
                     DestinationZIPCode = DestinationZipCode,
                     ShipFromZIPCode = ShipFromZipCode,
                     DestinationCountryCode = DestinationCountryCode,
@@ -106,7 +106,7 @@ namespace TriPos.Api.ServiceModels
                     Quantity = (decimal)x.Quantity,
                     UnitOfMeasure = x.UnitOfMeasure.ToUpper(),
                     UnitCost = (decimal)x.UnitCost,
-                    LineItemVATAmount = decimal.Parse(x.LineItemVatAmount),
+                    LineItemVATAmount = decimal.Parse(x.LineItemVatAmount, System.Globalization.CultureInfo.InvariantCulture),
                     LineItemVATRate = x.LineItemVatRate,
                     LineItemDiscountAmount = (decimal)x.LineItemDiscountAmount,
                     LineItemTotalAmount = (decimal)x.LineItemTotalAmount,
@@ -114,7 +114,7 @@ namespace TriPos.Api.ServiceModels
                     VATType = x.VatType,
                     DiscountCode = (Shared.Models.FleetDiscountCodeDto)x.DiscountCode.Value,
                     NetGrossCode = (Shared.Models.FleetNetGrossCodeDto)x.NetGrossCode.Value,
-                    ExtendedItemAmount = decimal.Parse(x.ExtendedItemAmount),
+                    ExtendedItemAmount = decimal.Parse(x.ExtendedItemAmount, System.Globalization.CultureInfo.InvariantCulture),
                     DebitCreditCode = (Shared.Models.FleetDebitCreditCodeDto)x.DebitCreditCode.Value,
                     ItemDiscountRate = x.ItemDiscountRate
                 }).ToList();
