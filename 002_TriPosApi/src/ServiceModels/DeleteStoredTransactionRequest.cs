@@ -25,5 +25,8 @@ namespace TriPos.Api.ServiceModels
         [Description("The request ID of the stored transaction to delete.")]
         [Parameters(DefaultParam = "", Max = "32")]
         public string RequestIdToDelete { get; set; }
+
+        [DataMember(Name = "laneId")]
+        public int LaneId { get; set; }
     }
 }

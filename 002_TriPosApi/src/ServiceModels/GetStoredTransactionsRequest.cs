@@ -9,11 +9,13 @@ using TriPos.Shared.Requests;
 namespace TriPos.Api.ServiceModels
 {
     /// <summary>
-    /// The route has a laneId segment, but this type declares no LaneId property to bind it to.
+    /// The route has a laneId segment, bound to the LaneId property.
     /// </summary>
     [TriPosRoute("/v1/storedtransactions/{laneId}", "GET", "storedtransactions", Summary = "Retrieve all the stored transactions from the database.")]
     [DataContract(Name = "getStoredTransactionsRequest")]
     public class GetStoredTransactionsRequest : ApiRequest, IReturn<GetStoredTransactionsResponse>
     {
+        [DataMember(Name = "laneId")]
+        public int LaneId { get; set; }
     }
 }
