@@ -371,8 +371,8 @@ namespace TriPos.Api.ServiceModels
                 {
                     errors.Add("marketCode field is required. " + RequestValidation.GetValidEnumValuesMessage<MarketCode>());
                 }
-                // Only null is reported. Zero and negative amounts pass this check.
-                if (this.MaximumCashbackAmount == null)
+                // Only null is reported, and only when cashback is allowed. Zero and negative amounts pass this check.
+                if (this.MaximumCashbackAmount == null && this.IsCashBackAllowed == true)
                 {
                     errors.Add("maximumCashbackAmount field is required and must be an int.");
                 }

@@ -78,6 +78,22 @@ namespace TriPos.Tests.Config
             }
         }
 
+        [Fact]
+        public void TransactionSettingsWithoutCashbackNeedNoMaximumCashbackAmount()
+        {
+            var original = File.ReadAllText(ConfigPath);
+            try
+            {
+                var put = program.Send(HttpMethod.Put, "api/v1/configuration/transaction", TransactionBody.Replace("\"maximumCashbackAmount\":0,", ""));
+
+                Assert.True(put.Item2.Contains("\"transactionUpdated\":true"), put.Item2);
+            }
+            finally
+            {
+                Restore(original);
+            }
+        }
+
         [Theory]
         [InlineData("serial", "\"serial\":{\"comPort\":\"COM7\",\"dataBits\":\"8\",\"parity\":\"None\",\"stopBits\":\"One\",\"handshake\":\"None\",\"baudRate\":\"19200\"}", "<serialLane laneId=\"7\"")]
         [InlineData("ip", "\"ip\":{\"address\":\"127.0.0.1\",\"port\":\"12000\"}", "<ipLane laneId=\"7\"")]
