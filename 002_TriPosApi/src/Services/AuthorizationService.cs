@@ -239,7 +239,7 @@ namespace TriPos.Api.Services
                 pipelineResponse.ProvisionalAmount = decimal.Zero;
             }
 
-            if (this.masterConfig.Application.QuickChip && laneContext.QuickChipData.PreRead)
+            if (quickChipEnabled && laneContext.QuickChipData.PreRead)
             {
                 pipelineResponse.ProvisionalAmount = pipelineRequest.ProvisionalAmount + pipelineRequest.TipAmount;
                 await this.SetDefaultPreReadResponsesAsync(request, response, pipelineResponse).ConfigureAwait(false);
