@@ -96,6 +96,10 @@ namespace TriPos.Api.Services
         private async Task<CreditCardForceResponse> ProcessForceAsync(ForceCreditRequest request, CreditCardForceResponse response)
         {
             response.ThrowIfArgIsNull(nameof(response));
+            if (request.Configuration == null)
+            {
+                request.Configuration = new ForceCreditRequestConfiguration();
+            }
             var laneContext = await laneContextProvider.GetLane(request);
             // A store-level QuickChipEnabled value wins when set. Otherwise the application
             // setting applies.

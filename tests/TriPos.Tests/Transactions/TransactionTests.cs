@@ -158,6 +158,7 @@ namespace TriPos.Tests.Transactions
         [InlineData("api/v1/refund", "{\"laneId\":1,\"transactionAmount\":\"1.00\"}", "<CreditCardCredit ")]
         [InlineData("api/v1/credit", "{\"laneId\":1,\"transactionAmount\":\"1.00\"}", "<CreditCardCredit ")]
         [InlineData("api/v1/force/credit", "{\"laneId\":1,\"transactionAmount\":\"1.00\",\"approvalNumber\":\"123456\"}", "<CreditCardForce ")]
+        [InlineData("api/v1/force/credit", "{\"laneId\":1,\"transactionAmount\":\"1.00\",\"approvalNumber\":\"123456\",\"configuration\":null}", "<CreditCardForce ")]
         public void RefundAndForceReachTheGateway(string path, string json, string message)
         {
             var answer = Run(path, json);
