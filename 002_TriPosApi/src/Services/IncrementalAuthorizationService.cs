@@ -85,14 +85,15 @@ namespace TriPos.Api.Services
                 catch (Exception ex)
                 {
                     // Global handler types and argument errors, including a bad token type from
-                    // Enum.Parse, go up to the caller. Anything else is only logged, and the
-                    // response goes back as built so far.
+                    // Enum.Parse, go up to the caller. Anything else is logged and recorded as an
+                    // error on the response.
                     if (IsGlobalExceptionHandlerExceptionType(ex) || ex is ArgumentException)
                     {
                         throw;
                     }
 
                     Log.Error(LogMessages.PostError, ex, request);
+                    response.AddError(ex);
                 }
             }
 
