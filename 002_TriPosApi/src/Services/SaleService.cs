@@ -373,7 +373,7 @@ namespace TriPos.Api.Services
 
             // A completed quick-chip sale that was not a pre-read uses up the persisted pre-read
             // data, so that data is cleared here.
-            if (quickChipEnabled && laneContext.QuickChipData.QuickChip && !laneContext.QuickChipData.PreRead)
+            if (quickChipEnabled && laneContext.QuickChipData?.QuickChip == true && !laneContext.QuickChipData.PreRead)
             {
                 await QuickChipPreReadLogic.ClearPersistedQuickChipDataAsync(
                     this.DataService,
