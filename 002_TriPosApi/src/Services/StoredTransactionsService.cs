@@ -49,8 +49,9 @@ namespace TriPos.Api.Services
 					if (IsGlobalExceptionHandlerExceptionType(ex))
 						throw;
 
-					// On failure the list is left unset and the response is still returned.
+					// On failure the error is logged and recorded on the response.
 					Log.Error(LogMessages.PostError, ex, request);
+					response.AddError(ex);
 				}
 			}
 
@@ -110,6 +111,7 @@ namespace TriPos.Api.Services
 						throw;
 
 					Log.Error(LogMessages.PostError, ex, request);
+					response.AddError(ex);
 				}
 			}
 
