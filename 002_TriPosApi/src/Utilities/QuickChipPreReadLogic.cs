@@ -118,7 +118,7 @@ namespace TriPos.Api.Utilities
                     if (quickChipRequested)
                     {
                         // Validate PreReadid
-                        if (PreReadId == Guid.Empty && laneContext.QuickChipData.CheckForPreReadId)
+                        if ((PreReadId == null || PreReadId == Guid.Empty) && laneContext.QuickChipData.CheckForPreReadId)
                         {
                             quickChipMessage = "PreReadId is either missing or invalid.";
                             response.AddError(quickChipMessage);
