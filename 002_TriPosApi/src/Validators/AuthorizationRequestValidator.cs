@@ -24,12 +24,12 @@ namespace TriPos.Api.Validators
                 .WithMessage(ExceptionMessages.MissingTransactionAmount);
 
             // The amount is parsed only when present, so a missing amount gives just the
-            // missing-amount error. A value that decimal.Parse cannot read throws instead of
-            // failing validation.
+            // missing-amount error. A value that cannot be read as a decimal fails
+            // validation.
             When(request => request.TransactionAmount != null, () =>
             {
                 // Zero is accepted; "0.00" passes and "-1" fails.
-                RuleFor(request => request.TransactionAmount).Must(x => decimal.Parse(x) >= 0).WithMessage(ExceptionMessages.TransactionAmountRequired);
+                RuleFor(request => request.TransactionAmount).Must(x => { decimal amount; return decimal.TryParse(x, out amount) && amount >= 0; }).WithMessage(ExceptionMessages.TransactionAmountRequired);
             });
 
             When(request => request.EstimatedAmountIndicator != null, () =>

@@ -202,6 +202,8 @@ namespace TriPos.Tests.Transactions
         [Theory]
         [InlineData("api/v1/reversal/1/ebt", "{\"laneId\":1,\"transactionAmount\":\"1.00\"}", "EBT")]
         [InlineData("api/v1/sale", "{\"laneId\":1,\"transactionAmount\":\"1.00\",\"requestedCashbackAmount\":\"2.00\"}", "\"statusCode\":\"Unknown\"")]
+        [InlineData("api/v1/sale", "{\"laneId\":1,\"transactionAmount\":\"abc\"}", "Transaction amount is required")]
+        [InlineData("api/v1/authorization", "{\"laneId\":1,\"transactionAmount\":\"abc\"}", "Transaction amount is required")]
         public void RequestRulesStopBeforeTheGateway(string path, string json, string expected)
         {
             var sent = program.Gateway.Requests.Count;
