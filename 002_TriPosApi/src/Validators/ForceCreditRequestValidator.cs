@@ -24,7 +24,11 @@ namespace TriPos.Api.Validators
             When(request => request.TransactionAmount != null, () =>
             {
                 RuleFor(request => request.TransactionAmount)
-                    .Must(x => decimal.Parse(x) >= 0)
+                    .Must(x =>
+                    {
+                        decimal amount;
+                        return decimal.TryParse(x, out amount) && amount >= 0;
+                    })
                     .WithMessage(ExceptionMessages.TransactionAmountRequired);
             });
         }

@@ -204,6 +204,8 @@ namespace TriPos.Tests.Transactions
         [InlineData("api/v1/sale", "{\"laneId\":1,\"transactionAmount\":\"1.00\",\"requestedCashbackAmount\":\"2.00\"}", "\"statusCode\":\"Unknown\"")]
         [InlineData("api/v1/sale", "{\"laneId\":1,\"transactionAmount\":\"abc\"}", "Transaction amount is required")]
         [InlineData("api/v1/authorization", "{\"laneId\":1,\"transactionAmount\":\"abc\"}", "Transaction amount is required")]
+        [InlineData("api/v1/refund", "{\"laneId\":1,\"transactionAmount\":\"abc\"}", "Transaction amount is required")]
+        [InlineData("api/v1/force/credit", "{\"laneId\":1,\"transactionAmount\":\"abc\",\"approvalNumber\":\"123456\"}", "Transaction amount is required")]
         public void RequestRulesStopBeforeTheGateway(string path, string json, string expected)
         {
             var sent = program.Gateway.Requests.Count;
