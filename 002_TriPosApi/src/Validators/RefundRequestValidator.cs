@@ -27,9 +27,9 @@ namespace TriPos.Api.Validators
 
       When(request => request.TransactionAmount != null, () =>
       {
-        // decimal.Parse uses the current culture and throws on text that is not a number; zero
+        // decimal.TryParse uses the current culture and rejects text that is not a number; zero
         // passes, negatives fail.
-        RuleFor(request => request.TransactionAmount).Must(x => decimal.Parse(x) >= 0).WithMessage(ExceptionMessages.TransactionAmountRequired);
+        RuleFor(request => request.TransactionAmount).Must(x => { decimal amount; return decimal.TryParse(x, out amount) && amount >= 0; }).WithMessage(ExceptionMessages.TransactionAmountRequired);
       });
 
       When(request => !string.IsNullOrWhiteSpace(request.GetTokenType), () =>
