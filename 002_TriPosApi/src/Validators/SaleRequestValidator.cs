@@ -98,12 +98,11 @@ namespace TriPos.Api.Validators
                 .WithName("SaleRequestTransactionAmountException")
                 .WithMessage(ExceptionMessages.MissingTransactionAmount);
 
-            // decimal.Parse throws on text that is not a number, such as "abc", instead of
-            // returning a validation failure.
+            // Text that is not a number, such as "abc", fails validation like a negative amount.
             When(request => request.TransactionAmount != null, () =>
             {
                 RuleFor(request => request.TransactionAmount)
-                  .Must(x => decimal.Parse(x) >= 0)
+                  .Must(x => decimal.TryParse(x, out decimal amount) && amount >= 0)
                   .WithMessage(ExceptionMessages.TransactionAmountRequired);
             });
 

@@ -197,8 +197,9 @@ namespace TriPos.Tests.Transactions
             Assert.Contains("\"statusCode\":\"Declined\"", answer.Item1);
         }
 
-        /// <summary>Request rules the jobs rest on stop the request before any gateway request: a reversal of EBT needs its EBT type, and
-        /// cashback on a card that is not debit cancels the sale (the lane's Null pad reads a credit card).</summary>
+        /// <summary>Request rules the jobs rest on stop the request before any gateway request: a reversal of EBT needs its EBT type,
+        /// cashback on a card that is not debit cancels the sale (the lane's Null pad reads a credit card), and an amount that is not a
+        /// number is a validation error.</summary>
         [Theory]
         [InlineData("api/v1/reversal/1/ebt", "{\"laneId\":1,\"transactionAmount\":\"1.00\"}", "EBT")]
         [InlineData("api/v1/sale", "{\"laneId\":1,\"transactionAmount\":\"1.00\",\"requestedCashbackAmount\":\"2.00\"}", "\"statusCode\":\"Unknown\"")]
