@@ -91,12 +91,16 @@ public static class BinTableFileValidator
                 // passes.
                 while ((line = streamReader.ReadLine()) is not null)
                 {
-                    // Every line must be a data record: header and trailer lines, lines of 38 or
-                    // fewer characters after trimming, and lines without "^" all reject the whole
-                    // file.
+                    // Header and trailer lines are skipped; every other line must be a data record:
+                    // lines of 38 or fewer characters after trimming and lines without "^" reject
+                    // the whole file.
                     if (line.StartsWith("HEADER", System.StringComparison.InvariantCultureIgnoreCase)
-                        || line.StartsWith("TRAILR", System.StringComparison.InvariantCultureIgnoreCase)
-                        || line.Trim().Length <= 38
+                        || line.StartsWith("TRAILR", System.StringComparison.InvariantCultureIgnoreCase))
+                    {
+                        continue;
+                    }
+
+                    if (line.Trim().Length <= 38
                         || !line.Contains("^"))
                     {
                         binFileValidationResult.IsFileValid = false;

@@ -60,7 +60,7 @@ namespace TriPos.Tests.BinTable
         public async Task Update_with_a_bad_table_moves_it_to_Error_and_throws()
         {
             using var temp = new TempFolder();
-            var bad = Gzip("HEADER^" + GoodLine);
+            var bad = Gzip("16^06^489528000000^TESTNET^N^4^0^0^0^0");
 
             await Assert.ThrowsAsync<BinFileValidationException>(() => UpdateFrom(temp, Package(bad, Tri(bad))));
 
@@ -77,8 +77,8 @@ namespace TriPos.Tests.BinTable
 
         [Theory]
         [InlineData(GoodLine, null, true)]
-        [InlineData("HEADER^" + GoodLine, null, false)]
-        [InlineData(GoodLine + "\nTRAILR^" + GoodLine, null, false)]
+        [InlineData("HEADER^" + GoodLine, null, true)]
+        [InlineData(GoodLine + "\nTRAILR^" + GoodLine, null, true)]
         [InlineData("16^06^489528000000^TESTNET^N^4^0^0^0^0", null, false)]
         [InlineData("16 06 489528000000 TESTNET N 4 0 0 0 0 0 0", null, false)]
         [InlineData(GoodLine, "other table", false)]
