@@ -37,11 +37,10 @@ namespace TriPos.Pipeline.Common
 
         private CardDataEntryMethods AddContactIccIfAllowed(CardDataEntryMethods allowedEntryMethods, ILaneContext laneContext)
         {
-            // Contact ICC is allowed when EMV is supported and the PinPad can read either contact
-            // or contactless ICC.
+            // Contact ICC is allowed when EMV is supported and the PinPad can read contact ICC.
             if (laneContext.Config.Transaction.IsEmvSupported)
             {
-                if (laneContext.PinPad.CanDoContactIccCardEntry || laneContext.PinPad.CanDoContactlessIccCardEntry)
+                if (laneContext.PinPad.CanDoContactIccCardEntry)
                 {
                     allowedEntryMethods |= CardDataEntryMethods.ContactIcc;
                 }
