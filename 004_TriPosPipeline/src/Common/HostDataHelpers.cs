@@ -114,15 +114,14 @@ namespace TriPos.Pipeline.Common
                         LineItemCount = data.Fleet.FleetEnhancedData.LineItemCount,
                         LineItemDetail = data.Fleet.FleetEnhancedData.LineItemDetail == null ? null : new LineItemDetailDto
                         {                            
-                            FleetLineItems = data.Fleet.FleetEnhancedData.LineItemDetail.FleetLineItems.Count > 0 ? new List<LineItemDto>() : null
+                            FleetLineItems = data.Fleet.FleetEnhancedData.LineItemDetail.FleetLineItems?.Count > 0 ? new List<LineItemDto>() : null
                         }
                     }
                 };
 
-                // FleetLineItems is read without a null check whenever LineItemDetail exists, so a
-                // detail with a null list throws. An empty list is first set to null and then
-                // replaced here by an empty projected list.
-                if (hd.Fleet.FleetEnhancedData.LineItemDetail != null)
+                // A detail with a null list keeps FleetLineItems null. An empty list is first set
+                // to null and then replaced here by an empty projected list.
+                if (hd.Fleet.FleetEnhancedData.LineItemDetail != null && data.Fleet.FleetEnhancedData.LineItemDetail.FleetLineItems != null)
                 hd.Fleet.FleetEnhancedData.LineItemDetail.FleetLineItems = data.Fleet.FleetEnhancedData.LineItemDetail.FleetLineItems.Select(x => new LineItemDto
                 {
                     ItemCommodityCode = x.ItemCommodityCode,
