@@ -90,9 +90,9 @@ namespace TriPos.Pipeline.Common
             
             SetStoreConfiguration(config.Store);
             // This must follow the LaneConfig assignment, because CheckIfUnattended reads
-            // LaneConfig to pick the unattended value. It reads LaneConfig.PinPad directly, so a
-            // lane without a pin pad throws here even though PinPad got a default above.
-            Emv = new EmvConfigurationFactory(ApplicationConfig.IsTestMode(_masterConfig.Application.TestMode)).GetEmvConfiguration(_masterConfig.Host.Processor, LaneConfig.PinPad.IsUnattended, CheckIfUnattended());
+            // LaneConfig to pick the unattended value. The unattended flag is read from PinPad, so
+            // a lane without a pin pad uses the default set above.
+            Emv = new EmvConfigurationFactory(ApplicationConfig.IsTestMode(_masterConfig.Application.TestMode)).GetEmvConfiguration(_masterConfig.Host.Processor, PinPad.IsUnattended, CheckIfUnattended());
         }
 
         /// <summary>
