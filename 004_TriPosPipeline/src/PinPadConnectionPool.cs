@@ -91,15 +91,20 @@ namespace TriPos.Pipeline
             // Blocks overlapping sweeps while this one runs; the flag is a plain bool, so two
             // callers can still pass the check together.
             blockConnectionCheck = true;
-            masterConfig = _configFactory.GetMasterConfig();
-            // Cleared before the sweep so a RefreshConnections call made during it forces one more
-            // run.
-            forceRun = false;
-            RefreshConnectionsFromMasterConfig(masterConfig);
-            RemoveOrphanedPinPads(masterConfig);
-            // If either step above throws, the flag stays set and every later ManageLanes call
-            // returns early.
-            blockConnectionCheck = false;
+            try
+            {
+                masterConfig = _configFactory.GetMasterConfig();
+                // Cleared before the sweep so a RefreshConnections call made during it forces one more
+                // run.
+                forceRun = false;
+                RefreshConnectionsFromMasterConfig(masterConfig);
+                RemoveOrphanedPinPads(masterConfig);
+            }
+            finally
+            {
+                // Cleared even if either step above throws, so later ManageLanes calls still run.
+                blockConnectionCheck = false;
+            }
         }
 
         public bool TryGetPinPad(int laneId, out IPinPad pinPad)
@@ -195,9 +200,18 @@ namespace TriPos.Pipeline
         public async Task UpdatePinPadAndGotoIdleAsync(int laneId, bool updateLaneRequest = false)
         {
             // Blocks sweeps while the lane is updated; every path clears the block again because
-            // errors are caught inside.
+            // errors are caught inside or the block is cleared before rethrowing.
             blockConnectionCheck = true;
-            var config = _configFactory.GetMasterConfig();
+            MasterConfig config;
+            try
+            {
+                config = _configFactory.GetMasterConfig();
+            }
+            catch
+            {
+                blockConnectionCheck = false;
+                throw;
+            }
             var laneConfig = config.Lanes.AllLanes.FirstOrDefault(x => x.LaneId == laneId);
             Log.Debug($"Updating the PIN pad for lane {laneId}");
 
