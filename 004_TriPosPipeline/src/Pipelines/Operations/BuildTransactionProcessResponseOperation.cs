@@ -93,8 +93,8 @@ namespace TriPos.Pipeline.Pipelines.Operations
                 processResponse.EBTType = data.EbtType;
             }
 
-            // Fallback refinement applies only to swiped entries on EMV data; it reads
-            // data.HostResponse, which is not null-checked here.
+            // Fallback refinement applies only to swiped entries on EMV data; without a host
+            // response the configured processor is used.
             if (data is IBuildEmvTransactionProcessResponseDto emvDataFallback)
             {
                 if (emvDataFallback.EmvFallback != EmvFallbackType.None)
@@ -102,7 +102,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
                     if (processResponse.EntryMode.Equals(TransactionDataEntryModeDto.Swiped))
                     {
                         processResponse.EntryMode = DetermineFallbackVsSwiped(emvDataFallback.EmvFallback,
-                            data.HostResponse.ProcessorName, data.HostResponse.HostCardLogo);
+                            data.HostResponse?.ProcessorName ?? data.Lane.Config.Host.Processor, data.HostResponse?.HostCardLogo);
                     }
                 }
             }
