@@ -131,7 +131,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
 
                 // A null response, or one whose Credit flag is false, drops the surcharge rather
                 // than failing the transaction.
-                if ((queryResponse != null) && queryResponse.Credit)
+                if ((queryResponse != null) && queryResponse.Credit && (!_transactionData.HasBinEntry || IsCreditSurchargeCapable))
                 {
                     if (data.Lane.Config.PinPad.IsConfirmCreditSurchargeScreenDisplayed || data.Lane.Config.Transaction.IsConfirmCreditSurchargeScreenDisplayed)
                     {
