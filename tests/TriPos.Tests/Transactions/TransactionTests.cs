@@ -135,6 +135,36 @@ namespace TriPos.Tests.Transactions
             }
         }
 
+        /// <summary>Job 2 with a tip passed in, on lane 9 (Null pad, not interactive, so nothing is confirmed on it): the tip is
+        /// added once to the total; the config is put back after.</summary>
+        [Fact]
+        public void PassedInTipIsAddedOnceOnANonInteractivePad()
+        {
+            var original = File.ReadAllText(ConfigPath);
+            var reload = "{\"listeningPort\":\"" + Regex.Match(original, "<listeningPort>(\\d+)</listeningPort>").Groups[1].Value + "\",\"useHttps\":\"false\"}";
+            try
+            {
+                var lane = "<serialLane laneId=\"4\" description=\"Lane 4\"><host><terminalId>0004</terminalId></host><pinpad><driver>Null</driver>" +
+                    "<comPort>COM4</comPort><baudRate>19200</baudRate><dataBits>8</dataBits><parity>None</parity><stopBits>One</stopBits>" +
+                    "<handshake>None</handshake><terminalType>PointOfSale</terminalType><isInteractiveMode>false</isInteractiveMode></pinpad></serialLane>";
+                File.WriteAllText(ConfigPath, original.Replace("</serialLane>", "</serialLane>" + lane));
+                program.Send(HttpMethod.Put, "api/v1/configuration/server", reload);
+
+                var answer = Run("api/v1/sale", "{\"laneId\":4,\"transactionAmount\":\"5.00\",\"tipAmount\":\"1.00\",\"configuration\":{\"tipOptions\":{\"type\":\"Amount\",\"tipSelections\":\"1,2\",\"otherOption\":\"None\"}}}");
+
+                Assert.True(answer.Item1.Contains("\"isApproved\":true"), answer.Item1);
+                Assert.Contains("\"tipAmount\":1", answer.Item1);
+                Assert.Contains("\"totalAmount\":6", answer.Item1);
+                Assert.Contains(answer.Item2, r => r.Contains("<CreditCardSale ") && r.Contains("<TransactionAmount>6.00<"));
+            }
+            finally
+            {
+                File.WriteAllText(ConfigPath, original);
+                program.Send(HttpMethod.Put, "api/v1/configuration/server", reload);
+                File.WriteAllText(ConfigPath, original);
+            }
+        }
+
         /// <summary>Job 3: an authorization, then its incremental and its completion by the transaction id it got.</summary>
         [Fact]
         public void AuthorizationIsIncreasedAndCompletedByItsTransactionId()
