@@ -24,25 +24,26 @@ namespace TriPos.Pipeline.Pipelines.Operations
         /// </summary>
         public override Task ExecuteAsync(ITransactionFlowDto data)
         {
+            Task flowTask;
             switch (data.Lane.Config.Host.Processor)
             {
                 case ProcessorName.Gallaria:
-                    new BaseTransactionFlow(_host, _transactionFlowFactory).ExecuteAsync(data);
+                    flowTask = new BaseTransactionFlow(_host, _transactionFlowFactory).ExecuteAsync(data);
                     break;
                 case ProcessorName.GallariaCanada:
-                    new GallariaCanadaTransactionFlow(_host, _transactionFlowFactory).ExecuteAsync(data);
+                    flowTask = new GallariaCanadaTransactionFlow(_host, _transactionFlowFactory).ExecuteAsync(data);
                     break;
                 case ProcessorName.Quarevo:
-                    new QuarevoTransactionFlow(_host, _transactionFlowFactory).ExecuteAsync(data);
+                    flowTask = new QuarevoTransactionFlow(_host, _transactionFlowFactory).ExecuteAsync(data);
                     break;
                 case ProcessorName.TSYS:
-                    new TsysTransactionFlow(_host, _transactionFlowFactory).ExecuteAsync(data);
+                    flowTask = new TsysTransactionFlow(_host, _transactionFlowFactory).ExecuteAsync(data);
                     break;
                 case ProcessorName.Chase:
-                    new ChaseTransactionFlow(_host, _transactionFlowFactory).ExecuteAsync(data);
+                    flowTask = new ChaseTransactionFlow(_host, _transactionFlowFactory).ExecuteAsync(data);
                     break;
                 case ProcessorName.Global:
-                    new GlobalTransactionFlow(_host, _transactionFlowFactory).ExecuteAsync(data);
+                    flowTask = new GlobalTransactionFlow(_host, _transactionFlowFactory).ExecuteAsync(data);
                     break;
                 default:
                     // An unlisted processor stops the transaction here, with the processor name in
@@ -50,7 +51,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
                     throw new TransactionFlowException($"Processor: {data.Lane.Config.Host.Processor} not supported by triPOS.");
             }
 
-            return Task.FromResult(0);
+            return flowTask;
         }
     }
 }
