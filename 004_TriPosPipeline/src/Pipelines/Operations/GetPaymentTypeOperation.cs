@@ -76,11 +76,11 @@ namespace TriPos.Pipeline.Pipelines.Operations {
             }
 
             if (data.IsCardEbtOnly) {
-                // An EBT-only card needs both food stamp and cash benefit enabled and no EbtType
-                // already set; any one failing cancels.
-                if (!data.Lane.Config.Transaction.IsEbtFoodStampSupported ||
-                    !data.Lane.Config.Transaction.IsEbtCashBenefitSupported ||
-                    data.EbtType != null) {
+                // An EBT-only card needs food stamp or cash benefit enabled or an EbtType already
+                // set; only when none holds does it cancel.
+                if (!data.Lane.Config.Transaction.IsEbtFoodStampSupported &&
+                    !data.Lane.Config.Transaction.IsEbtCashBenefitSupported &&
+                    data.EbtType == null) {
                     throw new PinPadException(TransactionFlowStatus.TransactionCancelled, ConfigurationDoesNotAllowForEbt);
                 }
             }
@@ -117,7 +117,7 @@ namespace TriPos.Pipeline.Pipelines.Operations {
                 paymentTypes.Add(PaymentType.Gift, cultureMessages.Gift);
             }
 
-            // Unlike the EBT-only check above, any one EBT setting or a preset EbtType is enough
+            // As in the EBT-only check above, any one EBT setting or a preset EbtType is enough
             // to offer EBT here.
             if (data.IsCardEbtCapable &&
                 (data.Lane.Config.Transaction.IsEbtFoodStampSupported || data.Lane.Config.Transaction.IsEbtCashBenefitSupported || data.EbtType != null) &&
