@@ -510,8 +510,8 @@ namespace TriPos.Pipeline.Pipelines.Operations
         {
             if (laneContext.Config.Transaction.IsEmvSupported)
             {
-                // Contact chip is also offered when the device can read only contactless chip.
-                if (laneContext.PinPad.CanDoContactIccCardEntry || laneContext.PinPad.CanDoContactlessIccCardEntry)
+                // Contact chip is offered only when the device has a contact chip reader.
+                if (laneContext.PinPad.CanDoContactIccCardEntry)
                 {
                     allowedEntryMethods |= CardDataEntryMethods.ContactIcc;
                 }
