@@ -7,7 +7,11 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using PaymentGatewayStub;
+using TriPos.Pipeline.Pipelines.Dto;
+using TriPos.Pipeline.Pipelines.Operations;
 using TriPos.SelfHostService;
+using TriPos.Shared.Common;
+using TriPos.Shared.Models;
 using Xunit;
 
 namespace TriPos.Tests.Pipeline
@@ -112,6 +116,31 @@ namespace TriPos.Tests.Pipeline
             Assert.True(answer.Item2.Contains("\"isApproved\":" + (approved ? "true" : "false")), answer.Item2);
             Assert.True(answer.Item2.Contains(expectedStatus), answer.Item2);
             Assert.Contains(program.Gateway.Requests.Skip(sent), r => r.Contains("<CreditCardSale") && r.Contains(amount));
+        }
+
+        /// <summary>The sale's card data step reads the account and expiry of a contactless chip card (not encrypted) and of a
+        /// swipe whose track 2 has no expiration date (track 1 has it).</summary>
+        [Fact]
+        public void CardDataOfAContactlessChipCardAndOfASwipeWithoutTrack2ExpiryIsRead()
+        {
+            var contactless = new CardSaleTransactionPipelineDto
+            {
+                CardData = new ContactlessIccCardData { Tags = new TlvCollection { { EmvTag.Track2EquivalentData, new byte[] { 0x48, 0x95, 0x28, 0x00, 0x00, 0x00, 0x00, 0x06, 0xD2, 0x51, 0x21, 0x01 } } } }
+            };
+            var swiped = new CardSaleTransactionPipelineDto
+            {
+                CardData = new SwipedCardData { Track1 = "%B4895280000000006^TEST/CARD^2512101?", Track2 = ";4895280000000006?" }
+            };
+
+            new ProcessCardDataOperation().ParseCardData(contactless);
+            new ProcessCardDataOperation().ParseCardData(swiped);
+
+            Assert.Equal(TransactionDataEntryModeDto.ContactlessIcc, contactless.EntryMode);
+            Assert.Equal("4895280000000006", contactless.AccountNumber);
+            Assert.Equal("12", contactless.ExpirationMonth);
+            Assert.Equal("4895280000000006", swiped.AccountNumber);
+            Assert.Equal("12", swiped.ExpirationMonth);
+            Assert.Equal("25", swiped.ExpirationYear);
         }
     }
 }

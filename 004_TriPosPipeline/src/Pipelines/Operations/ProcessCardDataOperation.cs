@@ -188,7 +188,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
                 ParseEncryptedKeyedCardData((EncryptedKeyedCardData)data.CardData, data);
                 data.EntryMode = TransactionDataEntryModeDto.Keyed;
             }
-            else if (data.CardData is EncryptedContactlessIccCardData)
+            else if (data.CardData is ContactlessIccCardData)
             {
                 Log.Debug("Card data is ContactlessIccCardData", request: data);
                 ParseContactlessIccCardData((ContactlessIccCardData)data.CardData, data);
@@ -454,9 +454,9 @@ namespace TriPos.Pipeline.Pipelines.Operations
                 }
             }
 
-            // Track 2 is preferred whenever it parsed. A parsed track 2 without an expiration date
-            // passes the check above only if track 1 has one, and then fails at Substring here.
-            if (track2Data != null)
+            // Track 2 is preferred whenever it parsed with an expiration date. Otherwise track 1
+            // is used, which the check above guarantees has one.
+            if (track2Data?.ExpirationDate != null)
             {
                 data.AccountNumber = track2Data.AccountNumber;
                 data.ExpirationMonth = track2Data.ExpirationDate.Substring(2, 2);
@@ -465,8 +465,8 @@ namespace TriPos.Pipeline.Pipelines.Operations
             }
             else
             {
-                // This branch is reached only when track 2 failed to parse. The check above
-                // guarantees that track 1 has an expiration date.
+                // This branch is reached only when track 2 failed to parse or has no expiration
+                // date. The check above guarantees that track 1 has an expiration date.
                 data.AccountNumber = track1Data.AccountNumber;
                 data.ExpirationMonth = track1Data.ExpirationDate.Substring(2, 2);
                 data.ExpirationYear = track1Data.ExpirationDate.Substring(0, 2);
