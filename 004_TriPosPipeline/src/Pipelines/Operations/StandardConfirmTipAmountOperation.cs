@@ -125,7 +125,6 @@ namespace TriPos.Pipeline.Pipelines.Operations
 
             if (data.TipOptions.IsTipAllowed)
             {
-                data.TipAmount += data.TipAmount;
                 Log.Debug("Requested tip amount: " + data.TipAmount.ToString(), data);
             }
 
