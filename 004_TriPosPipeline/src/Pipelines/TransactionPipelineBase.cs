@@ -45,10 +45,11 @@ namespace TriPos.Pipeline.Pipelines
 
                 // Both the prompt and the card-removal steps need a PIN pad, so without one only
                 // FinishHandlingExceptions runs.
-                if (data?.Lane?.PinPad == null) return;
-
-                await PinPadPrompt(data, exception);
-                await ProcessCardRemoval(data);
+                if (data?.Lane?.PinPad != null)
+                {
+                    await PinPadPrompt(data, exception);
+                    await ProcessCardRemoval(data);
+                }
             }
             catch (Exception)
             {
