@@ -74,9 +74,9 @@ namespace TriPos.Pipeline.Processes.CardRead
                 cardInfo = this.ParseCardInfoFromIccCardData((ContactIccCardData)cardData, requestGuid);
                 return cardInfo;
             }
-            else if (cardData is EncryptedContactlessIccCardData)
+            else if (cardData is ContactlessIccCardData)
             {
-                // Only the encrypted contactless ICC type is matched here; any other card type
+                // Encrypted and unencrypted contactless ICC types are matched here; any other card type
                 // falls through to an empty CardInfo.
                 Log.Debug("Card data is ContactlessIccCardData", requestGuid);
                 cardInfo = this.ParseContactlessIccCardData((ContactlessIccCardData)cardData, requestGuid);
