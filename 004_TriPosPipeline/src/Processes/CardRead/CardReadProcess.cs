@@ -88,7 +88,7 @@ namespace TriPos.Pipeline.Processes.CardRead
 
                 // Requires a non-null financial card; the factory returns null for card types it
                 // does not handle.
-                if (requestDto.IsEncryptedDataNeeded)
+                if (requestDto.IsEncryptedDataNeeded && financialCard != null)
                 {
                     this.GetEncryptedData(financialCard, cardData);
                 }
