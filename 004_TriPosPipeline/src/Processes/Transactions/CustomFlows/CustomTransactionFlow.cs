@@ -322,8 +322,8 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 
             try
             {
-                // Set before finalizing. A successful pad call then replaces returnValue, so this
-                // value only survives if the call is skipped or throws.
+                // Set before finalizing. A successful pad call then replaces returnValue, so the
+                // same check is applied again to the pad result.
                 if (jm.SignatureStatusCodeDto.SignatureIsRequired() && !LaneContext.PinPad.CanDoSignatureEntry)
                 {
                     returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError;
@@ -384,6 +384,11 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 }
 
                 returnValue = await LaneContext.PinPad.FinalizeTransactionAsync(finalizeTransactionEvent, getSignatureEntryBeginningEvent).ConfigureAwait(false);
+
+                if (jm.SignatureStatusCodeDto.SignatureIsRequired() && !LaneContext.PinPad.CanDoSignatureEntry)
+                {
+                    returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError;
+                }
             }
             catch (PinPadException ppex)
             {

@@ -950,6 +950,12 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 					finalizedTransactionData = await this.LaneContext.PinPad.FinalizeTransactionAsync(
 						finalizeTransactionBeginningEvent,
 						getSignatureEntryBeginningEvent);
+
+					if (SignatureStatusCodeExtension.SignatureIsRequired(this.TransactionData.SignatureStatusCodeDto)
+						&& !this.LaneContext.PinPad.CanDoSignatureEntry)
+					{
+						finalizedTransactionData.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredNotSupportedByPinPad;
+					}
 				}
 			}
 			catch (PinPadException exception)

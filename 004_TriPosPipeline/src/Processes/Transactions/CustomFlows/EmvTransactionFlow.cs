@@ -479,6 +479,11 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 else
                 {
                     returnValue = await LaneContext.PinPad.FinalizeTransactionAsync(finalizeTransactionBeginningEventArgs, getSignatureEntryBeginningEventArgs).ConfigureAwait(false);
+
+                    if (TransactionData.SignatureStatusCodeDto.SignatureIsRequired() && !LaneContext.PinPad.CanDoSignatureEntry)
+                    {
+                        returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError;
+                    }
                 }
 
                 // Unattended lanes of the listed types record "second tap" in place of a captured
