@@ -362,11 +362,11 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                             PostHostProcessingCardApprove(hostResponse, finalizedTransactionData.Tags);
                             break;
                         case OfflineProcessingResult.Declined:
-                            certMsg = "[GENAC2 -> Declined by card after online approval] EMV transaction declined by card after online processing. A reversal has been queued.";
+                            certMsg = "[GENAC2 -> Declined by card after online approval] EMV transaction declined by card after online processing.";
                             var hostRespMsg = "EMV transaction declined by card after online processing";
                             var logMsg = $"EMV transaction declined by card after online processing {TransactionData}";
-                            // Unlike the normal path, no reversal is queued here, although the
-                            // certification text says one was.
+                            // No reversal is queued: the pre-read host response is built locally, so the
+                            // host holds no approval to reverse.
                             LogHostError(hostResponse, certMsg, hostRespMsg, logMsg, true);
                             break;
                     }
