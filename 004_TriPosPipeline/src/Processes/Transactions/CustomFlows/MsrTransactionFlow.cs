@@ -71,9 +71,17 @@ internal abstract class MsrTransactionFlow : CustomTransactionFlow
 			// This restore runs only on success. If the finish throws, the flag stays true.
 			IsOfflineTransaction = currentIsOfflineTransaction;
 		}
+		catch (PinPads.Exceptions.PinPadException pinPadException)
+			when (pinPadException.Status == Shared.Common.TransactionFlowStatus.RequestCanceled
+				|| pinPadException.Status == Shared.Common.TransactionFlowStatus.RequestTimeout
+				|| pinPadException.Status == Shared.Common.TransactionFlowStatus.DeviceSwappingFailed
+				|| pinPadException.Status == Shared.Common.TransactionFlowStatus.PinpadConnectionLost)
+		{
+			throw;
+		}
 		catch (Exception)
 		{
-			// Any failure during the pre-read finish tells the caller to queue the transaction for
+			// Any other failure during the pre-read finish tells the caller to queue the transaction for
 			// later instead of failing it.
 			returnValue = Shared.Common.OfflineProcessingResult.QueueForLater;
 			return returnValue;
