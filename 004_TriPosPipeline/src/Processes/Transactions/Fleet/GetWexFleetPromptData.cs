@@ -65,6 +65,11 @@ namespace TriPos.Pipeline.Processes.Transactions.Fleet
         /// </summary>
         public override async void FleetPromptFromCard(TlvCollection tags, ITransactionFlowDto transactionData, ILaneContext laneContext = null)
         {
+            await FleetPromptFromCardCoreAsync(tags, transactionData, laneContext).ConfigureAwait(false);
+        }
+
+        private async Task FleetPromptFromCardCoreAsync(TlvCollection tags, ITransactionFlowDto transactionData, ILaneContext laneContext)
+        {
           
 
             if (transactionData.CardData.EntryMode == TransactionDataEntryModeDto.Swiped)
@@ -132,7 +137,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Fleet
                     .ConfigureAwait(false);
 
                 MapFleetDto(transactionData, fleetPrompts);
-                FleetPromptFromCard(tags, transactionData, laneContext);
+                await FleetPromptFromCardCoreAsync(tags, transactionData, laneContext).ConfigureAwait(false);
             }
         }
 
