@@ -88,13 +88,15 @@ namespace TriPos.Pipeline.Processes.Transactions
 
                     break;
 
-                // An EMV EBT transaction that passes the interface check still gets no flow
+                // An EMV EBT transaction must pass the interface check before its flow is
                 // assigned here.
                 case PaymentType.Ebt:
                     if (data.EntryMode == Shared.Models.TransactionDataEntryModeDto.ContactIcc)
                     {
                         if (!(data is IEmvTransactionFlowDto))
                             throw new TransactionFlowException(@"The card was inserted but the transaction does not support EMV");
+
+                        data.CustomFlow = _transactionFlowFactory.GetEbtEmvFlow(data.Lane.Config.Transaction.CurrencyCode, data as IEmvTransactionFlowDto, _host);
                     }
                     else
                     {
