@@ -41,6 +41,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
 
             // Built before the try so the cancel message is shown in the PIN pad's own culture.
             var pinpadMsgs = new PinPadPromptMessagesLocalized(lane.PinPad.CultureInfo);
+            var previousLaneStatus = lane.LaneStatus;
 
             try
             {
@@ -76,6 +77,14 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
             catch (Exception)
             {
                 throw;
+            }
+            finally
+            {
+                // Put back only if the cancelled flow has not set a status of its own meanwhile.
+                if (lane.LaneStatus == LaneStatus.PinPad)
+                {
+                    lane.LaneStatus = previousLaneStatus;
+                }
             }
 
             return responseDto;
