@@ -715,9 +715,8 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
             }
 
             // The store setting wins when it is present. Otherwise the PIN pad's capability is
-            // used. Note that this falls back to the contact ICC capability for contactless ICC
-            // entry.
-            if ((LaneContext.Config.StoreConfiguration.ContactlessEmvEnabled ?? LaneContext.PinPad.CanDoContactIccCardEntry))
+            // used.
+            if ((LaneContext.Config.StoreConfiguration.ContactlessEmvEnabled ?? LaneContext.PinPad.CanDoContactlessIccCardEntry))
             {
                 allowedEntryMethods |= CardDataEntryMethods.ContactlessIcc;
             }

@@ -572,7 +572,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
             // A store-level setting, when present, overrides what the PIN pad can do. When it is
             // null, the PIN pad capability decides.
             if (this.LaneContext.Config.StoreConfiguration.ContactlessEmvEnabled ??
-                this.LaneContext.PinPad.CanDoContactIccCardEntry)
+                this.LaneContext.PinPad.CanDoContactlessIccCardEntry)
             {
                 allowedEntryMethods |= CardDataEntryMethods.ContactlessIcc;
             }
