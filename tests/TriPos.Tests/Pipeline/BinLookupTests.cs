@@ -1,4 +1,9 @@
+using System;
+using TriPos.Pipeline.Processes.Transactions;
 using TriPos.Pipeline.Processes.Transactions.BinLookup;
+using TriPos.Shared.Common;
+using TriPos.Shared.Extensions;
+using TriPos.Shared.Models;
 using Xunit;
 
 namespace TriPos.Tests.Pipeline
@@ -28,6 +33,19 @@ namespace TriPos.Tests.Pipeline
         public void An_account_number_outside_every_range_finds_nothing(string pan)
         {
             Assert.Null(BinTable.Instance("UsBinFile.gz").LookupClearAccountNumber(pan));
+        }
+
+        /// <summary>A contactless chip read in the clear, not only the encrypted one, gives the account number the lookup takes its BIN from.</summary>
+        [Fact]
+        public void A_clear_contactless_chip_read_is_parsed_and_looked_up()
+        {
+            var card = new ContactlessIccCardData { Tags = new TlvCollection { { EmvTag.Track2EquivalentData, "4111111111111111D2512101000000000F".HexToByteArray() } } };
+            var transaction = new TransactionData("UsBinFile.gz", Guid.NewGuid().ToString());
+
+            transaction.ProcessCardData(card);
+
+            Assert.Equal(TransactionDataEntryModeDto.ContactlessIcc, transaction.EntryMode);
+            Assert.Equal("411111", transaction.BinValue);
         }
     }
 }

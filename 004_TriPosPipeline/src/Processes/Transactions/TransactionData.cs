@@ -649,7 +649,7 @@ namespace TriPos.Pipeline.Processes.Transactions
                 EntryMode = TransactionDataEntryModeDto.ContactIcc;
             }
 
-            if (cardData is EncryptedContactlessIccCardData contactlessIccCardData)
+            if (cardData is ContactlessIccCardData contactlessIccCardData)
             {
                 Log.Debug("Card data is ContactlessIccCardData", this);
                 this.ParseContactlessIccCardData(contactlessIccCardData);
