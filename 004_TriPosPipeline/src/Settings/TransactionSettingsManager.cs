@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using ServiceStack;
 using TriPos.Pipeline.Settings.Models;
@@ -52,7 +53,7 @@ namespace TriPos.Pipeline.Settings
                     CheckForDuplicateTransactions = Convert.ToBoolean(transactionNode.GetSingleNodeXmlValue(TransactionSettingsConstants.CheckForDuplicateTransactionsXmlPath)),
                     ConfirmOriginalAmount = Convert.ToBoolean(transactionNode.GetSingleNodeXmlValue(TransactionSettingsConstants.ConfirmOriginalAmountXmlPath)),
                     CreditAvsEntryCondition =  transactionNode.GetSingleNodeXmlValue(TransactionSettingsConstants.CreditAvsEntryConditionXmlPath).ParseToEnum<AvsEntryRequiredType>(),
-                    CreditSaleSignatureThresholdAmount = Convert.ToDouble(transactionNode.GetSingleNodeXmlValue(TransactionSettingsConstants.CreditSaleSignatureThresholdAmountXmlPath)),
+                    CreditSaleSignatureThresholdAmount = Convert.ToDouble(transactionNode.GetSingleNodeXmlValue(TransactionSettingsConstants.CreditSaleSignatureThresholdAmountXmlPath), CultureInfo.InvariantCulture),
                     CurrencyCode =  transactionNode.GetSingleNodeXmlValue(TransactionSettingsConstants.CurrencyCodeXmlPath).ParseToEnum<CurrencyCodeDto>(),
                     EmvFallbackAllowed =  transactionNode.GetSingleNodeXmlValue(TransactionSettingsConstants.EmvFallbackAllowedXmlPath).ParseToEnum<EmvFallbackDto>(),
                     IsCashBackAllowed = Convert.ToBoolean(transactionNode.GetSingleNodeXmlValue(TransactionSettingsConstants.IsCashbackAllowedXmlPath)),
@@ -127,8 +128,8 @@ namespace TriPos.Pipeline.Settings
         }
 
         /// <summary>
-        /// Builds a new transaction element with one child per setting. Values come from ToString,
-        /// so the text is in the current culture, which matters for the double threshold.
+        /// Builds a new transaction element with one child per setting. Values come from ToString;
+        /// the double threshold is written in the invariant culture.
         /// </summary>
         private static XmlNode ConstructNode(XmlDocument triPosConfig, TransactionSetting transactionSetting)
         {
@@ -157,7 +158,7 @@ namespace TriPos.Pipeline.Settings
             transactionNode.AddNode(triPosConfig, TransactionSettingsConstants.MaximumCashbackAmountNode, transactionSetting.MaximumCashbackAmount.ToString());
             transactionNode.AddNode(triPosConfig, TransactionSettingsConstants.TipSelectionsNode, transactionSetting.TipSelections);
             transactionNode.AddNode(triPosConfig, TransactionSettingsConstants.IsFleetSupportedNode, transactionSetting.IsFleetSupported.ToString());
-            transactionNode.AddNode(triPosConfig, TransactionSettingsConstants.CreditSaleSignatureThresholdAmountNode, transactionSetting.CreditSaleSignatureThresholdAmount.ToString());
+            transactionNode.AddNode(triPosConfig, TransactionSettingsConstants.CreditSaleSignatureThresholdAmountNode, transactionSetting.CreditSaleSignatureThresholdAmount?.ToString(CultureInfo.InvariantCulture));
             transactionNode.AddNode(triPosConfig, TransactionSettingsConstants.SignatureFormatNode, transactionSetting.SignatureFormat.ToString());
             transactionNode.AddNode(triPosConfig, TransactionSettingsConstants.EmvFallbackAllowedNode, transactionSetting.EmvFallbackAllowed.ToString());
             transactionNode.AddNode(triPosConfig, TransactionSettingsConstants.CardReadRetries, transactionSetting.CardReadRetries.ToString());

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml.Serialization;
 using TriPos.Shared.Common;
 using static TriPos.Shared.Extensions.Extensions;
@@ -80,7 +81,7 @@ namespace TriPos.Shared.Configuration
 
         [XmlIgnore]
         public decimal CreditSaleSignatureThresholdAmount =>
-            CreditSaleSignatureThresholdAmountBacking.ToDecimalWithDefault(0m);
+            decimal.TryParse(CreditSaleSignatureThresholdAmountBacking, NumberStyles.Number, CultureInfo.InvariantCulture, out var amount) ? amount : 0m;
 
         [XmlElement("creditSaleSignatureThresholdAmount", IsNullable = true)]
         public string? CreditSaleSignatureThresholdAmountBacking { get; set; }

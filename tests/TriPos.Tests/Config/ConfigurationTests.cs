@@ -1,9 +1,12 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Threading;
+using TriPos.Pipeline.Settings;
+using TriPos.Shared.Configuration;
 using TriPos.Tests.Pipeline;
 using Xunit;
 
@@ -91,6 +94,28 @@ namespace TriPos.Tests.Config
             finally
             {
                 Restore(original);
+            }
+        }
+
+        /// <summary>The threshold is written with a dot in the file and read the same on a machine whose culture has a decimal comma.</summary>
+        [Fact]
+        public void SignatureThresholdIsReadTheSameOnADecimalCommaCulture()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            using (var folder = new TempFolder())
+            {
+                var path = folder.File("triPOS.config", File.ReadAllText(ConfigPath).Replace("<transaction>", "<transaction><creditSaleSignatureThresholdAmount>25.5</creditSaleSignatureThresholdAmount>"));
+                try
+                {
+                    Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+
+                    Assert.Equal(25.5, new TransactionSettingsManager(null).GetSetting(path).CreditSaleSignatureThresholdAmount);
+                    Assert.Equal(25.5m, new TransactionConfig { CreditSaleSignatureThresholdAmountBacking = "25.5" }.CreditSaleSignatureThresholdAmount);
+                }
+                finally
+                {
+                    Thread.CurrentThread.CurrentCulture = culture;
+                }
             }
         }
 
