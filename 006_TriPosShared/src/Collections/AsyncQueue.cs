@@ -75,7 +75,13 @@ namespace TriPos.Shared.Collections
                     // just emptied the queue, so the queue is checked again after the wait. A
                     // timeout returns false.
                     return await Task.Run(
-                        () => dataReadyEvent.WaitOne(timeout_ms) && HasData(),
+                        () =>
+                        {
+                            var signalled = WaitHandle.WaitAny(
+                                new WaitHandle[] { dataReadyEvent, linkedSource.Token.WaitHandle }, timeout_ms);
+                            linkedSource.Token.ThrowIfCancellationRequested();
+                            return signalled == 0 && HasData();
+                        },
                         linkedSource.Token);
                 }
                 catch (TaskCanceledException) when (disposeTokenSource.IsCancellationRequested)
@@ -142,11 +148,11 @@ namespace TriPos.Shared.Collections
 
             if (disposing)
             {
-                // The event is disposed before the token is cancelled, so a waiter still inside
-                // WaitOne may observe a disposed handle.
-                dataReadyEvent.Dispose();
+                // The token is cancelled before the event is disposed, so a waiter is released
+                // before the handle goes away.
                 // Indicate to any blocking waits that the queue is being disposed, allowing for them to finish up
                 disposeTokenSource.Cancel();
+                dataReadyEvent.Dispose();
                 disposeTokenSource.Dispose();
             }
 
