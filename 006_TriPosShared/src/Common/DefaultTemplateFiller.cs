@@ -62,9 +62,8 @@ namespace TriPos.Shared.Common
 		}
 		public override void ReplaceField(string fieldName, List<string> lines)
 		{
-			// Aggregate throws on an empty list, so at least one line is required; lines are
-			// joined with CRLF.
-			var multiLine = lines.Aggregate((line1, line2) => line1 + "\r\n" + line2);
+			// Lines are joined with CRLF; an empty list gives an empty value.
+			var multiLine = string.Join("\r\n", lines);
 			Target = Target.Replace(fieldBegin + fieldName + fieldEnd, JustifyText(fieldName, multiLine));
 		}
 
@@ -287,17 +286,17 @@ namespace TriPos.Shared.Common
 				if (line.Contains("@{Bold}"))
 				{
 					fieldAttribute.isBold = true;
-					fieldAttribute.propertyName = fieldAttribute.propertyName.Replace("@{Bold}", string.Empty);
+					fieldAttribute.propertyName = fieldAttribute.propertyName?.Replace("@{Bold}", string.Empty);
 				}
 				if (line.Contains("@{Reverse}"))
 				{
 					fieldAttribute.isReverse = true;
-					fieldAttribute.propertyName = fieldAttribute.propertyName.Replace("@{Reverse}", string.Empty);
+					fieldAttribute.propertyName = fieldAttribute.propertyName?.Replace("@{Reverse}", string.Empty);
 				}
 				if (line.Contains("@{DoubleChar}"))
 				{
 					fieldAttribute.isDoubleChar = true;
-					fieldAttribute.propertyName = fieldAttribute.propertyName.Replace("@{DoubleChar}", string.Empty);
+					fieldAttribute.propertyName = fieldAttribute.propertyName?.Replace("@{DoubleChar}", string.Empty);
 				}
 				if (line.Contains("@{BigChar}"))
 				{

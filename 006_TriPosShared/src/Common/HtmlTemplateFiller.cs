@@ -34,9 +34,9 @@ namespace TriPos.Shared.Common
         /// <summary />
         public override void ReplaceField(string fieldName, List<string> lines)
         {
-            // Aggregate with no seed throws on an empty list, so callers must pass at least one
-            // line. A single line comes back unchanged, and ["a","b"] gives "a<br>b".
-            var value = lines.Aggregate((line1, line2) => line1 + "<br>" + line2);
+            // An empty list gives an empty value. A single line comes back unchanged, and
+            // ["a","b"] gives "a<br>b".
+            var value = string.Join("<br>", lines);
             Target = Target.Replace(fieldBegin + fieldName + fieldEnd, value);
         }
 

@@ -66,5 +66,23 @@ namespace TriPos.Tests.Shared
             Assert.Contains(approved ? "Approved" : "Declined", receipt);
             Assert.Equal(approved, receipt.Contains("X\r\n"));
         }
+
+        [Theory]
+        [InlineData("ReceiptSampleTemplate.txt")]
+        [InlineData("ReceiptTemplate.html")]
+        public void Create_takes_an_empty_header(string template)
+        {
+            var request = Sale(true);
+            request.Header = new List<string>();
+            TemplateFiller filler = template.EndsWith(".html")
+                ? (TemplateFiller)new HtmlTemplateFiller(Template(template))
+                : new DefaultIngenicoTemplateFiller(Template(template)) { MaxRowPrintSize = 40 };
+            filler.SetPropertyAttributes(request);
+
+            var receipt = new Receipt(filler).Create(request);
+
+            Assert.DoesNotContain("{{Header}}", receipt);
+            Assert.Contains("THANK YOU", receipt);
+        }
     }
 }
