@@ -342,16 +342,6 @@ namespace TriPos.Shared.Common
                 this.CurrencyCode == null &&
                 this.IsTransactionDebit == false;
 
-            // This check also clears every card-capability flag, so calling it resets those flags
-            // whatever it returns.
-            this.IsCardCreditCapable = false;
-            this.IsCardDebitCapable = false;
-            this.IsCardDebitOnly = false;
-            this.IsCardGiftCapable = false;
-            this.IsCardGiftOnly = false;
-            this.IsCardEbtCapable = false;
-            this.IsCardFleetCapable = false;
-
             return isQuickChipDataEmpty;
         }
     }
