@@ -268,17 +268,17 @@ namespace TriPos.Shared.Configuration
             Log.Trace($"Parsing PIN pad configuration Handshake into an enumeration.");
             Handshake rtnHandshake;
 
-            // Handshake is compared without a null check, so a missing handshake element throws
-            // NullReferenceException rather than PinPadDriverException.
-            if (Handshake.Equals("none", StringComparison.OrdinalIgnoreCase))
+            // A missing handshake element matches no value and is reported as a
+            // PinPadDriverException.
+            if (string.Equals(Handshake, "none", StringComparison.OrdinalIgnoreCase))
             {
                 rtnHandshake = System.IO.Ports.Handshake.None;
             }
-            else if (Handshake.Equals("requesttosend", StringComparison.OrdinalIgnoreCase))
+            else if (string.Equals(Handshake, "requesttosend", StringComparison.OrdinalIgnoreCase))
             {
                 rtnHandshake = System.IO.Ports.Handshake.RequestToSend;
             }
-            else if (Handshake.Equals("xonxoff", StringComparison.OrdinalIgnoreCase))
+            else if (string.Equals(Handshake, "xonxoff", StringComparison.OrdinalIgnoreCase))
             {
                 rtnHandshake = System.IO.Ports.Handshake.XOnXOff;
             }
