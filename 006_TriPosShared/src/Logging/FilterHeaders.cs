@@ -7,7 +7,7 @@ namespace TriPos.Shared.Logging
         public static string FilterHeader(string headerStr)
         {
             string filter = "tp-express-account-token:\\s*\\w+\\s*";
-            Regex r = new Regex(filter, RegexOptions.Singleline);
+            Regex r = new Regex(filter, RegexOptions.Singleline | RegexOptions.IgnoreCase);
             string result = r.Replace(headerStr, "••••••");
 
             return result;

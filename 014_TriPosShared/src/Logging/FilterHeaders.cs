@@ -12,7 +12,7 @@ namespace TriPos.Shared.Logging
             // \w+ matches only word characters, so a token value holding other characters is
             // masked only up to the first one.
             var regex = new System.Text.RegularExpressions.Regex("tp-express-account-token:\\s*\\w+\\s*",
-                System.Text.RegularExpressions.RegexOptions.Singleline);
+                System.Text.RegularExpressions.RegexOptions.Singleline | System.Text.RegularExpressions.RegexOptions.IgnoreCase);
             return regex.Replace(headerStr, "••••••");
         }
     }
