@@ -123,7 +123,7 @@ namespace TriPos.Shared.Logging
                 {
                     Add(
                         h.Key,
-                        fnames.Contains(h.Key) ? new string[] { Mask } : h.Value);
+                        fnames.Contains(h.Key, StringComparer.OrdinalIgnoreCase) ? new string[] { Mask } : h.Value);
                 }
             }
         }

@@ -59,5 +59,14 @@ namespace TriPos.Tests.Shared
             Assert.DoesNotContain("SECRET", content);
             Assert.Contains("tp-request-id=42", content);
         }
+
+        [Fact]
+        public void Filter_hides_the_account_token_header_whatever_its_casing()
+        {
+            var request = new HttpRequestMessage();
+            request.Headers.Add("TP-Express-Account-Token", "SECRET");
+
+            Assert.DoesNotContain("SECRET", request.Headers.Filter().ToContent());
+        }
     }
 }
