@@ -67,7 +67,7 @@ namespace TriPos.Shared.Messaging
 
         public void CreateAndSaveAutoPublishingMessage(string instanceAsJson, Guid requestId, string nextChannelToAutoPublishTo)
         {
-            CreateAndPublishChannelMessage<string>(Channel.PersistChannelMessage, instanceAsJson, requestId, nextChannelToAutoPublishTo);
+            CreateAndPublishChannelMessage<string>(Channel.PersistChannelMessage.ToString(), instanceAsJson, requestId, nextChannelToAutoPublishTo);
         }
 
         public void CreateAndPublishChannelMessage<TInstance>(Channel publishToChannel, TInstance instance, Guid requestId, Channel nextChannelToAutoPublishTo)
