@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 
 namespace TriPos.Shared.Models
@@ -44,7 +45,9 @@ namespace TriPos.Shared.Models
             {
                 int hashCode = AuditAdjustmentAmount.GetHashCode();
                 hashCode = (hashCode * 397) ^ AuditAdjustmentCode.GetHashCode();
-                hashCode = (hashCode * 397) ^ (ExtraChargesDetail != null ? ExtraChargesDetail.GetHashCode() : 0);
+                hashCode = (hashCode * 397) ^ (ExtraChargesDetail != null
+                    ? ExtraChargesDetail.Aggregate(17, (h, e) => unchecked(h * 31 + EqualityComparer<AutoRentalExtraChargesDetailDto>.Default.GetHashCode(e)))
+                    : 0);
                 return hashCode;
             }
         }
