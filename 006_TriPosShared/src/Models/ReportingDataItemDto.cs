@@ -151,8 +151,8 @@ namespace TriPos.Shared.Models
         /// <summary>
         /// Time stamp.
         /// </summary>
-        [DataMember(Name = "avsResponseCode")]
-        [Description("Address verification response code.")]
+        [DataMember(Name = "timeStamp")]
+        [Description("Time stamp.")]
         public string TimeStamp { get; set; }
         /// <summary>
         /// Indicates whether track data was present in the transaction.

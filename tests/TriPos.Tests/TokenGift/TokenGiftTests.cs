@@ -5,6 +5,8 @@ using System.Net;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Threading;
+using ServiceStack.Host;
+using TriPos.Shared.Models;
 using TriPos.Tests.Pipeline;
 using Xunit;
 
@@ -67,6 +69,16 @@ namespace TriPos.Tests.TokenGift
                 "{\"referenceNumber\":\"TQ77\",\"transactionDateTimeBegin\":\"" + day + " 00:00:00.000\",\"transactionDateTimeEnd\":\"" + day + " 23:59:59.999\"}",
                 "<TransactionDateTimeBegin>" + day + " 00:00:00.000</TransactionDateTimeBegin>", "\"transactionId\":\"" + id + "\"");
             Assert.DoesNotContain("\"reportingData\":[{", Send(HttpMethod.Post, "api/v1/transactionQuery", "{\"transactionId\":\"990099009900\"}").Item2);
+        }
+
+        /// <summary>A reporting data item of the transaction query answer writes its AVS response code and its time stamp, each under its own name.</summary>
+        [Fact]
+        public void ReportingDataKeepsTheAvsResponseCodeAndTheTimeStamp()
+        {
+            var json = ContentTypes.Serialize(new ReportingDataItemDto { AvsResponseCode = "Y", TimeStamp = "2026-01-02 10:00:00" }, "application/json");
+
+            Assert.Contains("\"avsResponseCode\":\"Y\"", json);
+            Assert.Contains("\"timeStamp\":\"2026-01-02 10:00:00\"", json);
         }
 
         /// <summary>
