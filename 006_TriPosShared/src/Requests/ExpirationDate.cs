@@ -90,7 +90,7 @@ namespace TriPos.Shared.Requests
 		/// Year comes first, giving YYMM: year "27" and month "03" give "2703". A default instance
 		/// gives an empty string.
 		/// </summary>
-		public string ToString()
+		public override string ToString()
 		{
 			StringBuilder expirationDate = new StringBuilder();
 
