@@ -12,9 +12,9 @@ namespace TriPos.Shared.Utilities
 
         public Stream GetResource(string resourcePath)
         {
-            // Opens with the default read-write access and sharing; the caller owns and must
+            // Opens for reading with shared read access; the caller owns and must
             // dispose the stream.
-            return File.Open(resourcePath, FileMode.Open);
+            return File.Open(resourcePath, FileMode.Open, FileAccess.Read, FileShare.Read);
         }
 
         public Size GetImageResourceResolution(Stream stream)
