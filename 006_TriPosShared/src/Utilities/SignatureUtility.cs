@@ -111,13 +111,13 @@ namespace TriPos.Shared.Utilities
                     }
                     points.Add(new SignaturePoint(current.X, current.Y));
 
-                    // The else-if here differs from the absolute branch: a value raising the
-                    // maximum is not also checked against the minimum.
+                    // As in the absolute branch, each value is checked against both the maximum
+                    // and the minimum.
                     if (current.X > max.X)
                     {
                         max.X = current.X;
                     }
-                    else if (current.X < min.X)
+                    if (current.X < min.X)
                     {
                         min.X = current.X;
                     }
@@ -125,7 +125,7 @@ namespace TriPos.Shared.Utilities
                     {
                         max.Y = current.Y;
                     }
-                    else if (current.Y < min.Y)
+                    if (current.Y < min.Y)
                     {
                         min.Y = current.Y;
                     }

@@ -118,7 +118,7 @@ namespace TriPos.Shared.Utilities
                     {
                         maximum.X = point.X;
                     }
-                    else if (point.X < minimum.X)
+                    if (point.X < minimum.X)
                     {
                         minimum.X = point.X;
                     }
@@ -127,7 +127,7 @@ namespace TriPos.Shared.Utilities
                     {
                         maximum.Y = point.Y;
                     }
-                    else if (point.Y < minimum.Y)
+                    if (point.Y < minimum.Y)
                     {
                         minimum.Y = point.Y;
                     }
