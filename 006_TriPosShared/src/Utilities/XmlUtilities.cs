@@ -1,6 +1,4 @@
 using System;
-using System.Net.Http;
-using System.Text;
 using System.Xml;
 using TriPos.Shared.Logging;
 
@@ -67,7 +65,7 @@ namespace TriPos.Shared.Utilities
             if (rawString.Contains("\\\""))
             {
                 // Remove the escape chars
-                returnValue = new StringContent(rawString, Encoding.UTF8, "application/json").ReadAsStringAsync().Result;
+                returnValue = rawString.Replace("\\\"", "\"");
             }
             else
             {
