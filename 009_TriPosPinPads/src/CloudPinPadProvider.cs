@@ -6,7 +6,7 @@ namespace TriPos.PinPads
 {
     /// <summary>
     /// Provides a PIN pad for any lane by creating a new one through the factory on every call, so
-    /// lookup never fails.
+    /// lookup fails only when the factory returns no PIN pad.
     /// </summary>
     public class CloudPinPadProvider : IPinPadProvider
     {
@@ -19,11 +19,11 @@ namespace TriPos.PinPads
 
         public bool TryGetPinPad(ILaneIdentifier laneIdentifier, out IPinPad pinPad)
         {
-            // Whatever the factory returns is handed out as is, and true is returned whatever that
-            // value is.
+            // Whatever the factory returns is handed out as is, and true is returned only when that
+            // value is not null.
             pinPad = pinPadFactory.Create(laneIdentifier);
 
-            return true;
+            return pinPad != null;
         }
     }
 }
