@@ -193,7 +193,7 @@ namespace TriPos.PinPads.Common
         public Stream SerializeList(IList<IFileDownloadItem> fileDownloadList, bool prettyPrint = true, string newLine = "\r\n")
         {
             // A separate stream is used because disposing the StreamWriter closes
-            // streamWriterStream. The copy stays open and is left positioned at its end.
+            // streamWriterStream. The copy stays open and is left positioned at its start.
             var returnStream = new MemoryStream();
             var streamWriterStream = new MemoryStream();
             using (var streamWriter = new StreamWriter(streamWriterStream))
@@ -210,6 +210,7 @@ namespace TriPos.PinPads.Common
                     streamWriter.Flush();
                     streamWriterStream.Seek(0, SeekOrigin.Begin);
                     streamWriterStream.CopyTo(returnStream);
+                    returnStream.Seek(0, SeekOrigin.Begin);
                 }
             }
             return returnStream;
