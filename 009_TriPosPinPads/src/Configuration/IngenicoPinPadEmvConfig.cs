@@ -774,7 +774,7 @@ namespace TriPos.PinPads.Configuration
                 {
                     this.rbaUpdated = false;
                     // Set Reboot if going from supporting Canadian Visa Debit to not or vice versa
-                    this.RebootDevice = configurationBeginningEventArgs.EmvConfiguration.CanadaVisaDebitAllowed;
+                    this.RebootDevice = true;
                     variables.Add(ConfigCanadianVisaDebit, enableCanadianVisaDebit);
                 }
 
