@@ -321,10 +321,9 @@ namespace TriPos.PinPads.Configuration
 
                     int indexOfDfe006 = infoAsHex.IndexOf("DFE006", StringComparison.Ordinal);
 
-                    // Skips "DFE006" (6 hex characters) plus "82xxxx" (6) or a single length byte
-                    // (2). A one-byte length from 0x80 to 0xFF would have an "81" prefix that this
-                    // does not skip.
-                    int fileStartsAfter = indexOfDfe006 + 6 + (iniFileSize > 0xFF ? 6 : 2);
+                    // Skips "DFE006" (6 hex characters) plus "82xxxx" (6), "81xx" (4) for a length
+                    // from 0x80 to 0xFF, or a single length byte (2).
+                    int fileStartsAfter = indexOfDfe006 + 6 + (iniFileSize > 0xFF ? 6 : iniFileSize > 0x7F ? 4 : 2);
                     fileStartingAtBeginning = infoAsHex.Substring(fileStartsAfter);
                     string fileContents = global::TriPos.Shared.Extensions.Extensions.ConvertHexToAscii(fileStartingAtBeginning);
 
