@@ -123,11 +123,15 @@ namespace TriPos.PinPads.Configuration
             try
             {
                 // A value that is not a whole number is read as 0, which never equals a positive
-                // target, so such a setting is always rewritten. A null response makes int.Parse
-                // throw ArgumentNullException, which this catch does not handle.
+                // target, so such a setting is always rewritten. A null response is read as 0 in
+                // the same way.
                 timeoutSecond = int.Parse(response);
             }
             catch (FormatException)
+            {
+                timeoutSecond = 0;
+            }
+            catch (ArgumentNullException)
             {
                 timeoutSecond = 0;
             }
