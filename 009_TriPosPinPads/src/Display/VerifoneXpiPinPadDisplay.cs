@@ -72,7 +72,7 @@ namespace TriPos.PinPads.Display
 
             var request = new StringBuilder(S14Command);
             int i;
-            for (i = 0; i < textList.Length; i++)
+            for (i = 0; i < textList.Length && i < 4; i++)
             {
                 request.Append(textList[i]);
                 request.Append(PinPadTransport.StringFs);
@@ -166,7 +166,7 @@ namespace TriPos.PinPads.Display
                                 displayLine = new StringBuilder(overflow);
                                 overflow = null;
                             }
-                            if (wordsIndex < lines.Length)
+                            if (displayLine.Length == 0 && wordsIndex < lines.Length)
                                 displayLine.Append(lines[wordsIndex++]);
                             while (wordsIndex < lines.Length &&
                                 (displayLine.Length + 1 + lines[wordsIndex].Length <= maximumLength))
