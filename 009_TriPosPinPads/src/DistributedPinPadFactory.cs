@@ -30,9 +30,13 @@ namespace TriPos.PinPads
         {
             var masterConfig = this.configFactory.GetMasterConfig();
             // SingleOrDefault throws if two lanes share the same LaneId; an unknown lane gives a
-            // null PinPad config, which the private Create does not guard against.
+            // null PinPad config, which is rejected here before the private Create runs.
             var laneConfig = masterConfig.Lanes.AllLanes.SingleOrDefault(c => c.LaneId == laneIdentifier.LaneId);
             var pinPadConfig = laneConfig?.PinPad;
+            if (pinPadConfig == null)
+            {
+                throw new PinPadDriverException("No PIN pad configuration was found for lane " + laneIdentifier.LaneId + ".");
+            }
 
             return this.Create(pinPadConfig);
         }

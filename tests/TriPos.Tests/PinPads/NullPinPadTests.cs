@@ -8,6 +8,7 @@ using TriPos.PinPads.Common;
 using TriPos.PinPads.Test;
 using TriPos.Shared.Common;
 using TriPos.Shared.Configuration;
+using TriPos.Shared.Exceptions;
 using TriPos.Shared.Models;
 using Xunit;
 
@@ -74,6 +75,14 @@ namespace TriPos.Tests.PinPads
             var signature = await pinPad.GetSignatureEntryAsync(new GetSignatureEntryBeginningEventArgs(BeginningEventAction.Start) { Format = SignatureFormat.PointsBigEndian });
             Assert.Equal(SignatureFormat.PointsBigEndian, signature.Format);
             Assert.NotEmpty(signature.Data);
+        }
+
+        [Fact]
+        public void A_lane_missing_from_the_settings_gives_a_driver_error()
+        {
+            var factory = new DistributedPinPadFactory(new ConfigFactory("Null"));
+
+            Assert.Throws<PinPadDriverException>(() => factory.Create(new RequestBaseDto { LaneId = 2 }));
         }
 
         [Fact]
