@@ -41,11 +41,11 @@ namespace TriPos.PinPads.Ingenico.Configuration
         {
             if (!string.IsNullOrEmpty(template))
             {
-                // Cleaning rewrites the cached text, so once a clean read happens the marker is
-                // gone and a later InjectTemplate on this key finds nothing to replace.
+                // Cleaning applies to the returned text only, so the cached copy keeps the marker
+                // for a later InjectTemplate on this key.
                 if (cleanCustomTemplate)
                 {
-                    CleanCustomTemplate();
+                    return template.Replace(CustomTemplateString, "");
                 }
 
                 return template;
@@ -58,15 +58,10 @@ namespace TriPos.PinPads.Ingenico.Configuration
 
             if (cleanCustomTemplate)
             {
-                CleanCustomTemplate();
+                return template.Replace(CustomTemplateString, "");
             }
 
             return template;
-        }
-
-        private void CleanCustomTemplate()
-        {
-            template = template.Replace(CustomTemplateString, "");
         }
 
         /// <summary>
