@@ -161,11 +161,11 @@ namespace TriPos.PinPads.Ingenico.Configuration
             {
                 foreach (var aid in entry.AidConfigurations)
                 {
-                    // break, not continue: the first AID matching the common-debit prefix ends the
-                    // loop for this RID. Any later AIDs under the same RID are dropped too.
+                    // continue: only an AID matching the common-debit prefix is skipped. Later
+                    // AIDs under the same RID are still emitted.
                     if (!configurationBeginningEventArgs.IsAmexDebitAllowed && (entry.Rid + aid.Pix).StartsWith(AmexUSCommonDebit))
                     {
-                        break;
+                        continue;
                     }
                     var parentTagValue = string.Format("0x{0:X4}", startingNode);
                     var model = new Dictionary<string, string>
@@ -223,7 +223,7 @@ namespace TriPos.PinPads.Ingenico.Configuration
                         {
                             if (!configurationBeginningEventArgs.IsAmexDebitAllowed && (entry.Rid + aid.Pix).StartsWith(AmexUSCommonDebit))
                             {
-                                break;
+                                continue;
                             }
                             var parentTagValue = string.Format("0x{0:X4}", startingNode);
                             var model = new Dictionary<string, string>();
@@ -233,6 +233,7 @@ namespace TriPos.PinPads.Ingenico.Configuration
                             {
                                 case EmvContactlessKernel.Visa:
                                 case EmvContactlessKernel.Paywave:
+                                    ridTemplate = RbaConfigTemplate.TemplateRidContactless;
                                     AddDefaultEmvContactlessConfigValues(model, parentTagValue, entry, aid);
                                     aidConfigAsString = MapModelValuesIntoTemplate(ridTemplate.GetTemplateString(true), model);
                                     ridBuilder.Append(aidConfigAsString);
@@ -244,9 +245,8 @@ namespace TriPos.PinPads.Ingenico.Configuration
                                 case EmvContactlessKernel.MasterCard:
                                 case EmvContactlessKernel.USMaestro:
                                 case EmvContactlessKernel.Paypass3:
-                                    // Reassigning ridTemplate means later Visa/Paywave AIDs in the
-                                    // same call map against the custom-only template, not
-                                    // TemplateRidContactless.
+                                    // ridTemplate is reassigned here; Visa/Paywave AIDs set it
+                                    // back to TemplateRidContactless before use.
                                     ridTemplate = RbaConfigTemplate.TemplateRidContactlessCustomOnly;
                                     ridTemplate.InjectTemplate("@CustomTemplate", RbaConfigTemplate.TemplateRidContactlessPaypass3Custom.GetTemplateString(false));
                                     AddDefaultEmvContactlessConfigValues(model, parentTagValue, entry, aid);
@@ -327,6 +327,7 @@ namespace TriPos.PinPads.Ingenico.Configuration
             catch (Exception ex)
             {
                 Console.WriteLine("GenerateEmvContactlessRidTemplate:" + ex.ToString());
+                throw;
             }
 
 
