@@ -231,6 +231,12 @@ namespace TriPos.PinPads.Ingenico
                     return;
                 }
 
+                // A signed candidate was already compared with the pad's version before the lookup.
+                if (!new ValidateFileSignature().IsValidateFileSignatureRequire(requireFile) && !this.PinPadNeedsRbaUpdate(fileCandidateName))
+                {
+                    return;
+                }
+
                 // Setting the stored version variables to 0 before the firmware write makes every
                 // later Forms, Prompts, SecBin and XML check see the pad as older. Those files are
                 // then resent after this firmware.
