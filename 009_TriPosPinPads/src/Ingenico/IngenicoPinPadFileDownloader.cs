@@ -133,7 +133,7 @@ namespace TriPos.PinPads.Ingenico
             // With unitTest set nothing is sent and no reboot happens.
             if (!unitTest)
                 {
-                if (!string.IsNullOrEmpty(extension) && extension == RbaFileExtension)
+                if (!string.IsNullOrEmpty(extension) && extension == RbaFileExtension && _formEntry != null)
                     {
                     var tmp = new List<UpdateTextItem>
                         {
