@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -88,9 +89,9 @@ namespace TriPos.PinPads.Ingenico
                 {
                 if (arcQualValue.Key.Equals(authorizationResponseCode))
                     {
-                    // The value is sent as ASCII text, e.g. ARC 87 adds tag 0x1011 holding the
-                    // bytes of "10".
-                    tags.Add(SpecialCaseAuthorizationTag, Encoding.ASCII.GetBytes(arcQualValue.Value));
+                    // The value is sent as a single byte, e.g. ARC 87 adds tag 0x1011 holding the
+                    // byte 0x10.
+                    tags.Add(SpecialCaseAuthorizationTag, new[] { Convert.ToByte(arcQualValue.Value, 16) });
 
                     Log.Info(
                         $"IngenicoRBA or IngenicoUPP found authorization response code {authorizationResponseCode} that needs to be qualified, adding Special Case Authorization tag (0x{(int)SpecialCaseAuthorizationTag:X2}) set to ({tags[SpecialCaseAuthorizationTag].ToAsciiString()}) to qualify it.");
