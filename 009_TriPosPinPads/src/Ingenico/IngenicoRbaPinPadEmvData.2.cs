@@ -631,7 +631,7 @@ namespace TriPos.PinPads.Ingenico
                 // With only one text, the single slot shows None if its text is non-empty,
                 // otherwise Other. That slot then counts as Other only when None text is null or
                 // empty.
-                tipPrompts[noneIndex] = (getTipSelectionBeginningEventArgs.NoneButtonText != string.Empty)
+                tipPrompts[noneIndex] = !string.IsNullOrEmpty(getTipSelectionBeginningEventArgs.NoneButtonText)
                                           ? getTipSelectionBeginningEventArgs.NoneButtonText
                                           : getTipSelectionBeginningEventArgs.OtherButtonText;
 
