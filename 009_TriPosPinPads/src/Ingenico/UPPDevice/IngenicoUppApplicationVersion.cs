@@ -37,8 +37,8 @@ namespace TriPos.PinPads.Ingenico.UPPDevice
                     MajorVersion = Convert.ToInt32(versionParts[0]);
                     MinorVersion = Convert.ToInt32(versionParts[1]);
                     MicroVersion = Convert.ToInt32(versionParts[2]);
-                    // For "3.5.5-beta" the parts are 3, 5 and 5, and AppVersion is 355.
-                    AppVersion = applicationVersion.Split('-')[0].ReplaceAll(".", string.Empty).ToInt();
+                    // For "3.5.5-beta" the parts are 3, 5 and 5, and AppVersion is 30505.
+                    AppVersion = (MajorVersion * 10000) + (MinorVersion * 100) + MicroVersion;
                 }
                 catch (Exception)
                 {
