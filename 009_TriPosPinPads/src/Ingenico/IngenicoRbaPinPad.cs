@@ -519,7 +519,7 @@ namespace TriPos.PinPads.Ingenico
 
             // In the cloud, a non-empty idle message is enough to show the idle screen even when
             // the device is not configured.
-            if (this.IsConfigured || (isCloud && !string.IsNullOrEmpty(this.IdleScreen.Message)))
+            if (this.IsConfigured || (isCloud && !string.IsNullOrEmpty(this.IdleScreen?.Message)))
             {
                 // In the cloud without a pending card removal, the offline message replaces the
                 // soft reset before the idle screen is shown.

@@ -110,7 +110,7 @@ namespace TriPos.PinPads.Ingenico.UPPDevice
 
             // && binds tighter than ||, so this reads as IsConfigured || (cloud && idle message
             // present).
-            if (IsConfigured || EnvironmentUtility.IsCloud() && !string.IsNullOrEmpty(this.IdleScreen.Message))
+            if (IsConfigured || EnvironmentUtility.IsCloud() && !string.IsNullOrEmpty(this.IdleScreen?.Message))
             {
                 await this.pinPadReset.ResetAsync(this.RequestGuid).ConfigureAwait(false);
 
@@ -1171,7 +1171,7 @@ namespace TriPos.PinPads.Ingenico.UPPDevice
                     // tags is used. Its byte count is half its hex length, so 14 hex characters
                     // give 7.
                     aid = cardAID;
-                    packetString.Append($"T0084:00{aid.Length / 2}:h{aid}");
+                    packetString.Append($"T0084:00{aid.Length / 2:X2}:h{aid}");
                 }
 
                 packetString.Append(PinPadTransport.StringFs);
@@ -1270,7 +1270,7 @@ namespace TriPos.PinPads.Ingenico.UPPDevice
 
             // Encrypted track data, parse it with same method previously done for OnGuardSDE but for UPP devices.
             // Have to get the EMV position here and only parse it if it's 0
-            if (string.IsNullOrWhiteSpace(fields[2]))
+            if (fields.Length < 3 || string.IsNullOrWhiteSpace(fields[2]))
             {
                 // No PIN to look at
                 return returnValue;
