@@ -49,6 +49,7 @@ namespace TriPos.PinPads.Ingenico.Utilities
                 // adaptation alone makes this version count as lower.
                 if (MajorVersion.CompareTo(applicationVersion.MajorVersion) < 0 ||
                     (MajorVersion.CompareTo(applicationVersion.MajorVersion) == 0 &&
+                     SpecificAdaptation.CompareTo(applicationVersion.SpecificAdaptation) == 0 &&
                      MinorVersion.CompareTo(applicationVersion.MinorVersion) < 0) ||
                     (MajorVersion.CompareTo(applicationVersion.MajorVersion) == 0 &&
                      SpecificAdaptation.CompareTo(applicationVersion.SpecificAdaptation) < 0))
