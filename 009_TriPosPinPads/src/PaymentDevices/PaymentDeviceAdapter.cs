@@ -426,8 +426,8 @@ namespace TriPos.PinPads.PaymentDevices
         {
             get
             {
-                // Surcharge confirmation is reported from signature capability, not choice input.
-                return this._paymentDevice is ISignatureCapable;
+                // Surcharge confirmation is reported from choice input capability.
+                return this._paymentDevice is IChoiceInputCapable;
             }
         }
 
@@ -708,14 +708,13 @@ namespace TriPos.PinPads.PaymentDevices
         {
             get
             {
-                // Reads come from PciVersion but writes go to ApplicationVersion, so a value
-                // written here is not read back here.
+                // Reads and writes both use PciVersion in the device configuration.
                 return this._paymentDevice.Configuration.Data.PciVersion;
             }
 
             set
             {
-                this.ApplicationVersion = value;
+                this._paymentDevice.Configuration.Data.PciVersion = value;
             }
         }
 
@@ -1255,7 +1254,9 @@ namespace TriPos.PinPads.PaymentDevices
         {
             if (this._paymentDevice is IPrintCapable printCapable)
             {
-                await printCapable.Printer.Print(printData).ConfigureAwait(false);
+                return await printCapable.Printer.Print(printData).ConfigureAwait(false)
+                    ? PrintResult.PrintSuccess
+                    : PrintResult.PrintFailure;
             }
 
             throw new InvalidOperationException(InvalidOperationExceptionNoPrinterMessage);
