@@ -338,7 +338,7 @@ namespace TriPos.PinPads.VeriFone
             {
                 // A missing or malformed value becomes a zero TimeSpan instead of an exception, so
                 // callers always get a value.
-                return TimeSpan.Parse(rebootTimeString);
+                return TimeSpan.Parse(rebootTimeString ?? string.Empty);
             }
             catch (FormatException)
             {

@@ -240,11 +240,11 @@ namespace TriPos.PinPads.PaymentDevices.Verifone
             System.TimeSpan requestedRebootTime = rebootTime;
             System.TimeSpan currentRebootTime = await this.GetCurrentRebootTimeAsync();
 
-            // The TimeSpan is treated as a local time of day on 1 January of year 1 and converted
+            // The TimeSpan is treated as a local time of day on 2 January of year 1 and converted
             // to UTC, because the device stores the reboot time in UTC. For example, 03:00 local
             // at UTC-5 becomes 08:00. Time zones west of UTC can wrap past midnight, such as 22:00
             // becoming 03:00.
-            System.DateTime timeAsUniversalTime = new System.DateTime(rebootTime.Ticks);
+            System.DateTime timeAsUniversalTime = new System.DateTime(1, 1, 2).Add(rebootTime);
             timeAsUniversalTime = timeAsUniversalTime.ToUniversalTime();
             var newRebootTime = timeAsUniversalTime.TimeOfDay;
 
@@ -278,7 +278,7 @@ namespace TriPos.PinPads.PaymentDevices.Verifone
 
             try
             {
-                return System.TimeSpan.Parse(currentRebootTimeString);
+                return System.TimeSpan.Parse(currentRebootTimeString ?? string.Empty);
             }
             catch (System.FormatException)
             {
