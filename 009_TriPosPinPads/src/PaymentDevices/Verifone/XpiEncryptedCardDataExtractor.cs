@@ -116,7 +116,7 @@ namespace TriPos.PinPads.PaymentDevices.Verifone
 				throw new PinPadException(PinPadErrorCode.Error, VerifoneXpi + "E06" + InvalidEncryptionType + encryptionType);
 			// Fields are split on the 0x1C separator; the third field holds the Base64 tag data,
 			// so at least three fields are required.
-			var fields = response.Split((byte)0x1C);
+			var fields = response.Split((char)0x1C);
 			if (fields.Length < 3)
 				throw new PinPadException(PinPadErrorCode.Error, VerifoneXpi + "E06" + InvalidFieldCount + fields.Length);
 			// An invalid Base64 string throws FormatException here rather than a PinPadException.
