@@ -78,16 +78,15 @@ namespace TriPos.PinPads.PaymentDevices.Verifone
         public async Task DisplayTextAsync(string text, int timeout, Guid requestGuid)
         {
             VerifoneXpiPinPadDisplay display = new VerifoneXpiPinPadDisplay(_transport);
-            // Changing this to pass timeout would change the display time for every caller that
-            // currently relies on 10000 ms.
-            await display.DisplayTextAsync(text, 10000, requestGuid).ConfigureAwait(false);
+            // The display time is the supplied timeout.
+            await display.DisplayTextAsync(text, timeout, requestGuid).ConfigureAwait(false);
         }
 
         public async Task DisplayMultiLineTextAsync(List<string> text, int timeout, Guid requestGuid)
         {
             VerifoneXpiPinPadDisplay display = new VerifoneXpiPinPadDisplay(_transport);
-            // As with DisplayTextAsync, the timeout argument is ignored and 10000 ms is used.
-            await display.DisplayMultiLineTextAsync(text, 10000, requestGuid).ConfigureAwait(false);
+            // As with DisplayTextAsync, the supplied timeout is used.
+            await display.DisplayMultiLineTextAsync(text, timeout, requestGuid).ConfigureAwait(false);
         }
 
         /// <summary>
