@@ -194,7 +194,7 @@ namespace TriPos.PinPads.Transport
                                 CompletePacketReceived = true;
                                 // stxReceived is false after ResetBuffer, so the next loop pass
                                 // searches for the next STX.
-                                i = indexOfEtx + 1; //advance to the ETX to start the next search for the end part of a packet, or the start of the next packet in a multi-message packet.
+                                i = searchStartingIndex - 1; //advance to the ETX to start the next search for the end part of a packet, or the start of the next packet in a multi-message packet.
                             }
                         }
                         else
@@ -246,7 +246,7 @@ namespace TriPos.PinPads.Transport
                     byte[] packetData = new byte[MaxBinaryPacketReceiveLength];
                     // The lookahead is only attempted when the chunk holds enough bytes. Otherwise
                     // the packet is marked as checked without a match.
-                    if (data.Length >= packetData.Length - 1)
+                    if (data.Length - i >= packetData.Length - 1)
                     {
                         packetData[0] = Stx;
                         Array.Copy(data, i, packetData, 1, packetData.Length - 1);
@@ -268,7 +268,7 @@ namespace TriPos.PinPads.Transport
                                 else
                                 {
                                     //No more bytes to walk through.  Keep track of how many bytes are left to go.
-                                    remainingBinaryPacketBytes = packetLength - data.Length;
+                                    remainingBinaryPacketBytes = packetLength + i - data.Length;
                                     i = data.Length;
                                 }
                             }
@@ -379,12 +379,16 @@ namespace TriPos.PinPads.Transport
         {
             int newBufferSize = dataBuffer.Length * 2;
 
-            if ((maxMessageSize > 0) && (newBufferSize > maxMessageSize) )
+            if ((maxMessageSize > 0) && (dataBuffer.Length >= maxMessageSize) )
             {
                 // The buffer is cleared before throwing, so the oversized partial packet is lost
                 // and parsing starts over.
                 ResetBuffer();
                 throw new ProtocolViolationException("Data Buffer Message length " + bytesReceived.ToString(System.Globalization.CultureInfo.InvariantCulture) + " is larger than maximum message size " + maxMessageSize.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            }
+            if ((maxMessageSize > 0) && (newBufferSize > maxMessageSize))
+            {
+                newBufferSize = maxMessageSize;
             }
             byte[] temp = new byte[newBufferSize];
             Array.Copy(dataBuffer,temp, dataBuffer.Length);

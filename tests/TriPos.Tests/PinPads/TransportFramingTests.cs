@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -85,6 +86,20 @@ namespace TriPos.Tests.PinPads
             {
                 listener.Stop();
             }
+        }
+
+        [Fact]
+        public void Delimited_packet_starting_right_after_the_previous_packets_late_lrc_is_received()
+        {
+            var received = new List<string>();
+            var protocol = new DelimitedPacketProtocol(0, null) { MessageArrived = m => received.Add(Encoding.ASCII.GetString(m, 1, m.Length - 3)) };
+            var first = Frame("01.0").Skip(2).ToArray();
+            var second = Frame("01.1").Skip(2).ToArray();
+
+            protocol.DataReceived(first.Take(first.Length - 1).ToArray());
+            protocol.DataReceived(new[] { first.Last() }.Concat(second).ToArray());
+
+            Assert.Equal(new[] { "01.0", "01.1" }, received);
         }
     }
 }
