@@ -114,7 +114,7 @@ namespace TriPos.PinPads.Transport
 
         #endregion
 
-        public override bool IsConnected => this.Socket.Connected;
+        public override bool IsConnected => this.Socket?.Connected ?? false;
 
         public override bool IsSameConnection(IPinPadTransport transport)
         {
@@ -675,7 +675,11 @@ namespace TriPos.PinPads.Transport
                 throw new NotImplementedException(TCPIPServerTransportNotImplemented);
             }
 
-            // An existing socket is reused as it is, connected or not.
+            // An existing socket is reused only while it is connected.
+            if (this.Socket != null && !this.Socket.Connected)
+            {
+                this.ClearSocket();
+            }
             if (this.Socket == null)
             {
                 this.Socket = new SocketWrapper(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
