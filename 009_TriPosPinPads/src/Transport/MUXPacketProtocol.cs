@@ -108,7 +108,6 @@ namespace TriPos.PinPads.Transport
                         dataBuffer = new byte[receivedData.Length];
                         Array.Copy(receivedData, framePrefixIdx, dataBuffer, 0, bytesReceived - framePrefixIdx);
                         bytesReceived -= framePrefixIdx;
-                        offset = framePrefixIdx;
                         framePrefixIdx = 0;
                     }
                 }
@@ -137,6 +136,10 @@ namespace TriPos.PinPads.Transport
                         {
                             // Continue processing if the CRC checksum didn't match our calculated value.
                             // We may have intercepted across a packet boundary
+                            // The search for a frame start resumes one byte further within this chunk.
+                            offset += Math.Max(0, bytesToCopy - bytesReceived + 1);
+                            bytesToCopy = data.Length - offset;
+                            ResetBuffer();
                             continue;
                         }
 
@@ -145,10 +148,10 @@ namespace TriPos.PinPads.Transport
                         packetEndIdx++;
 
                         // Shift the buffer offset to the start of the second packet and adjust bytesToCopy
-                        offset += packetEndIdx + 1;
-                        // The frame's bytes are counted against the input chunk to find where the
-                        // unread tail begins.
-                        bytesToCopy = bytesReceived - offset;
+                        offset += bytesToCopy - (bytesReceived - packetEndIdx - 1);
+                        // Only the bytes copied from this chunk are counted against the input chunk
+                        // to find where the unread tail begins.
+                        bytesToCopy = data.Length - offset;
 
                         // Publish the message and reset the buffers
                         ReadCompleted(packetEndIdx);
@@ -196,22 +199,26 @@ namespace TriPos.PinPads.Transport
                         {
                             // Continue processing if the CRC checksum didn't match our calculated value.
                             // We may have intercepted across a packet boundary
+                            // The search for a frame start resumes one byte further within this chunk.
+                            offset += Math.Max(0, bytesToCopy - bytesReceived + 1);
+                            bytesToCopy = data.Length - offset;
+                            ResetBuffer();
                             continue;
                         }
 
                         packetEndIdx++;
 
                         // Shift the buffer offset to the start of the second packet and adjust bytesToCopy
-                        offset += packetEndIdx + 1;
-                        bytesToCopy = bytesReceived - offset;
+                        offset += bytesToCopy - (bytesReceived - packetEndIdx - 1);
+                        bytesToCopy = data.Length - offset;
 
                         // Publish the message and reset the buffers
                         ReadCompleted(packetEndIdx);
                         continue;
                     default:
-                        // An unknown type byte throws without resetting, so the buffered bytes
-                        // stay in place.
-                        throw new ProtocolViolationException("Unsupported MUX frame format " + dataBuffer[framePrefixIdx + 2].ToString());
+                        // An unknown type byte clears the buffered bytes and throws.
+                        ResetBuffer();
+                        throw new ProtocolViolationException("Unsupported MUX frame format " + packetDataType.ToString());
                 }
             }
         }

@@ -101,5 +101,34 @@ namespace TriPos.Tests.PinPads
 
             Assert.Equal(new[] { "01.0", "01.1" }, received);
         }
+
+        private static byte[] MuxAckFrame(byte channel, bool goodCrc = true)
+        {
+            var frame = new byte[] { 0xFF, 0x5A, 0x61, channel, 0, 0 };
+            var crc = 0xFFFF;
+            for (var i = 0; i < 4; i++)
+            {
+                var x = (crc & 0xFF) ^ frame[i];
+                for (var j = 0; j < 8; j++)
+                {
+                    x = (x & 1) != 0 ? (x >> 1) ^ 0x8408 : x >> 1;
+                }
+                crc = (crc >> 8) ^ x;
+            }
+            frame[4] = (byte)(crc >> 8);
+            frame[5] = (byte)(goodCrc ? crc : ~crc);
+            return frame;
+        }
+
+        [Fact]
+        public void Mux_frame_after_stray_bytes_and_a_frame_with_a_bad_crc_is_received()
+        {
+            var received = new List<byte[]>();
+            var protocol = new MUXPacketProtocol(4096) { MessageArrived = received.Add };
+
+            protocol.DataReceived(new byte[] { 0x00, 0x01 }.Concat(MuxAckFrame(1, goodCrc: false)).Concat(MuxAckFrame(2)).ToArray());
+
+            Assert.Equal(new[] { MuxAckFrame(2) }, received);
+        }
     }
 }
