@@ -118,6 +118,11 @@ namespace TriPos.PinPads.Transport
                 ReopenConnection();
             }
 
+            if (!IsConnected)
+            {
+                throw new DisconnectException();
+            }
+
             if (await receiveQueue.HasDataAsync(timeout, readCancellationTokenSource?.Token ?? CancellationToken.None).ConfigureAwait(false))
             {
                 receiveQueue.TryDequeue(out var message);

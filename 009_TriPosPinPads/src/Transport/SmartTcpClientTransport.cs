@@ -172,6 +172,8 @@ namespace TriPos.PinPads.Transport
             // background reader.
             if (IsDisconnected)
                 ReopenConnection();
+            if (IsDisconnected)
+                throw new DisconnectException();
 
             // Waits on the client token, so StopConnection cancels a pending read instead of
             // letting it run out the timeout.
@@ -351,7 +353,7 @@ namespace TriPos.PinPads.Transport
         /// </summary>
         private async void ReadAsync(CancellationToken token)
         {
-            while (!IsDisconnected)
+            while (!IsDisconnected && !token.IsCancellationRequested)
             {
                 try
                 {
