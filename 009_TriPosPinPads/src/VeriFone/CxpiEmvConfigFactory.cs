@@ -83,7 +83,7 @@ namespace TriPos.PinPads.VeriFone
             {
                 sb.AppendLine();
 
-                sb.AppendLine($"[{sc.Name}.Config]");
+                sb.AppendLine($"[{sc.Name.SafeSubstring(0, 16)}.Config]");
 
                 foreach (var s in sc.Configuration)
                 {
@@ -92,7 +92,7 @@ namespace TriPos.PinPads.VeriFone
 
                 sb.AppendLine();
 
-                sb.AppendLine($"[{sc.Name}.AID]");
+                sb.AppendLine($"[{sc.Name.SafeSubstring(0, 16)}.AID]");
 
                 foreach (var aid in sc.Aids)
                 {
@@ -316,9 +316,9 @@ namespace TriPos.PinPads.VeriFone
             }
             sb.AppendLine();
 
-            // Writes one section block for every RID that has a contactless configuration, even
-            // when several RIDs share a kernel. Such RIDs produce repeated section headers.
-            foreach (var ridConfiguration in emvConfiguration.RidConfigurations)
+            // Writes one section block for each kernel listed above, using the first RID that
+            // has that kernel, so shared kernels do not repeat section headers.
+            foreach (var ridConfiguration in contactlessKernelRidConfigurations)
             {
                 var contactless = ridConfiguration.ContactlessConfiguration;
                 if (contactless == null)
