@@ -29,10 +29,14 @@ namespace TriPos.PinPads.VeriFone.Requests.CXPI
             var request = new StringBuilder();
             request.Append(Command);
 
-            // The byte form joins key=value pairs with no separator between them, unlike
-            // CreateRequestString.
+            // The byte form puts FS between pairs; unlike CreateRequestString, none follows the
+            // last pair.
             foreach (DictionaryEntry variable in Variables)
             {
+                if (request.Length > Command.Length)
+                {
+                    request.Append(PinPadTransport.StringFs);
+                }
                 request.Append(variable.Key);
                 request.Append("=");
                 request.Append(variable.Value);
