@@ -130,8 +130,15 @@ namespace TriPos.PinPads.VeriFone.Responses.FormAgent
             }
 
             this.CardInputType = (CardDataSource)xpiFields[3][0];
-            // Throws if the reply has no field at the chosen index, which the four-field minimum
+            // The reply may have no field at the chosen index, which the four-field minimum
             // does not guarantee.
+            if (xpiFields.Length <= dataIndex)
+            {
+                this.successful = false;
+                this.ErrorMessage = "VerifoneFA 81. missing VSD data";
+                return false;
+            }
+
             this.VsdData = xpiFields[dataIndex];
             this.successful = true;
             return true;
