@@ -1003,7 +1003,10 @@ namespace TriPos.PinPads.VeriFone
                     ((KeyedCardData)returnValue).SecurityCode = getManualCardDataResponse.Cvv;
                 }
 
-                returnValue = this.cardParser.ParseVsdCardData(getManualCardDataResponse.VsdData, (KeyedCardData)returnValue, requestGuid);
+                if (getManualCardDataResponse.VsdData != null)
+                {
+                    returnValue = this.cardParser.ParseVsdCardData(getManualCardDataResponse.VsdData, (KeyedCardData)returnValue, requestGuid);
+                }
             }
 
             return returnValue;

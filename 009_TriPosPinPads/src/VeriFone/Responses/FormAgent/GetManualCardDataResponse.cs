@@ -124,9 +124,9 @@ namespace TriPos.PinPads.VeriFone.Responses.FormAgent
             this.Pan = cardData[CardDataPanIndex];
             this.ExpiryDate = cardData[CardDataExpiryIndex];
             this.Cvv = cardData[CardDataCvvIndex];
-            // Field three is read even though the minimum check only guarantees three fields, so a
-            // reply without it throws here.
-            this.VsdData = splitResponse[VsdDataIndex];
+            // Field three is read only when present, since the minimum check only guarantees three
+            // fields; a reply without it leaves VsdData unset.
+            this.VsdData = splitResponse.Length > VsdDataIndex ? splitResponse[VsdDataIndex] : null;
 
             return true;
         }
