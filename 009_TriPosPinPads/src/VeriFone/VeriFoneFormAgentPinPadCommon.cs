@@ -150,18 +150,16 @@ namespace TriPos.PinPads.VeriFone
                 && (configurationBeginningEventArgs.EmvConfiguration == null ||
                     configurationBeginningEventArgs.EmvConfiguration.ContactlessConfiguration == null);
 
-            // The expected values come from the contactless flag saved by the previous call, not
-            // from this call's arguments. The new decision is stored only after both variables
-            // have been written, so a change takes effect on the following configuration pass.
-            bool restart = await SetContactlessVariablesAsync("DISABLERFID", "0", this.constactlessEnabled ? "0" : "1", requestGuid).ConfigureAwait(false);
+            // The expected values come from this call's arguments, so a change takes effect on
+            // this configuration pass.
+            bool restart = await SetContactlessVariablesAsync("DISABLERFID", "0", formAgentShouldEnableRfid ? "0" : "1", requestGuid).ConfigureAwait(false);
             restartApplication |= restart;
 
-            restart = await SetContactlessVariablesAsync("RFIDDATA", "0", this.constactlessEnabled ? "1" : "0", requestGuid).ConfigureAwait(false);
+            restart = await SetContactlessVariablesAsync("RFIDDATA", "0", formAgentShouldEnableRfid ? "1" : "0", requestGuid).ConfigureAwait(false);
             restartApplication |= restart;
 
             // This flag also decides whether GetCardEntryAsync draws the contactless icon. Setting
-            // it here leaves the drawn icon one configuration behind the device variables written
-            // above.
+            // it here keeps the drawn icon in step with the device variables written above.
             this.constactlessEnabled = formAgentShouldEnableRfid;
 
             return restartApplication;
