@@ -2241,9 +2241,9 @@ namespace TriPos.PinPads.VeriFone
             // Verifies whether card was removed by the customer and if not
             // card will be cancelled
             bool result = await this.IsCardInsertedAsync();
-            // The reset runs only when the check reports no card inserted; when a card is still
+            // The reset runs only when the check reports a card still inserted; when no card is
             // inserted, nothing is done.
-            if (!result)
+            if (result)
             {
                 await this.ResetAsync().ConfigureAwait(false);
             }
