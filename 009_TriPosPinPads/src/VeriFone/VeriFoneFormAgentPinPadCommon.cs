@@ -848,7 +848,7 @@ namespace TriPos.PinPads.VeriFone
 
                 if (getTipSelectionBeginningEventArgs.Percentages != null && getTipSelectionBeginningEventArgs.Percentages.Length > 0)
                 {
-                    if (getTipSelectionBeginningEventArgs.NoneButtonText != string.Empty && getTipSelectionBeginningEventArgs.OtherButtonText != string.Empty)
+                    if (!string.IsNullOrEmpty(getTipSelectionBeginningEventArgs.NoneButtonText) && !string.IsNullOrEmpty(getTipSelectionBeginningEventArgs.OtherButtonText))
                     {
                         // Two extra slots are needed only when both the None and Other labels are
                         // non-empty. Otherwise one extra slot holds whichever label is set.
@@ -876,7 +876,7 @@ namespace TriPos.PinPads.VeriFone
                         }
                     }
 
-                    if (getTipSelectionBeginningEventArgs.NoneButtonText != string.Empty && getTipSelectionBeginningEventArgs.OtherButtonText != string.Empty)
+                    if (!string.IsNullOrEmpty(getTipSelectionBeginningEventArgs.NoneButtonText) && !string.IsNullOrEmpty(getTipSelectionBeginningEventArgs.OtherButtonText))
                     {
                         choices = new string[getTipSelectionBeginningEventArgs.Amounts.Length + 2];
                     }
@@ -905,7 +905,7 @@ namespace TriPos.PinPads.VeriFone
                 int otherIndex = -1;
 
                 // Fill in the "other" and "none" buttons (only if both are non-blank, per VFI's suggestion)
-                if (getTipSelectionBeginningEventArgs.NoneButtonText != string.Empty && getTipSelectionBeginningEventArgs.OtherButtonText != string.Empty)
+                if (!string.IsNullOrEmpty(getTipSelectionBeginningEventArgs.NoneButtonText) && !string.IsNullOrEmpty(getTipSelectionBeginningEventArgs.OtherButtonText))
                 {
                     otherIndex = noneIndex;
                     noneIndex += 1;
@@ -916,7 +916,7 @@ namespace TriPos.PinPads.VeriFone
                 {
                     // Per VFI's request, we now use the "other" button as appropriate if "none" is blank (following a
                     // message posted 05/27/16 in the "Integration Partner's Slack" - "slack.vfi.com")
-                    choices[noneIndex] = getTipSelectionBeginningEventArgs.NoneButtonText != string.Empty ? getTipSelectionBeginningEventArgs.NoneButtonText : getTipSelectionBeginningEventArgs.OtherButtonText;
+                    choices[noneIndex] = !string.IsNullOrEmpty(getTipSelectionBeginningEventArgs.NoneButtonText) ? getTipSelectionBeginningEventArgs.NoneButtonText : getTipSelectionBeginningEventArgs.OtherButtonText;
                     if (string.IsNullOrEmpty(getTipSelectionBeginningEventArgs.NoneButtonText))
                     {
                         otherIndex = noneIndex;

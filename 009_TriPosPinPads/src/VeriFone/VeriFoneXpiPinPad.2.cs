@@ -514,7 +514,7 @@ namespace TriPos.PinPads.VeriFone
                 {
                     // When only one button has text, that text fills the single slot; otherIndex
                     // is set only when None text is null or empty, so the slot then acts as Other.
-                    selections[noneIndex] = getTipSelectionBeginningEventArgs.NoneButtonText != String.Empty?
+                    selections[noneIndex] = !string.IsNullOrEmpty(getTipSelectionBeginningEventArgs.NoneButtonText) ?
                         getTipSelectionBeginningEventArgs.NoneButtonText : getTipSelectionBeginningEventArgs.OtherButtonText;
                     if (string.IsNullOrEmpty(getTipSelectionBeginningEventArgs.NoneButtonText))
                     {
