@@ -233,7 +233,7 @@ namespace TriPos.PinPads.VeriFone
                     }
                     // Timeouts in a slice are swallowed and only count down the budget; the loop
                     // ends on a response, an exhausted budget or cancellation.
-                    timeout -= UserInputTimeoutSplitter;
+                    if (response == null) timeout -= UserInputTimeoutSplitter;
                 }
 
                 if (TokenSource.Token.IsCancellationRequested)
@@ -693,9 +693,9 @@ namespace TriPos.PinPads.VeriFone
                     continue;
                 string aidData = lstItems[i].Substring(0, index);
                 int dataToRead;
-                // The length is parsed as decimal, not hex; a failed parse gives 0 and the segment
+                // The length is parsed as hex; a failed parse gives 0 and the segment
                 // is skipped.
-                int.TryParse(aidData, out dataToRead);
+                int.TryParse(aidData, NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out dataToRead);
                 // Byte count times two gives hex characters; a length of 07 means 14 characters of
                 // AID.
                 var dataLength = dataToRead * 2;

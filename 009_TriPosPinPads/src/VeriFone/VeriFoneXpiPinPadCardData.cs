@@ -226,10 +226,9 @@ namespace TriPos.PinPads.VeriFone
                 {
                 }
 
-                // The remaining time drops by one slice even when a packet arrives. A reply on the
-                // last slice can therefore leave timeout at 0 or below and be thrown away as a
-                // timeout by the check below.
-                timeout -= this.UserInputTimeoutSplitter;
+                // The remaining time drops by one slice only when no packet arrived, so a reply on
+                // the last slice is not thrown away as a timeout by the check below.
+                if (response == null) timeout -= this.UserInputTimeoutSplitter;
             }
 
             // Cancellation is checked before timeout, so a cancel during the last slice reports
@@ -675,7 +674,7 @@ namespace TriPos.PinPads.VeriFone
                 {
                 }
 
-                timeout -= this.UserInputTimeoutSplitter;
+                if (response == null) timeout -= this.UserInputTimeoutSplitter;
             }
 
             if (this.TokenSource.Token.IsCancellationRequested)
