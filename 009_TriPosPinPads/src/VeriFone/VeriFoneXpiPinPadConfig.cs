@@ -604,6 +604,8 @@ namespace TriPos.PinPads.VeriFone
                 if (!this.IsConfigured)
                 {
                     this.isConfiguring = true;
+                    try
+                    {
                     // Order matters here. The card reader is disabled before the reset, so it
                     // stays off until a card-read command, reset or S94 turns it back on.
                     await this.DisableCardReaderUnlessCardReadRequestAsync().ConfigureAwait(false);
@@ -625,7 +627,11 @@ namespace TriPos.PinPads.VeriFone
                     // leaves the pad unconfigured, so the next call retries the whole setup.
                     this.WaitForCardToBeRemoved = configurationBeginningEventArgs.WaitForCardToBeRemoved;
                     this.IsConfigured = true;
-                    this.isConfiguring = false;
+                    }
+                    finally
+                    {
+                        this.isConfiguring = false;
+                    }
                 }
 
                 // The idle prompt is compared with the raw value stored last time, not the
