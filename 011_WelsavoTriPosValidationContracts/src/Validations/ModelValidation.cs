@@ -122,11 +122,11 @@ namespace Welsavo.TriPos.Validation.Contracts.Validations
 
             foreach (var validator in _validatorList)
             {
-                // Cancellation stops quietly and returns the state so far; it never throws, even
-                // when throwExceptions is true.
+                // Cancellation throws OperationCanceledException, since the model has not been
+                // fully validated.
                 if (cancellationToken.IsCancellationRequested)
                 {
-                    return (Response: !_isFailure, Failures: _failureList);
+                    cancellationToken.ThrowIfCancellationRequested();
                 }
 
                 await ExecuteValidationAsync(validator, cancellationToken).ConfigureAwait(false);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
 using FluentValidation;
 using Welsavo.TriPos.Validation.Contracts.Exceptions;
@@ -44,6 +45,12 @@ namespace TriPos.Tests.Validation
             Assert.Contains("Card number is required.", async.Messages);
             Assert.False(valid);
             Assert.Equal(new[] { "Card number is required." }, failures);
+        }
+
+        [Fact]
+        public async Task Model_validation_cancelled_before_it_runs_does_not_report_the_model_valid()
+        {
+            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => new Card().ValidateAsync(false, new CancellationToken(true)));
         }
 
         public class Card : ModelValidation
