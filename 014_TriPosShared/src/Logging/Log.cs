@@ -452,7 +452,7 @@ namespace TriPos.Shared.Logging
         {
             // CERT entries never carry ids. They still pass the empty-message check, so an empty
             // message writes nothing.
-            HandleLog(message, CertificationLevel, sourceFilePath, methodName, null, null);
+            HandleLog(message, CertificationLevel, sourceFilePath, methodName, (Guid?)null, null);
         }
 
         /// <summary>
