@@ -102,9 +102,9 @@ namespace TriPos.Shared.Logging
                 var list = filter ?? new string[0];
                 foreach (var kvp in headers)
                 {
-                    // Name comparison is case-sensitive, so only the exact lowercase token header
-                    // name is masked.
-                    Add(kvp.Key, list.Contains(kvp.Key)
+                    // Name comparison is case-insensitive, as header names are, so the token header
+                    // is masked whatever its casing.
+                    Add(kvp.Key, list.Contains(kvp.Key, StringComparer.OrdinalIgnoreCase)
                         ? new[] { Mask }
                         : kvp.Value);
                 }
