@@ -121,8 +121,8 @@ namespace TriPos.Shared.Messaging
         public void CreateAndSaveAutoPublishingMessage(string instanceAsJson, Guid requestId,
             Channel nextChannelToAutoPublishTo)
         {
-            CreateAndPublishChannelMessage(Channel.PersistChannelMessage, instanceAsJson, requestId,
-                nextChannelToAutoPublishTo);
+            CreateAndPublishChannelMessage<string>(Channel.PersistChannelMessage.ToString(), instanceAsJson, requestId,
+                nextChannelToAutoPublishTo.ToString());
         }
 
 
@@ -149,9 +149,9 @@ namespace TriPos.Shared.Messaging
         public void CreateAndSaveAutoPublishingMessage(string instanceAsJson, Guid requestId,
             string nextChannelToAutoPublishTo)
         {
-            // The payload is passed as TInstance = string, so it is serialized once more and
-            // stored as a quoted JSON string, and TriPosType becomes System.String.
-            CreateAndPublishChannelMessage<string>(Channel.PersistChannelMessage, instanceAsJson, requestId,
+            // The payload is passed as JSON text and stored as given, and TriPosType becomes
+            // System.String.
+            CreateAndPublishChannelMessage<string>(Channel.PersistChannelMessage.ToString(), instanceAsJson, requestId,
                 nextChannelToAutoPublishTo);
         }
 
