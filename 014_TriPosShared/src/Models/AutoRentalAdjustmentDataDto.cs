@@ -48,7 +48,7 @@ namespace TriPos.Shared.Models
             {
                 var hashCode = AuditAdjustmentAmount.GetHashCode();
                 hashCode = (hashCode * 397) ^ AuditAdjustmentCode.GetHashCode();
-                hashCode = (hashCode * 397) ^ (ExtraChargesDetail?.GetHashCode() ?? 0);
+                hashCode = (hashCode * 397) ^ (ExtraChargesDetail?.Aggregate(17, (h, d) => h * 31 + d.GetHashCode()) ?? 0);
                 return hashCode;
             }
         }
