@@ -16,9 +16,9 @@ namespace TriPos.Shared.Utilities
 
         public Stream GetResource(string resourcePath)
         {
-            // Opens with the default sharing for FileMode.Open; the caller owns the stream and
+            // Opens read-only, sharing read access with other readers; the caller owns the stream and
             // must dispose it.
-            return File.Open(resourcePath, FileMode.Open);
+            return File.Open(resourcePath, FileMode.Open, FileAccess.Read, FileShare.Read);
         }
 
         public Size GetImageResourceResolution(Stream stream)
