@@ -185,8 +185,8 @@ namespace TriPos.Hosts.Express
                 if (!string.IsNullOrWhiteSpace(value))
                 {
                     decimal temp;
-                    // Plain numbers parse first, in the current culture.
-                    if (!decimal.TryParse(value, out temp))
+                    // Plain numbers parse first, with a '.' point whatever the current culture.
+                    if (!decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out temp))
                     {
                         var tempString = value;
                         // A trailing C in either case marks a credit, so the amount becomes
@@ -194,7 +194,7 @@ namespace TriPos.Hosts.Express
                         if (tempString.EndsWith(Convert.ToString('C'), StringComparison.OrdinalIgnoreCase))
                         {
                             tempString = tempString.TrimEnd('C', char.ToLower('C'));
-                            if (decimal.TryParse(tempString, out temp))
+                            if (decimal.TryParse(tempString, NumberStyles.Number, CultureInfo.InvariantCulture, out temp))
                             {
                                 // Without a decimal point the digits count as cents: "1250C" gives
                                 // -12.50, while "12.50C" gives -12.50 too.
