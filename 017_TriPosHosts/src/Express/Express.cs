@@ -286,9 +286,12 @@ namespace TriPos.Hosts.Express
                 sendStateObject.WebRequestAborted = false;
                 sendStateObject.SendState = SendState.WaitingResponse;
 
-                var httpResponse = await httpClient.SendAsync(httpRequest);
-                var responseText = await httpResponse.Content.ReadAsStringAsync();
-                return HandleResponse(sendStateObject, httpResponse, responseText);
+                using (var timeoutSource = new CancellationTokenSource(sendStateObject.Timeout))
+                {
+                    var httpResponse = await httpClient.SendAsync(httpRequest, timeoutSource.Token);
+                    var responseText = await httpResponse.Content.ReadAsStringAsync();
+                    return HandleResponse(sendStateObject, httpResponse, responseText);
+                }
             }
             catch (Exception ex)
             {
