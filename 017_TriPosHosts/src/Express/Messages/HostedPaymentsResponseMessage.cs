@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml.Serialization;
 using TriPos.Shared.Models;
 
@@ -177,9 +178,9 @@ namespace TriPos.Hosts.Express.Messages
                         Response.Transaction = new Transaction();
                     try
                     {
-                        // Decimal.Parse uses the current culture, so the decimal separator it
-                        // accepts depends on the machine's settings.
-                        Response.Transaction.ApprovedAmount = Decimal.Parse(parameters[1]);
+                        // Decimal.Parse uses the invariant culture, so the decimal separator it
+                        // accepts does not depend on the machine's settings.
+                        Response.Transaction.ApprovedAmount = Decimal.Parse(parameters[1], CultureInfo.InvariantCulture);
                     }
                     catch 
                     {
@@ -218,7 +219,7 @@ namespace TriPos.Hosts.Express.Messages
                         Response.Transaction = new Transaction();
                     try
                     {
-                        Response.Transaction.TipAmount = Decimal.Parse(parameters[1]);
+                        Response.Transaction.TipAmount = Decimal.Parse(parameters[1], CultureInfo.InvariantCulture);
                     }
                     catch
                     {
