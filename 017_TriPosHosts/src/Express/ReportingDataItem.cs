@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
 using System.Xml.Serialization;
 
 namespace TriPos.Hosts.Express
@@ -228,9 +229,9 @@ namespace TriPos.Hosts.Express
                 // First parses the text as UTC-6. For example, "2015-07-01T10:00:00-06:00" is
                 // 16:00 UTC.
                 var offset = DateTimeOffset.Parse(TimeStamp + "-06:00");
-                // The daylight-saving check uses this machine's local time zone, not the zone the
-                // text was written in.
-                if (offset.LocalDateTime.IsDaylightSavingTime())
+                // The daylight-saving check uses the US Central zone the text was written in (its
+                // Windows or IANA id), not this machine's local time zone.
+                if (TimeZoneInfo.GetSystemTimeZones().First(zone => zone.Id == "Central Standard Time" || zone.Id == "America/Chicago").IsDaylightSavingTime(offset))
                 {
                     // During daylight saving the text is reparsed as UTC-5. The same example
                     // becomes 15:00 UTC.
