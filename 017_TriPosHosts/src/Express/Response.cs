@@ -155,9 +155,8 @@ namespace TriPos.Hosts.Express
             var url = ApplicationConfig.IsTestMode(TestCertification)
                 ? "https://certtransaction.hostedpayments.com"
                 : "https://transaction.hostedpayments.com";
-            // The setup id is concatenated directly onto the host string with no separator added
-            // in between.
-            return new Uri(url + this.TransactionSetup.TransactionSetupId);
+            // The setup id is passed to the host as the TransactionSetupID query parameter.
+            return new Uri(url + "/?TransactionSetupID=" + Uri.EscapeDataString(this.TransactionSetup.TransactionSetupId));
         }
 
         /// <summary>
