@@ -98,7 +98,7 @@ namespace TriPos.Hosts.Express.TransactionProcessors
             {
                 response.StatusCode = TransactionFlowStatus.ErrorSent;
 
-                if (hostErrorEventArgs.IsHostConnectionError)
+                if (hostErrorEventArgs?.IsHostConnectionError == true)
                 {
                     if (!EnvironmentUtility.IsCloud())
                     {
@@ -109,7 +109,7 @@ namespace TriPos.Hosts.Express.TransactionProcessors
                     Log.Info("triPOS is offline.", Request);
                 }
 
-                Response.Processor.IsProcessorOffline = hostErrorEventArgs.HostErrorCode ==
+                Response.Processor.IsProcessorOffline = hostErrorEventArgs?.HostErrorCode ==
                                                         HostErrorCode.ProcessorCommunicationError;
             }
 

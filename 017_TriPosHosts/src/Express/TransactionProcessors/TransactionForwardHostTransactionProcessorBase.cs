@@ -100,7 +100,7 @@ namespace TriPos.Hosts.Express.TransactionProcessors
         {
             Response.StatusCode = TransactionFlowStatus.SourceSystemError;
             Response.Processor.Logs = HostLogs;
-            Response.Processor.IsProcessorOffline = hostErrorEventArgs.HostErrorCode == HostErrorCode.ProcessorCommunicationError;
+            Response.Processor.IsProcessorOffline = hostErrorEventArgs?.HostErrorCode == HostErrorCode.ProcessorCommunicationError;
             Response.Processor.ProcessorRequestFailed = true;
         }
 
