@@ -22,7 +22,7 @@ namespace TriPos.Hosts.Maps
             Mapper.CreateMap<HostData, TransactionProcessResponse>()
                 .ForMember(dest => dest.AccountNumber, opt => opt.MapFrom(src => src.AccountNumber))
                 .ForMember(dest => dest.SignatureStatusCodeDto, opt => opt.MapFrom(src => SignatureStatusCodeDto.SignatureNotRequiredByThresholdAmount))
-                .AfterMap((src, dest) => dest.TotalAmount = GetApprovedAmount(dest.Processor.ProcessorRequestWasApproved, src.TotalAmount))
+                .AfterMap((src, dest) => dest.TotalAmount = src.TotalAmount)
                 .AfterMap((src, dest) => dest.ApprovedAmount = GetApprovedAmount(dest.Processor.ProcessorRequestWasApproved, src.TotalAmount))
                 .ForAllMembers(opt => opt.Condition((src, dest, srcMember) => srcMember != null));
 

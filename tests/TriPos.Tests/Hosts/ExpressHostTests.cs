@@ -119,6 +119,15 @@ namespace TriPos.Tests.Hosts
             Assert.Equal(7.00m, response.TotalAmount);
         }
 
+        [Fact]
+        public async Task DeclinedForwardSale_KeepsItsTotal()
+        {
+            var response = await NewHost().ProcessForwardSaleAsync(Sale(9020m, PaymentType.Credit));
+
+            Assert.False(response.IsApproved);
+            Assert.Equal(9020m, response.TotalAmount);
+        }
+
         [Theory]
         [InlineData(9020, TriPosHostResponseCode.Decline)]
         [InlineData(9023, TriPosHostResponseCode.Duplicate)]
