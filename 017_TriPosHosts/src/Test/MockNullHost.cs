@@ -578,6 +578,9 @@ namespace TriPos.Hosts.Test
                             HostErrorCode = HostErrorCode.Unknown,
                             HostErrorMessage = "NULL UNKNOWN"
                         };
+
+                        OnHostError((HostErrorEventArgs)returnEventArgs);
+                        return;
                     }
                     else
                     {
