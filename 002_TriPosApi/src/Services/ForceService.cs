@@ -74,7 +74,7 @@ namespace TriPos.Api.Services
                     if (IsGlobalExceptionHandlerExceptionType(ex))
                     {
                         // Need to clear quick chip stored message before exception handler is called incase
-                        // exception is thrown - Jira 13609
+                        // exception is thrown
                         var laneContext = await laneContextProvider.GetLane(request);
                         var hasQuickChipPreReadMessage = laneContext.QuickChipData == null ? true : laneContext.QuickChipData.IsQuickChipDataEmpty() ? false : true;
                         if (request.QuickChip)
