@@ -153,8 +153,8 @@ namespace TriPos.Api.Services
                     {
                         var laneContext = await laneContextProvider.GetLane(request);
 
-                        var isQuickChipDataEmpty = laneContext.QuickChipData is null ||
-                                                   !laneContext.QuickChipData.IsQuickChipDataEmpty();
+                        var hasQuickChipPreReadMessage = laneContext.QuickChipData is null ||
+                                                         !laneContext.QuickChipData.IsQuickChipDataEmpty();
 
                         // Quick-chip data persisted for this lane is cleared before rethrowing, so
                         // a failed quick-chip sale does not leave stale pre-read data for the next
@@ -165,7 +165,7 @@ namespace TriPos.Api.Services
                                 DataService,
                                 laneContext,
                                 request,
-                                isQuickChipDataEmpty).ConfigureAwait(false);
+                                hasQuickChipPreReadMessage).ConfigureAwait(false);
                         }
 
                         // A bare throw keeps the original stack trace.
