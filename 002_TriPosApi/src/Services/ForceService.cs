@@ -111,10 +111,9 @@ namespace TriPos.Api.Services
                 laneContext.Config.PinPad.IsManualEntryAllowedBacking = request.Configuration.IsManualEntryAllowed;
             }
 
-            int? tempCardReadRetries = request.Configuration.CardReadRetries;
             // Only a positive retry count overrides the lane. Null or zero keeps the lane's
             // configured value.
-            if (tempCardReadRetries.HasValue && request.Configuration.CardReadRetries > 0)
+            if (request.Configuration.CardReadRetries.HasValue && request.Configuration.CardReadRetries > 0)
             {
                 laneContext.Config.Transaction.CardReadRetriesBacking = Convert.ToString(request.Configuration.CardReadRetries);
             }
