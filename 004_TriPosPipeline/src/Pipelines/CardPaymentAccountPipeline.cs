@@ -72,8 +72,8 @@ namespace TriPos.Pipeline.Pipelines
             data.TicketNumber = InitializationData.TicketNumber;
             data.CheckForDuplicateTransactions = InitializationData.CheckForDuplicateTransactions;
 
-            // For pay-in-store wallet scenarios (IOSOL-484) and in-app wallet scenarios
-            // (IOSOL-587), wallet data is provided in a PaymentAccount.  In these cases,
+            // For pay-in-store wallet scenarios and in-app wallet scenarios,
+            // wallet data is provided in a PaymentAccount.  In these cases,
             // the wallet data needs to be passed down to the Mall so we capture it during
             // Initialize in InitializeCreditTransactionService.cs, save it in our pipeline
             // DTO, and look for it in TerminalService.ProcessCreditTransactionData.

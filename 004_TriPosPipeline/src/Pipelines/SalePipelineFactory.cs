@@ -32,7 +32,7 @@ namespace TriPos.Pipeline.Pipelines
             // its quick chip data or tip setting.
             if (_standarizedFlowFeatureFlag.Enabled)
             {
-                //Bypass gating feature flag validation for V3 - Quick Chip - INC2484183
+                //Bypass gating feature flag validation for V3 - Quick Chip
                 var quickChipData = laneContext.QuickChipData;
                 if (quickChipData !=null &&  quickChipData.IsQuickChipEnabledInConfig)
                 {
