@@ -238,7 +238,7 @@ namespace TriPos.Pipeline.Common
             }
 
             int panLength = acccountNumber.Length;
-            for (int i = 1; i <= 6; i++)
+            for (int i = 1; i <= MaxBinLength; i++)
             {
                 var bin = acccountNumber.Substring(0, i);
                 var key = Key(panLength, bin);
@@ -262,7 +262,7 @@ namespace TriPos.Pipeline.Common
             }
 
             int panLength = acccountNumber.Length;
-            for (int i = 1; i <= 6; i++)
+            for (int i = 1; i <= MaxBinLength; i++)
             {
                 var bin = acccountNumber.Substring(0, i);
                 var key = Key(panLength, bin);
