@@ -234,7 +234,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
             var ebtAids = new[] { "A0000000044542" };
 
             // Returning false lets the caller try the contactless handler next.
-            var contactIccData = (ContactIccCardData)(data.CardData as ContactIccCardData);
+            var contactIccData = data.CardData as ContactIccCardData;
             if (contactIccData == null)
             {
                 return false;
@@ -316,7 +316,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
         {
             // Returning false when the card data is not contactless ICC lets the caller fall
             // through to the generic BIN handling.
-            var contactlessIccData = (ContactlessIccCardData)(data.CardData as ContactlessIccCardData);
+            var contactlessIccData = data.CardData as ContactlessIccCardData;
             var ebtAids = new[] { "A0000000044542" };
 
             if (contactlessIccData == null)
