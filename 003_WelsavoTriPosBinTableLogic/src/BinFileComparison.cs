@@ -16,7 +16,7 @@ public class BinFileComparison : IBinFileComparison
 
         var newFileText = ReadAllFileText(newfilepath);
 
-        return sourceFileText.Equals(newFileText, StringComparison.Ordinal) ? false : true;
+        return !sourceFileText.Equals(newFileText, StringComparison.Ordinal);
     }
 
     private string ReadAllFileText(string fileName)
