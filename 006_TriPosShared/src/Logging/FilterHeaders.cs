@@ -8,9 +8,7 @@ namespace TriPos.Shared.Logging
         {
             string filter = "tp-express-account-token:\\s*\\w+\\s*";
             Regex r = new Regex(filter, RegexOptions.Singleline | RegexOptions.IgnoreCase);
-            string result = r.Replace(headerStr, "••••••");
-
-            return result;
+            return r.Replace(headerStr, "••••••");
         }
     }
 }
