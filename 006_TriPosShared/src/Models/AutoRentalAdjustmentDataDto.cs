@@ -44,8 +44,8 @@ namespace TriPos.Shared.Models
             unchecked
             {
                 int hashCode = AuditAdjustmentAmount.GetHashCode();
-                hashCode = (hashCode * 397) ^ AuditAdjustmentCode.GetHashCode();
-                hashCode = (hashCode * 397) ^ (ExtraChargesDetail != null
+                hashCode = (hashCode * Constants.HashPrimeMultiplier) ^ AuditAdjustmentCode.GetHashCode();
+                hashCode = (hashCode * Constants.HashPrimeMultiplier) ^ (ExtraChargesDetail != null
                     ? ExtraChargesDetail.Aggregate(17, (h, e) => unchecked(h * 31 + EqualityComparer<AutoRentalExtraChargesDetailDto>.Default.GetHashCode(e)))
                     : 0);
                 return hashCode;

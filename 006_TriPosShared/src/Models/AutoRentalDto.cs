@@ -66,16 +66,16 @@ namespace TriPos.Shared.Models
             unchecked
             {
                 var hashCode = Duration;
-                hashCode = (hashCode * 397) ^ (CustomerName != null ? CustomerName.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ (AgreementNumber != null ? AgreementNumber.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ VehicleClassCode.GetHashCode();
-                hashCode = (hashCode * 397) ^ NoShowIndicator.GetHashCode();
-                hashCode = (hashCode * 397) ^ (AdjustmentData != null ? AdjustmentData.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ (PickupData != null ? PickupData.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ (ReturnData != null ? ReturnData.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ DailyRentalRate.GetHashCode();
-                hashCode = (hashCode * 397) ^ WeeklyRentalRate.GetHashCode();
-                hashCode = (hashCode * 397) ^ InsuranceCharges.GetHashCode();
+                hashCode = (hashCode * Constants.HashPrimeMultiplier) ^ (CustomerName != null ? CustomerName.GetHashCode() : 0);
+                hashCode = (hashCode * Constants.HashPrimeMultiplier) ^ (AgreementNumber != null ? AgreementNumber.GetHashCode() : 0);
+                hashCode = (hashCode * Constants.HashPrimeMultiplier) ^ VehicleClassCode.GetHashCode();
+                hashCode = (hashCode * Constants.HashPrimeMultiplier) ^ NoShowIndicator.GetHashCode();
+                hashCode = (hashCode * Constants.HashPrimeMultiplier) ^ (AdjustmentData != null ? AdjustmentData.GetHashCode() : 0);
+                hashCode = (hashCode * Constants.HashPrimeMultiplier) ^ (PickupData != null ? PickupData.GetHashCode() : 0);
+                hashCode = (hashCode * Constants.HashPrimeMultiplier) ^ (ReturnData != null ? ReturnData.GetHashCode() : 0);
+                hashCode = (hashCode * Constants.HashPrimeMultiplier) ^ DailyRentalRate.GetHashCode();
+                hashCode = (hashCode * Constants.HashPrimeMultiplier) ^ WeeklyRentalRate.GetHashCode();
+                hashCode = (hashCode * Constants.HashPrimeMultiplier) ^ InsuranceCharges.GetHashCode();
                 return hashCode;
             }
         }

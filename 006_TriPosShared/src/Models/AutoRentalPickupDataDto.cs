@@ -44,10 +44,10 @@ namespace TriPos.Shared.Models
             unchecked
             {
                 var hashCode = City != null ? City.GetHashCode() : 0;
-                hashCode = (hashCode * 397) ^ (CountryCode != null ? CountryCode.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ Date.GetHashCode();
-                hashCode = (hashCode * 397) ^ (Location != null ? Location.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ (State != null ? State.GetHashCode() : 0);
+                hashCode = (hashCode * Constants.HashPrimeMultiplier) ^ (CountryCode != null ? CountryCode.GetHashCode() : 0);
+                hashCode = (hashCode * Constants.HashPrimeMultiplier) ^ Date.GetHashCode();
+                hashCode = (hashCode * Constants.HashPrimeMultiplier) ^ (Location != null ? Location.GetHashCode() : 0);
+                hashCode = (hashCode * Constants.HashPrimeMultiplier) ^ (State != null ? State.GetHashCode() : 0);
                 return hashCode;
             }
         }

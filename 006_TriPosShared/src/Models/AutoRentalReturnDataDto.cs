@@ -53,12 +53,12 @@ namespace TriPos.Shared.Models
             unchecked
             {
                 var hashCode = City != null ? City.GetHashCode() : 0;
-                hashCode = (hashCode * 397) ^ (CountryCode != null ? CountryCode.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ Date.GetHashCode();
-                hashCode = (hashCode * 397) ^ (LocationId != null ? LocationId.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ (State != null ? State.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ Distance;
-                hashCode = (hashCode * 397) ^ DistanceUnit.GetHashCode();
+                hashCode = (hashCode * Constants.HashPrimeMultiplier) ^ (CountryCode != null ? CountryCode.GetHashCode() : 0);
+                hashCode = (hashCode * Constants.HashPrimeMultiplier) ^ Date.GetHashCode();
+                hashCode = (hashCode * Constants.HashPrimeMultiplier) ^ (LocationId != null ? LocationId.GetHashCode() : 0);
+                hashCode = (hashCode * Constants.HashPrimeMultiplier) ^ (State != null ? State.GetHashCode() : 0);
+                hashCode = (hashCode * Constants.HashPrimeMultiplier) ^ Distance;
+                hashCode = (hashCode * Constants.HashPrimeMultiplier) ^ DistanceUnit.GetHashCode();
                 return hashCode;
             }
         }
