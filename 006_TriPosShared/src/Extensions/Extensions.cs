@@ -28,11 +28,11 @@ namespace TriPos.Shared.Extensions
         /// Any of these bytes switches the formatter into in-message mode, so bytes after it are
         /// shown as text rather than hex.
         /// </summary>
-        private static readonly byte[] StartOfMessage = new byte[] { 0x02, 0x06, 0x15, 0x04 };
+        private static readonly byte[] StartOfMessage = new byte[] { AsciiControlCodes.Stx, AsciiControlCodes.Ack, AsciiControlCodes.Nak, AsciiControlCodes.Eot };
         /// <summary>
         /// Only these bytes switch in-message mode back off.
         /// </summary>
-        private static readonly byte[] EndOfMessage = new byte[] { 0x03 };
+        private static readonly byte[] EndOfMessage = new byte[] { AsciiControlCodes.Etx };
 
         /// <remarks>May throw ArgumentNullException, ArgumentOutOfRangeException, or ApplicationException</remarks>
         public static string ToEscapedAsciiString(this byte[] bytes)
@@ -97,7 +97,7 @@ namespace TriPos.Shared.Extensions
                                 InMessage = !EndOfMessage.Contains(element);
                                 // The LRC flag is set only for 0x03, and only when 0x03 has an
                                 // entry in the control-code table.
-                                IsLRC = element == 0x03;
+                                IsLRC = element == AsciiControlCodes.Etx;
                                 return acc + AsciiControlCodes.NameByCode[element];
                             }
                             else if ((element >= 32) && (element <= 127))
