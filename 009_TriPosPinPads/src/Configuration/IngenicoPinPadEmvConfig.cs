@@ -922,12 +922,12 @@ namespace TriPos.PinPads.Configuration
                                 // Coded as described in COMP TECH LTR - Building and Testing V(x)570, V(x)670, iSC250, iSC480, SP60 and SP40 SCA 07/25/2012
                                 // to allow for “triPOS Demo” to show up in the list of Payment Applications on the EMV Configuration Screen on the SCA
                                 { ConfigIdSendResetReply, SendResetReplyYes },
-                                // AP17911 - Do not show card status messages
+                                // Do not show card status messages
                                 { ConfigIdCardStatusMessage, CardStatusMessageDisabled },
-                                // AP19327 - miniportal reset fix
+                                // Miniportal reset fix
                                 { ConfigIdExternalStbSearch, StbEnabledViaHost },
                                 { ConfigIdExternalStbWaitTime, StbWaitDisabled },
-                                // Defect 161645 - More information needed to differentiate log messages
+                                // More information needed to differentiate log messages
                                 // Matched those in XPI Sample:1 to use send Message Type 1 which have the messages for 0009_0100, 0009_0101, 0009_0200, 0009_0201, 8000_0001 and 0008_0002 when signature is ready.
                                 { ConfigIdSignatureSendMessageType, SignatureSendMessageWithBlockCount },
                                 { ConfigIdDisplayEnterCard, configurationBeginningEventArgs.IsCscSupported ? DisplayEnterCardExpirationCvv : DisplayEnterCardExpiration },

@@ -223,7 +223,7 @@ namespace TriPos.PinPads.Ingenico
                         await request.WriteAsync(requestText, 0, requestText.Length).ConfigureAwait(false);
                         await request.WriteAsync(fileSegment.ToArray(), 0, (int)fileSegment.Position).ConfigureAwait(false);
 
-                        await Task.Delay(DelayConstant).ConfigureAwait(false); // TMF-10887 give pin pad a bit more time to process the file segment in the UDP buffer
+                        await Task.Delay(DelayConstant).ConfigureAwait(false); // give pin pad a bit more time to process the file segment in the UDP buffer
 
                         // Segments are written without waiting for replies; only the final
                         // segment's reply is read.
@@ -236,7 +236,7 @@ namespace TriPos.PinPads.Ingenico
                             int responseTimeout = 60000;
                             if (extension.Equals(RbaFileExtension, StringComparison.CurrentCultureIgnoreCase))
                                 {
-                                // TMF-4389 ANPC ARM cert: file download can be much longer for RBA prior to reboot
+                                // ANPC ARM cert: file download can be much longer for RBA prior to reboot
                                 responseTimeout = 360000;
                                 }
                             var response = await Transport.ReadPacketAsync(responseTimeout, true).ConfigureAwait(false);

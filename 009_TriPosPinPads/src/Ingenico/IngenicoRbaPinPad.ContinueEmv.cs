@@ -35,7 +35,7 @@ namespace TriPos.PinPads.Ingenico
 
             emvResponse = await this.GetEmvResponseWithTagsAsync(new[] { Common.EmvResponseWithTagsType.AuthorizationRequest, Common.EmvResponseWithTagsType.AuthorizationConfirmation }, this.UserPinEntryTimeout, cardDataEntryMethod: CardDataEntryMethods.ContactIcc).ConfigureAwait(false);
 
-            result.Tags = emvResponse.Tags; // BIN001677
+            result.Tags = emvResponse.Tags;
 
             if (result.Tags.ContainsKey(EmvTag.TransactionPersonalIdentificationNumberData))
             {
