@@ -15,7 +15,7 @@ namespace TriPos.PinPads.Commands
         private readonly IPacketValidator packetValidator;
 
         protected const int NonUserInputTimeout = 30000;
-        private const byte FieldSeparator = 0x1C;
+        private const byte FieldSeparator = PinPadTransport.Fs;
         
 
         public VeriFoneFormAgentXpiPinPadClearDisplay(IPinPadTransport pinPadTransport, IPacketValidator packetValidator)

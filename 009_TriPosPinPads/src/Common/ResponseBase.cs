@@ -1,4 +1,5 @@
 using System;
+using TriPos.PinPads.Transport;
 using TriPos.Shared.Resources;
 
 namespace TriPos.PinPads.Common
@@ -8,7 +9,7 @@ namespace TriPos.PinPads.Common
         /// <summary>
         /// The field separator (ASCII FS) between the fields of a reply.
         /// </summary>
-        protected const char DelimKey = (char)0x1C;
+        protected const char DelimKey = PinPadTransport.FsChar;
 
         public string ErrorMessage { get; set; }
 

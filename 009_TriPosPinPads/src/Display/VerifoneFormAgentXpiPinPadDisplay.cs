@@ -152,7 +152,7 @@ namespace TriPos.PinPads.Display
             var response = await WriteReadPacketStringAsync(requestBuilder.ToString(), NonUserInputTimeout, requestGuid, "XBATCH".Length).ConfigureAwait(false);
             // Splits into at most two fields, so the second field holds every inner reply,
             // including any field separators they contain.
-            var responseFields = response.Split(0x1C, XifmMinimumResponseFieldCount, StringSplitOptions.None);
+            var responseFields = response.Split(PinPadTransport.Fs, XifmMinimumResponseFieldCount, StringSplitOptions.None);
             _packetValidator.ValidateResponseFieldsLength(responseFields, "XBATCH", XifmMinimumResponseFieldCount);
 
             if (responseFields[0] != "XBATCH")
@@ -182,7 +182,7 @@ namespace TriPos.PinPads.Display
         public void CheckInitializeFormResponse(string response, Guid requestGuid)
         {
             _packetValidator.ValidateResponseStringLength(response, XifmCommand, XifmCommand.Length);
-            var responseFields = response.Split(0x1C, StringSplitOptions.None);
+            var responseFields = response.Split(PinPadTransport.Fs, StringSplitOptions.None);
             _packetValidator.ValidateResponseFieldsLength(responseFields, XifmCommand, XifmMinimumResponseFieldCount);
             if (responseFields[0] != XifmCommand)
             {
@@ -200,7 +200,7 @@ namespace TriPos.PinPads.Display
         public void CheckFormResponse(string response, Guid requestGuid)
         {
             _packetValidator.ValidateResponseStringLength(response, XsfmCommand, XsfmCommand.Length);
-            var responseFields = response.Split(0x1C, StringSplitOptions.None);
+            var responseFields = response.Split(PinPadTransport.Fs, StringSplitOptions.None);
             _packetValidator.ValidateResponseFieldsLength(responseFields, XsfmCommand,
                 XsfmMinimumResponseFieldCount);
             if (responseFields[0] != XsfmCommand)
@@ -325,7 +325,7 @@ namespace TriPos.PinPads.Display
         public void CheckTextResponse(string response, Guid requestGuid)
         {
             _packetValidator.ValidateResponseStringLength(response, XdtxCommand, XdtxCommand.Length);
-            var responseFields = response.Split(0x1C, StringSplitOptions.None);
+            var responseFields = response.Split(PinPadTransport.Fs, StringSplitOptions.None);
             _packetValidator.ValidateResponseFieldsLength(responseFields, XdtxCommand, XdtxMinimumResponseFieldCount);
             if (responseFields[0] != XdtxCommand)
             {

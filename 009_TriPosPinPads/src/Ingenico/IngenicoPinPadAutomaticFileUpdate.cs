@@ -729,7 +729,7 @@ namespace TriPos.PinPads.Ingenico
 
             if (functionStatusCode == "0")
             {
-                string[] tempArr = functionStatus.Split('\x1C');
+                string[] tempArr = functionStatus.Split(PinPadTransport.FsChar);
 
                 if (tempArr.Length > 1)
                 {

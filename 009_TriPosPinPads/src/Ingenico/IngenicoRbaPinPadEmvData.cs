@@ -312,7 +312,7 @@ namespace TriPos.PinPads.Ingenico
             var completeTlvString = responseString.Substring(sepIndex + 1);
             // 0x1C is the field separator character, so trailing separators are removed before
             // parsing.
-            completeTlvString = completeTlvString.TrimEnd(Convert.ToChar(0x1C));
+            completeTlvString = completeTlvString.TrimEnd(PinPadTransport.FsChar);
                 
             var newResult = GetIngenicoEMVTagResponse.ParseRbaEmvTags(completeTlvString);
                 

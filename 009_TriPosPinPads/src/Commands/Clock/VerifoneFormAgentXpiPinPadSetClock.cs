@@ -38,7 +38,7 @@ namespace TriPos.PinPads.Commands.Clock
             var strResponse = response.ToAsciiString();
             // Fields are separated by the FS byte 0x1C. A valid reply has "XCLOCK" first and the
             // result code second.
-            var fields = strResponse.Split((byte)0x1C, StringSplitOptions.None);
+            var fields = strResponse.Split(PinPadTransport.Fs, StringSplitOptions.None);
             if (fields.Length < 2)
             {
                 throw new PinPadException(PinPadErrorCode.Error, $"VerifoneFAXPI XCLOCK response flds={fields.Length}");

@@ -740,9 +740,9 @@ namespace TriPos.PinPads.Ingenico.UPPDevice
             {
                 int index30 = emvResponseString02.IndexOf(PinPadTransport.StringFs);
                 string emvResponseFleetString = emvResponseString02.Substring(index30 + 1);
-                emvResponseFleetString = emvResponseFleetString.TrimEnd(Convert.ToChar(0x1C));
+                emvResponseFleetString = emvResponseFleetString.TrimEnd(PinPadTransport.FsChar);
                 int indexstr = emvResponseFleetString.IndexOf("TDF30");
-                int length = emvResponseFleetString.IndexOf(char.ConvertFromUtf32(0x1C), indexstr) - indexstr;
+                int length = emvResponseFleetString.IndexOf(PinPadTransport.StringFs, indexstr) - indexstr;
                 emvTags.Append(emvResponseFleetString.Substring(indexstr, length));
             }
             #endregion
@@ -1239,7 +1239,7 @@ namespace TriPos.PinPads.Ingenico.UPPDevice
             // The track data is split on 0x1C. Field 0 is track 1, field 1 is track 2, and field 2
             // is the ':'-separated encryption block, in which index 0 is the KSN, index 1 is the
             // encryption marker and index 3 is the encrypted track.
-            var fields = trackData?.Split((char)0x1C);
+            var fields = trackData?.Split(PinPadTransport.FsChar);
             // The encrypted track will be sent in a SRED tag (field 4) with ? as track 1 , track 2 in fields[0] and fields[1]  and fields[3] for SDE
             if (fields.IsEmptyOrNull<string>() || fields.Length < 2)
             {
