@@ -38,10 +38,9 @@ namespace TriPos.PinPads.Common
                 return false;
             }
 
-            const char FS = (char)0x1C;
             // Fields are separated by the ASCII FS character. The first field only has to start
             // with the command, so extra characters after it still pass.
-            var responseParts = responseString.Split(FS);
+            var responseParts = responseString.Split(DelimKey);
             if (!responseParts[0].StartsWith(command))
             {
                 ErrorMessage = $"{ErrorMessages.InvalidPindPadResponse} : VerifoneFAXPI {command} invalid response type: {responseParts[0]}";
