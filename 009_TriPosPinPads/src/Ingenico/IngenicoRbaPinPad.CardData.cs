@@ -25,7 +25,7 @@ namespace TriPos.PinPads.Ingenico
 	/// </summary>
 	public partial class IngenicoRbaPinPad : PinPad
 	{
-		private const char FieldSeparator = (char)PinPadTransport.Fs;
+		private const char FieldSeparator = PinPadTransport.FsChar;
 
 		/// <summary>
 		/// Setup the pin pad to read a card.

@@ -130,16 +130,16 @@ namespace TriPos.PinPads.Ingenico.Configuration
                 { "TerminalCapability", emvConfiguration.TerminalCapability.ToDelimitedString(" ", 2) },
                 { "AdditionalTerminalCapability", emvConfiguration.AdditionalTerminalCapability.ToDelimitedString(" ", 2) },
                 { "TerminalType", configurationBeginningEventArgs.TerminalType.ToDelimitedString(" ", 2) },
-                { "SupportAlternativeOptionToPSEAlgorithm", (int)countryCode == (int)CountryCode.Usa ? "01" : "00" },
-                { "SupportCardholderConfirmation", (int)countryCode == (int)CountryCode.Usa ? "00" : "01" },
-                { "SupportCertificateRevocation", (int)countryCode == (int)CountryCode.Usa ? "00" : "01" },
-                { "SupportTransactionLog", (int)countryCode == (int)CountryCode.Usa ? "00" : "01" },
-                { "SupportExceptionFile", (int)countryCode == (int)CountryCode.Usa ? "00" : "01" },
-                { "AmountAndPinEnteredOnSameKeyPad", (int)countryCode == (int)CountryCode.Usa ? "00" : "01" },
-                { "SkipTacIacDefaultProcessingForOnlineOnlyTerminal", (int)countryCode == (int)CountryCode.Usa ? "00" : "01" },
-                { "SkipTacIacDefaultProcessingForOfflineOnlyTerminal", (int)countryCode == (int)CountryCode.Usa ? "00" : "01" },
-                { "SelectAccountType", (int)countryCode == (int)CountryCode.Usa ? "01" : "00" },
-                { "ListOfSupportedLanguages", (int)countryCode == (int)CountryCode.Usa ? "65 6e" : "65 6e 66 72" } // http://www.loc.gov/standards/iso639-2/php/English_list.php
+                { "SupportAlternativeOptionToPSEAlgorithm", countryCode == CountryCode.Usa ? "01" : "00" },
+                { "SupportCardholderConfirmation", countryCode == CountryCode.Usa ? "00" : "01" },
+                { "SupportCertificateRevocation", countryCode == CountryCode.Usa ? "00" : "01" },
+                { "SupportTransactionLog", countryCode == CountryCode.Usa ? "00" : "01" },
+                { "SupportExceptionFile", countryCode == CountryCode.Usa ? "00" : "01" },
+                { "AmountAndPinEnteredOnSameKeyPad", countryCode == CountryCode.Usa ? "00" : "01" },
+                { "SkipTacIacDefaultProcessingForOnlineOnlyTerminal", countryCode == CountryCode.Usa ? "00" : "01" },
+                { "SkipTacIacDefaultProcessingForOfflineOnlyTerminal", countryCode == CountryCode.Usa ? "00" : "01" },
+                { "SelectAccountType", countryCode == CountryCode.Usa ? "01" : "00" },
+                { "ListOfSupportedLanguages", countryCode == CountryCode.Usa ? "65 6e" : "65 6e 66 72" } // http://www.loc.gov/standards/iso639-2/php/English_list.php
             };
             var mappedTemplate = MapModelValuesIntoTemplate(RbaConfigTemplate.TemplateConfigFlags.GetTemplateString(true), model);
             return mappedTemplate;

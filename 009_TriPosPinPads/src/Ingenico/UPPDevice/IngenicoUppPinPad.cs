@@ -936,8 +936,8 @@ namespace TriPos.PinPads.Ingenico.UPPDevice
             {
                 // Five seconds, because reading contactless replies could take up to the reader's
                 // default time.
-                uint timeout = 5000; //using higher timeout because no RCTs were coming back as read contactless spec is default 5s
-                await Transport.WriteReadPacketAsync("00.0000", (int)timeout).ConfigureAwait(false);
+                int timeout = 5000; //using higher timeout because no RCTs were coming back as read contactless spec is default 5s
+                await Transport.WriteReadPacketAsync("00.0000", timeout).ConfigureAwait(false);
                 // A short pause after going offline lets the pad settle before the idle form is
                 // sent.
                 await Task.Delay(150);
