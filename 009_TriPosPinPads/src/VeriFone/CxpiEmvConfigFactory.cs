@@ -414,7 +414,7 @@ namespace TriPos.PinPads.VeriFone
             sb.AppendLine("TargetRS%=" + Convert.ToInt32(ridConfiguration.RandomSelectionTargetPercentage * 100).ToString().PadLeft(2, '0'));
             sb.AppendLine("MaxTargetRS%=" + Convert.ToInt32(ridConfiguration.RandomSelectionMaximumTargetPercentage * 100).ToString().PadLeft(2, '0'));
 
-            // Disable VK0 check for resolving AS-343
+            // Disable VK0 check
             sb.AppendLine("AppFlowCapabilities=0000000000");
             sb.AppendLine(";OmitNotAllowedSelection=0");
             sb.AppendLine();
@@ -506,7 +506,7 @@ namespace TriPos.PinPads.VeriFone
             sb.AppendLine("TargetRS%=" + Convert.ToInt32(ridConfiguration.RandomSelectionTargetPercentage * 100).ToString().PadLeft(2, '0'));
             sb.AppendLine("MaxTargetRS%=" + Convert.ToInt32(ridConfiguration.RandomSelectionMaximumTargetPercentage * 100).ToString().PadLeft(2, '0'));
 
-            // This value is Visa specific, AS-343
+            // This value is Visa specific
             sb.AppendLine("AppFlowCapabilities=0000000000");
             sb.AppendLine("SpecialTxnAllowed=2120110200000000");
             sb.AppendLine();
@@ -588,7 +588,7 @@ namespace TriPos.PinPads.VeriFone
             sb.AppendLine("TargetRS%=" + Convert.ToInt32(ridConfiguration.RandomSelectionTargetPercentage * 100).ToString().PadLeft(2, '0'));
             sb.AppendLine("MaxTargetRS%=" + Convert.ToInt32(ridConfiguration.RandomSelectionMaximumTargetPercentage * 100).ToString().PadLeft(2, '0'));
 
-            // This value is Visa specific, AS-343
+            // This value is Visa specific
             sb.AppendLine("AppFlowCapabilities=0000000000");
             sb.AppendLine("AdditionalTagTRM=DF700101DF71020202");
             sb.AppendLine(";OmitNotAllowedSelection=0");

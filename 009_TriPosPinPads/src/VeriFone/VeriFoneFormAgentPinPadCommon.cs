@@ -1113,8 +1113,7 @@ namespace TriPos.PinPads.VeriFone
 
         private async Task WaitForRestartAsync(int initialTimeout, int timeToWaitAfterInitialTimeout, int pingInterval)
         {
-            // See VFI ticket 3860 for more information
-            // the issue when sending a request to the pin pad while it is restarting is that sometimes the 
+            // The issue when sending a request to the pin pad while it is restarting is that sometimes the 
             // IsBusy status goes to false before the restart actually happens, and then the pin pad returns a packet 
             // asynchronously after it has actually restarted. Since our transport doesn't know about these integrations (Form Agent & OPI), 
             // it will always pass back the Event which is the response to the prior command (if one arrives). The art to this is simply 
