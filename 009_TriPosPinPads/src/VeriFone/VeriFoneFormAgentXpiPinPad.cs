@@ -1755,10 +1755,10 @@ namespace TriPos.PinPads.VeriFone
 
             var fileDownloadListLoader = new FileDownloadListLoader();
             System.Diagnostics.Trace.WriteLine("VeriFoneFormAgentDiskFileDownloadItem");
-            var broken = fileDownloadListLoader.LoadList<VeriFoneFormAgentDiskFileDownloadItem, VeriFoneFormAgentResourceFileDownloadItem>("VeriFoneFormAgentXpiPinPadDownloadList.json");
-            Log.Info($"VerifoneFAXPI found {broken.Count} files in download list", this.RequestGuid);
+            var fileDownloadItems = fileDownloadListLoader.LoadList<VeriFoneFormAgentDiskFileDownloadItem, VeriFoneFormAgentResourceFileDownloadItem>("VeriFoneFormAgentXpiPinPadDownloadList.json");
+            Log.Info($"VerifoneFAXPI found {fileDownloadItems.Count} files in download list", this.RequestGuid);
             var fileDownloadList = new List<IVeriFoneFormAgentFileDownloadItem>();
-            foreach (var item in broken)
+            foreach (var item in fileDownloadItems)
             {
                 var fileDownloadItem = item as IVeriFoneFormAgentFileDownloadItem;
                 if (fileDownloadItem == null)
