@@ -1594,10 +1594,9 @@ namespace TriPos.PinPads.VeriFone
         public async Task<byte[]> WriteReadPacketAsync(string packet, int readTimeout, Guid requestGuid, int? minLength = null)
         {
             byte[] returnValue = await this.transport.WriteReadPacketAsync(packet, readTimeout).ConfigureAwait(false);
-            string myPacket = packet;
             // The reply is checked against the sent packet and the optional minimum length before
             // being returned.
-            this.packetValidator.ValidateResponseLength(returnValue, myPacket, minLength);
+            this.packetValidator.ValidateResponseLength(returnValue, packet, minLength);
 
             return returnValue;
         }

@@ -494,11 +494,7 @@ namespace TriPos.PinPads.VeriFone
 
                 try
                 {
-                    // lowLevelData refers to the same object as continueEmvTransactionData, so the
-                    // signature set on it is what the check below reads.
-                    var lowLevelData = continueEmvTransactionData;
-                    lowLevelData.Signature = await this.formAgentCommon.GetSignatureEntryAsync(getSignatureEntryBeginningEventArgs, this.RequestGuid);
-                    lowLevelData = null;
+                    continueEmvTransactionData.Signature = await this.formAgentCommon.GetSignatureEntryAsync(getSignatureEntryBeginningEventArgs, this.RequestGuid);
 
                     // The status is changed only when a signature came back; a skipped capture
                     // leaves the status as it was.

@@ -59,8 +59,7 @@ namespace TriPos.PinPads.PaymentDevices.Verifone
 			// CONTACTLESS_MAGNETIC_STRIPE
 			// CONTACT_ICC
 			// KEYED
-			var result = await WriteReadPacketAsync("E06", triPOSUserInputTimeout).ConfigureAwait(false);
-			var data = result;
+			var data = await WriteReadPacketAsync("E06", triPOSUserInputTimeout).ConfigureAwait(false);
 			if (data == null)
 				throw new PinPadException(PinPadErrorCode.Error, VerifoneXpi + "E06" + ResponseIsNull);
 			// Replies shorter than five characters cannot hold "E07" plus a two-character response
