@@ -172,7 +172,7 @@ namespace TriPos.PinPads.Transport
                 var receivePacketState = ReceivePacketState.Start;
                 // The loop also ends once the state reaches Error or beyond, so only Retry starts
                 // another try.
-                for (var tries = 0; tries < tryCount && (int)receivePacketState < (int)ReceivePacketState.Error; tries++)
+                for (var tries = 0; tries < tryCount && receivePacketState < ReceivePacketState.Error; tries++)
                 {
                     using (var packetStream = new MemoryStream())
                     {

@@ -277,7 +277,7 @@ namespace TriPos.PinPads.Transport
                     crc95 = ((crc95 & 0x01) != 0 ? (ushort)((crc95 >> 1) ^ crc95Poly) : (ushort)(crc95 >> 1));
                 }
 
-                crc = (crc >> 8) ^ (int)crc95;
+                crc = (crc >> 8) ^ crc95;
             }
 
             return (ushort)crc;

@@ -31,7 +31,7 @@ namespace TriPos.PinPads.Transport
             var generatedMessage = new byte[generatedMessageLength];
             generatedMessage[STXINDEX] = stxByte;
 
-            message.CopyTo(generatedMessage, (int)(UNWRAPPED_MESSAGE_LRC_START_INDEX));
+            message.CopyTo(generatedMessage, UNWRAPPED_MESSAGE_LRC_START_INDEX);
             generatedMessage[generatedMessage.Length + ETXINDEX] = etxByte;
 
             // Runs after ETX is placed, because ETX is inside the checksum.
@@ -84,7 +84,7 @@ namespace TriPos.PinPads.Transport
             byte lrc = 0;
             // Stops before the last byte, the LRC slot, so the same routine works for building and
             // for checking.
-            for (var i = (int)(startIndex); i < message.Length - 1; i++)
+            for (var i = startIndex; i < message.Length - 1; i++)
             {
                 lrc ^= message[i];
             }
@@ -133,7 +133,7 @@ namespace TriPos.PinPads.Transport
                 //add length, STX and ETX and LRC
                 var generatedMessageLength = (ushort)(stxLength + message.Length + etxLength + lrcLength);
 
-                generatedMessage = new byte[(int)lengthHeaderLength + generatedMessageLength];
+                generatedMessage = new byte[lengthHeaderLength + generatedMessageLength];
                 generatedMessage[0] = (byte)(generatedMessageLength >> 8);
                 generatedMessage[1] = (byte)(generatedMessageLength);
 
@@ -193,7 +193,7 @@ namespace TriPos.PinPads.Transport
         byte CalculateLrc(byte[] message, int startIndex)
         {
             byte lrc = 0;
-            for (var i = (int)(startIndex); i < message.Length - 1; i++)
+            for (var i = startIndex; i < message.Length - 1; i++)
             {
                 lrc ^= message[i];
             }
