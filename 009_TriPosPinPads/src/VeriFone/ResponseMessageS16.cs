@@ -66,7 +66,7 @@ namespace TriPos.PinPads.VeriFone
 
         private string[] SplitIntoFields()
         {
-            return AsciiResponse.Split((char)28);
+            return AsciiResponse.Split(Shared.PinPadConstants.SeparatorField);
         }
         public string[] Fields { get; private set; }
         public string ResponseCode { get; private set; }

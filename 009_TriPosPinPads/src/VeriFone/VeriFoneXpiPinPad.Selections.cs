@@ -405,7 +405,7 @@ namespace TriPos.PinPads.VeriFone
                 {
                     // Fields are split on ASCII 28, the field separator; the serial is the third
                     // field after its first 18 characters.
-                    string[] resFields = resString.Split((char)28);
+                    string[] resFields = resString.Split(Shared.PinPadConstants.SeparatorField);
                     if (resFields.Length >= 4)
                     {
                         string lineA = resFields[0].Substring(2).Trim();
@@ -661,7 +661,7 @@ namespace TriPos.PinPads.VeriFone
             {
                 throw new PinPadException(PinPadErrorCode.Error, "VerifoneXPI S23 error response e=" + resCode);
             }
-            string[] resFields = resString.Split((char)28);
+            string[] resFields = resString.Split(Shared.PinPadConstants.SeparatorField);
             // At least ten fields are required because the tip branch reads index 8.
             if (resFields.Length < 10)
             {

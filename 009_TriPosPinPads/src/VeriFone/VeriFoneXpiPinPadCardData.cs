@@ -91,7 +91,7 @@ namespace TriPos.PinPads.VeriFone
 
             // This assumes a successful response has at least four fields separated by 0x1C. Fewer
             // fields throw IndexOutOfRangeException.
-            string[] responseFields = responseString.Split((byte)28, StringSplitOptions.None);
+            string[] responseFields = responseString.Split(PinPadTransport.Fs, StringSplitOptions.None);
 
             var swipedCardData = new SwipedCardData
             {
@@ -275,7 +275,7 @@ namespace TriPos.PinPads.VeriFone
                 throw new PinPadException(PinPadErrorCode.Error, ErrorMessages.InvalidCardData + " : VerifoneXPI S16");
             }
 
-            string[] responseFields = responseString.Split((byte)28, StringSplitOptions.None);
+            string[] responseFields = responseString.Split(PinPadTransport.Fs, StringSplitOptions.None);
 
             var keyedCardData = new KeyedCardData
             {
@@ -384,7 +384,7 @@ namespace TriPos.PinPads.VeriFone
                 throw new PinPadException(PinPadErrorCode.Error, "VerifoneXPI E06 invalid encryption type t=" + encryptionType);
             }
 
-            string[] responseFields = responseString.Split((byte)0x1C, StringSplitOptions.None);
+            string[] responseFields = responseString.Split(PinPadTransport.Fs, StringSplitOptions.None);
 
             if (responseFields.Length < 3)
             {
