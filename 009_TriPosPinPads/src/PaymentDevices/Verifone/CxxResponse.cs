@@ -252,14 +252,14 @@ namespace TriPos.PinPads.PaymentDevices.Verifone
         {
             // The error code is parsed as hex, and anything that cannot be parsed becomes 0, which
             // falls to the default case.
-            if (!ushort.TryParse(error, NumberStyles.AllowHexSpecifier, null, out var xx))
+            if (!ushort.TryParse(error, NumberStyles.AllowHexSpecifier, null, out var responseAdditionalErrorInformationError))
             {
-                xx = 0;
+                responseAdditionalErrorInformationError = 0;
             }
 
             // Every branch throws, so whenever extra error information is present the caller's
             // generic exception is never reached.
-            switch (xx)
+            switch (responseAdditionalErrorInformationError)
             {
                 case 0x006B: // APP_DATA_NOT_FOUND
                 case 0x006C: // APP_NOT_SUPPORTED
@@ -276,17 +276,17 @@ namespace TriPos.PinPads.PaymentDevices.Verifone
                 case 0x910E:
                 case 0x9999:
                 case 0xFFE3:
-                    throw new PinPadException(PinPadErrorCode.ChipError, $"{ErrorMessages.CardRemoved} : VeriFoneXPI {responseCommand} response is use chip error, response code {responseCode}, EMV error 0x{xx:X4}, selected AID {selectedAid}, {errorTags}");
+                    throw new PinPadException(PinPadErrorCode.ChipError, $"{ErrorMessages.CardRemoved} : VeriFoneXPI {responseCommand} response is use chip error, response code {responseCode}, EMV error 0x{responseAdditionalErrorInformationError:X4}, selected AID {selectedAid}, {errorTags}");
                 case 0x0068: // CARD_BLOCKED
-                    throw new PinPadException(PinPadErrorCode.CardBlocked, $"VeriFoneXPI {responseCommand} response is card blocked, response code {responseCode}, EMV error 0x{xx:X4}, selected AID {selectedAid}, {errorTags}");
+                    throw new PinPadException(PinPadErrorCode.CardBlocked, $"VeriFoneXPI {responseCommand} response is card blocked, response code {responseCode}, EMV error 0x{responseAdditionalErrorInformationError:X4}, selected AID {selectedAid}, {errorTags}");
                 case 0x0069: // APP_BLOCKED
                 case 0x6283:
-                    throw new PinPadException(PinPadErrorCode.ApplicationBlocked, $"VeriFoneXPI {responseCommand} response is application blocked, response code {responseCode}, EMV error 0x{xx:X4}, selected AID {selectedAid}, {errorTags}");
+                    throw new PinPadException(PinPadErrorCode.ApplicationBlocked, $"VeriFoneXPI {responseCommand} response is application blocked, response code {responseCode}, EMV error 0x{responseAdditionalErrorInformationError:X4}, selected AID {selectedAid}, {errorTags}");
                 case 0x0095: // FALLBACK_NOT_ALLOWED
                 case 0x6985:
-                    throw new PinPadException(PinPadErrorCode.UseMagneticStripe, $"VeriFoneXPI {responseCommand} response is use magnetic stripe, response code {responseCode}, EMV error 0x{xx:X4}, selected AID {selectedAid}, {errorTags}");
+                    throw new PinPadException(PinPadErrorCode.UseMagneticStripe, $"VeriFoneXPI {responseCommand} response is use magnetic stripe, response code {responseCode}, EMV error 0x{responseAdditionalErrorInformationError:X4}, selected AID {selectedAid}, {errorTags}");
                 default:
-                    throw new PinPadException(PinPadErrorCode.Error, $"{ErrorMessages.InvalidCardRead} : VeriFoneXPI {responseCommand} response is error, response code {responseCode}, EMV error 0x{xx:X4}, selected AID {selectedAid}, {errorTags}");
+                    throw new PinPadException(PinPadErrorCode.Error, $"{ErrorMessages.InvalidCardRead} : VeriFoneXPI {responseCommand} response is error, response code {responseCode}, EMV error 0x{responseAdditionalErrorInformationError:X4}, selected AID {selectedAid}, {errorTags}");
             }
         }
 
