@@ -190,36 +190,36 @@ namespace TriPos.PinPads.VeriFone
                         $"Error starting connection to pinpad [{Type}]");
                 }
 
-                var s = rsp.ToAsciiString();
+                var responseString = rsp.ToAsciiString();
 
-                Log.Debug($"VerifoneXPI {s}", RequestGuid);
+                Log.Debug($"VerifoneXPI {responseString}", RequestGuid);
 
-                if (!s.StartsWith("00"))
+                if (!responseString.StartsWith("00"))
                 {
-                    Log.Error("VerifoneXPI S95 error response e=" + s.Substring(0, 2), RequestGuid);
+                    Log.Error("VerifoneXPI S95 error response e=" + responseString.Substring(0, 2), RequestGuid);
                     throw new PinPadDriverException(
                         $"Error starting connection to pinpad [{Type}]");
                 }
 
                 // Fields are separated by FS (0x1c); field 0 holds the two-character status
                 // followed by the model, so four fields are the minimum for the indexes below.
-                var a = s.Split((char)0x1c); // split at FS
-                if (a.Length < 4)
+                var responseFields = responseString.Split((char)0x1c); // split at FS
+                if (responseFields.Length < 4)
                 {
-                    Log.Error("VerifoneXPI S95 error response fields f=" + a.Length, RequestGuid);
+                    Log.Error("VerifoneXPI S95 error response fields f=" + responseFields.Length, RequestGuid);
                     throw new PinPadDriverException(
                         $"Error starting connection to pinpad [{Type}]");
                 }
-                model = a[0].Substring(2).Trim();
-                firmwareVersion = a[1].Trim();
-                var b = a[2];
+                model = responseFields[0].Substring(2).Trim();
+                firmwareVersion = responseFields[1].Trim();
+                var deviceInfoField = responseFields[2];
                 // Field 2 is fixed-width: characters 0-8 are the serial number, 9-17 the device,
                 // and the rest the personality. A field shorter than 18 characters makes Substring
                 // throw, which ends up in the catch below.
-                serialNumber = b.Substring(0, 9).Trim();
-                device = b.Substring(9, 9).Trim();
-                personality = b.Substring(18).Trim();
-                id = a[3].Trim();
+                serialNumber = deviceInfoField.Substring(0, 9).Trim();
+                device = deviceInfoField.Substring(9, 9).Trim();
+                personality = deviceInfoField.Substring(18).Trim();
+                id = responseFields[3].Trim();
 
                 // Models other than these three leave the type unchanged; only the 805 enables the
                 // multi-line display.
