@@ -203,7 +203,7 @@ namespace TriPos.PinPads.VeriFone
 
                 // Fields are separated by FS (0x1c); field 0 holds the two-character status
                 // followed by the model, so four fields are the minimum for the indexes below.
-                var responseFields = responseString.Split((char)0x1c); // split at FS
+                var responseFields = responseString.Split(Shared.PinPadConstants.SeparatorField); // split at FS
                 if (responseFields.Length < 4)
                 {
                     Log.Error("VerifoneXPI S95 error response fields f=" + responseFields.Length, RequestGuid);
