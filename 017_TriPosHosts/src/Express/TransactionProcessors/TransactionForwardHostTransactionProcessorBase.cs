@@ -7,7 +7,7 @@ using TriPos.Shared.Common;
 using TriPos.Shared.Extensions;
 using TriPos.Shared.Models;
 using TriPos.Hosts.Interfaces;
-using Loggy = TriPos.Shared.Logging.Log;
+using Log = TriPos.Shared.Logging.Log;
 
 namespace TriPos.Hosts.Express.TransactionProcessors
 {
@@ -64,7 +64,7 @@ namespace TriPos.Hosts.Express.TransactionProcessors
         {
             HostData.ThrowIfArgIsNull("hostdata");
 
-            Loggy.Trace(Shared.Resources.LogMessages.CallHost, HostData);
+            Log.Trace(Shared.Resources.LogMessages.CallHost, HostData);
 
             // Process the transaction on the host services
             await host.ProcessTransactionAsync(HostData);
@@ -73,12 +73,12 @@ namespace TriPos.Hosts.Express.TransactionProcessors
             // where no event was received. The as-cast then yields null args.
             if (hostEventReceived.IsCompleted)
             {
-                Loggy.Trace("Building host response", HostData);
+                Log.Trace("Building host response", HostData);
                 UpdateResponse(hostEventReceived.HostEventArgs as HostCompletedEventArgs);
             }
             else
             {
-                Loggy.Trace("Building host error response", HostData);
+                Log.Trace("Building host error response", HostData);
                 UpdateResponseAfterError(hostEventReceived.HostEventArgs as HostErrorEventArgs);
             }
 
@@ -136,7 +136,7 @@ namespace TriPos.Hosts.Express.TransactionProcessors
             // Response.Processor.Logs.
             HostLogs.Add(args.ToString());
 
-            Loggy.Debug("Processor Completed. Processor Response Message: " + args.HostResponseMessage, HostData);
+            Log.Debug("Processor Completed. Processor Response Message: " + args.HostResponseMessage, HostData);
 
             hostEventReceived.Set(args);
         }
@@ -145,8 +145,8 @@ namespace TriPos.Hosts.Express.TransactionProcessors
         {
             HostLogs.Add(args.ToString());
 
-            Loggy.Error("Processor Error Message: " + args.HostErrorMessage);
-            Loggy.Error("Processor Error Code: " + args.HostErrorCode);
+            Log.Error("Processor Error Message: " + args.HostErrorMessage);
+            Log.Error("Processor Error Code: " + args.HostErrorCode);
 
             // The last event to call Set determines which path ProcessTransactionAsync takes.
             hostEventReceived.Set(args);

@@ -3,7 +3,7 @@ using TriPos.Hosts.Events;
 using TriPos.Shared.Models;
 using TriPos.Shared.Mapper;
 using TriPos.Hosts.Interfaces;
-using Loggy = TriPos.Shared.Logging.Log;
+using Log = TriPos.Shared.Logging.Log;
 
 namespace TriPos.Hosts.Express.TransactionProcessors
 {
@@ -30,7 +30,7 @@ namespace TriPos.Hosts.Express.TransactionProcessors
 
             // The trace is written after the response is built, so it shows the mapped
             // TransactionDateTime; the line labelled statusCode logs the Express response message.
-            Loggy.Trace("TransactionUpdate Response Information: \n"
+            Log.Trace("TransactionUpdate Response Information: \n"
                 + $"transactionId = {hostCompletedArgs.TransactionId} \n"
                 + $"statusCode = {hostCompletedArgs.ExpressResponseMessage} \n"
                 + $"transactionDateTime = {Response.TransactionDateTime}",
