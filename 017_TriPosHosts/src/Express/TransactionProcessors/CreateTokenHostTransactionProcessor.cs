@@ -15,7 +15,7 @@ namespace TriPos.Hosts.Express.TransactionProcessors
         /// Provider value that selects the Paymetric-specific exception type in
         /// ThrowExceptionBackToApi.
         /// </summary>
-        private const int PaymetricTokenProvider = 3;
+        private const int PaymetricTokenProvider = (int)TokenProvider.Paymetric;
         /// <summary>
         /// Format placeholders take the host response code, then the host message.
         /// </summary>
