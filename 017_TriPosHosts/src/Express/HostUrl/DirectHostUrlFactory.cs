@@ -7,7 +7,7 @@ namespace TriPos.Hosts.Express.HostUrl
 {
     /// <summary>
     /// Maps a host namespace and a test mode to the base URL of the gateway, or reads the URL from
-    /// app.config when the mode is LocalConfig.
+    /// app.config when the mode is APPCONFIG.
     /// </summary>
     public class DirectHostUrlFactory : IHostUrlFactory
     {
@@ -34,7 +34,7 @@ namespace TriPos.Hosts.Express.HostUrl
 
         /// <summary>
         /// Keyed first by namespace, then by test mode; each namespace must list every mode except
-        /// LocalConfig, or the lookup in GetHostUrl throws KeyNotFoundException.
+        /// APPCONFIG, or the lookup in GetHostUrl throws KeyNotFoundException.
         /// </summary>
         readonly IDictionary<string, Dictionary<TestModeDto, string>> HostUrls = new Dictionary<string, Dictionary<TestModeDto, string>>
         {
@@ -82,7 +82,7 @@ namespace TriPos.Hosts.Express.HostUrl
         /// </summary>
         public string GetHostUrl(string nameSpace, TestModeDto testModeDto = TestModeDto.CERT)
         {
-            // LocalConfig is not in HostUrls, so it has to be handled before the lookup; the
+            // APPCONFIG is not in HostUrls, so it has to be handled before the lookup; the
             // namespace is ignored and all three namespaces share one configured address.
             if (testModeDto == TestModeDto.APPCONFIG)
             {
