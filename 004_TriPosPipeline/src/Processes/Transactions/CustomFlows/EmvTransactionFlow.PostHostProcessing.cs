@@ -218,7 +218,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                     {
                         // When the host declined, an offline approval may be turned into a decline
                         // as well.
-                        returnValue = await RejectOfflineApprovalAsync(TransactionData, returnValue); // F01-33985 Declining Tokenized Debit Transactions if there is a dress back from Host - Apply PIN
+                        returnValue = await RejectOfflineApprovalAsync(TransactionData, returnValue); // Declining Tokenized Debit Transactions if there is a dress back from Host - Apply PIN
                     }
 
                     if (!IsOfflineTransaction)

@@ -249,7 +249,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 // A forced-online transaction skips this; otherwise a card that approved offline
                 // shows its result right away.
                 var offlineProcessingResult = EmvUtility.CheckOfflineResult(continueEmvTransactionData.Tags);
-                switch (await RejectOfflineApprovalAsync(TransactionData, offlineProcessingResult))// F01-33985 Declining Tokenized Debit Transactions if there is a dress back from Host - Apply PIN
+                switch (await RejectOfflineApprovalAsync(TransactionData, offlineProcessingResult))// Declining Tokenized Debit Transactions if there is a dress back from Host - Apply PIN
                 {
                     case OfflineProcessingResult.Approved:
                         if (TransactionData.SignatureStatusCodeDto.SignatureIsRequired())
@@ -330,7 +330,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 var message = string.Empty;
                 // A Sale marked to reject offline approval is turned into a decline, and no force
                 // is queued.
-                if (TransactionData.TransactionType == TransactionType.Sale && TransactionData.RejectOfflineApproval) // F01-33985 Declining Tokenized Debit Transactions if there is a dress back from Host - Apply PIN
+                if (TransactionData.TransactionType == TransactionType.Sale && TransactionData.RejectOfflineApproval) // Declining Tokenized Debit Transactions if there is a dress back from Host - Apply PIN
                 {
                     offlineProcessingResult = OfflineProcessingResult.Declined;
                     message = "REJECTED_OFFLINE_APPROVAL: The transaction was declined offline";

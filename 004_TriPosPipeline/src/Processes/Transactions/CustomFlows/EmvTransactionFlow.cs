@@ -414,7 +414,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             }
 
             var finalizeTransactionBeginningEventArgs = GetFinalizeTransactionEvent(responseTagsForPinPad, hostResponse);
-            // F01-33985 Declining Tokenized Debit Transactions if there is a dress back from Host - Apply PIN
+            // Declining Tokenized Debit Transactions if there is a dress back from Host - Apply PIN
             finalizeTransactionBeginningEventArgs.RejectOfflineApproval = TransactionData.RejectOfflineApproval;
 
             var getSignatureEntryBeginningEventArgs = GetSignatureEntryBeginningEvent(hostResponse);
