@@ -37,8 +37,8 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
         /// </summary>
         public static readonly TransactionType[] TransactionTypeThatRequiredSignatureChangeForUnAttendedDevices = { TransactionType.Refund, TransactionType.Debit };
 
-        protected readonly ITransactionFlowDto jm;
-        protected ITransactionFlowDto TransactionData => jm;
+        protected readonly ITransactionFlowDto transactionFlowData;
+        protected ITransactionFlowDto TransactionData => transactionFlowData;
         protected readonly CardData CardData;
         protected readonly IHost Host;
 
@@ -50,11 +50,11 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             )
         {
             LaneContext = laneContext;
-            jm = transactionData;
+            transactionFlowData = transactionData;
             CardData = cardData;
             // Only the action "store", compared case-insensitively, marks the flow as offline. A
             // null data object or a null action leaves it online.
-            IsOfflineTransaction = jm?.Action?.ToLower() == "store";
+            IsOfflineTransaction = transactionFlowData?.Action?.ToLower() == "store";
             Host = host;
             SignaturePromptFactory = new SignaturePromptFactory(laneContext);
 
@@ -67,7 +67,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 
             // Holds only when quick chip is enabled in config, no card read or amount wait is in
             // progress, and the type's name is a QuickChipTransactionType member. The
-            // null-conditional above does not cover jm here, so a null jm throws at this point
+            // null-conditional above does not cover transactionFlowData here, so a null transactionFlowData throws at this point
             // whenever the earlier checks pass.
             var canSkipCChips =
                    laneContext != null
@@ -76,13 +76,13 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                    && !laneContext.QuickChipData.PreRead
                    && !laneContext.QuickChipData.QuickChip
                    && !laneContext.QuickChipData.WaitingForAmount
-                   && Enum.IsDefined(typeof(QuickChipTransactionType), jm.TransactionType.ToString());
+                   && Enum.IsDefined(typeof(QuickChipTransactionType), transactionFlowData.TransactionType.ToString());
 
             if (cardData != null)
             {
                 // In those modes the card capability comes from the stored store-and-forward data
                 // rather than the card read, so it is copied onto the card data.
-                if ((canSkipCChips || IsPreRead) && jm is IStoreAndForwardDto dto)
+                if ((canSkipCChips || IsPreRead) && transactionFlowData is IStoreAndForwardDto dto)
                 {
                     cardData.IsCardCreditCapable = dto.IsCardCreditCapable;
                 }
@@ -94,29 +94,29 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
         public ILaneContext LaneContext { get; set; }
 
         /// <summary>
-        /// Sets jm.SignatureStatusCodeDto, which both finish methods read, so this must run before
+        /// Sets transactionFlowData.SignatureStatusCodeDto, which both finish methods read, so this must run before
         /// them. If it does not, they dereference a null status.
         /// </summary>
         public virtual void InitializeSignatureStatus()
         {
-            Log.Debug("Initializing whether signature is required", jm);
+            Log.Debug("Initializing whether signature is required", transactionFlowData);
 
-            if (jm == null)
+            if (transactionFlowData == null)
             {
                 throw new TransactionFlowException(TransactionDataIsNull);
             }
 
-            var prompt = SignaturePromptFactory.GetPrompt(jm);
+            var prompt = SignaturePromptFactory.GetPrompt(transactionFlowData);
 
             // Amount-based prompts compare the total against the credit-sale threshold. Other
             // prompt types decide without amounts.
             if (prompt is IHasAmountSignaturePrompt hasAmountSignaturePrompt)
             {
-                hasAmountSignaturePrompt.TransactionAmount = jm.TotalAmount;
-                hasAmountSignaturePrompt.ThresholdAmount = jm.CreditSaleSignatureThresholdAmount;
+                hasAmountSignaturePrompt.TransactionAmount = transactionFlowData.TotalAmount;
+                hasAmountSignaturePrompt.ThresholdAmount = transactionFlowData.CreditSaleSignatureThresholdAmount;
             }
 
-            jm.SignatureStatusCodeDto = prompt.GetStatus();
+            transactionFlowData.SignatureStatusCodeDto = prompt.GetStatus();
         }
 
         /// <summary>
@@ -128,18 +128,18 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
         {
             hostResponse.ThrowIfArgIsNull(nameof(hostResponse));
 
-            Log.Debug("Finalizing pre-read transaction", jm);
+            Log.Debug("Finalizing pre-read transaction", transactionFlowData);
 
             if (!string.IsNullOrWhiteSpace(hostResponse.HostResponseMessage))
             {
-                Log.Debug("Processor response message: " + hostResponse.HostResponseMessage, jm);
+                Log.Debug("Processor response message: " + hostResponse.HostResponseMessage, transactionFlowData);
             }
 
             FinalizedTransactionData returnValue;
             var finalizeTransactionEvent = new FinalizeTransactionBeginningEventArgs(BeginningEventAction.Begin)
             {
                 Approved = hostResponse.IsApproved,
-                GetSignature = jm.SignatureStatusCodeDto.SignatureIsRequired(),
+                GetSignature = transactionFlowData.SignatureStatusCodeDto.SignatureIsRequired(),
                 CurrencyCode = LaneContext.Config.Transaction.CurrencyCode,
                 ProcessedOnline = hostResponse.StatusCode != TransactionFlowStatus.DeviceResponseTimeout,
                 ApprovalCode = hostResponse.HostApprovalNumber,
@@ -150,7 +150,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 
             // Chip is reported as Manual here, the same as manual entry. Unlisted entry modes
             // leave the method unset.
-            switch (jm.EntryMode)
+            switch (transactionFlowData.EntryMode)
             {
                 case TransactionDataEntryModeDto.ContactIcc:
                 case TransactionDataEntryModeDto.Keyed:
@@ -171,13 +171,13 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 
             // The pre-read path never shows an approval message. Every prompt is a decline or
             // failure text, whatever hostResponse.IsApproved says.
-            if (jm.SignatureStatusCodeDto.SignatureIsRequired())
+            if (transactionFlowData.SignatureStatusCodeDto.SignatureIsRequired())
             {
                 finalizeTransactionEvent.Prompt = localizedMessages.Declined;
             }
             else
             {
-                switch (jm.TransactionType)
+                switch (transactionFlowData.TransactionType)
                 {
                     case TransactionType.GiftCardActivation:
                         finalizeTransactionEvent.Prompt = localizedMessages.GiftCardActivationDeclined;
@@ -206,7 +206,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 
                 // A pad that cannot capture signatures is recorded as NotCaptured after
                 // finalizing. This overwrites whatever status the pad returned.
-                if (jm.SignatureStatusCodeDto.SignatureIsRequired() && !LaneContext.PinPad.CanDoSignatureEntry)
+                if (transactionFlowData.SignatureStatusCodeDto.SignatureIsRequired() && !LaneContext.PinPad.CanDoSignatureEntry)
                 {
                     returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError;
                 }
@@ -229,7 +229,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                     SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureNotRequiredByTransactionType
                 };
 
-                Log.Error(string.Format(ErrorMessages.DeviceConnectionLost, LaneContext.Config.LaneId), ppex, jm);
+                Log.Error(string.Format(ErrorMessages.DeviceConnectionLost, LaneContext.Config.LaneId), ppex, transactionFlowData);
             }
 
             return returnValue;
@@ -243,19 +243,19 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
         {
             hostResponse.ThrowIfArgIsNull(nameof(hostResponse));
 
-            var returnValue = new FinalizedTransactionData() { SignatureStatusCodeDto = jm.SignatureStatusCodeDto };
+            var returnValue = new FinalizedTransactionData() { SignatureStatusCodeDto = transactionFlowData.SignatureStatusCodeDto };
 
-            Log.Debug("Finalizing transaction", jm);
+            Log.Debug("Finalizing transaction", transactionFlowData);
 
             if (!string.IsNullOrWhiteSpace(hostResponse.HostResponseMessage))
             {
-                Log.Debug("Processor response message: " + hostResponse.HostResponseMessage, jm);
+                Log.Debug("Processor response message: " + hostResponse.HostResponseMessage, transactionFlowData);
             }
 
             var finalizeTransactionEvent = new FinalizeTransactionBeginningEventArgs(BeginningEventAction.Begin)
             {
                 Approved = hostResponse.IsApproved,
-                GetSignature = hostResponse.IsApproved && jm.SignatureStatusCodeDto.SignatureIsRequired(),
+                GetSignature = hostResponse.IsApproved && transactionFlowData.SignatureStatusCodeDto.SignatureIsRequired(),
                 CurrencyCode = LaneContext.Config.Transaction.CurrencyCode,
                 ProcessedOnline = hostResponse.StatusCode != TransactionFlowStatus.DeviceResponseTimeout && !IsOfflineTransaction,
                 ApprovalCode = hostResponse.HostApprovalNumber,
@@ -265,28 +265,28 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             };
             // Unlike the pre-read path, contactless chip is not mapped and leaves the entry method
             // unset.
-            if (jm.EntryMode == TransactionDataEntryModeDto.ContactIcc || jm.EntryMode == TransactionDataEntryModeDto.Keyed)
+            if (transactionFlowData.EntryMode == TransactionDataEntryModeDto.ContactIcc || transactionFlowData.EntryMode == TransactionDataEntryModeDto.Keyed)
             {
                 finalizeTransactionEvent.CardDataEntryMethod = CardDataEntryMethods.Keyed;
             }
-            else if (jm.EntryMode == TransactionDataEntryModeDto.Swiped)
+            else if (transactionFlowData.EntryMode == TransactionDataEntryModeDto.Swiped)
             {
                 finalizeTransactionEvent.CardDataEntryMethod = CardDataEntryMethods.Swiped;
             }
-            else if (jm.EntryMode == TransactionDataEntryModeDto.ContactlessIcc)
+            else if (transactionFlowData.EntryMode == TransactionDataEntryModeDto.ContactlessIcc)
             {
                 finalizeTransactionEvent.CardDataEntryMethod = CardDataEntryMethods.ContactlessIcc;
             }
 
             var localizedMessages = new PinPadPromptMessagesLocalized(LaneContext.PinPad.CultureInfo);
 
-            if (jm.SignatureStatusCodeDto.SignatureIsRequired())
+            if (transactionFlowData.SignatureStatusCodeDto.SignatureIsRequired())
             {
                 finalizeTransactionEvent.Prompt = hostResponse.IsApproved ? localizedMessages.Approved : localizedMessages.Declined;
             }
             else
             {
-                switch (jm.TransactionType)
+                switch (transactionFlowData.TransactionType)
                 {
                     case TransactionType.Leased:
                         finalizeTransactionEvent.Prompt = hostResponse.IsApproved ? localizedMessages.PaymentAccountCreated : localizedMessages.PaymentAccountCreationFailed;
@@ -324,7 +324,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             {
                 // Set before finalizing. A successful pad call then replaces returnValue, so the
                 // same check is applied again to the pad result.
-                if (jm.SignatureStatusCodeDto.SignatureIsRequired() && !LaneContext.PinPad.CanDoSignatureEntry)
+                if (transactionFlowData.SignatureStatusCodeDto.SignatureIsRequired() && !LaneContext.PinPad.CanDoSignatureEntry)
                 {
                     returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError;
                 }
@@ -378,14 +378,14 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 }
 
                 // The type is passed on to the pad only for balance queries.
-                if (jm.TransactionType == TransactionType.Balance)
+                if (transactionFlowData.TransactionType == TransactionType.Balance)
                 {
-                    finalizeTransactionEvent.TransactionType = jm.TransactionType;
+                    finalizeTransactionEvent.TransactionType = transactionFlowData.TransactionType;
                 }
 
                 returnValue = await LaneContext.PinPad.FinalizeTransactionAsync(finalizeTransactionEvent, getSignatureEntryBeginningEvent).ConfigureAwait(false);
 
-                if (jm.SignatureStatusCodeDto.SignatureIsRequired() && !LaneContext.PinPad.CanDoSignatureEntry)
+                if (transactionFlowData.SignatureStatusCodeDto.SignatureIsRequired() && !LaneContext.PinPad.CanDoSignatureEntry)
                 {
                     returnValue.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError;
                 }
@@ -410,7 +410,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                         SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureNotRequiredByThresholdAmount
                     };
 
-                    Log.Error(string.Format(ErrorMessages.DeviceTimeout, LaneContext.Config.LaneId), ppex, jm);
+                    Log.Error(string.Format(ErrorMessages.DeviceTimeout, LaneContext.Config.LaneId), ppex, transactionFlowData);
 
                     return returnValue;
                 }
@@ -420,21 +420,21 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                     SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureNotRequiredByTransactionType
                 };
 
-                Log.Error(string.Format(ErrorMessages.DeviceConnectionLost, LaneContext.Config.LaneId), ppex, jm);
+                Log.Error(string.Format(ErrorMessages.DeviceConnectionLost, LaneContext.Config.LaneId), ppex, transactionFlowData);
             }
 
             return returnValue;
         }
 
         /// <summary>
-        /// Sets transactionData.CashbackAmount. Cashback passed in on jm is confirmed on the pad,
+        /// Sets transactionData.CashbackAmount. Cashback passed in on transactionFlowData is confirmed on the pad,
         /// and is refused when the card cannot do cashback. Otherwise the customer is prompted when
-        /// both card and config allow it. This method reads jm, not the transactionData argument,
+        /// both card and config allow it. This method reads transactionFlowData, not the transactionData argument,
         /// for the requested amount.
         /// </summary>
         internal async Task CheckCashback(ITransactionFlowDto transactionData, bool isCardCashbackCapable)
         {
-            if (jm is ICashbackCapableDto dto && dto.RequestedCashbackAmount > 0)
+            if (transactionFlowData is ICashbackCapableDto dto && dto.RequestedCashbackAmount > 0)
             {
                 // The card-capability check runs before the config check. A requested amount on a
                 // non-capable card therefore always cancels, even when the lane disables cashback.
@@ -486,7 +486,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
         internal async Task StandardCheckCashback(ITransactionFlowDto transactionData,
                                                      bool isCardCashbackCapable)
         {
-            if (jm is ICashbackCapableDto dto && dto.RequestedCashbackAmount > 0)
+            if (transactionFlowData is ICashbackCapableDto dto && dto.RequestedCashbackAmount > 0)
             {
                 if (!isCardCashbackCapable)
                 {
@@ -610,7 +610,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             {
                 var errorMessage =
                     $"ICC card data tags application usage control is too short, length is {issuerAppData.Length} but should be {2}";
-                Log.Info(errorMessage, jm);
+                Log.Info(errorMessage, transactionFlowData);
                 Log.Certification(errorMessage);
             }
             else
@@ -619,11 +619,11 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 // Neither cashback bit is set, so the country comparison is skipped.
                 if ((issuerAppData[1] & 0xC0) == 0)
                 {
-                    Log.Info("ICC card data application usage control does not allow cashback", jm);
+                    Log.Info("ICC card data application usage control does not allow cashback", transactionFlowData);
                 }
                 else if (!Tags.ContainsKey(EmvTag.IssuerCountryCode))
                 {
-                    Log.Info("ICC card data tags does not contain issuer country code", jm);
+                    Log.Info("ICC card data tags does not contain issuer country code", transactionFlowData);
                 }
                 else
                 {
@@ -632,11 +632,11 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                     var cardCountry = Tags[EmvTag.IssuerCountryCode].BcdToUInt16();
                     var debugMessage =
                         $"ICC card data issuer country code: {cardCountry} ({Tags[EmvTag.IssuerCountryCode].ToHexString()})";
-                    Log.Info(debugMessage, jm);
+                    Log.Info(debugMessage, transactionFlowData);
                     Log.Certification(debugMessage);
                     if (!Tags.ContainsKey(EmvTag.TerminalCountryCode))
                     {
-                        Log.Info("ICC card data tags does not contain terminal country code", jm);
+                        Log.Info("ICC card data tags does not contain terminal country code", transactionFlowData);
                         Log.Certification("ICC card data tags does not contain terminal country code");
                     }
                     else
@@ -644,14 +644,14 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                         var deviceCountry = Tags[EmvTag.TerminalCountryCode].BcdToUInt16();
                         debugMessage =
                             $"ICC card data terminal country code: {deviceCountry} ({Tags[EmvTag.TerminalCountryCode].ToHexString()})";
-                        Log.Trace(debugMessage, jm);
+                        Log.Trace(debugMessage, transactionFlowData);
                         Log.Certification(debugMessage);
                         if (cardCountry == deviceCountry)
                         {
                             returnValue = (issuerAppData[1] & 0x80) != 0;
                             if (!returnValue)
                             {
-                                Log.Info("ICC card data application usage control does not allow domestic cashback", jm);
+                                Log.Info("ICC card data application usage control does not allow domestic cashback", transactionFlowData);
                                 Log.Certification("ICC card data application usage control does not allow domestic cashback");
                             }
                         }
@@ -660,7 +660,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                             returnValue = (issuerAppData[1] & 0x40) != 0;
                             if (!returnValue)
                             {
-                                Log.Info("ICC card data application usage control does not allow international cashback", jm);
+                                Log.Info("ICC card data application usage control does not allow international cashback", transactionFlowData);
                                 Log.Certification("ICC card data application usage control does not allow international cashback");
                             }
                         }
@@ -701,15 +701,15 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 
         /// <summary>
         /// Turns a local approval into a local decline, but only for refunds flagged to reject
-        /// offline approvals. All other results pass through unchanged. It checks jm, not the
+        /// offline approvals. All other results pass through unchanged. It checks transactionFlowData, not the
         /// transactionData argument.
         /// </summary>
         internal virtual async Task<OfflineProcessingResult> RejectOfflineApprovalAsync(ITransactionFlowDto transactionData, OfflineProcessingResult result)
         {
-            if ((jm.TransactionType == TransactionType.Refund) && jm.RejectOfflineApproval && (result == OfflineProcessingResult.ApproveLocally))
+            if ((transactionFlowData.TransactionType == TransactionType.Refund) && transactionFlowData.RejectOfflineApproval && (result == OfflineProcessingResult.ApproveLocally))
             {
                 result = OfflineProcessingResult.DeclineLocally;
-                Log.Info("REJECTED_OFFLINE_APPROVAL: The transaction was declined offline", jm);
+                Log.Info("REJECTED_OFFLINE_APPROVAL: The transaction was declined offline", transactionFlowData);
             }
 
             return await Task.FromResult(result);

@@ -67,24 +67,24 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             PinData pinData = null;
 
             // A QuickChip transaction with QuickChip enabled skips PIN entry here entirely.
-            if (!(this.IsQuickChipEnabled() && this.jm.TransactionType == TransactionType.QuickChip))
+            if (!(this.IsQuickChipEnabled() && this.transactionFlowData.TransactionType == TransactionType.QuickChip))
             {
-                if (this.jm.PaymentType == PaymentType.Debit || this.jm.PaymentType == PaymentType.Ebt)
+                if (this.transactionFlowData.PaymentType == PaymentType.Debit || this.transactionFlowData.PaymentType == PaymentType.Ebt)
                 {
-                    Log.Debug("Getting debit PIN", this.jm);
+                    Log.Debug("Getting debit PIN", this.transactionFlowData);
 
                     // Authorization holds never prompt for a PIN, but still overwrite the stored
                     // PIN data with null below.
-                    if (this.jm.TransactionType != TransactionType.AuthorizationHold)
+                    if (this.transactionFlowData.TransactionType != TransactionType.AuthorizationHold)
                     {
-                        if (this.LaneContext.PinPad.IsConnected && this.jm.IsPinPadInteractiveMode)
+                        if (this.LaneContext.PinPad.IsConnected && this.transactionFlowData.IsPinPadInteractiveMode)
                         {
                             var args = new GetPinEntryBeginningEventArgs(
                                 TriPos.PinPads.BeginningEvents.BeginningEventAction.CardEntry)
                             {
                                 Prompt = new PinPadPromptMessagesLocalized(
                                     this.LaneContext.PinPad.CultureInfo).EnterPin,
-                                AccountNumber = this.jm.AccountNumber,
+                                AccountNumber = this.transactionFlowData.AccountNumber,
                             };
                             pinData = await this.LaneContext.PinPad.GetPinEntryAsync(args);
                         }
@@ -92,19 +92,19 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                         {
                             if (!this.LaneContext.PinPad.IsConnected)
                             {
-                                Log.Debug("PIN pad is not connected. Cannot get PIN pad.", this.jm);
+                                Log.Debug("PIN pad is not connected. Cannot get PIN pad.", this.transactionFlowData);
                             }
 
-                            if (!this.jm.IsPinPadInteractiveMode)
+                            if (!this.transactionFlowData.IsPinPadInteractiveMode)
                             {
-                                Log.Debug("PIN pad is not in interactive mode. Cannot get PIN pad.", this.jm);
+                                Log.Debug("PIN pad is not in interactive mode. Cannot get PIN pad.", this.transactionFlowData);
                             }
                         }
                     }
 
                     // Runs for every debit or benefit card that reaches this point, so a PIN
                     // stored earlier is replaced by null when no prompt was shown.
-                    this.jm.CardPinData = pinData;
+                    this.transactionFlowData.CardPinData = pinData;
                 }
             }
 
@@ -116,27 +116,27 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
         /// </summary>
         private async Task PromptForBillingZipCodeEntry()
         {
-            var isKeyed = this.jm.EntryMode == TransactionDataEntryModeDto.Keyed;
+            var isKeyed = this.transactionFlowData.EntryMode == TransactionDataEntryModeDto.Keyed;
             // Benefit cards and QuickChip-enabled lanes never get the postal code prompt, and the
             // PIN pad must support postal code entry.
             if (!this.IsQuickChipEnabled() &&
-                this.jm.PaymentType != PaymentType.Ebt &&
+                this.transactionFlowData.PaymentType != PaymentType.Ebt &&
                 this.LaneContext.PinPad.CanDoPostalCodeEntry &&
                 this.CreditAvsConditionIsSatisfied(isKeyed))
             {
                 // A postal code already supplied is kept; only a null, empty or whitespace value
                 // triggers the prompt.
-                if (string.IsNullOrWhiteSpace(this.jm.Address?.BillingPostalCode))
+                if (string.IsNullOrWhiteSpace(this.transactionFlowData.Address?.BillingPostalCode))
                 {
                     var postalBillingCode = await PinPadHelper.GetPostalBillingCodeAsync(this.LaneContext);
                     // The address may be absent, so it is created before the postal code is set on
                     // it.
-                    if (this.jm.Address == null)
+                    if (this.transactionFlowData.Address == null)
                     {
-                        this.jm.Address = new TriPos.Shared.Requests.AddressDto();
+                        this.transactionFlowData.Address = new TriPos.Shared.Requests.AddressDto();
                     }
 
-                    this.jm.Address.BillingPostalCode = postalBillingCode;
+                    this.transactionFlowData.Address.BillingPostalCode = postalBillingCode;
                 }
             }
         }
@@ -161,7 +161,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             // configuration value is converted to a boolean.
             if (!EnvironmentUtility.IsCloud())
             {
-                return this.jm.Lane.Config.Application.QuickChip;
+                return this.transactionFlowData.Lane.Config.Application.QuickChip;
             }
 
             return Convert.ToBoolean(this.LaneContext.StoreConfiguration.QuickChipEnabled);

@@ -35,10 +35,10 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
         /// </summary>
         public override async Task UserInteractAsync()
         {
-            Log.Debug("Initiating user interaction for USD Credit", this.jm);
+            Log.Debug("Initiating user interaction for USD Credit", this.transactionFlowData);
 
             // This check runs after the log call above, which already passes the transaction data.
-            if (this.jm == null)
+            if (this.transactionFlowData == null)
             {
                 throw new TransactionFlowException(
                     "No transaction data exists.",
@@ -49,13 +49,13 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             // security code, postal code, cashback or fleet prompts.
             if (!this.LaneContext.PinPad.IsConnected)
             {
-                Log.Warn("PIN pad is not connected", this.jm);
+                Log.Warn("PIN pad is not connected", this.transactionFlowData);
                 return;
             }
 
-            if (!this.jm.IsPinPadInteractiveMode)
+            if (!this.transactionFlowData.IsPinPadInteractiveMode)
             {
-                Log.Warn("Transaction is not in interactive mode.", this.jm);
+                Log.Warn("Transaction is not in interactive mode.", this.transactionFlowData);
                 return;
             }
 
@@ -63,7 +63,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             // get the card security code from the PIN pad. There are situations where
             // this won't be possible, which assumes the card security code would have already been
             // entered using the payment application.
-            var isKeyed = this.jm.EntryMode == TransactionDataEntryModeDto.Keyed;
+            var isKeyed = this.transactionFlowData.EntryMode == TransactionDataEntryModeDto.Keyed;
             // True here means the PIN pad prompt is not needed, because the code was already
             // handled elsewhere or cannot be asked for; only false leads to the prompt below.
             var canRequestSecurityCode = false;
@@ -101,7 +101,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             }
             else
             {
-                Log.Debug("Transaction is marked as being keyed, but the card data was not keyed card data.", this.jm);
+                Log.Debug("Transaction is marked as being keyed, but the card data was not keyed card data.", this.transactionFlowData);
 
                 // Keyed entry on a pad with security code entry requires keyed card data of either
                 // kind; anything else fails the transaction.
@@ -113,19 +113,19 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             Log.Debug(
                 $"Determining if Card Security Code (CSC) is needed. " +
                 $"[triPOS.config][Transaction][IsCscSupported]: [{this.LaneContext.Config.Transaction.IsCscSupported}]",
-                this.jm);
+                this.transactionFlowData);
             // The prompt needs all three: keyed entry, no reason to skip found above, and CSC
             // support in configuration.
             if (isKeyed && !canRequestSecurityCode && this.LaneContext.Config.Transaction.IsCscSupported)
             {
-                this.jm.CardSecurityCodeData = await PinPadHelper.GetCardSecurityCodeAsync(this.LaneContext);
+                this.transactionFlowData.CardSecurityCodeData = await PinPadHelper.GetCardSecurityCodeAsync(this.LaneContext);
             }
 
             // Handle prompting for AVS if configured to do so.
             Log.Debug(
                 $"Determining if Address Verification System (AVS) is needed. " +
                 $"[triPOS.config][Transaction][CreditAvsEntryCondition]: [{this.LaneContext.Config.Transaction.CreditAvsEntryCondition}]",
-                this.jm);
+                this.transactionFlowData);
 
             // Unlike the base class check, this one does not exclude benefit cards or QuickChip
             // lanes. On the normal path the base pre-host step runs afterwards, so once a postal
@@ -133,18 +133,18 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             if (this.ShouldPromptForBillingZipCodeEntry(isKeyed))
             {
                 var postalBillingCode = await PinPadHelper.GetPostalBillingCodeAsync(this.LaneContext).ConfigureAwait(false);
-                if (this.jm.Address == null)
+                if (this.transactionFlowData.Address == null)
                 {
-                    this.jm.Address = new TriPos.Shared.Requests.AddressDto();
+                    this.transactionFlowData.Address = new TriPos.Shared.Requests.AddressDto();
                 }
 
-                this.jm.Address.BillingPostalCode = postalBillingCode;
+                this.transactionFlowData.Address.BillingPostalCode = postalBillingCode;
             }
 
             // Cashback is checked before the fleet prompt, with false passed here where the debit
             // flow passes true.
-            await this.CheckCashback(this.jm, false);
-            await this.FleetPromptAsync(this.jm).ConfigureAwait(false);
+            await this.CheckCashback(this.transactionFlowData, false);
+            await this.FleetPromptAsync(this.transactionFlowData).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -152,9 +152,9 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
         /// </summary>
         public override async Task StandardUserInteractAsync()
         {
-            Log.Debug("Initiating user interaction for USD Credit", this.jm);
+            Log.Debug("Initiating user interaction for USD Credit", this.transactionFlowData);
 
-            if (this.jm == null)
+            if (this.transactionFlowData == null)
             {
                 throw new TransactionFlowException(
                     "No transaction data exists.",
@@ -163,13 +163,13 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 
             if (!this.LaneContext.PinPad.IsConnected)
             {
-                Log.Warn("PIN pad is not connected", this.jm);
+                Log.Warn("PIN pad is not connected", this.transactionFlowData);
                 return;
             }
 
-            if (!this.jm.IsPinPadInteractiveMode)
+            if (!this.transactionFlowData.IsPinPadInteractiveMode)
             {
-                Log.Warn("Transaction is not in interactive mode.", this.jm);
+                Log.Warn("Transaction is not in interactive mode.", this.transactionFlowData);
                 return;
             }
 
@@ -177,7 +177,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             // get the card security code from the PIN pad. There are situations where
             // this won't be possible, which assumes the card security code would have already been
             // entered using the payment application.
-            var isKeyed = this.jm.EntryMode == TransactionDataEntryModeDto.Keyed;
+            var isKeyed = this.transactionFlowData.EntryMode == TransactionDataEntryModeDto.Keyed;
             var canRequestSecurityCode = false;
             if (!isKeyed || !this.LaneContext.PinPad.CanDoSecurityCodeEntry)
             {
@@ -208,7 +208,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             }
             else
             {
-                Log.Debug("Transaction is marked as being keyed, but the card data was not keyed card data.", this.jm);
+                Log.Debug("Transaction is marked as being keyed, but the card data was not keyed card data.", this.transactionFlowData);
 
                 throw new TransactionFlowException(
                     "Transaction is marked as being keyed, but the card data was not keyed card data.",
@@ -218,22 +218,22 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             Log.Debug(
                 $"Determining if Card Security Code (CSC) is needed. " +
                 $"[triPOS.config][Transaction][IsCscSupported]: [{this.LaneContext.Config.Transaction.IsCscSupported}]",
-                this.jm);
+                this.transactionFlowData);
             if (isKeyed && !canRequestSecurityCode && this.LaneContext.Config.Transaction.IsCscSupported)
             {
                 // Same security code decision as the non-standard path above.
-                this.jm.CardSecurityCodeData = await PinPadHelper.GetCardSecurityCodeAsync(this.LaneContext);
+                this.transactionFlowData.CardSecurityCodeData = await PinPadHelper.GetCardSecurityCodeAsync(this.LaneContext);
             }
 
             Log.Debug(
                 $"Determining if Address Verification System (AVS) is needed. " +
                 $"[triPOS.config][Transaction][CreditAvsEntryCondition]: [{this.LaneContext.Config.Transaction.CreditAvsEntryCondition}]",
-                this.jm);
+                this.transactionFlowData);
 
             // The standard path logs the AVS setting but never prompts for a postal code here;
             // that prompt comes only from the base pre-host step.
-            await this.StandardCheckCashback(this.jm, false);
-            await this.FleetPromptAsync(this.jm).ConfigureAwait(false);
+            await this.StandardCheckCashback(this.transactionFlowData, false);
+            await this.FleetPromptAsync(this.transactionFlowData).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -247,7 +247,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             // present; a whitespace-only code counts as missing.
             return this.LaneContext.PinPad.CanDoPostalCodeEntry
                    && this.CreditAvsConditionIsSatisfied(isKeyed)
-                   && string.IsNullOrWhiteSpace(this.jm.Address?.BillingPostalCode);
+                   && string.IsNullOrWhiteSpace(this.transactionFlowData.Address?.BillingPostalCode);
         }
 
         /// <summary>

@@ -34,11 +34,11 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
         /// </summary>
         public override async Task UserInteractAsync()
         {
-            Log.Debug("Initiating user interaction for USD Debit", this.jm);
+            Log.Debug("Initiating user interaction for USD Debit", this.transactionFlowData);
 
             // Keyed debit is refused before anything else, so card data is not examined for manual
             // entry.
-            if (this.jm.EntryMode == TransactionDataEntryModeDto.Keyed)
+            if (this.transactionFlowData.EntryMode == TransactionDataEntryModeDto.Keyed)
             {
                 throw new PinPadException(TransactionFlowStatus.Failed, ErrorMessages.DebitNotAllowed);
             }
@@ -65,9 +65,9 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
         /// </summary>
         public override async Task StandardUserInteractAsync()
         {
-            Log.Debug("Initiating user interaction for USD Debit", this.jm);
+            Log.Debug("Initiating user interaction for USD Debit", this.transactionFlowData);
 
-            if (this.jm.EntryMode == TransactionDataEntryModeDto.Keyed)
+            if (this.transactionFlowData.EntryMode == TransactionDataEntryModeDto.Keyed)
             {
                 throw new PinPadException(TransactionFlowStatus.Failed, ErrorMessages.DebitNotAllowed);
             }
@@ -83,7 +83,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             }
 
             await this.StandardConfirmCashbackAmountAsync();
-            await this.FleetPromptAsync(this.jm).ConfigureAwait(false);
+            await this.FleetPromptAsync(this.transactionFlowData).ConfigureAwait(false);
         }
 
         internal async Task ConfirmCashbackAmountAsync()
@@ -91,69 +91,69 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             // A non-debit transaction continues only when QuickChip data exists, marks a QuickChip
             // transaction and reports it as debit; otherwise cashback is skipped and its amount is
             // left unchanged.
-            if (!this.jm.IsTransactionDebit)
+            if (!this.transactionFlowData.IsTransactionDebit)
             {
                 // We can do cashback for quickchip transactions even if the qUickChipResponse says credit.
                 if (this.LaneContext.QuickChipData != null
                     && this.LaneContext.QuickChipData.QuickChip
                     && this.LaneContext.QuickChipData.IsTransactionDebit)
                 {
-                    Log.Debug("Quickchip debit transactions can do cashback.", this.jm);
+                    Log.Debug("Quickchip debit transactions can do cashback.", this.transactionFlowData);
                 }
                 else
                 {
-                    Log.Debug("Only debit cards being run as debit transactions can do cashback.", this.jm);
+                    Log.Debug("Only debit cards being run as debit transactions can do cashback.", this.transactionFlowData);
                     return;
                 }
             }
 
             // When cashback is disallowed or the transaction type is QuickChip, the amount is
             // forced to zero so no earlier value reaches the host.
-            if (!this.jm.IsCashbackAllowed || this.jm.TransactionType == TransactionType.QuickChip)
+            if (!this.transactionFlowData.IsCashbackAllowed || this.transactionFlowData.TransactionType == TransactionType.QuickChip)
             {
-                this.jm.CashbackAmount = 0.0M;
+                this.transactionFlowData.CashbackAmount = 0.0M;
 
-                Log.Debug("Configuration does not support cashback.", this.jm);
+                Log.Debug("Configuration does not support cashback.", this.transactionFlowData);
                 return;
             }
 
-            Log.Debug("Getting cashback amount.", this.jm);
+            Log.Debug("Getting cashback amount.", this.transactionFlowData);
 
             // True is passed here, where the credit flow passes false.
-            await this.CheckCashback(this.jm, true);
+            await this.CheckCashback(this.transactionFlowData, true);
         }
 
         internal async Task StandardConfirmCashbackAmountAsync()
         {
-            if (!this.jm.IsTransactionDebit)
+            if (!this.transactionFlowData.IsTransactionDebit)
             {
                 // We can do cashback for quickchip transactions even if the qUickChipResponse says credit.
                 if (this.LaneContext.QuickChipData != null
                     && this.LaneContext.QuickChipData.QuickChip
                     && this.LaneContext.QuickChipData.IsTransactionDebit)
                 {
-                    Log.Debug("Quickchip debit transactions can do cashback.", this.jm);
+                    Log.Debug("Quickchip debit transactions can do cashback.", this.transactionFlowData);
                 }
                 else
                 {
-                    Log.Debug("Only debit cards being run as debit transactions can do cashback.", this.jm);
+                    Log.Debug("Only debit cards being run as debit transactions can do cashback.", this.transactionFlowData);
                     return;
                 }
             }
 
             // Same zeroing rule as the non-standard path; only the cashback check called
             // afterwards differs.
-            if (!this.jm.IsCashbackAllowed || this.jm.TransactionType == TransactionType.QuickChip)
+            if (!this.transactionFlowData.IsCashbackAllowed || this.transactionFlowData.TransactionType == TransactionType.QuickChip)
             {
-                this.jm.CashbackAmount = 0.0M;
+                this.transactionFlowData.CashbackAmount = 0.0M;
 
-                Log.Debug("Configuration does not support cashback.", this.jm);
+                Log.Debug("Configuration does not support cashback.", this.transactionFlowData);
                 return;
             }
 
-            Log.Debug("Getting cashback amount.", this.jm);
+            Log.Debug("Getting cashback amount.", this.transactionFlowData);
 
-            await this.StandardCheckCashback(this.jm, true);
+            await this.StandardCheckCashback(this.transactionFlowData, true);
         }
     }
 }
