@@ -69,7 +69,7 @@ namespace TriPos.Pipeline.Settings
                     IsHealthcareSupported = Convert.ToBoolean(transactionNode.GetSingleNodeXmlValue(TransactionSettingsConstants.IsHealthcareSupportedXmlPath)),
                     IsTipAllowed = Convert.ToBoolean(transactionNode.GetSingleNodeXmlValue(TransactionSettingsConstants.IsTipAllowedXmlPath)),
                     MarketCode =  transactionNode.GetSingleNodeXmlValue(TransactionSettingsConstants.MarketCodeXmlPath).ParseToEnum<MarketCodeDto>(),
-                    MaximumCashbackAmount =(int) Convert.ToInt16(transactionNode.GetSingleNodeXmlValue(TransactionSettingsConstants.MaximumCashbackAmountXmlPath)),
+                    MaximumCashbackAmount = Convert.ToInt16(transactionNode.GetSingleNodeXmlValue(TransactionSettingsConstants.MaximumCashbackAmountXmlPath)),
                     SignatureFormat = transactionNode.GetSingleNodeXmlValue(TransactionSettingsConstants.SignatureFormatXmlPath).ParseToEnum<SignatureFormat>(),
                     TipSelections = transactionNode.GetSingleNodeXmlValue(TransactionSettingsConstants.TipSelectionsXmlPath),
                     IsFleetSupported = Convert.ToBoolean(transactionNode.GetSingleNodeXmlValue(TransactionSettingsConstants.IsFleetSupportedXmlPath)),

@@ -180,7 +180,7 @@ namespace TriPos.Pipeline.Processes.Transactions.BinLookup
         /// length 6 and BIN 411111, this is "1606411111000000". The key changes when the entry is
         /// uncompressed.
         /// </summary>
-        public string Key => string.Format("{0:D2}{1:D2}{2}", new object[] { (object)this.PanLength, (object)this.BinLength, (object)this.Bin });
+        public string Key => string.Format("{0:D2}{1:D2}{2}", this.PanLength, this.BinLength, this.Bin);
 
         public int PanLength { get; private set; }
 

@@ -394,8 +394,8 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
             {
                 // Debit becomes credit when the card ran neither a signature nor an online PIN
                 // CVM, or ran online PIN with no PIN captured.
-                if (((int)cvmPerformed & ((int)CvmPerformed.Signature | (int)CvmPerformed.OnlinePin)) == 0 ||
-                    (((int)cvmPerformed & (int)CvmPerformed.OnlinePin) != 0 && TransactionData.CardPinData == null))
+                if ((cvmPerformed & (CvmPerformed.Signature | CvmPerformed.OnlinePin)) == 0 ||
+                    ((cvmPerformed & CvmPerformed.OnlinePin) != 0 && TransactionData.CardPinData == null))
                 {
                     // convert converting to credit if receive NO_CVM or if host asks for online PIN and none entered.
                     // this was rejected by host in soft launch- host will convert to credit in case these cvm still prevent us from sending it off to the host

@@ -918,7 +918,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
         {
             // Only USD and CAD get the gift flow. Any other currency throws, and the message
             // includes the enum name and its numeric value.
-            if ((int)transactionCurrencyCode == (int)CurrencyCodeDto.Usd || transactionCurrencyCode == CurrencyCodeDto.Cad)
+            if (transactionCurrencyCode == CurrencyCodeDto.Usd || transactionCurrencyCode == CurrencyCodeDto.Cad)
             {
                 return new GiftCardFlow(this.LaneContext, this.Host, this.TransactionData, this.CardData);
             }
