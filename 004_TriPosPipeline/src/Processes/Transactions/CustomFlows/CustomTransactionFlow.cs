@@ -204,7 +204,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 LaneContext.LaneStatus = LaneStatus.PinPad;
                 returnValue = await LaneContext.PinPad.FinalizeTransactionAsync(finalizeTransactionEvent, getSignatureEntryBeginningEvent);
 
-                // A pad that cannot capture signatures is recorded as NotCaptured after
+                // A pad that cannot capture signatures is recorded as a pad error after
                 // finalizing. This overwrites whatever status the pad returned.
                 if (transactionFlowData.SignatureStatusCodeDto.SignatureIsRequired() && !LaneContext.PinPad.CanDoSignatureEntry)
                 {

@@ -960,7 +960,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 			}
 			catch (PinPadException exception)
 			{
-				// A pad error yields NotCapturedDueToError instead of throwing, so callers still
+				// A pad error yields SignatureRequiredPinPadError instead of throwing, so callers still
 				// get a result with a signature status.
 				finalizedTransactionData = new FinalizedTransactionData { SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError };
 
