@@ -2,9 +2,9 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 // ReSharper disable All
-using jlf = Welsavo.TriPos.Validation.Contracts.Logic.Guard;
-using cex = Welsavo.TriPos.Crypto.Contracts.Exceptions;
-using cmx = Welsavo.TriPos.Crypto.Sha512.Const.Sha512Messages;
+using Welsavo.TriPos.Crypto.Contracts.Exceptions;
+using Welsavo.TriPos.Crypto.Sha512.Const;
+using Welsavo.TriPos.Validation.Contracts.Logic;
 
 namespace Welsavo.TriPos.Crypto.Sha512.Hashing
 {
@@ -14,8 +14,8 @@ namespace Welsavo.TriPos.Crypto.Sha512.Hashing
 
         public bool Create(string inputFilename, string signatureFilename = "")
         {
-            jlf.ThrowIfNullOrEmpty(inputFilename, "inputFilename");
-            jlf.ThrowIfFileNotFound(inputFilename, "inputFilename");
+            Guard.ThrowIfNullOrEmpty(inputFilename, "inputFilename");
+            Guard.ThrowIfFileNotFound(inputFilename, "inputFilename");
 
             FileInfo fileInfo = new FileInfo(inputFilename);
             SHA512 sha = SHA512.Create();
@@ -34,10 +34,10 @@ namespace Welsavo.TriPos.Crypto.Sha512.Hashing
 
         public bool Validate(string inputFilename, string signatureFilename)
         {
-            jlf.ThrowIfNullOrEmpty(inputFilename, "inputFilename");
-            jlf.ThrowIfNullOrEmpty(signatureFilename, "signatureFilename");
-            jlf.ThrowIfFileNotFound(inputFilename, "inputFilename");
-            jlf.ThrowIfFileNotFound(signatureFilename, "signatureFilename");
+            Guard.ThrowIfNullOrEmpty(inputFilename, "inputFilename");
+            Guard.ThrowIfNullOrEmpty(signatureFilename, "signatureFilename");
+            Guard.ThrowIfFileNotFound(inputFilename, "inputFilename");
+            Guard.ThrowIfFileNotFound(signatureFilename, "signatureFilename");
 
             SHA512 sha = SHA512.Create();
             byte[] inputHash = sha.ComputeHash(File.ReadAllBytes(inputFilename));
@@ -46,12 +46,12 @@ namespace Welsavo.TriPos.Crypto.Sha512.Hashing
 
             if (signatureData.Length != inputHash.Length)
             {
-                throw new cex.HashException(cmx.SignatureVerificationMismatch(inputFilename, signatureFilename));
+                throw new HashException(Sha512Messages.SignatureVerificationMismatch(inputFilename, signatureFilename));
             }
 
             if(signatureData.Where((t, index) => t != inputHash[index]).Any())
             {
-                throw new cex.HashException(cmx.SignatureVerificationMismatch(inputFilename, signatureFilename));
+                throw new HashException(Sha512Messages.SignatureVerificationMismatch(inputFilename, signatureFilename));
             }
 
             return true;
@@ -59,8 +59,8 @@ namespace Welsavo.TriPos.Crypto.Sha512.Hashing
 
         public bool Validate(MemoryStream inputFileStream, MemoryStream signatureFileStream)
         {
-            jlf.ThrowIfNull(inputFileStream, "inputFileStream");
-            jlf.ThrowIfNull(signatureFileStream, "signatureFileStream");
+            Guard.ThrowIfNull(inputFileStream, "inputFileStream");
+            Guard.ThrowIfNull(signatureFileStream, "signatureFileStream");
 
             SHA512 sha = SHA512.Create();
             byte[] inputHash = sha.ComputeHash(inputFileStream.ToArray());
@@ -69,12 +69,12 @@ namespace Welsavo.TriPos.Crypto.Sha512.Hashing
             
             if (signatureData.Length != inputHash.Length)
             {
-                throw new cex.HashException(cmx.SignatureVerificationMismatch("inputFileStream", "signatureFileStream"));
+                throw new HashException(Sha512Messages.SignatureVerificationMismatch("inputFileStream", "signatureFileStream"));
             }
 
             if (signatureData.Where((t, index) => t != inputHash[index]).Any())
             {
-                throw new cex.HashException(cmx.SignatureVerificationMismatch("inputFileStream", "signatureFileStream"));
+                throw new HashException(Sha512Messages.SignatureVerificationMismatch("inputFileStream", "signatureFileStream"));
             }
 
             return true;
