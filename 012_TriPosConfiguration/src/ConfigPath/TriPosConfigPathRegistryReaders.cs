@@ -51,9 +51,7 @@ namespace TriPos.Configuration.ConfigPath
         {
             // Registry.GetValue returns null when the key or value is missing; a value that is not
             // a string also becomes null.
-            Object val = Registry.GetValue(registryPath, subKeyName, null);
-
-            return val as string;
+            return Registry.GetValue(registryPath, subKeyName, null) as string;
         }
 
         protected bool TryGetTriPosConfigPath(out string validPathResult, string registryPath, string registrySubKeyName)

@@ -11,8 +11,7 @@ namespace Welsavo.TriPos.BinTable.Contracts.Const
         {
             // The format puts the file path first, then the member name, then the line, e.g. "at
             // C:\src\A.cs:Run:42".
-            var result = string.Format("at {0}:{1}:{2}", callerFilePath, callerName, callerLine);
-            return result;
+            return string.Format("at {0}:{1}:{2}", callerFilePath, callerName, callerLine);
         }
     }
 }

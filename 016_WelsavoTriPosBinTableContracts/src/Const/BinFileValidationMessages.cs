@@ -11,8 +11,7 @@ namespace Welsavo.TriPos.BinTable.Contracts.Const
         public static string GetCallerString(string callerName, string callerFilePath, int callerLine)
         {
             // Same layout as the comparison messages: path, then member name, then line number.
-            string result = string.Format("at {0}:{1}:{2}", callerFilePath, callerName, callerLine);
-            return result;
+            return string.Format("at {0}:{1}:{2}", callerFilePath, callerName, callerLine);
         }
     }
 }
