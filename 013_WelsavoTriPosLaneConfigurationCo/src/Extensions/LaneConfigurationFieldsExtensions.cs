@@ -86,9 +86,7 @@ namespace Welsavo.TriPos.LaneConfiguration.Contracts.Extensions
             laneConfigurationSettings.IsFleetSupported = Convert.ToBoolean(laneConfigurationFields.IsFleetSupported);
             laneConfigurationSettings.LaneLockingEnabled = Convert.ToBoolean(laneConfigurationFields.LaneLockingEnabled);
             laneConfigurationSettings.IsDynamicCurrencyConversionEnabled = Convert.ToBoolean(laneConfigurationFields.IsDynamicCurrencyConversionEnabled);
-            // ToString on a string returns the same text, and the null-conditional keeps null as
-            // null.
-            laneConfigurationSettings.PinPadType = laneConfigurationFields.PinPadType?.ToString();
+            laneConfigurationSettings.PinPadType = laneConfigurationFields.PinPadType;
             laneConfigurationSettings.IsAmexDebitAllowed = Convert.ToBoolean(laneConfigurationFields.IsAmexDebitAllowed);
             // The settings object is new on each call, so changes to it never reach the source
             // fields.

@@ -77,7 +77,7 @@ namespace Welsavo.TriPos.LaneConfiguration.Contracts.Extensions
             laneConfigurationFields.IsFleetSupported = laneConfigurationSettings.IsFleetSupported?.ToString();
             laneConfigurationFields.LaneLockingEnabled = laneConfigurationSettings.LaneLockingEnabled?.ToString();
             laneConfigurationFields.IsDynamicCurrencyConversionEnabled = laneConfigurationSettings?.IsDynamicCurrencyConversionEnabled?.ToString();
-            laneConfigurationFields.PinPadType = laneConfigurationSettings.PinPadType?.ToString();
+            laneConfigurationFields.PinPadType = laneConfigurationSettings.PinPadType;
             laneConfigurationFields.IsAmexDebitAllowed= laneConfigurationSettings.IsAmexDebitAllowed?.ToString(); 
             return laneConfigurationFields;
         }
