@@ -115,8 +115,8 @@ namespace DisplaySignature
 
             // The bounds start at the opposite short extremes, so the first decoded point sets
             // both min and max.
-            minimumSignaturePoint = new SignaturePoint(32767, 32767);
-            maximumSignaturePoint = new SignaturePoint(-32768, -32768);
+            minimumSignaturePoint = new SignaturePoint(short.MaxValue, short.MaxValue);
+            maximumSignaturePoint = new SignaturePoint(short.MinValue, short.MinValue);
 
             var previousSignaturePoint = SignaturePoint.Empty;
 
@@ -200,8 +200,8 @@ namespace DisplaySignature
 
             var points = new List<SignaturePoint>();
 
-            minimumSignaturePoint = new SignaturePoint(32767, 32767);
-            maximumSignaturePoint = new SignaturePoint(-32768, -32768);
+            minimumSignaturePoint = new SignaturePoint(short.MaxValue, short.MaxValue);
+            maximumSignaturePoint = new SignaturePoint(short.MinValue, short.MinValue);
 
             var point = SignaturePoint.Empty;
 
