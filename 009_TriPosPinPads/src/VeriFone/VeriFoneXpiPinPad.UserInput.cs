@@ -655,19 +655,19 @@ namespace TriPos.PinPads.VeriFone
         {
             if (WaitForCardToBeRemoved)
             {
-                // The wait is limited by UserInputTimeout here. It is then capped again in seconds
-                // by GetInputTimeoutInSeconds.
+                // The wait is limited by UserInputTimeout here. It is then capped again
+                // by GetInputTimeoutInMilliseconds.
                 var cardRemoved = await WaitForCardToBeRemovedAsync(UserInputTimeout, true).ConfigureAwait(false);
                 return cardRemoved;
             }
             return false;
         }
 
-        private int GetInputTimeoutInSeconds(int timeoutInSeconds)
+        private int GetInputTimeoutInMilliseconds(int timeoutInMilliseconds)
         {
-            // The caller's value is treated as seconds and capped at
-            // UserInputTimeoutForCardRemoveInSeconds.
-            return Math.Min(timeoutInSeconds, UserInputTimeoutForCardRemoveInSeconds);
+            // The caller's value, in milliseconds, is capped at
+            // UserInputTimeoutForCardRemoveInMilliseconds.
+            return Math.Min(timeoutInMilliseconds, UserInputTimeoutForCardRemoveInMilliseconds);
         }
 
         public override async Task<bool> WaitForCardToBeRemovedAsync(int timeout, bool beep = true)
@@ -686,7 +686,7 @@ namespace TriPos.PinPads.VeriFone
                 // I020 waits for the card to be removed. The response reads as removed only when
                 // the character right after the I02 header is "0". A null response, a short
                 // response, the wrong header or a timeout is logged and returns false.
-                var response = await WriteReadPacketAsync("I020", GetInputTimeoutInSeconds(timeout))
+                var response = await WriteReadPacketAsync("I020", GetInputTimeoutInMilliseconds(timeout))
                     .ConfigureAwait(false);
                 if (response == null)
                 {

@@ -40,7 +40,7 @@ namespace TriPos.PinPads.VeriFone
         /// <summary>
         /// Ninety second timeout for detecting card removal
         /// </summary>
-        private const int UserInputTimeoutForCardRemoveInSeconds = 90000;
+        private const int UserInputTimeoutForCardRemoveInMilliseconds = 90000;
 
         /// <summary>
         /// Wait for S95 prompt to be dismissed
