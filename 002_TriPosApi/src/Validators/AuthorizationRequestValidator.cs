@@ -29,7 +29,7 @@ namespace TriPos.Api.Validators
             When(request => request.TransactionAmount != null, () =>
             {
                 // Zero is accepted; "0.00" passes and "-1" fails.
-                RuleFor(request => request.TransactionAmount).Must(x => { decimal amount; return decimal.TryParse(x, out amount) && amount >= 0; }).WithMessage(ExceptionMessages.TransactionAmountRequired);
+                RuleFor(request => request.TransactionAmount).Must(x => decimal.TryParse(x, out decimal amount) && amount >= 0).WithMessage(ExceptionMessages.TransactionAmountRequired);
             });
 
             When(request => request.EstimatedAmountIndicator != null, () =>

@@ -24,11 +24,7 @@ namespace TriPos.Api.Validators
             When(request => request.TransactionAmount != null, () =>
             {
                 RuleFor(request => request.TransactionAmount)
-                    .Must(x =>
-                    {
-                        decimal amount;
-                        return decimal.TryParse(x, out amount) && amount >= 0;
-                    })
+                    .Must(x => decimal.TryParse(x, out decimal amount) && amount >= 0)
                     .WithMessage(ExceptionMessages.TransactionAmountRequired);
             });
         }

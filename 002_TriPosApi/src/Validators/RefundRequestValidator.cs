@@ -29,7 +29,7 @@ namespace TriPos.Api.Validators
       {
         // decimal.TryParse uses the current culture and rejects text that is not a number; zero
         // passes, negatives fail.
-        RuleFor(request => request.TransactionAmount).Must(x => { decimal amount; return decimal.TryParse(x, out amount) && amount >= 0; }).WithMessage(ExceptionMessages.TransactionAmountRequired);
+        RuleFor(request => request.TransactionAmount).Must(x => decimal.TryParse(x, out decimal amount) && amount >= 0).WithMessage(ExceptionMessages.TransactionAmountRequired);
       });
 
       When(request => !string.IsNullOrWhiteSpace(request.GetTokenType), () =>
