@@ -37,18 +37,6 @@ namespace TriPos.Shared.Common
 		/// <summary>
 		/// Gets (from EMV Tags) the Track2Equivalent string and masks Account Number.
 		/// </summary>
-		public string MaskedTrack2Equivalent { get { return MaskAccountNumber(this.Track2Equivalent); } }
-
-		private static string MaskAccountNumber(string track2)
-		{
-			if (string.IsNullOrEmpty(track2))
-			{
-				return track2;
-			}
-
-			int separator = track2.IndexOfAny(new[] { '=', 'D', 'd' });
-			int end = separator < 0 ? track2.Length : separator;
-			return track2.Substring(0, end).Mask(6, 4) + track2.Substring(end);
-		}
+		public string MaskedTrack2Equivalent { get { return this.Track2Equivalent.MaskTrack2AccountNumber(); } }
 	}
 }

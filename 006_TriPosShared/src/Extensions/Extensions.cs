@@ -822,6 +822,22 @@ namespace TriPos.Shared.Extensions
             return retval.ToString();
         }
 
+        /// <summary>
+        /// Masks the account number of a track 2 (or track 2 equivalent) string, up to its separator, keeping the first six
+        /// and last four digits; the rest of the track is kept as it is.
+        /// </summary>
+        public static string MaskTrack2AccountNumber(this string track2)
+        {
+            if (string.IsNullOrEmpty(track2))
+            {
+                return track2;
+            }
+
+            int separator = track2.IndexOfAny(new[] { '=', 'D', 'd' });
+            int end = separator < 0 ? track2.Length : separator;
+            return track2.Substring(0, end).Mask(6, 4) + track2.Substring(end);
+        }
+
         /// <remarks>May throw ArgumentNullException, ArgumentOutOfRangeException, or ApplicationException</remarks>
         public static string[] Split(this string value, string vDelim)
         {
