@@ -116,8 +116,9 @@ namespace TriPos.Api.Services
                             throw new RequestValidationException(ExceptionMessages.InvalidValueIsCscSupported);
                         }
 
-                        // This writes the raw request string into the shared lane config, so later
-                        // requests on the same lane see it too.
+                        // The raw request string goes into this request's own copy of the
+                        // transaction settings, so the shared configuration keeps its value.
+                        lane.Config.Transaction = lane.Config.Transaction.CloneShallow();
                         lane.Config.Transaction.IsCscSupportedBacking = request.IsCscSupported;
                     }
                     

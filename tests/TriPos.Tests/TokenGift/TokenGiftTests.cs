@@ -111,17 +111,33 @@ namespace TriPos.Tests.TokenGift
             }
         }
 
-        /// <summary>Without food stamp support in the transaction settings the voucher stops in the pipeline with the code's own answer.</summary>
+        /// <summary>
+        /// Without food stamp support in the transaction settings the voucher stops in the pipeline with the code's own answer.
+        /// The request's isCscSupported is for that request alone: transaction settings saved after it keep the configured one.
+        /// </summary>
         [Fact]
         public void EbtVoucherIsRefusedWithoutFoodStampSupport()
         {
             var sent = program.Gateway.Requests.Count;
 
-            var answer = Send(HttpMethod.Post, "api/v1/ebtVoucher", "{\"laneId\":1,\"transactionAmount\":\"4.00\",\"voucherNumber\":\"123456789012345\",\"approvalNumber\":\"123456\"}");
+            var answer = Send(HttpMethod.Post, "api/v1/ebtVoucher", "{\"laneId\":1,\"transactionAmount\":\"4.00\",\"voucherNumber\":\"123456789012345\",\"approvalNumber\":\"123456\",\"isCscSupported\":\"true\"}");
 
             Assert.Contains("isEbtFoodStampSupported flag is not enabled", answer.Item2);
             Assert.Contains("\"isApproved\":false", answer.Item2);
             Assert.DoesNotContain(program.Gateway.Requests.Skip(sent), r => r.Contains("<EBTVoucher "));
+
+            var original = File.ReadAllText(ConfigPath);
+            var saved = program.Send(HttpMethod.Put, "api/v1/configuration/transaction",
+                "{\"allowPartialApprovals\":false,\"confirmOriginalAmount\":false,\"creditAvsEntryCondition\":\"Never\",\"checkForDuplicateTransactions\":false," +
+                "\"currencyCode\":\"Usd\",\"isCashBackAllowed\":false,\"isDebitSupported\":false,\"isEmvSupported\":false,\"isGiftSupported\":true," +
+                "\"isEbtFoodStampSupported\":true,\"isEbtCashBenefitSupported\":false,\"confirmConvenienceFeeAmount\":false,\"isTipAllowed\":false," +
+                "\"marketCode\":\"Retail\",\"creditSaleSignatureThresholdAmount\":0,\"signatureFormat\":\"PointsLittleEndian\",\"maximumCashbackAmount\":0," +
+                "\"emvFallbackAllowed\":\"AllowAfterChipError\",\"cardReadRetries\":3,\"store\":{\"storeMode\":\"PerRequest\",\"unprocessedTotalAmountLimit\":100}," +
+                "\"forward\":{\"forwardMode\":\"PerRequest\"},\"isDynamicCurrencyConversionEnabled\":false,\"isAmexDebitAllowed\":false}");
+            File.WriteAllText(ConfigPath, original);
+            program.Send(HttpMethod.Put, "api/v1/configuration/server", "{\"listeningPort\":\"" + Regex.Match(original, "<listeningPort>(\\d+)</listeningPort>").Groups[1].Value + "\",\"useHttps\":\"false\"}");
+            File.WriteAllText(ConfigPath, original);
+            Assert.Contains("\"isCscSupported\":false", saved.Item2);
         }
 
         [Theory]
