@@ -12,19 +12,19 @@ namespace Welsavo.TriPos.Validation.Contracts.Validations
 {
     /// <summary>
     /// Base for models that validate themselves: each registered FluentValidation validator is run
-    /// against this instance, and failures build up across calls.
+    /// against this instance, and each run reports its own failures.
     /// </summary>
     public class ModelValidation : IModelValidation
     {
         private readonly IValidator _defaultValidator;
         /// <summary>
-        /// Set once any validator fails and never reset, so a later call still reports failure even
-        /// if the model has since become valid.
+        /// Set once any validator fails; reset when a run starts, so a model that has since become
+        /// valid is reported valid.
         /// </summary>
         private bool _isFailure;
         /// <summary>
-        /// Messages are appended on every run and never cleared, so calling Validate twice repeats
-        /// each message; the same list instance is returned to callers.
+        /// Cleared when a run starts, then filled with that run's messages; the same list instance
+        /// is returned to callers.
         /// </summary>
         private readonly List<string> _failureList = new();
         private readonly IList<IValidator> _validatorList = new List<IValidator>();
@@ -80,6 +80,9 @@ namespace Welsavo.TriPos.Validation.Contracts.Validations
                 return (Response: true, Failures: _failureList);
             }
 
+            _isFailure = false;
+            _failureList.Clear();
+
             // Every validator runs even after one fails, so the list holds the failures of all of
             // them.
             foreach (var validator in _validatorList)
@@ -119,6 +122,9 @@ namespace Welsavo.TriPos.Validation.Contracts.Validations
             {
                 return (Response: true, Failures: _failureList);
             }
+
+            _isFailure = false;
+            _failureList.Clear();
 
             foreach (var validator in _validatorList)
             {

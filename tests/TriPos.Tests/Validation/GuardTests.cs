@@ -48,6 +48,22 @@ namespace TriPos.Tests.Validation
         }
 
         [Fact]
+        public async Task Model_corrected_after_a_failed_validation_validates()
+        {
+            var card = new Card();
+            Assert.False(card.Validate(throwExceptions: false).Response);
+            card.Number = "4111";
+            Assert.True(card.Validate().Response);
+
+            card.Number = null;
+            Assert.False((await card.ValidateAsync(throwExceptions: false)).Response);
+            card.Number = "4111";
+            var (valid, failures) = await card.ValidateAsync();
+            Assert.True(valid);
+            Assert.Empty(failures);
+        }
+
+        [Fact]
         public async Task Model_validation_cancelled_before_it_runs_does_not_report_the_model_valid()
         {
             await Assert.ThrowsAnyAsync<OperationCanceledException>(() => new Card().ValidateAsync(false, new CancellationToken(true)));
