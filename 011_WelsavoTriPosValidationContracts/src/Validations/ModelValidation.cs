@@ -16,7 +16,7 @@ namespace Welsavo.TriPos.Validation.Contracts.Validations
     /// </summary>
     public class ModelValidation : IModelValidation
     {
-        private readonly IValidator _defaultValidator;
+        private IValidator _defaultValidator;
         /// <summary>
         /// Set once any validator fails; reset when a run starts, so a model that has since become
         /// valid is reported valid.
@@ -58,13 +58,14 @@ namespace Welsavo.TriPos.Validation.Contracts.Validations
         }
 
         /// <summary>
-        /// The field _defaultValidator is not updated, so RemoveDefaultValidator afterwards removes
-        /// the earlier validator and not this one.
+        /// The new validator replaces the default, so RemoveDefaultValidator afterwards removes this
+        /// one.
         /// </summary>
         public void SetDefaultValidator(IValidator validator)
         {
             _validatorList.Remove(_defaultValidator);
             _validatorList.Add(validator);
+            _defaultValidator = validator;
         }
 
         public (bool Response, IList<string> Failures) Validate( 

@@ -64,6 +64,16 @@ namespace TriPos.Tests.Validation
         }
 
         [Fact]
+        public void Model_default_validator_set_anew_is_the_one_removed()
+        {
+            var card = new Card();
+            card.SetDefaultValidator(new CardValidator());
+            card.RemoveDefaultValidator();
+
+            Assert.True(card.Validate().Response);
+        }
+
+        [Fact]
         public async Task Model_validation_cancelled_before_it_runs_does_not_report_the_model_valid()
         {
             await Assert.ThrowsAnyAsync<OperationCanceledException>(() => new Card().ValidateAsync(false, new CancellationToken(true)));
