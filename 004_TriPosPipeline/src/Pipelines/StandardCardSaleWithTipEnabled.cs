@@ -42,7 +42,7 @@ namespace TriPos.Pipeline.Pipelines
     /// </summary>
     protected override void InitializePipelineData(CardSaleTransactionPipelineDto data)
     {
-      data.TransactionType = TransactionType.CreditSale;
+      data.TransactionType = TransactionType.CardSale;
       data.ApplicationSection = InitializationData.Application;
       data.Credentials = InitializationData.Credentials;
       data.Lane = InitializationData.Lane;

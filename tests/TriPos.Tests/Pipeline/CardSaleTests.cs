@@ -6,11 +6,15 @@ using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using PaymentGatewayStub;
+using TriPos.Pipeline.Common;
+using TriPos.Pipeline.Pipelines;
 using TriPos.Pipeline.Pipelines.Dto;
 using TriPos.Pipeline.Pipelines.Operations;
 using TriPos.SelfHostService;
 using TriPos.Shared.Common;
+using TriPos.Shared.Configuration;
 using TriPos.Shared.Models;
 using Xunit;
 
@@ -141,6 +145,30 @@ namespace TriPos.Tests.Pipeline
             Assert.Equal("4895280000000006", swiped.AccountNumber);
             Assert.Equal("12", swiped.ExpirationMonth);
             Assert.Equal("25", swiped.ExpirationYear);
+        }
+
+        /// <summary>Lane 1 of a triPOS.config with the Null pad, as the lane provider builds it.</summary>
+        private static LaneContext Lane()
+        {
+            var master = new MasterConfig();
+            master.Lanes.SerialLanes.Add(new LaneConfig { LaneId = 1, PinPad = new PinPadConfig { Driver = "Null", ComPort = "COM1", Parity = "None", StopBits = "One", Handshake = "None" } });
+            return new LaneContext(new RequestBaseDto { LaneId = 1 }, master) { QuickChipData = new QuickChipData() };
+        }
+
+        /// <summary>The standardized sale pipelines give a sale the card sale type the card sale pipeline gives, not the credit
+        /// sale type, whatever the payment type.</summary>
+        [Theory]
+        [InlineData(typeof(StandardCardSalePipeline))]
+        [InlineData(typeof(StandardCardSaleWithTipEnabled))]
+        [InlineData(typeof(StandardPRQCCardSalePipeline))]
+        public async Task StandardSalePipelinesTypeADebitSaleAsACardSale(Type pipelineType)
+        {
+            var pipeline = (CardSalePipelineBase)Activator.CreateInstance(pipelineType);
+            pipeline.InitializePipeline(new CardSaleInitializeDto { Lane = Lane(), PaymentType = PaymentType.Debit });
+
+            var data = await pipeline.ExecuteAsync();
+
+            Assert.Equal(TransactionType.CardSale, data.TransactionType);
         }
     }
 }
