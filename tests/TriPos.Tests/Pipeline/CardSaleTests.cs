@@ -8,13 +8,17 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using PaymentGatewayStub;
+using TriPos.PinPads.Test;
+using TriPos.Pipeline;
 using TriPos.Pipeline.Common;
 using TriPos.Pipeline.Pipelines;
 using TriPos.Pipeline.Pipelines.Dto;
 using TriPos.Pipeline.Pipelines.Operations;
+using TriPos.Pipeline.Processes.Transactions;
 using TriPos.SelfHostService;
 using TriPos.Shared.Common;
 using TriPos.Shared.Configuration;
+using TriPos.Shared.Messaging;
 using TriPos.Shared.Models;
 using Xunit;
 
@@ -147,6 +151,12 @@ namespace TriPos.Tests.Pipeline
             Assert.Equal("25", swiped.ExpirationYear);
         }
 
+        /// <summary>A step that does nothing, standing in for the storing steps around the one under test.</summary>
+        private sealed class NoStep<T> : Operation<T> where T : class
+        {
+            public override Task ExecuteAsync(T data) => Task.CompletedTask;
+        }
+
         /// <summary>Lane 1 of a triPOS.config with the Null pad, as the lane provider builds it.</summary>
         private static LaneContext Lane()
         {
@@ -169,6 +179,20 @@ namespace TriPos.Tests.Pipeline
             var data = await pipeline.ExecuteAsync();
 
             Assert.Equal(TransactionType.CardSale, data.TransactionType);
+        }
+
+        /// <summary>A sale stored for later ("store") and completed locally is approved for its own amount.</summary>
+        [Fact]
+        public async Task SaleCompletedLocallyForStoringIsApprovedForItsAmount()
+        {
+            var data = new CardSaleTransactionPipelineDto { Lane = Lane(), Action = "store", TransactionType = TransactionType.CardSale, OriginalAmount = 12.34m, EntryMode = TransactionDataEntryModeDto.Swiped, SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureNotRequiredByPaymentType };
+            data.Lane.PinPad = new NullPinPad();
+            data.CustomFlow = new TransactionFlowFactory(new StandarizedFlowFeatureFlag(false)).GetCreditFlow(CurrencyCodeDto.Usd, data, null);
+
+            await new CompleteEmvTransactionOperation(new NoStep<IStoreAndForwardDto>(), new NoStep<IStorableTransaction>(), new HostConnectionStatus()).ExecuteAsync(data);
+
+            Assert.Equal(OfflineProcessingResult.Successful, data.PostHostProcessingResult);
+            Assert.Equal(12.34m, data.HostResponse.HostApprovedAmount);
         }
     }
 }

@@ -215,7 +215,7 @@ namespace TriPos.Pipeline.Pipelines.Operations
             return new HostResponse
                        {
                            HostApprovalNumber = string.Empty,
-                           HostApprovedAmount = 1.0m,
+                           HostApprovedAmount = data.TotalAmount,
                            HostCardLogo = Common.CardLogo.Get(data.AccountNumber),
                            EmvTags = emvTags,
                            HostPaymentAccountId = string.Empty,
