@@ -14,6 +14,7 @@ using TriPos.Pipeline.Common;
 using TriPos.Pipeline.Pipelines;
 using TriPos.Pipeline.Pipelines.Dto;
 using TriPos.Pipeline.Pipelines.Operations;
+using TriPos.Pipeline.Pipelines.Signature;
 using TriPos.Pipeline.Processes.Transactions;
 using TriPos.SelfHostService;
 using TriPos.Shared.Common;
@@ -193,6 +194,21 @@ namespace TriPos.Tests.Pipeline
 
             Assert.Equal(OfflineProcessingResult.Successful, data.PostHostProcessingResult);
             Assert.Equal(12.34m, data.HostResponse.HostApprovedAmount);
+        }
+
+        /// <summary>The market-code-for-pre-authorization-only option gives a sale (the card asking for a signature) or a void
+        /// its default signature status instead of failing.</summary>
+        [Theory]
+        [InlineData(TransactionType.Sale, true, SignatureStatusCodeDto.SignatureRequired)]
+        [InlineData(TransactionType.Void, false, SignatureStatusCodeDto.SignatureNotRequiredByPaymentType)]
+        public void MarketCodeForPreAuthOnlyGivesOtherTransactionsTheirDefault(TransactionType type, bool cardAsksForSignature, SignatureStatusCodeDto expected)
+        {
+            var data = new CardSaleTransactionPipelineDto { TransactionType = type, PaymentType = PaymentType.Credit, PromptForSignature = TransactionDataSignaturePromptOptionDto.UseMarketCodeDescriptionForPreAuthOnly };
+            var factory = new SignaturePromptFactory(new LaneContext());
+
+            var prompt = cardAsksForSignature ? factory.GetPrompt(data, CvmPerformed.Signature) : factory.GetPrompt(data);
+
+            Assert.Equal(expected, prompt.GetStatus());
         }
     }
 }

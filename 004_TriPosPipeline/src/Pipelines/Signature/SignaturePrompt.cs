@@ -29,11 +29,13 @@ namespace TriPos.Pipeline.Pipelines.Signature
 
             SignatureStatusCodeDto codeDto;
             var config = ConfigSignaturePromptOption;
-            // Any option not listed here, including UseMarketCodeDescriptionForPreAuthOnly, throws
-            // rather than falling back to a default.
+            // Outside a pre-authorization, UseMarketCodeDescriptionForPreAuthOnly gives the default
+            // as UseMarketCodeDescription does. Any option not listed here throws rather than
+            // falling back to a default.
             switch (config)
             {
                 case TransactionDataSignaturePromptOptionDto.UseMarketCodeDescription:
+                case TransactionDataSignaturePromptOptionDto.UseMarketCodeDescriptionForPreAuthOnly:
 
                     codeDto = DefaultStatusCode;
                     break;
