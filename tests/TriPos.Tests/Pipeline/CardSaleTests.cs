@@ -196,6 +196,19 @@ namespace TriPos.Tests.Pipeline
             Assert.Equal(12.34m, data.HostResponse.HostApprovedAmount);
         }
 
+        /// <summary>When the post-host step fails (here it has no host answer to finish), a signature still required is recorded
+        /// as a PIN pad error, as the pre-read completion does, so no signature is asked after the cancel.</summary>
+        [Fact]
+        public async Task FailedPostHostStepRecordsARequiredSignatureAsAPadError()
+        {
+            var data = new CardSaleTransactionPipelineDto { Lane = new LaneContext(), TransactionType = TransactionType.CardSale, SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequired };
+            data.CustomFlow = new TransactionFlowFactory(new StandarizedFlowFeatureFlag(false)).GetCreditFlow(CurrencyCodeDto.Usd, data, null);
+
+            await new PinPadPostHostProcessingOperation().ExecuteAsync(data);
+
+            Assert.Equal(SignatureStatusCodeDto.SignatureRequiredPinPadError, data.SignatureStatusCodeDto);
+        }
+
         /// <summary>The market-code-for-pre-authorization-only option gives a sale (the card asking for a signature) or a void
         /// its default signature status instead of failing.</summary>
         [Theory]

@@ -33,11 +33,11 @@ namespace TriPos.Pipeline.Pipelines.Operations
             {
                 Log.Error(String.Format(ErrorMessages.DeviceConnectionLost, data.Lane.Config?.LaneId), exception, data);
                 await PinPadHelper.CancelTransactionAsync(data.Lane, TransactionFlowStatus.ConnectionError).ConfigureAwait(false);
-                // A required signature stays required after the cancellation, so the signature
-                // prompt is not skipped.
+                // A pending signature requirement is switched to a PIN pad error, so the response
+                // does not ask for a signature that cannot be taken.
                 if (data.SignatureStatusCodeDto.SignatureIsRequired())
                 {
-                    data.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequired;
+                    data.SignatureStatusCodeDto = SignatureStatusCodeDto.SignatureRequiredPinPadError;
                 }
             }
         }
