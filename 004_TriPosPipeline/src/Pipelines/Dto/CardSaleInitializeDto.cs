@@ -36,9 +36,9 @@ namespace TriPos.Pipeline.Pipelines.Dto
 		public bool ConfirmOriginalAmount { get; set; }
 
 		/// <summary>
-		/// Get-only with no initializer, so it is always false whatever CashbackOptions holds.
+		/// True when the cashback options offer selection amounts or manual entry.
 		/// </summary>
-		public bool IsCashbackAllowed { get; }
+		public bool IsCashbackAllowed => CashbackOptions != null && (!string.IsNullOrWhiteSpace(CashbackOptions.SelectionAmounts) || CashbackOptions.ManualEntry != null);
 		public decimal CashbackAmount { get; set; }
 		public CashbackOptionsDto CashbackOptions { get; set; }
 		public decimal RequestedCashbackAmount { get; set; }
