@@ -1,8 +1,13 @@
 using System;
+using System.Threading.Tasks;
 using TriPos.Pipeline.Common;
 using TriPos.Pipeline.Pipelines.Dto;
 using TriPos.Pipeline.Processes.Transactions;
+using TriPos.Pipeline.Processes.Transactions.CustomFlows;
+using TriPos.PinPads.BeginningEvents;
+using TriPos.PinPads.Test;
 using TriPos.Shared.Common;
+using TriPos.Shared.Configuration;
 using TriPos.Shared.Exceptions;
 using Xunit;
 
@@ -53,6 +58,48 @@ namespace TriPos.Tests.Pipeline
             {
                 Assert.Equal(expectedFlow, create().GetType().Name);
             }
+        }
+
+        /// <summary>The Null pad, keeping the action the PIN prompt was asked with (real pads prompt only on Continue).</summary>
+        private sealed class PinActionPad : NullPinPad
+        {
+            public BeginningEventAction? PinAction;
+
+            public override Task<PinData> GetPinEntryAsync(GetPinEntryBeginningEventArgs getPinEntryBeginningEventArgs)
+            {
+                PinAction = getPinEntryBeginningEventArgs.Action;
+                return base.GetPinEntryAsync(getPinEntryBeginningEventArgs);
+            }
+        }
+
+        private static CardSaleTransactionPipelineDto SwipedSale(PaymentType paymentType, NullPinPad pad)
+        {
+            pad.StartConnection();
+            var lane = new LaneContext { PinPad = pad, Config = new TriPos.Pipeline.Common.LaneConfiguration(new MasterConfig()) };
+            return new CardSaleTransactionPipelineDto { Lane = lane, PaymentType = paymentType, TransactionType = TransactionType.Sale, IsPinPadInteractiveMode = true, AccountNumber = "4895280000000006" };
+        }
+
+        [Theory]
+        [InlineData(PaymentType.Debit, false)]
+        [InlineData(PaymentType.Debit, true)]
+        [InlineData(PaymentType.Ebt, false)]
+        [InlineData(PaymentType.Ebt, true)]
+        public async Task A_swiped_debit_or_ebt_card_asks_the_pad_to_go_on_with_the_PIN_prompt(PaymentType paymentType, bool standardized)
+        {
+            var pad = new PinActionPad();
+            var data = SwipedSale(paymentType, pad);
+            var factory = new TransactionFlowFactory(new StandarizedFlowFeatureFlag(standardized));
+            var flow = paymentType == PaymentType.Debit ? factory.GetDebitFlow(CurrencyCodeDto.Usd, data, null) : factory.GetEbtFlow(CurrencyCodeDto.Usd, data, null);
+
+            switch (flow)
+            {
+                case StandardEbtTransactionFlow standardEbt: await standardEbt.GetEbtPinAsync(); Assert.Equal(BeginningEventAction.Continue, pad.PinAction); await standardEbt.GetPinAsync(); break;
+                case StandardMsrTransactionFlow standardMsr: await standardMsr.GetPinAsync(); break;
+                case EbtTransactionFlow ebt: await ebt.GetEbtPinAsync(); break;
+                default: await ((MsrTransactionFlow)flow).GetDebitPinAsync(); break;
+            }
+
+            Assert.Equal(BeginningEventAction.Continue, pad.PinAction);
         }
     }
 }

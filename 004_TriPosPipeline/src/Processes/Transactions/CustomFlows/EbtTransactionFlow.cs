@@ -125,7 +125,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 // every other case null is returned instead of an error.
                 if (LaneContext.PinPad.IsConnected && (TransactionData.IsPinPadInteractiveMode))
                 {
-                    var beArgs = new GetPinEntryBeginningEventArgs(BeginningEventAction.StartProcessWithStagedBeginning)
+                    var beArgs = new GetPinEntryBeginningEventArgs(BeginningEventAction.Continue)
                         {
                             Prompt = new PinPadPromptMessagesLocalized(LaneContext.PinPad.CultureInfo).EnterPin,
                             AccountNumber = TransactionData.AccountNumber

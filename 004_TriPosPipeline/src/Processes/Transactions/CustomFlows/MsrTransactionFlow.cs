@@ -374,7 +374,7 @@ internal abstract class MsrTransactionFlow : CustomTransactionFlow
 			{
 				if (LaneContext.PinPad.IsConnected && TransactionData.IsPinPadInteractiveMode)
 				{
-					var getPinEntryBeginningEventArgs = new PinPads.BeginningEvents.GetPinEntryBeginningEventArgs (PinPads.BeginningEvents.BeginningEventAction.GetAction)
+					var getPinEntryBeginningEventArgs = new PinPads.BeginningEvents.GetPinEntryBeginningEventArgs (PinPads.BeginningEvents.BeginningEventAction.Continue)
 					{
 						Prompt = new PinPads.Resources.PinPadPromptMessagesLocalized (LaneContext.PinPad.CultureInfo).EnterPin,
 						AccountNumber = TransactionData.AccountNumber,

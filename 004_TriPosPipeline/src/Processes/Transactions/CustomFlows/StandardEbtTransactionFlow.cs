@@ -113,7 +113,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                 // prompted and null comes back, with each missing condition logged on its own.
                 if (LaneContext.PinPad.IsConnected && TransactionData.IsPinPadInteractiveMode)
                 {
-                    var getPinEntryBeginningEventArgs = new GetPinEntryBeginningEventArgs(TriPos.PinPads.BeginningEvents.BeginningEventAction.GetPinBeginningEvent)
+                    var getPinEntryBeginningEventArgs = new GetPinEntryBeginningEventArgs(TriPos.PinPads.BeginningEvents.BeginningEventAction.Continue)
                     {
                         Prompt = new PinPads.Resources.PinPadPromptMessagesLocalized(LaneContext.PinPad.CultureInfo).EnterPin,
                         AccountNumber = TransactionData.AccountNumber

@@ -80,7 +80,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
                         if (this.LaneContext.PinPad.IsConnected && this.transactionFlowData.IsPinPadInteractiveMode)
                         {
                             var args = new GetPinEntryBeginningEventArgs(
-                                TriPos.PinPads.BeginningEvents.BeginningEventAction.CardEntry)
+                                TriPos.PinPads.BeginningEvents.BeginningEventAction.Continue)
                             {
                                 Prompt = new PinPadPromptMessagesLocalized(
                                     this.LaneContext.PinPad.CultureInfo).EnterPin,
