@@ -9,6 +9,7 @@ using TriPos.PinPads.Test;
 using TriPos.Shared.Common;
 using TriPos.Shared.Configuration;
 using TriPos.Shared.Exceptions;
+using TriPos.Shared.Models;
 using Xunit;
 
 namespace TriPos.Tests.Pipeline
@@ -100,6 +101,25 @@ namespace TriPos.Tests.Pipeline
             }
 
             Assert.Equal(BeginningEventAction.Continue, pad.PinAction);
+        }
+
+        [Theory]
+        [InlineData(TransactionType.Sale, 5)]
+        [InlineData(TransactionType.Refund, 0)]
+        public async Task A_swiped_cash_benefit_ebt_card_takes_the_requested_cash_back_except_on_a_refund(TransactionType transactionType, decimal cashback)
+        {
+            var data = SwipedSale(PaymentType.Ebt, new NullPinPad());
+            data.TransactionType = transactionType;
+            data.EbtType = EbtTypeSelection.CashBenefit;
+            data.CardData = new SwipedCardData();
+            data.RequestedCashbackAmount = 5;
+            data.CashbackOptions = new CashbackOptionsDto { SelectionAmounts = "5" };
+            data.Lane.Config.Transaction.IsCashbackAllowedBacking = "true";
+
+            var flow = (EbtTransactionFlow)new TransactionFlowFactory(new StandarizedFlowFeatureFlag(false)).GetEbtFlow(CurrencyCodeDto.Usd, data, null);
+            await flow.UserOtherAmountsInteractionAsync();
+
+            Assert.Equal(cashback, data.CashbackAmount);
         }
     }
 }

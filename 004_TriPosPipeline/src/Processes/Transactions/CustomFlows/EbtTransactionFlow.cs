@@ -76,9 +76,9 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
 
         public async Task UserOtherAmountsInteractionAsync()
         {
-            // Cash back is confirmed only for EMV transactions; any other kind only logs a
-            // warning, and the cash-back amount is left as it is.
-            if (TransactionData.CardData is IIccCardData)
+            // Cash back is confirmed for the magnetic-stripe or keyed card this flow reads; chip
+            // card data only logs a warning, and the cash-back amount is left as it is.
+            if (!(TransactionData.CardData is IIccCardData))
             {
                 //Allow Cashback for EBT
                 await ConfirmCashbackAmountAsync().ConfigureAwait(false);
@@ -97,7 +97,7 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
         public async Task StandardUserOtherAmountsInteractionAsync()
         {
             // Same rule as UserOtherAmountsInteractionAsync, through the standard cash-back check.
-            if (TransactionData.CardData is IIccCardData)
+            if (!(TransactionData.CardData is IIccCardData))
             {
                 await StandardConfirmCashbackAmountAsync().ConfigureAwait(false);
 
@@ -157,14 +157,14 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
         {
             // Only the cash-benefit EBT type can take cash back; for any other type the cash-back
             // amount is returned untouched rather than cleared.
-            if (!TransactionData.EbtType.Equals(EbtTypeSelection.Benefit))
+            if (!TransactionData.EbtType.Equals(EbtTypeSelection.CashBenefit))
             {
                 Log.Debug("Only Ebt cards being run as CashBenefit transactions can do cashback.", TransactionData);
                 return;
             }
             // A refund can never carry cash back, so a leftover amount is forced to zero both here
             // and when the lane does not allow cash back.
-            if (!TransactionData.IsCashbackAllowed ||  TransactionData.TransactionType == TransactionType.CashBenefitRefund)
+            if (!TransactionData.IsCashbackAllowed ||  TransactionData.TransactionType == TransactionType.Refund)
             {
                 TransactionData.CashbackAmount = 0;
                 Log.Debug("Configuration does not support cashback.", TransactionData);
@@ -180,12 +180,12 @@ namespace TriPos.Pipeline.Processes.Transactions.CustomFlows
         /// </summary>
         private async Task StandardConfirmCashbackAmountAsync()
         {
-            if (!TransactionData.EbtType.Equals(EbtTypeSelection.Benefit))
+            if (!TransactionData.EbtType.Equals(EbtTypeSelection.CashBenefit))
             {
                 Log.Debug("Only Ebt cards being run as CashBenefit transactions can do cashback.", TransactionData);
                 return;
             }
-            if (!TransactionData.IsCashbackAllowed || TransactionData.TransactionType == TransactionType.CashBenefitRefund)
+            if (!TransactionData.IsCashbackAllowed || TransactionData.TransactionType == TransactionType.Refund)
             {
                 TransactionData.CashbackAmount = 0;
                 Log.Debug("Configuration does not support cashback.", TransactionData);
