@@ -121,5 +121,23 @@ namespace TriPos.Tests.Pipeline
 
             Assert.Equal(cashback, data.CashbackAmount);
         }
+
+        [Theory]
+        [InlineData("Global")]
+        [InlineData("Quarevo")]
+        [InlineData("Chase")]
+        [InlineData("Tsys")]
+        public async Task A_swiped_debit_card_whose_data_is_not_an_emv_dto_gets_the_debit_flow(string processor)
+        {
+            var factory = new TransactionFlowFactory(new StandarizedFlowFeatureFlag(false));
+            var data = new CardReturnPipelineDto { Lane = SwipedSale(PaymentType.Debit, new NullPinPad()).Lane, PaymentType = PaymentType.Debit, EntryMode = TransactionDataEntryModeDto.Swiped };
+            BaseTransactionFlow flow = processor == "Global" ? new GlobalTransactionFlow(null, factory)
+                : processor == "Quarevo" ? new QuarevoTransactionFlow(null, factory)
+                : processor == "Chase" ? new ChaseTransactionFlow(null, factory) : new TsysTransactionFlow(null, factory);
+
+            await flow.ExecuteAsync(data);
+
+            Assert.Equal("UsdDebitFlow", data.CustomFlow.GetType().Name);
+        }
     }
 }

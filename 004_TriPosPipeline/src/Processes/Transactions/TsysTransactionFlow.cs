@@ -80,7 +80,7 @@ namespace TriPos.Pipeline.Processes.Transactions
                     }
                     else
                     {
-                        data.CustomFlow = _transactionFlowFactory.GetDebitFlow(data.Lane.Config.Transaction.CurrencyCode, data as IEmvTransactionFlowDto, _host);
+                        data.CustomFlow = _transactionFlowFactory.GetDebitFlow(data.Lane.Config.Transaction.CurrencyCode, data, _host);
                     }
                     break;
 
