@@ -5,8 +5,19 @@ using System.Net;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Threading.Tasks;
 using ServiceStack.Host;
+using TriPos.Hosts.Test;
+using TriPos.Pipeline.Common;
+using TriPos.Pipeline.Processes.CardRead;
+using TriPos.Pipeline.Processes.Transactions.Processes;
+using TriPos.PinPads.Exceptions;
+using TriPos.PinPads.Test;
+using TriPos.Shared.Common;
+using TriPos.Shared.Configuration;
+using TriPos.Shared.Messaging;
 using TriPos.Shared.Models;
+using TriPos.Shared.Requests;
 using TriPos.Tests.Pipeline;
 using Xunit;
 
@@ -165,6 +176,21 @@ namespace TriPos.Tests.TokenGift
             Assert.Contains("\"statusCode\":\"CompletedWithError\"", answer.Item2);
         }
 
+        /// <summary>A card swiped after a technical chip error (the card still inserted) is reported as a magnetic-stripe fallback.</summary>
+        [Fact]
+        public async Task TokenFromACardSwipedAfterATechnicalChipErrorIsASwipeFallback()
+        {
+            var pad = new InsertedCardPad();
+            pad.StartConnection();
+            var lane = new LaneContext { PinPad = pad, Config = new TriPos.Pipeline.Common.LaneConfiguration(new MasterConfig()) };
+            var pipeline = new CreateTokenPipeline(new TokenHost(), new ChipErrorThenSwipe(), new CardInfoProvider(), new OneLane(lane));
+
+            var response = await pipeline.ProcessRequestAsync(new CreateTokenRequestDto { LaneId = 1, CardReadRetries = 1 });
+
+            Assert.Equal(EmvFallbackType.TechnicalFallback, response.EmvFallback);
+            Assert.Equal(TransactionDataEntryModeDto.MagStripeFallback, response.EntryMode);
+        }
+
         private void AssertReachesGateway(HttpMethod verb, string path, string json, string sent, string expected)
         {
             var before = program.Gateway.Requests.Count;
@@ -188,6 +214,52 @@ namespace TriPos.Tests.TokenGift
             }
 
             return answer;
+        }
+
+        private sealed class InsertedCardPad : NullPinPad
+        {
+            public override Task<bool> IsCardInsertedAsync() => Task.FromResult(true);
+        }
+
+        /// <summary>The first read fails with a technical chip error, the next one is a swipe.</summary>
+        private sealed class ChipErrorThenSwipe : ICardDataProvider
+        {
+            private int reads;
+
+            public Task<CardData> GetCardDataFromPinPadAsync(ILaneIdentifier laneIdentifier, CardDataEntryMethods disallowedEntryMethods, TransactionType transactionType, bool isCreditOnly = false, string isCscSupported = "")
+            {
+                if (reads++ == 0)
+                {
+                    throw new PinPadException(TransactionFlowStatus.FallbackChipErrorCardMalfunction, "Chip error");
+                }
+
+                return Task.FromResult<CardData>(new SwipedCardData { Track2 = "4895280000000006=2512101" });
+            }
+        }
+
+        private sealed class OneLane : ILaneContextProvider
+        {
+            private readonly ILaneContext lane;
+
+            public OneLane(ILaneContext lane)
+            {
+                this.lane = lane;
+            }
+
+            public Task<ILaneContext> GetLane(ILaneIdentifier laneIdentfier) => Task.FromResult(lane);
+
+            public Task<System.Collections.Generic.IEnumerable<ILaneContext>> GetLanes(ILaneIdentifier laneIdentfier) => throw new NotSupportedException();
+
+            public Task<System.Collections.Generic.IEnumerable<int>> GetLaneIds(ILaneIdentifier laneIdentfier) => throw new NotSupportedException();
+        }
+
+        private sealed class TokenHost : NullHost
+        {
+            public TokenHost() : base(new MasterConfig(), new HostConnectionStatus())
+            {
+            }
+
+            public override Task<CreateTokenResponseDto> ProcessCreatePaymetricTokenAsync(CreateTokenRequestDto request, CardData cardData) => Task.FromResult(new CreateTokenResponseDto());
         }
     }
 }

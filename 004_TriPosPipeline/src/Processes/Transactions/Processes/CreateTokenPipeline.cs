@@ -360,9 +360,9 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
                 Shared.Common.CardInfo cardInfo = cardInfoProvider.RetrieveCardInfo(cardData,request.RequestId);
                 response.CardHolderName = cardInfo.CardHolderName;
                 response.BinValue = cardInfo.BinValue;
-                // Only a chip read that followed a technical fallback is reported as
-                // SwipeFallback; a non-technical fallback keeps the card's own entry mode.
-                response.EntryMode = cardData.EntryMode == TransactionDataEntryModeDto.ContactIcc && !string.IsNullOrEmpty(emvFallback) && emvFallback.ToLower() == EmvFallbackType.TechnicalFallback.ToString().ToLower() ?
+                // Only a swipe that followed a technical chip fallback is reported as
+                // MagStripeFallback; a non-technical fallback keeps the card's own entry mode.
+                response.EntryMode = cardData.EntryMode == TransactionDataEntryModeDto.Swiped && !string.IsNullOrEmpty(emvFallback) && emvFallback.ToLower() == EmvFallbackType.TechnicalFallback.ToString().ToLower() ?
                     TransactionDataEntryModeDto.MagStripeFallback
                     : cardData.EntryMode;
                 response.Language = cardData.Language;
