@@ -514,6 +514,7 @@ namespace TriPos.Pipeline.Settings
             pinpadNode.AddNode(triPosConfig, IsConfirmTotalAmountScreenDisplayedNode, laneSetting.IsConfirmTotalAmountScreenDisplayed);
             pinpadNode.AddNode(triPosConfig, IsConfirmCreditSurchargeScreenDisplayedNode, laneSetting.IsConfirmCreditSurchargeScreenDisplayed);
             pinpadNode.AddNode(triPosConfig, IsDisplayCustomAidScreenNode, laneSetting.IsDisplayCustomAidScreen);
+            pinpadNode.AddNode(triPosConfig, PreferredAidNode, laneSetting.PreferredAid);
             pinpadNode.AddNode(triPosConfig, UserInputTimeoutNode, laneSetting.UserInputTimeout);
             pinpadNode.AddNode(triPosConfig, CardReadTimeoutNode, laneSetting.CardReadTimeout);
             pinpadNode.AddNode(triPosConfig, IsUnattendedNode, laneSetting.IsUnattended);

@@ -31,7 +31,7 @@ namespace TriPos.Tests.Config
 
         private const string LaneFields =
             "\"description\":\"Lane 7\",\"driver\":\"Null\",\"isContactlessMsdEntryAllowed\":false,\"isContactlessEmvEntryAllowed\":false," +
-            "\"isManualEntryAllowed\":true,\"terminalId\":\"0007\",\"terminalType\":\"PointOfSale\"";
+            "\"isManualEntryAllowed\":true,\"terminalId\":\"0007\",\"terminalType\":\"PointOfSale\",\"preferredAid\":\"1\"";
 
         private readonly StartedProgram program;
 
@@ -135,7 +135,9 @@ namespace TriPos.Tests.Config
 
                 var updated = program.Send(HttpMethod.Put, "api/v1/configuration/lanes/" + kind + "/7", body.Replace("Lane 7", "Lane Seven"));
                 Assert.Contains("\"laneUpdated\":true", updated.Item2);
-                Assert.Contains("\"description\":\"Lane Seven\"", program.Send(HttpMethod.Get, "api/v1/configuration/lanes/" + kind + "/7").Item2);
+                var read = program.Send(HttpMethod.Get, "api/v1/configuration/lanes/" + kind + "/7").Item2;
+                Assert.Contains("\"description\":\"Lane Seven\"", read);
+                Assert.Contains("\"preferredAid\":\"1\"", read);
 
                 var deleted = program.Send(HttpMethod.Delete, "api/v1/configuration/lanes/" + kind + "/7");
                 Assert.Contains("\"laneDeleted\":true", deleted.Item2);
