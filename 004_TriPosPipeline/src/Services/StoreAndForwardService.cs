@@ -82,15 +82,14 @@ namespace TriPos.Pipeline.Services
             {
                 transactionData.CurrentEnvironment = masterConfig.Application.TestMode;
 
-                // This runs before GetStorePaymentType converts the payment type, so the payment
-                // must already be Credit. A card that is merely credit-capable with another
-                // payment type is turned away here.
+                // GetStorePaymentType runs first, so a credit-capable card presented with another
+                // payment type, such as debit, is converted to Credit before the check below.
+                GetStorePaymentType(transactionData);
+
                 if (!IsCreditTransaction(transactionData))
                 {
                     throw new UnsupportedPaymentTypeException("Store and Forward only supports credit capable cards.");
                 }
-
-                GetStorePaymentType(transactionData);
 
                 Log.Trace("StoreAndForwardService: Transaction will be stored.", transactionData);
             }

@@ -7,7 +7,11 @@ using System.Threading;
 using Newtonsoft.Json.Linq;
 using ServiceStack;
 using TriPos.Hosts.Test;
+using TriPos.Pipeline.Common;
+using TriPos.Pipeline.Pipelines.Dto;
+using TriPos.Pipeline.Processes.Transactions.BinLookup;
 using TriPos.Pipeline.Processes.Transactions.Processes;
+using TriPos.Pipeline.Services;
 using TriPos.Shared.Common;
 using TriPos.Shared.Configuration;
 using TriPos.Shared.Exceptions;
@@ -78,6 +82,22 @@ namespace TriPos.Tests.StoreForward
 
                 Until(() => status.IsOnline);
             }
+        }
+
+        /// <summary>A manual store of a credit-capable (check) card run as debit is stored as a credit sale.</summary>
+        [Fact]
+        public void A_credit_capable_card_run_as_debit_is_stored_as_credit()
+        {
+            using var temp = new TempFolder();
+            var service = new StoreAndForwardService(new StoredMessageRepository(temp.File("stored.db")), HostContext.Resolve<IConfigFactory>(), new HostConnectionStatus());
+            var sale = new CardSaleTransactionPipelineDto
+            {
+                Action = "Store", OriginalAmount = 5m, PaymentType = PaymentType.Debit, BinFlags = BinFlag.CheckCard,
+                Lane = new LaneContext { StoreConfiguration = new LaneStoreConfiguration { TransactionAmountLimit = 100m } }
+            };
+
+            Assert.True(service.ShouldStoreTransaction(sale));
+            Assert.Equal(PaymentType.Credit, sale.PaymentType);
         }
 
         /// <summary>Sends the sale and returns the request id of the stored transaction it left.</summary>
