@@ -139,18 +139,17 @@ namespace TriPos.Shared.Common
 				throw new FormatException("Missing track 1 account.");
 			}
 
-			// The length is checked while the format code is still attached, so 19 digits plus 'B'
-			// fail this check.
+			// The format code is optional; a leading 'B' is stripped before the length check.
+			if (AccountNumber[0] == FormatCode)
+			{
+				AccountNumber = AccountNumber.Substring(1);
+			}
+
+			// The length is checked without the format code, so 19 digits after 'B' pass.
 			if (AccountNumber.Length > MaximumAccountNumberLength)
 			{
 				throw new FormatException(string.Format("Track 1 account length ({0}) exceeds maximum ({1}).",
 												AccountNumber.Length, MaximumAccountNumberLength));
-			}
-
-			// The format code is optional; a leading 'B' is stripped only after validation.
-			if (AccountNumber[0] == FormatCode)
-			{
-				AccountNumber = AccountNumber.Substring(1);
 			}
 
 			// The name is taken without trimming and without a MaximumNameLength check.

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace TriPos.Tests.Shared
 {
-    /// <summary>Signature data decoding and the masking of card numbers and secret headers.</summary>
+    /// <summary>Signature data decoding, track 1 parsing and the masking of card numbers and secret headers.</summary>
     public class SignatureAndMaskingTests
     {
         private static short[] Shorts(byte[] data, bool bigEndian) =>
@@ -45,6 +45,17 @@ namespace TriPos.Tests.Shared
         {
             Assert.Equal(expected, number.Mask());
             Assert.Equal(expected, number.Mask(0, 4, '*'));
+        }
+
+        [Theory]
+        [InlineData("%B4111111111111111^DOE/JOHN^2512101?", "4111111111111111")]
+        [InlineData("%B6011000000000000004^DOE/JOHN^2512101?", "6011000000000000004")]
+        public void Track1_Parse_strips_the_format_code_and_takes_a_19_digit_account(string track, string account)
+        {
+            var track1 = FinancialTrack1Data.Parse(track);
+
+            Assert.Equal(account, track1.AccountNumber);
+            Assert.Equal("DOE/JOHN", track1.Name);
         }
 
         [Fact]
