@@ -68,7 +68,7 @@ namespace TriPos.Shared.Common
                 FinancialTrack1Data.Separator);
 
             // Spaces are stripped before the length checks, so a spaced account counts only its
-            // digits and format code.
+            // digits.
             AccountNumber = dataParts[0].Replace(" ", string.Empty);
 
             if (string.IsNullOrEmpty(AccountNumber))
@@ -76,21 +76,21 @@ namespace TriPos.Shared.Common
                 throw new FormatException("Missing track 1 account.");
             }
 
-            // The limit is tested before the format code is removed, so a 'B' plus 19 digits (20
-            // characters) is rejected.
+            // A leading 'B' format code is dropped; an account of just "B" passes the empty check
+            // and ends up empty.
+            if (AccountNumber[0] == FinancialTrack1Data.FormatCode)
+            {
+                AccountNumber = AccountNumber.Substring(1);
+            }
+
+            // The limit is tested after the format code is removed, so a 'B' plus 19 digits
+            // passes.
             if (AccountNumber.Length > FinancialTrackData.MaximumAccountNumberLength)
             {
                 throw new FormatException(string.Format(
                     "Track 1 account length ({0}) exceeds maximum ({1}).",
                     AccountNumber.Length,
                     FinancialTrackData.MaximumAccountNumberLength));
-            }
-
-            // A leading 'B' format code is dropped; an account of just "B" passes the empty check
-            // and ends up empty.
-            if (AccountNumber[0] == FinancialTrack1Data.FormatCode)
-            {
-                AccountNumber = AccountNumber.Substring(1);
             }
 
             if (dataParts.Length >= 2)
