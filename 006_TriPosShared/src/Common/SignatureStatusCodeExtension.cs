@@ -20,7 +20,8 @@ namespace TriPos.Shared.Common
                 SignatureStatusCodeDto.SignaturePresent, 
                 SignatureStatusCodeDto.SignatureRequiredCancelledByCardholder, 
                 SignatureStatusCodeDto.SignatureRequiredNotSupportedByPinPad, 
-                SignatureStatusCodeDto.SignatureRequiredPinPadError
+                SignatureStatusCodeDto.SignatureRequiredPinPadError, 
+                SignatureStatusCodeDto.SignatureRequiredButPromptSuppressedByMerchant
             };
 
         /// <summary>

@@ -16,6 +16,7 @@ namespace TriPos.Shared.Common
                 SignatureStatusCodeDto.SignatureRequiredCancelledByCardholder,
                 SignatureStatusCodeDto.SignatureRequiredNotSupportedByPinPad,
                 SignatureStatusCodeDto.SignatureRequiredPinPadError,
+                SignatureStatusCodeDto.SignatureRequiredButPromptSuppressedByMerchant,
             };
 
         /// <summary>

@@ -38,6 +38,15 @@ namespace TriPos.Tests.Shared
         }
 
         [Theory]
+        [InlineData(SignatureStatusCodeDto.SignatureRequiredButPromptSuppressedByMerchant, true)]
+        [InlineData(SignatureStatusCodeDto.SignatureRequiredPinPadError, true)]
+        [InlineData(SignatureStatusCodeDto.SignatureNotRequiredByThresholdAmount, false)]
+        public void SignatureIsRequired_holds_for_every_required_but_not_captured_code(SignatureStatusCodeDto code, bool required)
+        {
+            Assert.Equal(required, code.SignatureIsRequired());
+        }
+
+        [Theory]
         [InlineData("4111111111111111", "************1111")]
         [InlineData("123", "123")]
         [InlineData("", "")]
