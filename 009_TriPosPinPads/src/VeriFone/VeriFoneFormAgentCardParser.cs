@@ -291,10 +291,10 @@ namespace TriPos.PinPads.VeriFone
             {
                 keyedCardData.SecurityCode = tlvCollection[EmvTag.PlatformVsdResponse_SecurityCode].ToAsciiString();
                 // This is set only when the security code tag exists. A blank value counts as
-                // FailedReading, and any other value as NotPresent.
+                // Illegible, and any other value as Provided.
                 keyedCardData.SecurityCodeNotPresentReason = string.IsNullOrWhiteSpace(keyedCardData.SecurityCode)
                     ? SecurityCodeNotPresentReason.Illegible
-                    : SecurityCodeNotPresentReason.NotProvided;
+                    : SecurityCodeNotPresentReason.Provided;
             }
         }
         #endregion
