@@ -274,10 +274,10 @@ namespace TriPos.PinPads.Ingenico
 			if (fields.Length > 2 && !string.IsNullOrWhiteSpace(fields[2]))
 			{
 				var track3Fields = fields[2].Split(':');
-				// At least three colon-separated parts are required here, but index 3 is read for
-				// the data, so the value must actually hold four or more parts. The KSN comes
-				// first in this layout, unlike the field 1 layout where it comes second.
-				if (track3Fields.Length > 2)
+				// Four or more colon-separated parts are required here, since index 3 is read for
+				// the data. The KSN comes first in this layout, unlike the field 1 layout where it
+				// comes second.
+				if (track3Fields.Length > 3)
 				{
 					// When field 2 holds encrypted data it replaces whatever was built from field
 					// 1, so field 2 takes precedence.

@@ -1,5 +1,11 @@
 using System;
+using System.Reflection;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using TriPos.PinPads.BeginningEvents;
+using TriPos.PinPads.Ingenico;
+using TriPos.PinPads.Transport;
 using TriPos.PinPads.VeriFone;
 using TriPos.Shared.Common;
 using TriPos.Shared.Utilities;
@@ -7,9 +13,48 @@ using Xunit;
 
 namespace TriPos.Tests.PinPads
 {
-    /// <summary>The drivers' parsing of the card data a real pad sends back.</summary>
+    /// <summary>The drivers' parsing of the card data a real pad sends back, fed from a transport that answers each command.</summary>
     public class CardDataParsingTests
     {
+        private sealed class AnsweringTransport : PinPadTransport
+        {
+            private string lastCommand;
+
+            public override bool IsConnected => true;
+            public override bool IsSameConnection(IPinPadTransport transport) => transport == this;
+            public override void PurgeInBuffer() { }
+            public override void PurgeOutBuffer() { }
+            public override void ReopenConnection() { }
+            public override bool Connect() => true;
+            public override void StopConnection() { }
+
+            public override Task WritePacketAsync(byte[] data, bool waitForAck, CancellationToken cancellationToken)
+            {
+                lastCommand = Encoding.ASCII.GetString(data);
+                return Task.FromResult(0);
+            }
+
+            // Configuration 0091_0001 (card data encryption) answers "11"; each variable answers as not set.
+            public override Task<byte[]> ReadPacketAsync(int timeout, bool sendAck = true) =>
+                Task.FromResult(Encoding.ASCII.GetBytes(lastCommand.StartsWith("61.") ? "61.2" + StringGs + "91" + StringGs + "11" : "29.6"));
+        }
+
+        [Theory]
+        [InlineData("FFFF9876543210E00001:1:16:0123456789ABCDEF", "0123456789ABCDEF", "FFFF9876543210E00001")]
+        [InlineData("FFFF9876543210E00001:1:16", "A1B2C3D4", "FFFF9876543210E00002")]
+        public async Task Ingenico_keyed_entry_takes_field_2_only_when_it_holds_the_data_part(string field2, string data, string ksn)
+        {
+            var getKeyedCardData = typeof(IngenicoRbaPinPad).GetMethod("GetKeyedCardDataAsync", BindingFlags.Instance | BindingFlags.NonPublic);
+            var trackData = string.Join(PinPadTransport.StringFs, "", "A1B2C3D4:FFFF9876543210E00002", field2);
+
+            var cardData = await (Task<CardData>)getKeyedCardData.Invoke(new IngenicoRbaPinPad(new AnsweringTransport()),
+                new object[] { trackData, new GetKeyedCardEntryBeginningEventArgs(BeginningEventAction.Start) });
+
+            var encrypted = Assert.IsType<EncryptedKeyedCardData>(cardData);
+            Assert.Equal(data, encrypted.EncryptedData);
+            Assert.Equal(ksn, encrypted.EncryptedDataKsn);
+        }
+
         [Theory]
         [InlineData("123", SecurityCodeNotPresentReason.Provided)]
         [InlineData(" ", SecurityCodeNotPresentReason.Illegible)]
