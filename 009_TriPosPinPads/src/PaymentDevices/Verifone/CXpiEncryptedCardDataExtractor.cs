@@ -68,6 +68,13 @@ namespace TriPos.PinPads.PaymentDevices.Verifone
                     // object does not match the payment type the pad reports.
                     return GetEncryptedSwipedCardDataFromTags(tags, (SwipedCardData)cardData);
                 case CXPITags.EncryptedPaymentTypeTapMagneticStripe:
+                    // A tap type can come with contactless chip card data, so that type is
+                    // tested before the contactless stripe cast.
+                    if (cardData is ContactlessIccCardData contactlessIccCardData)
+                    {
+                        return GetEncryptedContactlessIccCardDataFromTags(tags, contactlessIccCardData);
+                    }
+
                     return GetEncryptedContactlessMagneticStripeCardDataFromTags(tags, (ContactlessMagneticStripeCardData)cardData);
                 case CXPITags.EncryptedPaymentTypeEmvContactCard:
                     return GetEncryptedContactIccCardDataFromTags(tags, (ContactIccCardData)cardData);

@@ -181,8 +181,9 @@ namespace TriPos.PinPads.PaymentDevices.Verifone
 			{
 				case 0x0001:
 				{
-					// Type 0x0001 covers both swipe and contactless stripe, so the concrete card
-					// data type decides the result; other types cast directly and throw
+					// Type 0x0001 covers both swipe and contactless stripe, and type 0x0004 both
+					// contactless chip and contactless stripe, so the concrete card data type
+					// decides the result; other types cast directly and throw
 					// InvalidCastException on a mismatch.
 					if (cardData is ContactlessMagneticStripeCardData contactlessMagneticStripeCardData)
 						return GetEncryptedContactlessMagneticStripeCardDataFromTags(tags, contactlessMagneticStripeCardData);
@@ -191,6 +192,9 @@ namespace TriPos.PinPads.PaymentDevices.Verifone
 				}
 				case 0x0004:
 				{
+					if (cardData is ContactlessIccCardData contactlessIccCardData)
+						return GetEncryptedContactlessIccCardDataFromTags(tags, contactlessIccCardData);
+
 					return GetEncryptedContactlessMagneticStripeCardDataFromTags(tags, (ContactlessMagneticStripeCardData)cardData);
 				}
 				case 0x0002:
