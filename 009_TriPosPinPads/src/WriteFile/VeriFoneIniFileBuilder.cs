@@ -16,8 +16,9 @@ namespace TriPos.PinPads.WriteFile
         public VeriFoneIniFileBuilder(string IniPath = null)
         {
             // The path is made absolute at construction, since a bare file name given to the
-            // profile API would not resolve against the current directory.
-            Path = new FileInfo(IniPath).FullName.ToString();
+            // profile API would not resolve against the current directory. Without a path the
+            // builder writes PreferredAIDs.INI, the file its callers write.
+            Path = new FileInfo(IniPath ?? "PreferredAIDs.INI").FullName.ToString();
         }
 
 
