@@ -122,7 +122,8 @@ namespace ServiceStack.Host
         private static object FromJson(string body, Type type, List<RequestBindingError> errors)
         {
             JToken root;
-            try { root = JToken.Parse(body); }
+            // Numbers are read as decimals, as ServiceStack.Text does, so an amount keeps its digits (55.50 stays 55.50).
+            try { root = JToken.ReadFrom(new JsonTextReader(new StringReader(body)) { FloatParseHandling = FloatParseHandling.Decimal }); }
             catch (JsonException ex) { throw new SerializationException("The request body is not valid JSON: " + ex.Message, ex); }
 
             var settings = new JsonSerializerSettings

@@ -31,7 +31,7 @@ namespace TriPos.Tests.Config
 
         private const string LaneFields =
             "\"description\":\"Lane 7\",\"driver\":\"Null\",\"isContactlessMsdEntryAllowed\":false,\"isContactlessEmvEntryAllowed\":false," +
-            "\"isManualEntryAllowed\":true,\"terminalId\":\"0007\",\"terminalType\":\"PointOfSale\",\"preferredAid\":\"1\"";
+            "\"isManualEntryAllowed\":true,\"terminalId\":\"0007\",\"terminalType\":\"PointOfSale\",\"preferredAid\":\"1\",\"store\":{\"transactionAmountLimit\":55.50}";
 
         private readonly StartedProgram program;
 
@@ -138,6 +138,7 @@ namespace TriPos.Tests.Config
                 var read = program.Send(HttpMethod.Get, "api/v1/configuration/lanes/" + kind + "/7").Item2;
                 Assert.Contains("\"description\":\"Lane Seven\"", read);
                 Assert.Contains("\"preferredAid\":\"1\"", read);
+                Assert.Contains("\"transactionAmountLimit\":55.50", read);
 
                 var deleted = program.Send(HttpMethod.Delete, "api/v1/configuration/lanes/" + kind + "/7");
                 Assert.Contains("\"laneDeleted\":true", deleted.Item2);
