@@ -144,6 +144,7 @@ namespace TriPos.Api.Services
                                 throw new RequestValidationException(ExceptionMessages.InvalidValueIsCscSupported);
                             }
 
+                            process.LaneContext.Config.Transaction = process.LaneContext.Config.Transaction.CloneShallow();
                             process.LaneContext.Config.Transaction.IsCscSupportedBacking = request.IsCscSupported;
                         }
 

@@ -145,6 +145,7 @@ namespace TriPos.Api.Services
                 {
                     throw new TriPos.Api.Exceptions.RequestValidationException(TriPos.Shared.Resources.ExceptionMessages.InvalidValueIsCscSupported);
                 }
+                laneContext.Config.Transaction = laneContext.Config.Transaction.CloneShallow();
                 laneContext.Config.Transaction.IsCscSupportedBacking = request.IsCscSupported;
             }
 

@@ -86,8 +86,9 @@ namespace TriPos.Api.Services
                         {
                             throw new RequestValidationException(ExceptionMessages.InvalidValueIsCscSupported);
                         }
-                        // This writes into the lane context's config, so the change affects
-                        // whatever else reads that context.
+                        // This writes into this request's own copy of the transaction settings, so the
+                        // shared configuration keeps its value.
+                        laneContext.Config.Transaction = laneContext.Config.Transaction.CloneShallow();
                         laneContext.Config.Transaction.IsCscSupportedBacking = request.IsCscSupported;
                     }
 

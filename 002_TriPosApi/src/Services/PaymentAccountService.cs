@@ -82,6 +82,7 @@ namespace TriPos.Api.Services
                             throw new RequestValidationException(ExceptionMessages.InvalidValueIsCscSupported);
                         }
 
+                        laneContext.Config.Transaction = laneContext.Config.Transaction.CloneShallow();
                         laneContext.Config.Transaction.IsCscSupportedBacking = request.IsCscSupported;
                     }
                     

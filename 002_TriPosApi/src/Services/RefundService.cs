@@ -181,6 +181,7 @@ namespace TriPos.Api.Services
                     throw new RequestValidationException(ExceptionMessages.InvalidValueIsCscSupported);
                 }
 
+                laneCtx.Config.Transaction = laneCtx.Config.Transaction.CloneShallow();
                 laneCtx.Config.Transaction.IsCscSupportedBacking = request.IsCscSupported;
             }
 

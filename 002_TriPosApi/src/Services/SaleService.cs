@@ -269,6 +269,7 @@ namespace TriPos.Api.Services
                     throw new RequestValidationException(Shared.Resources.ExceptionMessages.InvalidValueIsCscSupported);
                 }
 
+                laneContext.Config.Transaction = laneContext.Config.Transaction.CloneShallow();
                 laneContext.Config.Transaction.IsCscSupportedBacking =
                     request.IsCscSupported;
             }

@@ -51,9 +51,10 @@ namespace TriPos.Pipeline.Processes.CardRead
             await PinPadHelper.ThrowIfManualEntryNotAllowed(endpointAllowedEntryMethods == CardDataEntryMethods.Keyed, _laneContext);
 
             // An empty value leaves the lane's configured CSC setting unchanged; a non-empty one
-            // overwrites it on the shared lane config.
+            // overwrites it on this request's own copy of the transaction settings.
             if (!string.IsNullOrEmpty(isCscSupported))
             {
+                this._laneContext.Config.Transaction = this._laneContext.Config.Transaction.CloneShallow();
                 this._laneContext.Config.Transaction.IsCscSupportedBacking = isCscSupported;
             }
 
