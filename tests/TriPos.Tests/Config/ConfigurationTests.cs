@@ -3,7 +3,6 @@ using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Http;
-using System.Text.RegularExpressions;
 using System.Threading;
 using TriPos.Pipeline.Settings;
 using TriPos.Shared.Configuration;
@@ -77,7 +76,7 @@ namespace TriPos.Tests.Config
             }
             finally
             {
-                Restore(original);
+                program.RestoreConfig(original);
             }
         }
 
@@ -93,7 +92,7 @@ namespace TriPos.Tests.Config
             }
             finally
             {
-                Restore(original);
+                program.RestoreConfig(original);
             }
         }
 
@@ -147,7 +146,7 @@ namespace TriPos.Tests.Config
             }
             finally
             {
-                Restore(original);
+                program.RestoreConfig(original);
             }
         }
 
@@ -176,22 +175,8 @@ namespace TriPos.Tests.Config
             }
             finally
             {
-                Restore(original);
+                program.RestoreConfig(original);
             }
-        }
-
-        /// <summary>
-        /// Puts the file's text back; a PUT of the server settings as they are makes the program read the file again
-        /// (with useHttps: the settings manager writes no server section without it), then the text is put back once more (the PUT
-        /// writes the server section in its own form).
-        /// </summary>
-        private void Restore(string original)
-        {
-            File.WriteAllText(ConfigPath, original);
-            var port = Regex.Match(original, "<listeningPort>(\\d+)</listeningPort>").Groups[1].Value;
-            var reload = program.Send(HttpMethod.Put, "api/v1/configuration/server", "{\"listeningPort\":\"" + port + "\",\"useHttps\":\"false\"}");
-            Assert.True(reload.Item2.Contains("\"serverSettingsUpdated\":true"), reload.Item2);
-            File.WriteAllText(ConfigPath, original);
         }
     }
 }

@@ -242,9 +242,7 @@ namespace TriPos.Tests.Hosts
             }
             finally
             {
-                File.WriteAllText(ConfigPath, original);
-                program.Send(HttpMethod.Put, "api/v1/configuration/server", reload);
-                File.WriteAllText(ConfigPath, original);
+                program.RestoreConfig(original);
             }
         }
 

@@ -1,10 +1,12 @@
 using System;
 using System.Configuration;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using PaymentGatewayStub;
@@ -80,6 +82,21 @@ namespace TriPos.Tests.Pipeline
             request.Headers.TryAddWithoutValidation("tp-authorization", "Version=1.0, Credential=" + DeveloperKey);
             var response = client.SendAsync(request).Result;
             return Tuple.Create(response.StatusCode, response.Content.ReadAsStringAsync().Result);
+        }
+
+        /// <summary>
+        /// Puts triPOS.config's text back; a PUT of the server settings as they are makes the program read the file again
+        /// (with useHttps: the settings manager writes no server section without it), then the text is put back once more (the PUT
+        /// writes the server section in its own form).
+        /// </summary>
+        public void RestoreConfig(string original)
+        {
+            var configPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "triPOS.config");
+            File.WriteAllText(configPath, original);
+            var port = Regex.Match(original, "<listeningPort>(\\d+)</listeningPort>").Groups[1].Value;
+            var reload = Send(HttpMethod.Put, "api/v1/configuration/server", "{\"listeningPort\":\"" + port + "\",\"useHttps\":\"false\"}");
+            Assert.True(reload.Item2.Contains("\"serverSettingsUpdated\":true"), reload.Item2);
+            File.WriteAllText(configPath, original);
         }
 
         public void Dispose()

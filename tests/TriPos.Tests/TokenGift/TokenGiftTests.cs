@@ -115,10 +115,7 @@ namespace TriPos.Tests.TokenGift
             finally
             {
                 program.Send(HttpMethod.Delete, "api/v1/configuration/lanes/serial/8");
-                File.WriteAllText(ConfigPath, original);
-                var port = Regex.Match(original, "<listeningPort>(\\d+)</listeningPort>").Groups[1].Value;
-                program.Send(HttpMethod.Put, "api/v1/configuration/server", "{\"listeningPort\":\"" + port + "\",\"useHttps\":\"false\"}");
-                File.WriteAllText(ConfigPath, original);
+                program.RestoreConfig(original);
             }
         }
 
@@ -145,9 +142,7 @@ namespace TriPos.Tests.TokenGift
                 "\"marketCode\":\"Retail\",\"creditSaleSignatureThresholdAmount\":0,\"signatureFormat\":\"PointsLittleEndian\",\"maximumCashbackAmount\":0," +
                 "\"emvFallbackAllowed\":\"AllowAfterChipError\",\"cardReadRetries\":3,\"store\":{\"storeMode\":\"PerRequest\",\"unprocessedTotalAmountLimit\":100}," +
                 "\"forward\":{\"forwardMode\":\"PerRequest\"},\"isDynamicCurrencyConversionEnabled\":false,\"isAmexDebitAllowed\":false}");
-            File.WriteAllText(ConfigPath, original);
-            program.Send(HttpMethod.Put, "api/v1/configuration/server", "{\"listeningPort\":\"" + Regex.Match(original, "<listeningPort>(\\d+)</listeningPort>").Groups[1].Value + "\",\"useHttps\":\"false\"}");
-            File.WriteAllText(ConfigPath, original);
+            program.RestoreConfig(original);
             Assert.Contains("\"isCscSupported\":false", saved.Item2);
         }
 
