@@ -42,15 +42,14 @@ namespace TriPos.Shared.Utilities
         }
         
         /// <summary>
-        /// The "5" default is replaced by the lookup result even when the key is absent, so a
-        /// missing key returns null rather than "5".
+        /// Defaults to "5" when the key is absent or reading it throws.
         /// </summary>
         public static string MaxPendingConnectionBacklog()
         {
             string value = "5";
             try
             {
-                value = ConfigurationManager.AppSettings["MaxPendingConnectionBacklog"];
+                value = ConfigurationManager.AppSettings["MaxPendingConnectionBacklog"] ?? value;
             }
             catch
             {
