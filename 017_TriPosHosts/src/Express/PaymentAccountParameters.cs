@@ -50,7 +50,7 @@ namespace TriPos.Hosts.Express
         /// </value>
         [XmlIgnore]
         [XmlElement(ElementName = "PASSUpdaterBatchStatus")]
-        public PaymentAccountPassUpdaterStatus? PassUpdaterBatchStatus { get; set; }
+        public PaymentAccountPassUpdaterBatchStatus? PassUpdaterBatchStatus { get; set; }
 
         /// <summary>
         /// Gets or sets the pass updater date time begin.
@@ -225,7 +225,7 @@ namespace TriPos.Hosts.Express
                 {
                     // The cast does not check that the value is a defined enum member. Unknown
                     // numbers are kept as they are.
-                    PassUpdaterBatchStatus = (PaymentAccountPassUpdaterStatus) value;
+                    PassUpdaterBatchStatus = (PaymentAccountPassUpdaterBatchStatus) value;
                 }
             }
         }

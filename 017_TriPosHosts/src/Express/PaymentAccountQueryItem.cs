@@ -120,7 +120,7 @@ namespace TriPos.Hosts.Express
                 }
                 else
                 {
-                    // Unlike PaymentAccountParameters, this casts to
+                    // As in PaymentAccountParameters, this casts to
                     // PaymentAccountPassUpdaterBatchStatus. The two types must stay in step with
                     // what each XML element holds.
                     PassUpdaterBatchStatus = (PaymentAccountPassUpdaterBatchStatus) value;
