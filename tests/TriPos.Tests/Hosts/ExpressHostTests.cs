@@ -108,6 +108,21 @@ namespace TriPos.Tests.Hosts
             Assert.Contains(fixture.Gateway.Requests, r => r.StartsWith("<CreditCardSale") && r.Contains("CLEAR1") && r.Contains("<Track2Data>;4111111111111111=25121010000000000000?</Track2Data>"));
         }
 
+        /// <summary>A swipe after a chip fallback sends its category as the card input code.</summary>
+        [Theory]
+        [InlineData(EmvFallbackType.TechnicalFallback, 9)]
+        [InlineData(EmvFallbackType.NonTechnicalFallback, 10)]
+        public async Task FallbackSwipe_SendsItsCardInputCode(EmvFallbackType fallback, int expected)
+        {
+            var sale = Sale(1.00m, PaymentType.Credit);
+            sale.ReferenceNumber = "FB" + fallback;
+            sale.EmvFallback = fallback;
+
+            Assert.IsType<HostCompletedEventArgs>(await SendAsync(NewHost(), sale));
+
+            Assert.Contains(fixture.Gateway.Requests, r => r.Contains(sale.ReferenceNumber + "<") && r.Contains("<CardInputCode>" + expected + "</CardInputCode>"));
+        }
+
         [Fact]
         public async Task Return_AnswersTheApprovedAmountAsTotal()
         {

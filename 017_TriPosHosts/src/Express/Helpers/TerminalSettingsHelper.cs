@@ -114,15 +114,16 @@ namespace TriPos.Hosts.Express.Helpers
 
             if (cardData is SwipedCardData)
             {
-                // A chip failure becomes MagstripeReadChipReadFailure, a technical fallback
-                // becomes MagstripeReadNonTechnicalFallback as written, and anything else is a
-                // plain swipe.
+                // A chip failure or technical fallback becomes MagstripeReadChipReadFailure, a
+                // non-technical fallback becomes MagstripeReadNonTechnicalFallback, and anything
+                // else is a plain swipe.
                 switch (emvFallback)
                 {
                     case EmvFallbackType.Failure:
+                    case EmvFallbackType.TechnicalFallback:
                         return TerminalCardInputCode.MagstripeReadChipReadFailure;
 
-                    case EmvFallbackType.TechnicalFallback:
+                    case EmvFallbackType.NonTechnicalFallback:
                         return TerminalCardInputCode.MagstripeReadNonTechnicalFallback;
 
                     default:
