@@ -153,8 +153,7 @@ namespace TriPos.PinPads.Ingenico
                 catch (Exception exception)
                 {
                     // Only a cancel request and a timeout are turned into a generic error. Any
-                    // other PinPadException is not rethrown, so finalization carries on with
-                    // whatever data was collected.
+                    // other PinPadException, such as the card removed, is rethrown as it is.
                     if (exception is PinPadException pinPadException)
                     {
                         if (pinPadException.Status == TransactionFlowStatus.CancelRequested)
@@ -164,6 +163,7 @@ namespace TriPos.PinPads.Ingenico
                             throw new PinPadException(PinPadErrorCode.Error, "Error finalizing transaction with Ingenico");
                         }
 
+                        throw;
                     }
                     else if (exception is TimeoutException)
                     {

@@ -4,6 +4,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using TriPos.PinPads.BeginningEvents;
+using TriPos.PinPads.Exceptions;
 using TriPos.PinPads.Ingenico;
 using TriPos.PinPads.Transport;
 using TriPos.PinPads.VeriFone;
@@ -34,9 +35,11 @@ namespace TriPos.Tests.PinPads
                 return Task.FromResult(0);
             }
 
-            // Configuration 0091_0001 (card data encryption) answers "11"; each variable answers as not set.
+            // Configuration 0091_0001 (card data encryption) answers "11"; the EMV status (33.01) reads the chip card as
+            // removed; each variable answers as not set.
             public override Task<byte[]> ReadPacketAsync(int timeout, bool sendAck = true) =>
-                Task.FromResult(Encoding.ASCII.GetBytes(lastCommand.StartsWith("61.") ? "61.2" + StringGs + "91" + StringGs + "11" : "29.6"));
+                Task.FromResult(Encoding.ASCII.GetBytes(lastCommand.StartsWith("61.") ? "61.2" + StringGs + "91" + StringGs + "11"
+                    : lastCommand.StartsWith("33.01.") ? "33.01.0000" + StringFs + "00R" + new string('0', 32) : "29.6"));
         }
 
         [Theory]
@@ -53,6 +56,16 @@ namespace TriPos.Tests.PinPads
             var encrypted = Assert.IsType<EncryptedKeyedCardData>(cardData);
             Assert.Equal(data, encrypted.EncryptedData);
             Assert.Equal(ksn, encrypted.EncryptedDataKsn);
+        }
+
+        [Fact]
+        public async Task Ingenico_chip_finalize_stops_when_the_status_reads_the_card_removed()
+        {
+            var finalize = new FinalizeTransactionBeginningEventArgs(BeginningEventAction.Continue) { CardDataEntryMethod = CardDataEntryMethods.ContactIcc, Approved = true, ProcessedOnline = true };
+
+            var exception = await Assert.ThrowsAsync<PinPadException>(() => new IngenicoRbaPinPad(new AnsweringTransport()).FinalizeTransactionAsync(finalize, null));
+
+            Assert.Equal(TransactionFlowStatus.CardRemoved, exception.Status);
         }
 
         [Theory]
