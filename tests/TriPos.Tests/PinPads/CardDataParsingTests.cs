@@ -4,22 +4,25 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using TriPos.PinPads.BeginningEvents;
+using TriPos.PinPads.Commands;
+using TriPos.PinPads.Commands.Idle;
 using TriPos.PinPads.Exceptions;
 using TriPos.PinPads.Ingenico;
 using TriPos.PinPads.Transport;
 using TriPos.PinPads.VeriFone;
 using TriPos.Shared.Common;
+using TriPos.Shared.Configuration;
 using TriPos.Shared.Utilities;
 using Xunit;
 
 namespace TriPos.Tests.PinPads
 {
-    /// <summary>The drivers' parsing of the card data a real pad sends back, fed from a transport that answers each command.</summary>
+    /// <summary>The drivers' parsing of the card data a real pad sends back, and their chip finalize and idle screen, fed from a transport that answers each command.</summary>
     public class CardDataParsingTests
     {
         private sealed class AnsweringTransport : PinPadTransport
         {
-            private string lastCommand;
+            public string LastCommand { get; private set; }
 
             public override bool IsConnected => true;
             public override bool IsSameConnection(IPinPadTransport transport) => transport == this;
@@ -31,15 +34,15 @@ namespace TriPos.Tests.PinPads
 
             public override Task WritePacketAsync(byte[] data, bool waitForAck, CancellationToken cancellationToken)
             {
-                lastCommand = Encoding.ASCII.GetString(data);
+                LastCommand = Encoding.ASCII.GetString(data);
                 return Task.FromResult(0);
             }
 
             // Configuration 0091_0001 (card data encryption) answers "11"; the EMV status (33.01) reads the chip card as
             // removed; each variable answers as not set.
             public override Task<byte[]> ReadPacketAsync(int timeout, bool sendAck = true) =>
-                Task.FromResult(Encoding.ASCII.GetBytes(lastCommand.StartsWith("61.") ? "61.2" + StringGs + "91" + StringGs + "11"
-                    : lastCommand.StartsWith("33.01.") ? "33.01.0000" + StringFs + "00R" + new string('0', 32) : "29.6"));
+                Task.FromResult(Encoding.ASCII.GetBytes(LastCommand.StartsWith("61.") ? "61.2" + StringGs + "91" + StringGs + "11"
+                    : LastCommand.StartsWith("33.01.") ? "33.01.0000" + StringFs + "00R" + new string('0', 32) : "29.6"));
         }
 
         [Theory]
@@ -66,6 +69,23 @@ namespace TriPos.Tests.PinPads
             var exception = await Assert.ThrowsAsync<PinPadException>(() => new IngenicoRbaPinPad(new AnsweringTransport()).FinalizeTransactionAsync(finalize, null));
 
             Assert.Equal(TransactionFlowStatus.CardRemoved, exception.Status);
+        }
+
+        [Theory]
+        [InlineData(null, "IDLEL.K3Z", "IVAR1,TRIPOS.PNG")]
+        [InlineData("Welcome", "IDLEP.K3Z", "TVAR1,Welcome")]
+        public async Task Ingenico_idle_shows_a_one_off_message_once_and_leaves_the_idle_config_as_it_was(string configured, string laterForm, string laterItem)
+        {
+            var transport = new AnsweringTransport();
+            var config = configured == null ? null : new PinPadIdleScreenConfig { Message = configured };
+            var idle = new IngenicoPinPadIdle(new IngenicoFormEntry(transport), config);
+
+            await idle.GoIdleAsync(Guid.NewGuid(), "Lane closed");
+            Assert.Equal("24.IDLEP.K3Z" + PinPadTransport.StringFs + "TVAR1,Lane closed", transport.LastCommand);
+
+            await idle.GoIdleAsync(Guid.NewGuid());
+            Assert.Equal("24." + laterForm + PinPadTransport.StringFs + laterItem, transport.LastCommand);
+            Assert.Equal(configured, config?.Message);
         }
 
         [Theory]

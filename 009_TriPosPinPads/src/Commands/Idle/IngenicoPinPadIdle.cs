@@ -155,14 +155,22 @@ namespace TriPos.PinPads.Commands.Idle
 
         public async Task GoIdleAsync(Guid requestGuid, CancellationToken cancellationToken, string idleMessage = null)
         {
+            var idleScreenConfig = pinPadIdleSettings;
             if (!string.IsNullOrWhiteSpace(idleMessage))
             {
-                // This overwrites the shared config's message and so changes later idle calls as
-                // well. If no config was supplied, this throws a NullReferenceException.
-                pinPadIdleSettings.Message = idleMessage;
+                // The message goes on a copy for this call only, so the shared config (which may be
+                // missing) and later idle calls keep their own message.
+                pinPadIdleSettings = new PinPadIdleScreenConfig { Message = idleMessage, Image = idleScreenConfig?.Image };
             }
 
-            await GoIdleAsync(requestGuid, cancellationToken);
+            try
+            {
+                await GoIdleAsync(requestGuid, cancellationToken);
+            }
+            finally
+            {
+                pinPadIdleSettings = idleScreenConfig;
+            }
         }
     }
 }
