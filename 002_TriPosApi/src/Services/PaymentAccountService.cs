@@ -329,7 +329,8 @@ namespace TriPos.Api.Services
                 Log.Trace(LogMessages.BuildingPipelineRequest, apiRequest);
                 var pipelineRequest = apiRequest.ConvertTo<DeletePaymentAccountRequestDto>(lane);
 
-                ParseHttpHeaderCredentialsAndValidate(pipelineRequest);
+                // The delete message carries no terminal block, so no terminal id is asked for.
+                ParseHttpHeaderCredentialsAndValidate(pipelineRequest, true);
                 var pipelineResponse = await this.deletePaymentAccountProcess.ProcessRequestAsync(pipelineRequest);
 
                 Log.Trace(LogMessages.PopulatingAPIResponse, apiRequest);

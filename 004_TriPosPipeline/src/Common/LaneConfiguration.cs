@@ -32,7 +32,7 @@ namespace TriPos.Pipeline.Common
             LaneId = laneId;
             _masterConfig = masterConfig;
             Application = _masterConfig.Application;
-            Host = _masterConfig.Host;
+            Host = _masterConfig.Host.CloneShallow();
             Server = _masterConfig.Server;
             Transaction = _masterConfig.Transaction;
             
@@ -217,6 +217,8 @@ namespace TriPos.Pipeline.Common
         /// </summary>
         private void OverrideLaneConfiguration(LaneConfigurationSettings laneConfigurationSettings)
         {
+            Transaction = Transaction.CloneShallow();
+            Application = Application.CloneShallow();
             LaneConfig.PinPad.IsDisplayCustomAidScreenBacking = laneConfigurationSettings.IsDisplayCustomAidScreen?.ToString() ?? LaneConfig.PinPad.IsDisplayCustomAidScreenBacking;
             LaneConfig.PinPad.IsManualEntryAllowedBacking = laneConfigurationSettings.IsManualEntryAllowed?.ToString() ?? LaneConfig.PinPad.IsManualEntryAllowedBacking;
             Transaction.IsDebitSupportedBacking = laneConfigurationSettings.AllowDebit?.ToString() ?? Transaction.IsDebitSupportedBacking;

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using TriPos.Pipeline.Common;
 using TriPos.Shared.Common;
 using TriPos.Shared.Configuration;
+using TriPos.Shared.Models;
 using Welsavo.TriPos.LaneConfiguration.Contracts.Extensions;
 using Welsavo.TriPos.LaneConfiguration.Contracts.Interfaces;
 using Welsavo.TriPos.LaneConfiguration.Contracts.Models;
@@ -58,6 +60,31 @@ namespace TriPos.Tests.LaneConfiguration
 
             Assert.Equal(expected, await client.IsLaneLockingEnabled(1, 42, "acceptor", Guid.NewGuid()));
             Assert.Equal(("42", 1), (client.Asked.AccountId, client.Asked.LaneId));
+        }
+
+        [Fact]
+        public void Two_lanes_of_one_master_config_keep_their_own_terminal_ids()
+        {
+            var master = new MasterConfig();
+            master.Lanes.SerialLanes.Add(new LaneConfig { LaneId = 1, Host = new HostConfig { TerminalId = "0001" } });
+            master.Lanes.SerialLanes.Add(new LaneConfig { LaneId = 2, Host = new HostConfig { TerminalId = "0002" } });
+
+            var lane1 = new TriPos.Pipeline.Common.LaneConfiguration(1, master);
+            var lane2 = new TriPos.Pipeline.Common.LaneConfiguration(2, master);
+
+            Assert.Equal(("0001", "0002", null), (lane1.Host.TerminalId, lane2.Host.TerminalId, master.Host.TerminalId));
+        }
+
+        [Fact]
+        public void A_lanes_settings_stay_out_of_the_master_config()
+        {
+            var master = new MasterConfig();
+            master.Lanes.SerialLanes.Add(new LaneConfig { LaneId = 1, PinPad = new PinPadConfig { Driver = "Null" } });
+
+            var lane = new LaneContext(new RequestBaseDto { LaneId = 1 }, master, new LaneConfigurationSettings { MarketCode = MarketCodeDto.ECommerce, Language = LanguageCode.French, Processor = ProcessorName.TSYS });
+
+            Assert.Equal(("ECommerce", "French", "TSYS"), (lane.Config.Transaction.MarketCodeBacking, lane.Config.Application.LanguageBacking, lane.Config.Host.ProcessorBacking));
+            Assert.Equal((null, "", null), (master.Transaction.MarketCodeBacking, master.Application.LanguageBacking, master.Host.ProcessorBacking));
         }
 
         private class Client : ILaneConfigurationClient
