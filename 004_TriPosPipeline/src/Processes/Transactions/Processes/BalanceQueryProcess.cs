@@ -383,7 +383,8 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
                 
                 Log.Trace(LogMessages.PreProcessTransaction, LaneContext);
                 // A non-null early response means the custom flow finished the request itself. In
-                // that case the host is not called and hostResponse stays null.
+                // that case the host is not called, hostResponse stays null and the response is
+                // built from the early response.
                 var earlyResponse = await customFlow.PreHostProcessingAsync().ConfigureAwait(false);
 
                 Log.Debug("Pre-host response is " + (earlyResponse == null ? "null" : "set"), LaneContext);
@@ -409,7 +410,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
                     TransactionData.PostHostProcessingResult = tmpResult;
                 }
 
-                result = BuildResponse(hostResponse);
+                result = BuildResponse(hostResponse ?? earlyResponse);
 
                 // Cleared only after a response has been built without an exception. Any failure
                 // leaves it true, so the PIN pad transaction is cancelled after the finally block.

@@ -247,8 +247,8 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
                 Log.Debug("Pre-host response is " + (preHostResponse == null ? "null" : "set"), this.LaneContext);
 
                 // A non-null pre-host response skips the processor call completely. In that case
-                // hostResponse stays null, and BuildResponse fills in only the transaction data,
-                // with no processor fields.
+                // hostResponse stays null, and BuildResponse takes the pre-host response in its
+                // place.
                 if (preHostResponse == null)
                 {
                     {
@@ -271,7 +271,7 @@ namespace TriPos.Pipeline.Processes.Transactions.Processes
                     }
                 }
 
-                result = this.BuildResponse(hostResponse);
+                result = this.BuildResponse(hostResponse ?? preHostResponse);
                 // This is cleared only after a response has been built successfully, so a
                 // completed transaction is not cancelled on the PIN pad.
                 runCancelOnPinPad = false;
