@@ -199,6 +199,26 @@ namespace TriPos.Tests.Pipeline
             Assert.Equal(TransactionType.CardSale, data.TransactionType);
         }
 
+        /// <summary>An inserted EBT card gets the EBT chip flow from each processor's flow.</summary>
+        [Theory]
+        [InlineData("Global")]
+        [InlineData("Quarevo")]
+        [InlineData("Chase")]
+        [InlineData("Tsys")]
+        public async Task InsertedEbtCardGetsTheEbtEmvFlow(string processor)
+        {
+            var factory = new TransactionFlowFactory(new StandarizedFlowFeatureFlag(false));
+            var data = new CardSaleTransactionPipelineDto { Lane = Lane(), PaymentType = PaymentType.Ebt, EntryMode = TransactionDataEntryModeDto.ContactIcc, TransactionType = TransactionType.Sale };
+            data.Lane.PinPad = new NullPinPad();
+            BaseTransactionFlow flow = processor == "Global" ? new GlobalTransactionFlow(null, factory)
+                : processor == "Quarevo" ? new QuarevoTransactionFlow(null, factory)
+                : processor == "Chase" ? new ChaseTransactionFlow(null, factory) : new TsysTransactionFlow(null, factory);
+
+            await flow.ExecuteAsync(data);
+
+            Assert.Equal("UsdEbtEmvFlow", data.CustomFlow?.GetType().Name);
+        }
+
         /// <summary>A sale stored for later ("store") and completed locally is approved for its own amount.</summary>
         [Fact]
         public async Task SaleCompletedLocallyForStoringIsApprovedForItsAmount()
