@@ -210,11 +210,7 @@ namespace TriPos.Tests.Pipeline
             var factory = new TransactionFlowFactory(new StandarizedFlowFeatureFlag(false));
             var data = new CardSaleTransactionPipelineDto { Lane = Lane(), PaymentType = PaymentType.Ebt, EntryMode = TransactionDataEntryModeDto.ContactIcc, TransactionType = TransactionType.Sale };
             data.Lane.PinPad = new NullPinPad();
-            BaseTransactionFlow flow = processor == "Global" ? new GlobalTransactionFlow(null, factory)
-                : processor == "Quarevo" ? new QuarevoTransactionFlow(null, factory)
-                : processor == "Chase" ? new ChaseTransactionFlow(null, factory) : new TsysTransactionFlow(null, factory);
-
-            await flow.ExecuteAsync(data);
+            await TransactionFlowFactoryTests.ProcessorFlow(processor, factory).ExecuteAsync(data);
 
             Assert.Equal("UsdEbtEmvFlow", data.CustomFlow?.GetType().Name);
         }

@@ -131,13 +131,15 @@ namespace TriPos.Tests.Pipeline
         {
             var factory = new TransactionFlowFactory(new StandarizedFlowFeatureFlag(false));
             var data = new CardReturnPipelineDto { Lane = SwipedSale(PaymentType.Debit, new NullPinPad()).Lane, PaymentType = PaymentType.Debit, EntryMode = TransactionDataEntryModeDto.Swiped };
-            BaseTransactionFlow flow = processor == "Global" ? new GlobalTransactionFlow(null, factory)
-                : processor == "Quarevo" ? new QuarevoTransactionFlow(null, factory)
-                : processor == "Chase" ? new ChaseTransactionFlow(null, factory) : new TsysTransactionFlow(null, factory);
-
-            await flow.ExecuteAsync(data);
+            await ProcessorFlow(processor, factory).ExecuteAsync(data);
 
             Assert.Equal("UsdDebitFlow", data.CustomFlow.GetType().Name);
         }
+
+        /// <summary>The transaction flow of the processor named.</summary>
+        internal static BaseTransactionFlow ProcessorFlow(string processor, TransactionFlowFactory factory) =>
+            processor == "Global" ? new GlobalTransactionFlow(null, factory)
+                : processor == "Quarevo" ? new QuarevoTransactionFlow(null, factory)
+                : processor == "Chase" ? new ChaseTransactionFlow(null, factory) : new TsysTransactionFlow(null, factory);
     }
 }
